@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DorviRen.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class GasRateMetricContentPage : BaseContentPage
+    {
+    }
+
+}

@@ -1,0 +1,22 @@
+using DorviRen.ViewModels;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using DorviRen.Core;
+using DorviRen.Util;
+
+namespace DorviRen.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SettingsJobManagementContentPage : BaseContentPage
+    {
+        public SettingsJobManagementContentPage()
+        {
+            InitializeComponent();
+
+            // The shared settings view model supplies every title, size, visibility flag and
+            // command bound here.
+            BindingContext = App.VMLocator.SettingsVM;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.ComponentModel;
+
+namespace DorviRen.Resources.Enums
+{
+	/// <summary>
+	/// UK is 0, so an unset location reads as UK.
+	/// </summary>
+	public enum LOCATION
+	{
+		[Description("UK")]
+		UK,
+		[Description("North America")]
+		NORTHAMERICA,
+		[Description("Canada")]
+		CANADA,
+		[Description("Rest of the World")]
+		RESTOFTHEWORLD
+	}
+
+}

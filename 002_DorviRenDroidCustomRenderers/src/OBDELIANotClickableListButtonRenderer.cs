@@ -1,0 +1,26 @@
+using Android.Content;
+using DorviRen.Resources.CustomRenderers;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace DorviRen.Droid.CustomRenderers
+{
+    public class OBDELIANotClickableListButtonRenderer : ButtonRenderer
+    {
+        public OBDELIANotClickableListButtonRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Button> e)
+        {
+            base.OnElementChanged(e);
+            
+            if (Control != null)
+            {
+                // The button stays clickable but cannot take focus, so taps on list rows still
+                // reach the row.
+                Control.Focusable = false;
+            }
+        }
+    }
+}
