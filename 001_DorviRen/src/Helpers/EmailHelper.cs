@@ -15,11 +15,8 @@ using Xamarin.Forms;
 
 namespace DorviRen.Helpers
 {
-    public static class EmailHelper
+    public static partial class EmailHelper
     {
-        public static char[] invalidChars =  Path.GetInvalidFileNameChars();
-        private static List<String> listTempPDFFilesToAttach = new List<String>();
-        private static List<String> listTempCSVFilesToAttach = new List<String>();
 
         public static List<string> Split(string recipients)
         {

@@ -99,29 +99,6 @@ namespace DorviRen.ViewModels
         }
         # endregion
         #region Methods
-        async void OnDeviceConnectionLost(object sender, DeviceErrorEventArgs args)
-        {
-            if (_selectedDevice?.IsConnected == true)
-                await DisconnectDevice(_selectedDevice).ConfigureAwait(false);
-
-            // Runs after the connection check whether or not a disconnect happened, and passes
-            // _selectedDevice.Device without a null check, unlike the two manometer handlers.
-            OnDeviceConnectionLost(this, new DeviceErrorEventArgs { Device = _selectedDevice.Device });
-        }
-        async void OnDeviceConnectionLostManometer2(object sender, DeviceErrorEventArgs args)
-        {
-            if (_selectedManometer2?.IsConnected == true)
-                await DisconnectDevice(_selectedManometer2).ConfigureAwait(false);
-
-            OnDeviceConnectionLostManometer2(this, new DeviceErrorEventArgs { Device = _selectedManometer2?.Device });
-        }
-        async void OnDeviceConnectionLostManometer(object sender, DeviceErrorEventArgs args)
-        {
-            if (_selectedManometer?.IsConnected == true)
-                await DisconnectDevice(_selectedManometer).ConfigureAwait(false);
-
-            OnDeviceConnectionLostManometer(this, new DeviceErrorEventArgs { Device = _selectedManometer?.Device });
-        }
         public void CheckForInitialisingPurge()
         {
             // While either sensor is purging, the green initialising alert is shown once. When
