@@ -6,16 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace DorviRen.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ClampmeterDevicePage : BaseContentPage
     {
-        public ClampmeterDevicePage()
-        {
-            InitializeComponent();
-            SizeChanged += BaseContentPage_SizeChanged;
-            SetValue(EnableBackButtonOverrideProperty, true);
-        }
-
         private void InitializeComponent()
         {
             Resources = new ResourceDictionary();

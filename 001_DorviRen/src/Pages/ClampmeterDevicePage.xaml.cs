@@ -16,6 +16,8 @@ namespace DorviRen.Pages
         public ClampmeterDevicePage()
         {
             InitializeComponent();
+            SizeChanged += BaseContentPage_SizeChanged;
+            SetValue(EnableBackButtonOverrideProperty, true);
 
             BindingContext = App.VMLocator.ClampMeterReadingVM;
             // Gives the view model a reference back to this page so it can reach the live

@@ -11,7 +11,6 @@ using DorviRen.Views;
 
 namespace DorviRen.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DC710DC711AmbientCOContentPage : BaseContentPage
     {
         #region PRIVATE VARIABLES
@@ -26,13 +25,6 @@ namespace DorviRen.Pages
         /// </summary>
         public CustomPicker TimerPicker { get; set; } = new CustomPicker();
         #endregion
-
-        #region CONSTRUCTOR
-        public DC710DC711AmbientCOContentPage()
-        {
-            InitializeComponent();
-        }
-        #endregion CONSTRUCTOR
 
         #region Private Methods
         /// <summary>

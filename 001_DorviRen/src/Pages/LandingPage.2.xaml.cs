@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DorviRen.Pages
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class LandingPage : BaseContentPage
 	{
 		/// <summary>

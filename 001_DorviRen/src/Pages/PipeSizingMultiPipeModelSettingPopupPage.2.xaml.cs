@@ -8,22 +8,6 @@ namespace DorviRen.Pages;
 
 public partial class PipeSizingMultiPipeModelSettingPopupPage : BaseContentPage
 {    
-    // MARK: Constructor
-	
-    public PipeSizingMultiPipeModelSettingPopupPage () {
-		// This calls the local InitializeComponent below, which builds the whole view in code.
-		InitializeComponent ();
-    }
-
-    // MARK: Protected Methods
-
-    protected override bool OnBackButtonPressed () {
-
-        // Returning false does not consume the hardware back press, so the platform's default back
-        // navigation still runs.
-        return false;
-    }
-
     // MARK: Private Methods
 
     private void InitializeComponent () {

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DorviRen.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SP341LoggerContentPage : BaseContentPage
     {
         /// <summary>

@@ -4,7 +4,6 @@ using DorviRen.Utilities;
 using Acr.UserDialogs;
 
 namespace DorviRen.Pages {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SP555MultiAverageContentPage : BaseContentPage {
         /// <summary>
         /// The constructor sets only the square highlight, matching the control's default selection
@@ -12,6 +11,9 @@ namespace DorviRen.Pages {
         /// </summary>
         public SP555MultiAverageContentPage() {
             InitializeComponent();
+
+            // Bindings in this page's XAML resolve against the locator's shared SP555ReadingVM.
+            BindingContext = App.VMLocator.SP555ReadingVM;
 
             // By default, square is Enabled.
             frameSqaure.BorderColor     = Color.Blue;

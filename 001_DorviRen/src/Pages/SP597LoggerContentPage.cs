@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace DorviRen.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SP597LoggerContentPage : BaseContentPage
     {
-        public SP597LoggerContentPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Layout is built in code, and every binding path resolves against the page's inherited
         /// BindingContext. The "InverseBoolean" converter must be added to Resources first, because

@@ -6,7 +6,6 @@ using DorviRen.Resources.CustomRenderers;
 
 namespace DorviRen.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SP1000LoggerContentPage : BaseContentPage
     {
         /// <summary>
