@@ -1,0 +1,96 @@
+// The phone's typed input: one command a line, as a person would touch the screen.
+using System;
+using System.Linq;
+
+namespace PhoneHost
+{
+    /// <summary>
+    /// Runs the typed commands against the screen; between commands the main thread runs a while.
+    /// </summary>
+    public static class Commands
+    {
+        /// <summary>
+        /// How long the main thread runs after each command, for the app to answer it.
+        /// </summary>
+        public static int iSettleMs = 200;
+
+        public const string sHelp = "show | tap TEXT|NAME | type NAME TEXT | pick NAME INDEX|TEXT | toggle NAME | tab N|TITLE | back | wait MS"
+            + " | answer TEXT|ok|cancel | ble add NAME [ID] | ble push ID CHARACTERISTIC HEX|text:... | ble writes ID | ble drop ID | quit";
+
+        /// <summary>
+        /// Runs one command line, writing what it shows to Phone.Log. A command the screen can't take, or the
+        /// app throwing while it answers, is written there too.
+        /// </summary>
+        public static void Run(string sLine)
+        {
+            string sCommand = FirstWord(sLine.Trim(), out string sRest);
+            try
+            {
+                switch (sCommand)
+                {
+                    case "":
+                        return;
+                    case "show":
+                        Phone.Log.WriteLine(Screen.Show());
+                        return;
+                    case "tap":
+                        Screen.Tap(Unquote(sRest));
+                        break;
+                    case "type":
+                        Screen.Type(FirstWord(sRest, out string sText), Unquote(sText));
+                        break;
+                    case "pick":
+                        Screen.Pick(FirstWord(sRest, out string sItem), Unquote(sItem));
+                        break;
+                    case "toggle":
+                        Screen.Toggle(Unquote(sRest));
+                        break;
+                    case "tab":
+                        Screen.Tab(Unquote(sRest));
+                        break;
+                    case "back":
+                        Phone.Log.WriteLine(Screen.Back());
+                        break;
+                    case "wait":
+                        Phone.Pump(int.Parse(sRest));
+                        return;
+                    case "answer":
+                        Phone.Log.WriteLine(StandIns.Answer(Unquote(sRest)));
+                        break;
+                    case "ble":
+                        Phone.Log.WriteLine(StandIns.Ble(sRest.Split(' ', StringSplitOptions.RemoveEmptyEntries)));
+                        break;
+                    case "quit":
+                        Phone.Sleep();
+                        Phone.Pump(iSettleMs);
+                        Phone.bQuit = true;
+                        return;
+                    default:
+                        Phone.Log.WriteLine("commands: " + sHelp);
+                        return;
+                }
+                Phone.Pump(iSettleMs);
+            }
+            catch (Exception ex) when (ex is ArgumentException || ex is InvalidOperationException || ex is FormatException)
+            {
+                Phone.Log.WriteLine(sCommand + ": " + ex.Message);
+            }
+            catch (Exception ex)
+            {
+                Phone.Log.WriteLine("the app threw: " + ex);
+            }
+        }
+
+        private static string FirstWord(string sLine, out string sRest)
+        {
+            int iSpace = sLine.IndexOf(' ');
+            sRest = iSpace < 0 ? "" : sLine.Substring(iSpace + 1).Trim();
+            return iSpace < 0 ? sLine : sLine.Substring(0, iSpace);
+        }
+
+        private static string Unquote(string s)
+        {
+            return s.Length >= 2 && s.StartsWith("\"") && s.EndsWith("\"") ? s.Substring(1, s.Length - 2) : s;
+        }
+    }
+}

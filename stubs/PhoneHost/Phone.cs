@@ -1,0 +1,356 @@
+// The phone (Android) that starts DorviRen: what the missing MainActivity and the page renderers would do.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace PhoneHost
+{
+    /// <summary>
+    /// The phone as one global: Xamarin.Forms state is global, so the console and the tests share it (tests run
+    /// one at a time). Start() sets the platform up once and makes the calling thread the main thread; the
+    /// main thread runs queued work only while it pumps (Pump, RunUntil).
+    /// </summary>
+    public static class Phone
+    {
+        #region Settings
+        /// <summary>
+        /// The screen in device-independent units (a 1080 x 1920 phone at 2.625 pixels a unit).
+        /// </summary>
+        public static readonly Size ScreenSize = new Size(411, 731);
+
+        /// <summary>
+        /// A folder on this machine for what the phone keeps on its storage.
+        /// </summary>
+        public static string sDataFolder = Environment.GetEnvironmentVariable("PHONEHOST_DATA")
+            ?? Path.Combine(Path.GetTempPath(), "PhoneHost");
+
+        /// <summary>
+        /// Where the phone writes what it shows: the screen, dialogs, errors.
+        /// </summary>
+        public static TextWriter Log = Console.Out;
+
+        /// <summary>
+        /// Set when the app quits (or the quit command is typed).
+        /// </summary>
+        public static bool bQuit;
+        #endregion
+
+        #region Start
+        private static bool bStarted;
+        private static int iMainThreadId;
+        private static PhoneSynchronizationContext context;
+
+        /// <summary>
+        /// Sets up the platform the first time; every call makes the calling thread the main thread.
+        /// </summary>
+        public static void Start()
+        {
+            if (!bStarted)
+            {
+                context = new PhoneSynchronizationContext();
+                Device.PlatformServices = new PhonePlatformServices();
+                Device.SetIdiom(TargetIdiom.Phone);
+                DependencyService.Register<ISystemResourcesProvider, PhoneSystemResources>();
+                Ticker.SetDefault(new PhoneTicker());
+                bStarted = true;
+            }
+            iMainThreadId = Thread.CurrentThread.ManagedThreadId;
+            SynchronizationContext.SetSynchronizationContext(context);
+        }
+
+        /// <summary>
+        /// For a test that starts afresh: drops queued work and timers of the app before, and forgets it.
+        /// </summary>
+        public static void Reset()
+        {
+            Start();
+            lock (listQueue)
+            {
+                listQueue.Clear();
+            }
+            Ticker.SetDefault(new PhoneTicker());
+            app = null;
+            listShown.Clear();
+            bQuit = false;
+        }
+
+        public static bool IsMainThread
+        {
+            get { return Thread.CurrentThread.ManagedThreadId == iMainThreadId; }
+        }
+        #endregion
+
+        #region Main thread queue
+        private class Work
+        {
+            public long lDueMs;
+            public long lOrder;
+            public Action action;
+        }
+
+        private static readonly List<Work> listQueue = new List<Work>();
+        private static readonly Stopwatch clock = Stopwatch.StartNew();
+        private static long lOrder;
+
+        /// <summary>
+        /// Queues work for the main thread.
+        /// </summary>
+        public static void Post(Action action)
+        {
+            PostAfter(TimeSpan.Zero, action);
+        }
+
+        /// <summary>
+        /// Queues work for the main thread, to run once the time has passed.
+        /// </summary>
+        public static void PostAfter(TimeSpan delay, Action action)
+        {
+            lock (listQueue)
+            {
+                listQueue.Add(new Work { lDueMs = clock.ElapsedMilliseconds + (long)delay.TotalMilliseconds, lOrder = lOrder++, action = action });
+                Monitor.PulseAll(listQueue);
+            }
+        }
+
+        /// <summary>
+        /// The next work that is due, waiting for it until lEndMs; null if none is due by then.
+        /// </summary>
+        private static Work TakeDue(long lEndMs)
+        {
+            lock (listQueue)
+            {
+                while (true)
+                {
+                    Work first = null;
+                    foreach (Work work in listQueue)
+                    {
+                        if (first == null || work.lDueMs < first.lDueMs || (work.lDueMs == first.lDueMs && work.lOrder < first.lOrder))
+                        {
+                            first = work;
+                        }
+                    }
+                    long lNow = clock.ElapsedMilliseconds;
+                    if (first != null && first.lDueMs <= lNow)
+                    {
+                        listQueue.Remove(first);
+                        return first;
+                    }
+                    long lWaitMs = Math.Min(first?.lDueMs ?? long.MaxValue, lEndMs) - lNow;
+                    if (lWaitMs <= 0)
+                    {
+                        return null;
+                    }
+                    Monitor.Wait(listQueue, (int)Math.Min(lWaitMs, int.MaxValue));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs the main thread until bDone answers true (true) or the time is up (false). What the queued work
+        /// throws comes out here, as an unhandled exception would end the app on a phone.
+        /// </summary>
+        public static bool RunUntil(Func<bool> bDone, int iTimeoutMs = 10000)
+        {
+            Start();
+            long lEndMs = clock.ElapsedMilliseconds + iTimeoutMs;
+            while (!bDone())
+            {
+                Work work = TakeDue(lEndMs);
+                if (work == null)
+                {
+                    return bDone();
+                }
+                SynchronizationContext.SetSynchronizationContext(context);
+                work.action();
+                Refresh();
+                StandIns.WatchDialogs();
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Runs the main thread for that many milliseconds.
+        /// </summary>
+        public static void Pump(int iMs)
+        {
+            RunUntil(() => false, iMs);
+        }
+        #endregion
+
+        #region App
+        private static Application app;
+        private static List<Page> listShown = new List<Page>();
+        private static bool bRefreshing;
+        private static bool bRefreshAgain;
+
+        public static Application App
+        {
+            get { return app; }
+        }
+
+        /// <summary>
+        /// Creates DorviRen's App the way the phone does and starts it. Throws if App is not in the build.
+        /// </summary>
+        public static Application CreateApp()
+        {
+            Start();
+            Type typeApp = Type.GetType("DorviRen.App, DorviRen");
+            if (typeApp == null)
+            {
+                throw new InvalidOperationException("App is not in the build yet");
+            }
+            return Launch((Application)Activator.CreateInstance(typeApp));
+        }
+
+        /// <summary>
+        /// Starts an app that has been created: OnStart, then the Appearing of what is on the screen. From here on
+        /// the phone follows navigation (pushes, pops, modals, tabs, MainPage) as its renderers would.
+        /// </summary>
+        public static Application Launch(Application application)
+        {
+            Start();
+            app = application;
+            listShown.Clear();
+            application.PropertyChanged += OnPropertyChanged;
+            application.ModalPushed += (sender, e) => Refresh();
+            application.ModalPopped += (sender, e) => Refresh();
+            application.DescendantAdded += (sender, e) => Follow(e.Element);
+            foreach (Element element in application.Descendants())
+            {
+                Follow(element);
+            }
+            application.SendStart();
+            Refresh();
+            return application;
+        }
+
+        private static void Follow(Element element)
+        {
+            if (element is Page page)
+            {
+                page.PropertyChanged -= OnPropertyChanged;
+                page.PropertyChanged += OnPropertyChanged;
+            }
+        }
+
+        private static void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "MainPage" || e.PropertyName == "CurrentPage" || e.PropertyName == "Detail" || e.PropertyName == "IsPresented")
+            {
+                Refresh();
+            }
+        }
+
+        /// <summary>
+        /// The pages on the screen: the top modal (else MainPage) with its current child pages, and the popups.
+        /// </summary>
+        public static List<Page> ShownPages()
+        {
+            List<Page> listPages = PagePath();
+            listPages.AddRange(StandIns.Popups());
+            return listPages;
+        }
+
+        /// <summary>
+        /// The top modal (else MainPage) and the current child pages down from it, without the popups.
+        /// </summary>
+        public static List<Page> PagePath()
+        {
+            List<Page> listPages = new List<Page>();
+            if (app == null)
+            {
+                return listPages;
+            }
+            IReadOnlyList<Page> listModals = app.MainPage?.Navigation.ModalStack ?? new List<Page>();
+            Page page = listModals.Count > 0 ? listModals[listModals.Count - 1] : app.MainPage;
+            while (page != null)
+            {
+                listPages.Add(page);
+                page = ChildPage(page);
+            }
+            return listPages;
+        }
+
+        /// <summary>
+        /// The child page a container shows: the navigation stack's top, the current tab, the detail.
+        /// </summary>
+        public static Page ChildPage(Page page)
+        {
+            switch (page)
+            {
+                case NavigationPage navigationPage:
+                    return navigationPage.CurrentPage;
+                case TabbedPage tabbedPage:
+                    return tabbedPage.CurrentPage;
+                case CarouselPage carouselPage:
+                    return carouselPage.CurrentPage;
+                case FlyoutPage flyoutPage:
+                    return flyoutPage.IsPresented ? flyoutPage.Flyout : flyoutPage.Detail;
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// Sends Disappearing to the pages that left the screen and Appearing to those that came on, and lays
+        /// the new ones out on the screen, as the renderers do when pages are attached and detached.
+        /// </summary>
+        public static void Refresh()
+        {
+            if (bRefreshing)
+            {
+                bRefreshAgain = true;
+                return;
+            }
+            bRefreshing = true;
+            try
+            {
+                do
+                {
+                    bRefreshAgain = false;
+                    List<Page> listBefore = listShown;
+                    List<Page> listNow = ShownPages();
+                    listShown = listNow;
+                    for (int i = listBefore.Count - 1; i >= 0; i--)
+                    {
+                        if (!listNow.Contains(listBefore[i]))
+                        {
+                            listBefore[i].SendDisappearing();
+                        }
+                    }
+                    Rectangle rectScreen = new Rectangle(Point.Zero, ScreenSize);
+                    foreach (Page page in listNow)
+                    {
+                        if (!listBefore.Contains(page))
+                        {
+                            page.SendAppearing();
+                        }
+                        if (page.Bounds != rectScreen)
+                        {
+                            page.Layout(rectScreen);
+                        }
+                    }
+                }
+                while (bRefreshAgain);
+            }
+            finally
+            {
+                bRefreshing = false;
+            }
+        }
+
+        /// <summary>
+        /// The app goes to the background (home or back on the first page): OnSleep.
+        /// </summary>
+        public static void Sleep()
+        {
+            app?.SendSleep();
+        }
+        #endregion
+    }
+}
