@@ -15,7 +15,8 @@ namespace PhoneHost
         public static int iSettleMs = 200;
 
         public const string sHelp = "show | tap TEXT|NAME | type NAME TEXT | pick NAME INDEX|TEXT | toggle NAME | tab N|TITLE | back | wait MS"
-            + " | answer TEXT|ok|cancel | ble add NAME [ID] | ble push ID CHARACTERISTIC HEX|text:... | ble writes ID | ble drop ID | quit";
+            + " | answer TEXT|ok|cancel | ble add NAME [ID] | ble push ID [SERVICE/]CHARACTERISTIC HEX|text:... | ble writes ID | ble drop ID"
+            + " | ble remove ID | ble list | quit";
 
         /// <summary>
         /// Runs one command line, writing what it shows to Phone.Log. A command the screen can't take, or the

@@ -76,6 +76,7 @@ namespace PhoneHost
             Ticker.SetDefault(new PhoneTicker());
             app = null;
             listShown.Clear();
+            StandIns.Reset();
             bQuit = false;
         }
 
@@ -158,19 +159,24 @@ namespace PhoneHost
         {
             Start();
             long lEndMs = clock.ElapsedMilliseconds + iTimeoutMs;
-            while (!bDone())
+            while (true)
             {
+                Refresh();
+                StandIns.WatchDialogs();
+                if (bDone())
+                {
+                    return true;
+                }
                 Work work = TakeDue(lEndMs);
                 if (work == null)
                 {
+                    Refresh();
+                    StandIns.WatchDialogs();
                     return bDone();
                 }
                 SynchronizationContext.SetSynchronizationContext(context);
                 work.action();
-                Refresh();
-                StandIns.WatchDialogs();
             }
-            return true;
         }
 
         /// <summary>
@@ -314,7 +320,7 @@ namespace PhoneHost
                 {
                     bRefreshAgain = false;
                     List<Page> listBefore = listShown;
-                    List<Page> listNow = ShownPages();
+                    List<Page> listNow = PagePath();
                     listShown = listNow;
                     for (int i = listBefore.Count - 1; i >= 0; i--)
                     {
@@ -323,17 +329,18 @@ namespace PhoneHost
                             listBefore[i].SendDisappearing();
                         }
                     }
-                    Rectangle rectScreen = new Rectangle(Point.Zero, ScreenSize);
                     foreach (Page page in listNow)
                     {
                         if (!listBefore.Contains(page))
                         {
                             page.SendAppearing();
                         }
-                        if (page.Bounds != rectScreen)
-                        {
-                            page.Layout(rectScreen);
-                        }
+                    }
+                    // Popups send their own Appearing (the popup stand-in does, as Rg's renderer does).
+                    Rectangle rectScreen = new Rectangle(Point.Zero, ScreenSize);
+                    foreach (Page page in ShownPages().Where(p => p.Bounds != rectScreen))
+                    {
+                        page.Layout(rectScreen);
                     }
                 }
                 while (bRefreshAgain);

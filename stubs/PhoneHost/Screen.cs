@@ -89,10 +89,14 @@ namespace PhoneHost
             string sWhere = StandIns.Popups().Contains(page) ? "popup" : (Phone.App.MainPage.Navigation.ModalStack.Count > 0 ? "modal" : "page");
             sb.AppendLine("[" + sWhere + "] " + page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : " \"" + page.Title + "\""));
             Page multiPage = Phone.PagePath().LastOrDefault(p => p is TabbedPage || p is CarouselPage);
-            if (multiPage != null)
+            if (multiPage != null && sWhere != "popup")
             {
                 List<Page> listTabs = Tabs(multiPage);
                 sb.AppendLine("tabs: " + string.Join(" | ", listTabs.Select((p, i) => i + (p == Phone.ChildPage(multiPage) ? "*" : "") + " " + p.Title)));
+            }
+            foreach (string sDialog in StandIns.OpenDialogs())
+            {
+                sb.AppendLine("dialog: " + sDialog);
             }
             foreach (ScreenItem item in listItems)
             {

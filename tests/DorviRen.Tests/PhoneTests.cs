@@ -67,5 +67,37 @@ namespace DorviRen.Tests
             Assert.Equal(2, pageRoot.iAppearing);
             Assert.Contains("Label -: First page", TestPhone.Run("show"));
         }
+
+        [Fact]
+        public void TabsAndModalsAppearAndDisappearAsOnAPhone()
+        {
+            TestPhone.Start();
+            CountingPage pageOne = new CountingPage { Title = "One" };
+            CountingPage pageTwo = new CountingPage { Title = "Two", Content = new Entry { StyleId = "txtNote", Placeholder = "Note" } };
+            TabbedPage tabbedPage = new TabbedPage { Children = { pageOne, pageTwo } };
+            TestPhone.Launch(new Application { MainPage = tabbedPage });
+            Assert.Equal(1, pageOne.iAppearing);
+            Assert.Equal(0, pageTwo.iAppearing);
+
+            TestPhone.Run("tab Two");
+            Assert.Equal(1, pageOne.iDisappearing);
+            Assert.Equal(1, pageTwo.iAppearing);
+            string sNote = null;
+            ((Entry)pageTwo.Content).Completed += (sender, e) => sNote = ((Entry)sender).Text;
+            TestPhone.Run("type txtNote boiler serviced");
+            Assert.Equal("boiler serviced", sNote);
+
+            CountingPage pageModal = new CountingPage { Title = "Modal" };
+            pageTwo.Navigation.PushModalAsync(pageModal);
+            TestPhone.Run("wait 10");
+            Assert.Equal(1, pageModal.iAppearing);
+            Assert.Equal(1, pageTwo.iDisappearing);
+            Assert.StartsWith("[modal] CountingPage \"Modal\"", TestPhone.Run("show"));
+
+            TestPhone.Run("back");
+            Assert.Equal(1, pageModal.iDisappearing);
+            Assert.Equal(2, pageTwo.iAppearing);
+            Assert.Contains("Entry txtNote: boiler serviced", TestPhone.Run("show"));
+        }
     }
 }
