@@ -3,6 +3,7 @@ using Xamarin.Forms.Xaml;
 using DorviRen.Converters;
 using DorviRen.PageModels;
 using DorviRen.Resources.CustomRenderers;
+using SP1000LOGGRPageModel = DorviRen.ViewModels.SP1000ReadingViewModel;
 
 namespace DorviRen.Pages
 {

@@ -16,7 +16,7 @@ namespace DorviRen.ViewModels
         protected readonly IAdapter Adapter;
         
 
-        public BaseViewModel(IAdapter adapter)
+        public BaseViewModel(IAdapter adapter = null)
         {
             Adapter = adapter;
         }

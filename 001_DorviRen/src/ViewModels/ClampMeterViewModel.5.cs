@@ -447,6 +447,11 @@ namespace DorviRen.ViewModels
         public string sGraphButtonLabel { get { return "Graph"; } }
         public string sListButtonLabel { get { return "Report"; } }
         /// <summary>
+        /// The iOS layout, which has no padding below the buttons.
+        /// </summary>
+        private bool asw => Device.RuntimePlatform == Device.iOS;
+
+        /// <summary>
         /// On the asw layout the padding below the buttons is 0; otherwise it is 10 scaled.
         /// </summary>
         public int iBelowButtonPadding { get { return !(asw) ? App.ScaleSize(10) : 0; } }

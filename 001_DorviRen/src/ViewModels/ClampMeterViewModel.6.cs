@@ -599,6 +599,19 @@ namespace DorviRen.ViewModels
 
         #region Device Event Handlers
 
+        /// <summary>
+        /// Disconnects first, then takes the connection-lost path, so the user gets the same
+        /// reconnect prompt as for a dropped link.
+        /// </summary>
+        private async void DisconnectAndSendConnectionLost()
+        {
+            if (_selectedDevice?.IsConnected ?? false)
+            {
+                await DisconnectDevice(_selectedDevice);
+            }
+            OnDeviceConnectionLost(this, new DeviceErrorEventArgs { Device = _selectedDevice?.Device });
+        }
+
         private async void OnDeviceConnectionLost(object sender, DeviceErrorEventArgs e)
         {
             // Connection-lost events are ignored while the watchdog is stopped, so a teardown

@@ -313,7 +313,7 @@ namespace DorviRen.ViewModels
         /// <summary>
         /// Record data.
         /// </summary>
-        private RecordGroup _record;
+        private RecordGroup record;
 
         #endregion
 

@@ -792,7 +792,7 @@ namespace DorviRen.ViewModels
         /// switch the pump off while the analyser is still connected, disconnect all devices, then
         /// show the reminder and navigate back.
         /// </summary>
-        async void DisconnectAndGoBackXPages(int iNumberofPages)
+        async void DisconnectAndGoBackXPages(int iNumberofPages = 1)
         {
             _userDialogs.ShowLoading("Please Wait");
 

@@ -648,7 +648,7 @@ namespace DorviRen.Models.RecordModels
             return true;
         }
 
-        public bool NEW_RECORD(string title, string [] ArrayTitle)
+        public bool NEW_RECORD(string title, params string [] ArrayTitle)
         {
             Clear_RecordValues();
             var NewRecords = new ObservableCollection<RecordModel>();
