@@ -1,0 +1,15 @@
+using System.ComponentModel;
+
+namespace DorviRen.Resources.Enums
+{
+	/// <summary>
+	/// OFF is 0, the default.
+	/// </summary>
+	public enum CLAMP_METER_HOLD_STATE
+	{
+		[Description("OFF")]
+		OFF,
+		[Description("ON")]
+		ON
+	}
+}

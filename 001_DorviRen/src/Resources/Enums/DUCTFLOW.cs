@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace DorviRen.Resources.Enums
+{
+	/// <summary>
+	/// RETURNAIR is 0, the default.
+	/// </summary>
+	public enum DUCTFLOW
+	{
+		[Description("Return Air")]
+		RETURNAIR
+	}
+}
