@@ -77,7 +77,7 @@ namespace DorviRen.Helpers
             PDF_CURRENT_Y_CURSOUR_END_POSIION += 5;
 
             // Draw the duct geometry headings
-            if (reading.enumDuctGeometry == enumDuctGeometry.Rectangular)
+            if (reading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR)
             {
                 // A rectangular duct needs four columns (geometry, width, height, flow), so the
                 // section width is split into quarters. With a 480-point section each column is
@@ -217,7 +217,7 @@ namespace DorviRen.Helpers
 
             // This uses the same geometry split as the PDF. Rectangular ducts write width and
             // height, and all others write a diameter.
-            if (reading.enumDuctGeometry == enumDuctGeometry.Rectangular)
+            if (reading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR)
             {
                 // Concatenating a null value in C# yields just the label and a trailing comma. The
                 // line is still written, so the line count stays fixed.

@@ -52,7 +52,7 @@ namespace DorviRen.Helpers
             // Only the GAS and METRIC2 types have meter readings to show. Every other type shows
             // its dial type instead. The CSV writer below uses the same split, so the two outputs
             // stay aligned.
-            if (reading.gasRateType == GASRATETYPE.GAS || reading.gasRateType == GASRATETYPE.METRIC2)
+            if (reading.gasRateType == GASRATETYPE.METRIC || reading.gasRateType == GASRATETYPE.METRIC2)
             {
                 dRowHeight = xGasReadingFont.Height;
 
@@ -139,7 +139,7 @@ namespace DorviRen.Helpers
             asbOutput.AppendLine(ReadingHelper.sDateTimeTakenTitle + "," + ReadingHelper.GetDateTimeReadingTaken(reading));
             asbOutput.AppendLine("");
 
-            if (reading.gasRateType == GASRATETYPE.GAS || reading.gasRateType == GASRATETYPE.METRIC2)
+            if (reading.gasRateType == GASRATETYPE.METRIC || reading.gasRateType == GASRATETYPE.METRIC2)
             {
                 asbOutput.AppendLine(ReadingHelper.sInitialReadingTitle + "," + ReadingHelper.GetGasRateInitialReading(reading));
                 asbOutput.AppendLine(ReadingHelper.sFinalReadingTitle + "," + ReadingHelper.GetGasRateFinalReading(reading));

@@ -50,9 +50,9 @@ namespace DorviRen.Helpers
             double yCoord = 0;
             double lessTopMarginSpace = (double)page.Height/100*(1);
 
-            if(reading.deviceType == DEVICETYPE.SP620 || reading.deviceType == DEVICETYPE.CP5)
+            if(reading.deviceType == DEVICETYPE.SP620 || reading.deviceType == DEVICETYPE.BT608)
             {
-                if (reading.readingType == READINGTYPE.LIVE)
+                if (reading.readingType == READINGTYPE.LIVEPRESSURE)
                 {
                     lessTopMarginSpace = (double)page.Height / 100 * (1);
                 }
@@ -222,7 +222,7 @@ namespace DorviRen.Helpers
             fontH = font.Height;
 
             //Gas Safe Reg No
-            if ((int)App.SettingsData.iLocation == (int)eLocation.UK && !string.IsNullOrEmpty(App.SettingsData.sEngineerGasSafeRegNo))
+            if ((int)App.SettingsData.iLocation == (int)LOCATION.UNITEDKINGDOM && !string.IsNullOrEmpty(App.SettingsData.sEngineerGasSafeRegNo))
             {
                 gfx.DrawString(ReadingHelper.sGasSafeRegNoTitle + ": " + App.SettingsData.sEngineerGasSafeRegNo, font, XBrushes.Black, new XRect(xLeft, yCoord, xWidth, fontH), XStringFormats.CenterRight);
                 yCoord += fontH;
@@ -230,7 +230,7 @@ namespace DorviRen.Helpers
             }
 
             //IDCard No
-            if ((int)App.SettingsData.iLocation == (int)eLocation.UK && !string.IsNullOrEmpty(App.SettingsData.sEngineerIDCardNo))
+            if ((int)App.SettingsData.iLocation == (int)LOCATION.UNITEDKINGDOM && !string.IsNullOrEmpty(App.SettingsData.sEngineerIDCardNo))
             {
                 gfx.DrawString(ReadingHelper.sIDCardNoTitle + ": " + App.SettingsData.sEngineerIDCardNo, font, XBrushes.Black, new XRect(xLeft, yCoord, xWidth, fontH), XStringFormats.CenterRight);
                 yCoord += fontH;
@@ -243,7 +243,7 @@ namespace DorviRen.Helpers
             gfx.DrawString(jobDetails.sSignedOffName??"", font, XBrushes.Black, new XRect(xLeft, yCoord, xWidth, fontH), XStringFormats.CenterLeft);
 
             //OFTEC RegNo
-            if ((int)App.SettingsData.iLocation == (int)eLocation.UK && !string.IsNullOrEmpty(App.SettingsData.sEngineerOFTECRegNo))
+            if ((int)App.SettingsData.iLocation == (int)LOCATION.UNITEDKINGDOM && !string.IsNullOrEmpty(App.SettingsData.sEngineerOFTECRegNo))
             {
                 gfx.DrawString(ReadingHelper.sOFTECRegNoTitle + ": " + App.SettingsData.sEngineerOFTECRegNo, font, XBrushes.Black, new XRect(xLeft, yCoord, xWidth, fontH), XStringFormats.CenterRight);
             }
@@ -354,18 +354,18 @@ namespace DorviRen.Helpers
             asbOutput.AppendLine(ReadingHelper.sEngineerNameTitle + "," + App.SettingsData.sEngineerName);
 
             //Gas Safe Reg No
-            if ((int)App.SettingsData.iLocation == (int)eLocation.UK && !string.IsNullOrEmpty(App.SettingsData.sEngineerGasSafeRegNo))
+            if ((int)App.SettingsData.iLocation == (int)LOCATION.UNITEDKINGDOM && !string.IsNullOrEmpty(App.SettingsData.sEngineerGasSafeRegNo))
             {
                 asbOutput.AppendLine(ReadingHelper.sGasSafeRegNoTitle + "," + App.SettingsData.sEngineerGasSafeRegNo);
             }
 
             //IDCard No
-            if ((int)App.SettingsData.iLocation == (int)eLocation.UK && !string.IsNullOrEmpty(App.SettingsData.sEngineerIDCardNo))
+            if ((int)App.SettingsData.iLocation == (int)LOCATION.UNITEDKINGDOM && !string.IsNullOrEmpty(App.SettingsData.sEngineerIDCardNo))
             {
                 asbOutput.AppendLine(ReadingHelper.sIDCardNoTitle + "," + App.SettingsData.sEngineerIDCardNo);
             }
             //OFTEC RegNo
-            if ((int)App.SettingsData.iLocation == (int)eLocation.UK && !string.IsNullOrEmpty(App.SettingsData.sEngineerOFTECRegNo))
+            if ((int)App.SettingsData.iLocation == (int)LOCATION.UNITEDKINGDOM && !string.IsNullOrEmpty(App.SettingsData.sEngineerOFTECRegNo))
             {
                 asbOutput.AppendLine(ReadingHelper.sOFTECRegNoTitle + "," + App.SettingsData.sEngineerOFTECRegNo);
             }

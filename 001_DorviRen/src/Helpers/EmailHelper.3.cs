@@ -181,13 +181,13 @@ namespace DorviRen.Helpers
             // Gas Safe and ID card rows appear only for the UK location and only when a value
             // exists, and the cursor moves only when a row is drawn. This means the height below
             // this point varies from report to report.
-            if (App.SettingsData.iLocation == (int)eLocation.UK && !String.IsNullOrEmpty(App.SettingsData.sEngineerGasSafeRegNo))
+            if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM && !String.IsNullOrEmpty(App.SettingsData.sEngineerGasSafeRegNo))
             {
                 gfx.DrawString(ReadingHelper.sGasSafeRegNoTitle + ": " + App.SettingsData.sEngineerGasSafeRegNo, xFontDefault, XBrushes.Black, new XRect(ldImagePositionX, ldCurrentYCursorPosition, ldColumnWidth, ldHeight), XStringFormats.CenterRight);
                 ldCurrentYCursorPosition += ldHeight;
             }
             ldHeight = xFontDefault.Height;
-            if (App.SettingsData.iLocation == (int)eLocation.UK && !String.IsNullOrEmpty(App.SettingsData.sEngineerIDCardNo))
+            if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM && !String.IsNullOrEmpty(App.SettingsData.sEngineerIDCardNo))
             {
                 gfx.DrawString(ReadingHelper.sIDCardNoTitle + ": " + App.SettingsData.sEngineerIDCardNo, xFontDefault, XBrushes.Black, new XRect(ldImagePositionX, ldCurrentYCursorPosition, ldColumnWidth, ldHeight), XStringFormats.CenterRight);
                 ldCurrentYCursorPosition += ldHeight;
@@ -198,7 +198,7 @@ namespace DorviRen.Helpers
             // The signed-off name and the OFTEC number share one line, left and right, so the
             // cursor moves once whether or not OFTEC is shown.
             gfx.DrawString(jobDetails.sSignedOffName ?? "", xFontDefault, XBrushes.Black, new XRect(ldImagePositionX, ldCurrentYCursorPosition, ldColumnWidth, ldHeight), XStringFormats.CenterLeft);
-            if (App.SettingsData.iLocation == (int)eLocation.UK && !String.IsNullOrEmpty(App.SettingsData.sEngineerOFTECRegNo))
+            if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM && !String.IsNullOrEmpty(App.SettingsData.sEngineerOFTECRegNo))
             {
                 gfx.DrawString(ReadingHelper.sOFTECRegNoTitle + ": " + App.SettingsData.sEngineerOFTECRegNo, xFontDefault, XBrushes.Black, new XRect(ldImagePositionX, ldCurrentYCursorPosition, ldColumnWidth, ldHeight), XStringFormats.CenterRight);
             }
@@ -312,9 +312,9 @@ namespace DorviRen.Helpers
             asbOutput.AppendLine(ReadingHelper.sEngineerNameTitle + "," + App.SettingsData.sEngineerName);
             // Unlike the PDF, UK rows are written even when the value is empty, so the CSV row
             // count depends only on location.
-            if (App.SettingsData.iLocation == (int)eLocation.UK)
+            if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 asbOutput.AppendLine(ReadingHelper.sGasSafeRegNoTitle + "," + App.SettingsData.sEngineerGasSafeRegNo);
-            if (App.SettingsData.iLocation == (int)eLocation.UK)
+            if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 asbOutput.AppendLine(ReadingHelper.sIDCardNoTitle + "," + App.SettingsData.sEngineerIDCardNo);
 
             //report blank line

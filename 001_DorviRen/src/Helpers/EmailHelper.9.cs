@@ -100,7 +100,7 @@ namespace DorviRen.Helpers
 
             #region Model settings and configuration
 
-            if (reading.enumDuctGeometry == DuctGeometry.Rectangular)
+            if (reading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR)
             {
                 // A rectangular duct needs four columns: geometry, width, height and flow. With
                 // lWidth 476 each column is 119 points.
@@ -316,7 +316,7 @@ namespace DorviRen.Helpers
 
             // The CSV takes the same branch as the PDF, so each format lists the same duct fields
             // for a given geometry.
-            if (reading.enumDuctGeometry == DuctGeometry.Rectangular)
+            if (reading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR)
             {
                 asbOutput.AppendLine(ReadingHelper.sDuctGeomtryTitle + "," + reading.enumDuctGeometry.Description());
                 asbOutput.AppendLine(ReadingHelper.sDuctWidthWithUnitsTitle + "," + ReadingHelper.GetDuctWidthNoUnits(reading));
@@ -441,7 +441,7 @@ namespace DorviRen.Helpers
 
             #region Model settings and configuration
 
-            if (reading.enumDuctGeometry == DuctGeometry.Rectangular)
+            if (reading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR)
             {
                 // These are the same four-column and three-column duct layouts as the live report,
                 // so both reports line up column for column.
@@ -624,7 +624,7 @@ namespace DorviRen.Helpers
 
             #region Model settings and configuration
 
-            if (reading.enumDuctGeometry == DuctGeometry.Rectangular)
+            if (reading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR)
             {
                 asbOutput.AppendLine(ReadingHelper.sDuctGeomtryTitle + "," + reading.enumDuctGeometry.Description());
                 asbOutput.AppendLine(ReadingHelper.sDuctWidthWithUnitsTitle + "," + ReadingHelper.GetDuctWidthNoUnits(reading));

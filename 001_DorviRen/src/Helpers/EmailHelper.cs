@@ -482,7 +482,7 @@ namespace DorviRen.Helpers
             // Only leak back tests request the signature, in both the header and the footer.
             bool needstoreportsignature = false;
 
-            if (reading.readingType == Resources.Enums.READINGTYPE.LEAKBACKTEST)
+            if (reading.readingType == Resources.Enums.READINGTYPE.LETBYTIGHTNESS)
             {
                 needstoreportsignature = true;
             }
@@ -491,7 +491,7 @@ namespace DorviRen.Helpers
             // and returns the new position.
             yExtent = EmailHelper.AddFullReportHeaderToPDF(ref gfx, page, reading, jobDetails, needstoreportsignature);
 
-            if (reading.deviceType == Resources.Enums.DEVICETYPE.SP620 || reading.deviceType == Resources.Enums.DEVICETYPE.UNKNOWN)
+            if (reading.deviceType == Resources.Enums.DEVICETYPE.SP620 || reading.deviceType == Resources.Enums.DEVICETYPE.BT608)
             {
                 if (reading.readingType == Resources.Enums.READINGTYPE.LIVEPRESSURE)
                 {
@@ -501,7 +501,7 @@ namespace DorviRen.Helpers
                 {
                     yExtent = AddManometerWorkingPressureReportToPDF(yExtent, ref gfx, page, reading);
                 }
-                else if (reading.readingType == Resources.Enums.READINGTYPE.LEAKBACKTEST)
+                else if (reading.readingType == Resources.Enums.READINGTYPE.LETBYTIGHTNESS)
                 {
                     yExtent = AddManometerLBTReportToPDF(yExtent, ref gfx, page, reading, true);
                 }
@@ -721,7 +721,7 @@ namespace DorviRen.Helpers
 
             AddFullReportHeaderToCSV(reading, jobDetails, localBuilder);
 
-            if (reading.deviceType == Resources.Enums.DEVICETYPE.SP620 || reading.deviceType == Resources.Enums.DEVICETYPE.UNKNOWN)
+            if (reading.deviceType == Resources.Enums.DEVICETYPE.SP620 || reading.deviceType == Resources.Enums.DEVICETYPE.BT608)
             {
                 if (reading.readingType == Resources.Enums.READINGTYPE.LIVEPRESSURE)
                 {
@@ -731,7 +731,7 @@ namespace DorviRen.Helpers
                 {
                     AddManometerWorkingPressureReportToCSV(reading, localBuilder);
                 }
-                else if (reading.readingType == Resources.Enums.READINGTYPE.LEAKBACKTEST)
+                else if (reading.readingType == Resources.Enums.READINGTYPE.LETBYTIGHTNESS)
                 {
                     AddManometerLBTReportToCSV(reading, localBuilder);
                 }

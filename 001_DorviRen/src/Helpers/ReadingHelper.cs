@@ -189,7 +189,7 @@ namespace DorviRen.Helpers
 				return "----";
 			// PPM is shown as a whole number. Converted units get 2 decimals, because they are far
 			// smaller numbers.
-			if (reading.iCOUnits == CO2O2UNITS.PPM)
+			if (reading.iCOUnits == CO_UNITS.PPM)
 				return string.Format("{0:F0} {1}", reading.dCOReadingPPM, reading.iCOUnits.Description());
 			else
 				return string.Format("{0:F2} {1}", App.SettingsData.ConvertPPMToCurrentUnits(reading.dCOReadingPPM, reading.iCOUnits), reading.iCOUnits.Description());
@@ -357,7 +357,7 @@ namespace DorviRen.Helpers
 				return "----";
 			// The decimal setting for O2 and CO2 percentages applies only to ONE. Every other
 			// value gives 2 decimals.
-			if (reading.enumFGAO2CO2DPs == FGAO2CO2DPS.ONE)
+			if (reading.enumFGAO2CO2DPs == FGAO2CO2DPS.DP1)
 				return string.Format("{0:F1} %", reading.dCO2ReadingPercent);  
 			else
 				return string.Format("{0:F2} %", reading.dCO2ReadingPercent);  
@@ -445,7 +445,7 @@ namespace DorviRen.Helpers
 			// their "< 20.9" test.
 			if (reading.dO2ReadingPercent > 20.7)
 				reading.dO2ReadingPercent = 20.9;
-			if (reading.enumFGAO2CO2DPs == FGAO2CO2DPS.ONE)
+			if (reading.enumFGAO2CO2DPs == FGAO2CO2DPS.DP1)
 				return string.Format("{0:F1} %", reading.dO2ReadingPercent);  
 			else
 				return string.Format("{0:F2} %", reading.dO2ReadingPercent);  
@@ -1018,10 +1018,10 @@ namespace DorviRen.Helpers
 		{
 			if (double.IsInfinity(reading.dPressureReadingMBar))
 				return XBrushes.Black;
-			// The pass bands are inclusive. AcoP GN44 accepts 19–23 mbar and IGEM 13 accepts
-			// 18.5–23 mbar, so 18.7 is red under GN44 but green under IGEM 13. Any other standard
+			// The pass bands are inclusive. BS6400 accepts 19–23 mbar and IGEM 13 accepts
+			// 18.5–23 mbar, so 18.7 is red under BS6400 but green under IGEM 13. Any other standard
 			// is always green.
-			if (reading.iWorkingPressureStandard == WORKINGPRESSURESTANDARD.ACOPGN44)
+			if (reading.iWorkingPressureStandard == WORKINGPRESSURESTANDARD.BS6400)
 			{
 				if (reading.dPressureReadingMBar < 19 || reading.dPressureReadingMBar > 23)
 					return XBrushes.Red;
@@ -1071,7 +1071,7 @@ namespace DorviRen.Helpers
 			// These comparisons rely on the declared order of LBTTESTTYPE values. Stages the
 			// chosen test type does not include print as empty. Reordering the enum changes which
 			// rows appear.
-			if (reading.lbtTestType < LBTTESTTYPE.PRESSUREDROP)
+			if (reading.lbtTestType < LBTTESTTYPE.LETBYTEST)
 				return "";
 			// A missing initial pressure shows "----", but a missing final or diff pressure below
 			// shows an empty string.
@@ -1085,7 +1085,7 @@ namespace DorviRen.Helpers
 
         public static string GetLetByFinalPressureReadingCurrentUnits(ReadingModel reading)
         {
-			if (reading.lbtTestType < LBTTESTTYPE.PRESSUREDROP)
+			if (reading.lbtTestType < LBTTESTTYPE.LETBYTEST)
 				return "";
 			if (double.IsInfinity(reading.dLetByFinalPressureReadingMBar))
 				return "";
@@ -1097,7 +1097,7 @@ namespace DorviRen.Helpers
 
 		public static string GetLetByDiffPressureReadingCurrentUnits(ReadingModel reading)
 		{
-			if (reading.lbtTestType < LBTTESTTYPE.PRESSUREDROP)
+			if (reading.lbtTestType < LBTTESTTYPE.LETBYTEST)
 				return "";
 			if (double.IsInfinity(reading.dLetByDiffPressureReadingMBar))
 				return "";
@@ -1109,7 +1109,7 @@ namespace DorviRen.Helpers
 
         public static string GetLetByElapsedTimeSecs(ReadingModel reading)
         {
-			if (reading.lbtTestType < LBTTESTTYPE.PRESSUREDROP)
+			if (reading.lbtTestType < LBTTESTTYPE.LETBYTEST)
 				return "";
 			// int.MinValue marks an elapsed time that was not recorded.
 			if (reading.iLetByElapsedTimeSecs == int.MinValue)
@@ -1126,7 +1126,7 @@ namespace DorviRen.Helpers
 
         public static XSolidBrush GetPDFLetByDiffTextColor(ReadingModel reading)
         {
-			if (reading.lbtTestType < LBTTESTTYPE.PRESSUREDROP)
+			if (reading.lbtTestType < LBTTESTTYPE.LETBYTEST)
 				return XBrushes.Black;
 			// Only an explicit FAILURE is red. Any other outcome, including one not yet set, is
 			// green.
@@ -1145,9 +1145,9 @@ namespace DorviRen.Helpers
 
         public static string GetStabilisationInitialPressureReadingCurrentUnits(ReadingModel reading)
         {
-			// Stabilisation rows require at least PRESSUREDROPANDDIFFP, a later stage in the enum
+			// Stabilisation rows require at least STABILISATIONPERIOD, a later stage in the enum
 			// order than the let-by rows.
-			if (reading.lbtTestType < LBTTESTTYPE.PRESSUREDROPANDDIFFP)
+			if (reading.lbtTestType < LBTTESTTYPE.STABILISATIONPERIOD)
 				return "";
 			if (double.IsInfinity(reading.dStabilisationInitialPressureReadingMBar))
 				return "----";
@@ -1159,7 +1159,7 @@ namespace DorviRen.Helpers
 
         public static string GetStabilisationFinalPressureReadingCurrentUnits(ReadingModel reading)
         {
-			if (reading.lbtTestType < LBTTESTTYPE.PRESSUREDROPANDDIFFP)
+			if (reading.lbtTestType < LBTTESTTYPE.STABILISATIONPERIOD)
 				return "";
 			if (double.IsInfinity(reading.dStabilisationFinalPressureReadingMBar))
 				return "";
@@ -1171,7 +1171,7 @@ namespace DorviRen.Helpers
 
 		public static string GetStabilisationDiffPressureReadingCurrentUnits(ReadingModel reading)
 		{
-			if (reading.lbtTestType < LBTTESTTYPE.PRESSUREDROPANDDIFFP)
+			if (reading.lbtTestType < LBTTESTTYPE.STABILISATIONPERIOD)
 				return "";
 			if (double.IsInfinity(reading.dStabilisationDiffPressureReadingMBar))
 				return "";
@@ -1183,7 +1183,7 @@ namespace DorviRen.Helpers
 
         public static string GetStabilisationElapsedTimeSecs(ReadingModel reading)
         {
-			if (reading.lbtTestType < LBTTESTTYPE.PRESSUREDROPANDDIFFP)
+			if (reading.lbtTestType < LBTTESTTYPE.STABILISATIONPERIOD)
 				return "";
 			if (reading.iStabilisationElapsedTimeSecs == int.MinValue)
 				return "";
@@ -1212,8 +1212,8 @@ namespace DorviRen.Helpers
 
   		public static string GetTightnessInitialPressureReadingCurrentUnits(ReadingModel reading)
 		{
-			// Tightness rows require at least SUDDENPRESSUREDROP in the enum order.
-			if (reading.lbtTestType < LBTTESTTYPE.SUDDENPRESSUREDROP)
+			// Tightness rows require at least TIGHTNESSTEST in the enum order.
+			if (reading.lbtTestType < LBTTESTTYPE.TIGHTNESSTEST)
 				return "";
 			if (double.IsInfinity(reading.dTightnessInitialPressureReadingMBar))
 				return "----";
@@ -1225,7 +1225,7 @@ namespace DorviRen.Helpers
 
   		public static string GetTightnessFinalPressureReadingCurrentUnits(ReadingModel reading)
 		{
-			if (reading.lbtTestType < LBTTESTTYPE.SUDDENPRESSUREDROP)
+			if (reading.lbtTestType < LBTTESTTYPE.TIGHTNESSTEST)
 				return "";
 			if (double.IsInfinity(reading.dTightnessFinalPressureReadingMBar))
 				return "";
@@ -1237,7 +1237,7 @@ namespace DorviRen.Helpers
 
   		public static string GetTightnessDiffPressureReadingCurrentUnits(ReadingModel reading)
 		{
-			if (reading.lbtTestType < LBTTESTTYPE.SUDDENPRESSUREDROP)
+			if (reading.lbtTestType < LBTTESTTYPE.TIGHTNESSTEST)
 				return "";
 			if (double.IsInfinity(reading.dTightnessDiffPressureReadingMBar))
 				return "";
@@ -1249,7 +1249,7 @@ namespace DorviRen.Helpers
 
   		public static string GetTightnessElapsedTimeSecs(ReadingModel reading)
 		{
-			if (reading.lbtTestType < LBTTESTTYPE.SUDDENPRESSUREDROP)
+			if (reading.lbtTestType < LBTTESTTYPE.TIGHTNESSTEST)
 				return "";
 			if (reading.iTightnessElapsedTimeSecs == int.MinValue)
 				return "";
@@ -1265,7 +1265,7 @@ namespace DorviRen.Helpers
 
 		public static XSolidBrush GetPDFTightnessDiffTextColor(ReadingModel reading)
 		{
-			if (reading.lbtTestType < LBTTESTTYPE.SUDDENPRESSUREDROP)
+			if (reading.lbtTestType < LBTTESTTYPE.TIGHTNESSTEST)
 				return XBrushes.Black;
 			if (reading.outComeTightness == OUTCOME.FAILURE)
 				return XBrushes.Red;
@@ -1608,7 +1608,7 @@ namespace DorviRen.Helpers
 			string sReading = "";
 			// mm/s shows 1 decimal. Any other vibration unit shows 3, since its values are
 			// smaller.
-			if (App.SettingsData.iVibrationVelocityUnits == VIBRATIONVELOCITYUNITS.MMS)
+			if (App.SettingsData.iVibrationVelocityUnits == VIBRATION_VELOCITYUNITS.MMS)
 				sReading = string.Format("{0:F1}", reading.dISOMMS * App.SettingsData.fVibrationVelocityUnitsMultiplierFromMMS);
 			else
 				sReading = string.Format("{0:F3}", reading.dISOMMS * App.SettingsData.fVibrationVelocityUnitsMultiplierFromMMS);

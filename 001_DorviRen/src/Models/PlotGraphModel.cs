@@ -8,7 +8,7 @@ using DorviRen.Models.VacuumgaugeModels;
 using DorviRen.Resources.Extensions;
 using DorviRen.Utilities.Helpers;
 using DorviRen.ViewModels;
-using static DorviRen.Resources.Enums;
+using DorviRen.Resources.Enums;
 using Xamarin.Forms;
 
 namespace DorviRen.Models

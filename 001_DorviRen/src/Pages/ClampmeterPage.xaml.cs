@@ -133,7 +133,7 @@ namespace DorviRen.Pages
                             CLAMP_METER_FUN_STATE fun_state = CLAMP_METER_FUN_STATE.NONE;
                             ClampMeterVM.i_ButtonColor_Function = ClampMeterViewModel.Void_Color;
                             // DC device types always send NONE, whatever the rotary position.
-                            if (ClampMeterVM.Device_Type == DEVICE_TYPE.DC)
+                            if (ClampMeterVM.Device_Type == CLAMPMETER_DEVICE_TYPE.DC)
                                 fun_state = CLAMP_METER_FUN_STATE.NONE;
                             else if (ClampMeterVM.RotaryState == CLAMPMETER_ROTARY_STATE.DC_KW
                                 || ClampMeterVM.RotaryState == CLAMPMETER_ROTARY_STATE.AC_KW

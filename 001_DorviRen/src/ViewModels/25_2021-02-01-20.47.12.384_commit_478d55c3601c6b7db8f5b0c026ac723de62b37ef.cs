@@ -194,7 +194,7 @@ namespace DorviRen.ViewModels
 
             // Rectangular ducts show width and height. Every other geometry is treated as round
             // and shows a diameter.
-            if (currentReading.enumDuctGeometry == DuctGeometriesEnum.Rectangular)
+            if (currentReading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR)
             {
                 sReport = sReport +
                     String.Format("<table style=\"font-size:{0}%; text-align: center; width: 100%;\"\n", iHtmlSmallFontSizePercentage) +
@@ -251,7 +251,7 @@ namespace DorviRen.ViewModels
             sReport = sReport + sReferenceIDTitle + ": " + sReferenceID + "\n" + sSerialNumberTitle + ": " + sSerialNumber + "\n" +
                 sDateTimeTakenTitle + ":\n" + sDateTimeReadingTaken + "\n--------------------------------\n" +
                 ReturnCenteredString(32, sLiveAnemometerReportTitle) + "\n--------------------------------\n";
-            if (currentReading.enumDuctGeometry == DuctGeometriesEnum.Rectangular)
+            if (currentReading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR)
             {
                 sReport = sReport + sDuctGeomtryTitle + ": " + DorviRen.Resources.Enums.EnumExtensions.Description(currentReading.enumDuctGeometry) +
                     " \n" + sDuctWidthWithUnitsTitle + ": " + sDuctWidthNoUnits + "\n" + sDuctHeightWithUnitsTitle + ": " +
@@ -301,7 +301,7 @@ namespace DorviRen.ViewModels
             asbOutput.AppendLine("");
             asbOutput.AppendLine(sLiveAnemometerReportTitle ?? "");
             asbOutput.AppendLine("");
-            if (currentReading.enumDuctGeometry == DuctGeometriesEnum.Rectangular)
+            if (currentReading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR)
             {
                 asbOutput.AppendLine(sDuctGeomtryTitle + "," + DorviRen.Resources.Enums.EnumExtensions.Description(currentReading.enumDuctGeometry));
                 asbOutput.AppendLine(sDuctWidthWithUnitsTitle + "," + sDuctWidthNoUnits);

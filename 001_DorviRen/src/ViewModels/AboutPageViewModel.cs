@@ -188,10 +188,10 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                // Europe and the rest of the world share the Europe details, North America gets
+                // The UK and the rest of the world share the Europe details, North America gets
                 // the USA details, and any other location falls through to Canada. The contact
                 // getters below use the same mapping.
-                if ((App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.EUROPE) ||
+                if ((App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.UNITEDKINGDOM) ||
                     (App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.RESTOFTHEWORLD))
                 {
                     return ("OBDELIA Europe\r\n");
@@ -209,7 +209,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if ((App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.EUROPE) ||
+                if ((App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.UNITEDKINGDOM) ||
                     (App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.RESTOFTHEWORLD))
                 {
                     return ("Unit 1\r\n" + "Example Industrial Estate\r\n" + "Example Way\r\n" + "Sampletown\r\n" + "Sample County\r\n" + "AB1 2CD\r\nUK");
@@ -227,7 +227,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if ((App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.EUROPE) ||
+                if ((App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.UNITEDKINGDOM) ||
                     (App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.RESTOFTHEWORLD))
                 {
                     return ("+44 (0) 1632 960000");
@@ -245,7 +245,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if ((App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.EUROPE) ||
+                if ((App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.UNITEDKINGDOM) ||
                     (App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.RESTOFTHEWORLD))
                 {
                     return ("contact@vendor-eu.example");
@@ -286,7 +286,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if ((App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.EUROPE) ||
+                if ((App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.UNITEDKINGDOM) ||
                     (App.SettingsData.iLocation == DorviRen.Resources.Enums.LOCATION.RESTOFTHEWORLD))
                 {
                     return ("www.vendor-eu.example");

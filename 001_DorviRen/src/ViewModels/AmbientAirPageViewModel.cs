@@ -888,13 +888,13 @@ namespace DorviRen.ViewModels
 				else
 				{
 				_sCO2ReadingPPMNoUnits = String.Format("{0:F0}", _dCO2ReadingPPM);
-				// CO2 alert colours apply only to outdoor air. Orange covers [warning, critical)
+				// CO2 alert colours apply only in the UK. Orange covers [warning, critical)
 				// and red covers critical and above.
-				if (App.SettingsData.iLocation == AMBIENTAIRLOCATION.OutdoorAir && _dCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
+				if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM && _dCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
 				{
 					LiveCO2BackgroundColor = Color.Red;
 				}
-				else if (App.SettingsData.iLocation == AMBIENTAIRLOCATION.OutdoorAir && _dCO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM && _dCO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM)
+				else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM && _dCO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM && _dCO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM)
 				{
 					LiveCO2BackgroundColor = Color.Orange;
 				}
@@ -973,12 +973,12 @@ namespace DorviRen.ViewModels
 				{
 					_sCOReadingPPMNoUnits = String.Format("{0:F0}", _dCOReadingPPM);
 					// Red is checked first so it wins over orange. The high level applies at every
-					// location, while the fixed 350 PPM orange band applies only to outdoor air.
+					// location, while the fixed 350 PPM orange band applies only in the UK.
 					if (_dCOReadingPPM >= App.SettingsData.iHighCOAlertLevelPPM) //High level occotioned by confined spaces
 					{
 						LiveCOBackgroundColor = Color.Red;
 					}
-					else if (App.SettingsData.iLocation == AMBIENTAIRLOCATION.OutdoorAir && _dCOReadingPPM >= 350)
+					else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM && _dCOReadingPPM >= 350)
 					{
 						LiveCOBackgroundColor = Color.Orange;
 					}

@@ -383,7 +383,7 @@ namespace DorviRen.ViewModels
             {
                 // Any selected type other than OBDELIA285 is mapped to OBDELIA287; the messenger
                 // handlers only call this for those two types.
-                Device_Type = (App.SelectedDeviceType == DEVICETYPE.OBDELIA285)? CLAMPMETER_DEVICE_TYPE.OBDELIA285: CLAMPMETER_DEVICE_TYPE.OBDELIA287;
+                Device_Type = (App.SelectedDeviceType == DEVICETYPE.OBDELIA285)? CLAMPMETER_DEVICE_TYPE.OBDELIA285_BT: CLAMPMETER_DEVICE_TYPE.OBDELIA287;
                 await GetServicesAndCharacteristics(_selectedDevice);
             }
             else

@@ -316,13 +316,13 @@ namespace DorviRen.ViewModels
             // Relative mode is not toggled while the reading is over range.
             if (Check_OverRange()) return;
             await ALL_STATE_OFF_Check("REL");
-            await SetCommand(States_REL == CLAMP_METER_REL_STATE.ON ? ClampMeter_Command.SET_BT_RELOFF : ClampMeter_Command.SET_BT_RELON);
+            await SetCommand(States_REL == CLAMP_METER_REL_STATE.ON ? ClampMeter_Command.SET_BT_REL_OFF : ClampMeter_Command.SET_BT_REL_ON);
         });
         public ICommand HOLDCommand => new Command(async () =>
         {
             if (!Enable_HOLD) return;
             await ALL_STATE_OFF_Check("HOLD");
-            await SetCommand(States_HOLD == CLAMP_METER_HOLD_STATE.ON ? ClampMeter_Command.SET_BT_HOLDOFF : ClampMeter_Command.SET_BT_HOLDON);
+            await SetCommand(States_HOLD == CLAMP_METER_HOLD_STATE.ON ? ClampMeter_Command.SET_BT_HOLD_OFF : ClampMeter_Command.SET_BT_HOLD_ON);
         });
         public ICommand RECCommand => new Command<object>(async (value) =>
         {

@@ -273,12 +273,12 @@ namespace DorviRen.ViewModels
 
         /// <summary>
         /// async void: the caller cannot await this or see its exceptions. Only a second device of
-        /// type None or SP620 is handled; any other type leaves everything unchanged.
+        /// type BT608 or SP620 is handled; any other type leaves everything unchanged.
         /// </summary>
         async void ConnectToManometerDevice(DeviceListItemModel selectedDevice)
         {
            
-            if ((App.SelectedSecondDeviceType == DEVICETYPE.None)||(App.SelectedSecondDeviceType == DEVICETYPE.SP620))
+            if ((App.SelectedSecondDeviceType == DEVICETYPE.BT608)||(App.SelectedSecondDeviceType == DEVICETYPE.SP620))
             {
 
                 //need to initalize the fields
@@ -307,9 +307,9 @@ namespace DorviRen.ViewModels
                 hardwareversionCharacteristicManometer = null;
                 firmwareversionCharacteristicManometer = null;
                 _selectedManometer = selectedDevice;
-                // For type None the serial number comes from the scan list entry. For SP620 it
+                // For type BT608 the serial number comes from the scan list entry. For SP620 it
                 // stays empty until ReadSP620Serial reads it from the device.
-                if (App.SelectedSecondDeviceType == DEVICETYPE.None)
+                if (App.SelectedSecondDeviceType == DEVICETYPE.BT608)
                     sSerialNumberManometer = selectedDevice.sSN;
                 else
                     sSerialNumberManometer = "";
@@ -396,12 +396,12 @@ namespace DorviRen.ViewModels
             try
             {
 
-                if (App.SelectedSecondDeviceType == DEVICETYPE.None)
+                if (App.SelectedSecondDeviceType == DEVICETYPE.BT608)
                 {
                     try
                     {
                         
-                        // For type None, the reading and units characteristics are not
+                        // For type BT608, the reading and units characteristics are not
                         // null-checked. Only an exception from these calls ends the setup here.
                         ServiceManometer = await device.Device.GetServiceAsync(OBDELIA608serviceUUID);
 
@@ -489,7 +489,7 @@ namespace DorviRen.ViewModels
                 try
                 {
 
-                    // Only SP620 provides hardware and firmware versions. For type None they are
+                    // Only SP620 provides hardware and firmware versions. For type BT608 they are
                     // blanked so values from an earlier device do not show.
                     if (App.SelectedSecondDeviceType == DEVICETYPE.SP620)
                     {
@@ -545,7 +545,7 @@ namespace DorviRen.ViewModels
         async void ConnectToManometer2Device(DeviceListItemModel selectedDevice)
         {
 
-            if ((App.SelectedThirdDeviceType == DEVICETYPE.None) || (App.SelectedThirdDeviceType == DEVICETYPE.SP620))
+            if ((App.SelectedThirdDeviceType == DEVICETYPE.BT608) || (App.SelectedThirdDeviceType == DEVICETYPE.SP620))
             {
 
                 //need to initalize the fields
@@ -569,10 +569,10 @@ namespace DorviRen.ViewModels
                 serialnumberCharacteristicManometer2 = null;
                 hardwareversionCharacteristicManometer2 = null;
                 firmwareversionCharacteristicManometer2 = null;
-                // For type None the serial number comes from the scan list entry. For SP620 it is
+                // For type BT608 the serial number comes from the scan list entry. For SP620 it is
                 // read from the device later.
                 _selectedManometer2 = selectedDevice;
-                if (App.SelectedThirdDeviceType == DEVICETYPE.None)
+                if (App.SelectedThirdDeviceType == DEVICETYPE.BT608)
                     sSerialNumberManometer2 = selectedDevice.sSN;
                 else
                     sSerialNumberManometer2 = "";
@@ -651,12 +651,12 @@ namespace DorviRen.ViewModels
             try
             {
 
-                if (App.SelectedThirdDeviceType == DEVICETYPE.None)
+                if (App.SelectedThirdDeviceType == DEVICETYPE.BT608)
                 {
                     try
                     {
 
-                        // For type None, only exceptions end setup here. The characteristics are
+                        // For type BT608, only exceptions end setup here. The characteristics are
                         // not null-checked.
                         ServiceManometer2 = await device.Device.GetServiceAsync(OBDELIA608serviceUUID);         
 
@@ -741,7 +741,7 @@ namespace DorviRen.ViewModels
                 try
                 {
 
-                    // Only SP620 provides versions. For type None they are cleared so stale values
+                    // Only SP620 provides versions. For type BT608 they are cleared so stale values
                     // do not show.
                     if (App.SelectedThirdDeviceType == DEVICETYPE.SP620)
                     {

@@ -798,7 +798,7 @@ namespace DorviRen.ViewModels
                         {
                             LiveFGACOBackgroundColor = Color.Red;
                         }
-                        else if (App.SettingsData.iLocation == LOCATION.THENETHERLANDS && _dCOReadingPPM >= 350)
+                        else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM && _dCOReadingPPM >= 350)
                         {
                             LiveFGACOBackgroundColor = Color.Orange;
                         }
@@ -947,9 +947,9 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                // The Netherlands and other locations always show Ratio. North America always
+                // The UK and other locations always show Ratio. North America always
                 // shows CO Air Free. Only Canada follows the user toggle.
-                if (App.SettingsData.iLocation == LOCATION.THENETHERLANDS)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     _sRatioLabel = "Ratio (CO/CO2):";
                 }

@@ -18,9 +18,9 @@ namespace DorviRen.ViewModels
             get
             {
                 // The ratio is shown for Canada only when the ratio option is chosen, and always
-                // for the USA and rest of world. Every other case falls through to air-free CO,
+                // for the UK and rest of world. Every other case falls through to air-free CO,
                 // which needs O2 rather than CO2.
-                if ((App.SettingsData.iLocation == Resources.Enums.LOCATION.CANADA && App.SettingsData.iRatioOrCOAirFree == Resources.Enums.RATIOORCOAIRFREE.RATIO) || App.SettingsData.iLocation == Resources.Enums.LOCATION.RESTOFTHEWORLD || App.SettingsData.iLocation == Resources.Enums.LOCATION.USA)
+                if ((App.SettingsData.iLocation == Resources.Enums.LOCATION.CANADA && App.SettingsData.iRatioOrCOAirFree == Resources.Enums.RATIOORCOAIRFREE.RATIO) || App.SettingsData.iLocation == Resources.Enums.LOCATION.RESTOFTHEWORLD || App.SettingsData.iLocation == Resources.Enums.LOCATION.UNITEDKINGDOM)
                 {
                     // A zero CO or CO2 reading shows as incalculable rather than a ratio of 0 or a
                     // division by zero. NaN and infinity come from readings that were marked

@@ -811,9 +811,9 @@ namespace DorviRen.ViewModels
                 }
             }
 
-            // Only a DPG109 in the second slot reports its pressure units. Other gauges keep
+            // Only a 608BT in the second slot reports its pressure units. Other gauges keep
             // whatever sPressureUnitsCharacteristicReading already holds.
-            if (App.SelectedSecondDeviceType == DEVICETYPE.DPG109)
+            if (App.SelectedSecondDeviceType == DEVICETYPE.BT608)
             {
                 iRetryCount = 0;
                 while ((true))
@@ -887,9 +887,9 @@ namespace DorviRen.ViewModels
                     await readingCharacteristicManometer.StopUpdatesAsync();
                 }
 
-                // Stop calls for the units and battery characteristics are made only for a DPG109
+                // Stop calls for the units and battery characteristics are made only for a 608BT
                 // in the second slot.
-                if (App.SelectedSecondDeviceType == DEVICETYPE.DPG109)
+                if (App.SelectedSecondDeviceType == DEVICETYPE.BT608)
                 {
                     if (unitsCharacteristicManometer != null)
                     {
@@ -1005,8 +1005,8 @@ namespace DorviRen.ViewModels
                 }
             }
 
-            // Only a DPG109 in the third slot reports units for the second manometer.
-            if (App.SelectedThirdDeviceType == DEVICETYPE.DPG109)
+            // Only a 608BT in the third slot reports units for the second manometer.
+            if (App.SelectedThirdDeviceType == DEVICETYPE.BT608)
             {
                 iRetryCount = 0;
                 while ((true))

@@ -48,8 +48,8 @@ namespace DorviRen.ViewModels
                 if (readingCharacteristicManometer2 != null)
                     await readingCharacteristicManometer2.StopUpdatesAsync();
                 // The units and battery characteristics are only stopped when the third device is
-                // a manometer.
-                if (App.SelectedThirdDeviceType == Resources.Enums.DEVICETYPE.MANOMETER)
+                // a 608BT.
+                if (App.SelectedThirdDeviceType == Resources.Enums.DEVICETYPE.BT608)
                 {
                     if (unitsCharacteristicManometer2 != null)
                         await unitsCharacteristicManometer2.StopUpdatesAsync();
@@ -408,14 +408,14 @@ namespace DorviRen.ViewModels
                 currentReading.sFuelType = App.SettingsData.SelectedFuelType.sFuelType;
 
                 currentReading.dCOReadingPPM = _dCOReadingPPM;
-                currentReading.iCOUnits = (COUNITSOPTIONS)App.SettingsData.iCOUnits;
+                currentReading.iCOUnits = (CO_UNITS)App.SettingsData.iCOUnits;
                 currentReading.dCO2ReadingPercent = _dCO2ReadingPercent;
                 // Screen labels end with a colon, and the colon is trimmed off before the label is
                 // used as a report title.
                 currentReading.sRatioCOAirFreeTitle = _sRatioLabel.TrimEnd(':');
 
                 currentReading.dO2ReadingPercent = _dO2ReadingPercent;
-                currentReading.enumFGAO2CO2DPs = (FGAO2CO2DPOPTIONS)App.SettingsData.enumFGAO2CO2DPs;
+                currentReading.enumFGAO2CO2DPs = (FGAO2CO2DPS)App.SettingsData.enumFGAO2CO2DPs;
                 currentReading.dNOReadingPPM = _dNOReadingPPM;
                 currentReading.dNOxReadingPPM = _dNOxReadingPPM;
 

@@ -155,7 +155,7 @@ namespace DorviRen.ViewModels
                     App.VMLocator.AlertPageVM.SetTitleText(TextHelper.sInitialisationError);
                     // The support text depends on the location setting. Any location not listed
                     // falls back to the generic supplier message.
-                    if (App.SettingsData.iLocation == LOCATION.UK)
+                    if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                     {
                         App.VMLocator.AlertPageVM.SetMessageText($"Ooops, it looks like some checks failed.\r\n\r\nPlease remove the sampling probe and turn the {EnumExtensions.Description(App.SelectedDeviceType)} off then back on again in clean air and try again.\r\n\r\nIf this error persists please CALL 01632 960196 OPT 2 for further assistance.\r\n");
                     }
@@ -218,7 +218,7 @@ namespace DorviRen.ViewModels
                             AlertPage page = new AlertPage();
                             App.VMLocator.AlertPageVM.enumAlertType = ALERTPAGETYPE.CALDATEOVERDUE;
                             App.VMLocator.AlertPageVM.SetTitleText(TextHelper.sUrgent);
-                            if (App.SettingsData.iLocation == LOCATION.UK)
+                            if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                             {
                                 App.VMLocator.AlertPageVM.bEnableHyperLinkTest = true;
                                 App.VMLocator.AlertPageVM.SetMessageText($"Annual FACTORY Calibration is Overdue.\r\nYou are trying to connect an instrument that is OVERDUE calibration/re-certification. Please contact OBDELIA Europe on 01632 960196 Opt. 2 to return the instrument for calibration or click here");
@@ -236,7 +236,7 @@ namespace DorviRen.ViewModels
                                 // Only for UK users is the reading page left after the overdue
                                 // alert is shown. In other locations the user can go on taking
                                 // readings.
-                                if (App.SettingsData.iLocation == LOCATION.UK)
+                                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                                 {
                                     OnBackButtonClicked();
                                 }
@@ -261,7 +261,7 @@ namespace DorviRen.ViewModels
                             AlertPage page = new AlertPage();
                             App.VMLocator.AlertPageVM.enumAlertType = ALERTPAGETYPE.CALDATEOVERDUE;
                             App.VMLocator.AlertPageVM.SetTitleText(TextHelper.sWarning);
-                            if (App.SettingsData.iLocation == LOCATION.UK)
+                            if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                             {
                                 App.VMLocator.AlertPageVM.bEnableHyperLinkTest = true;
                                 App.VMLocator.AlertPageVM.SetMessageText($"Annual FACTORY Calibration is due in {_dtNextCalibrationDate.Subtract(DateTime.Now).Days} days.\r\nPlease contact OBDELIA Europe on 01632 960196 Opt. 2 to return the instrument for calibration or click here");

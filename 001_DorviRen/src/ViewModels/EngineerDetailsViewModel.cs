@@ -307,7 +307,7 @@ namespace DorviRen.ViewModels
 		{
 			get
 			{
-				if (App.SettingsData.iLocation == LOCATION.UK)
+				if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
 				{
 					return true;
 				}

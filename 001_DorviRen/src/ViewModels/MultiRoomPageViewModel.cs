@@ -780,7 +780,7 @@ namespace DorviRen.ViewModels
                     _sRoom1SP1000CO2ReadingPPMNoUnits = string.Format("{0:F0}", _dRoom1SP1000CO2ReadingPPM);
 
                     // check for changes to LiveRoom1SP1000CO2BackgroundColor
-                    if (App.SettingsData.iLocation == LOCATION.AUSTRALIA)
+                    if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                     {
                         // At or above the critical level the background is red. The warning band
                         // is warning <= reading < critical and shows orange. For example, with
@@ -790,7 +790,7 @@ namespace DorviRen.ViewModels
                         {
                             LiveRoom1SP1000CO2BackgroundColor = Color.Red;
                         }
-                        else if (App.SettingsData.iLocation == LOCATION.AUSTRALIA)
+                        else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                         {
                             if (_dRoom1SP1000CO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM && _dRoom1SP1000CO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM)
                             {
@@ -895,10 +895,10 @@ namespace DorviRen.ViewModels
                     {
                         LiveRoom1SP700COBackgroundColor = Color.Red;
                     }
-                    else if (App.SettingsData.iLocation == LOCATION.AUSTRALIA)
+                    else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                     {
                         // The orange CO threshold is a fixed 350 PPM and applies only in
-                        // Australia. For example, with a high level of 400: 349 is default, 350 is
+                        // the UK. For example, with a high level of 400: 349 is default, 350 is
                         // orange and 400 is red. If the high level is 350 or less, orange never
                         // appears.
                         if (_dRoom1SP700COReadingPPM >= 350)
@@ -1063,13 +1063,13 @@ namespace DorviRen.ViewModels
                     _sRoom2SP1000CO2ReadingPPMNoUnits = string.Format("{0:F0}", _dRoom2SP1000CO2ReadingPPM);
 
                     // check for changes to LiveRoom2SP1000CO2BackgroundColor
-                    if (App.SettingsData.iLocation == LOCATION.AUSTRALIA)
+                    if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                     {
                         if (_dRoom2SP1000CO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                         {
                             LiveRoom2SP1000CO2BackgroundColor = Color.Red;
                         }
-                        else if (App.SettingsData.iLocation == LOCATION.AUSTRALIA)
+                        else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                         {
                             if (_dRoom2SP1000CO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM && _dRoom2SP1000CO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM)
                             {
@@ -1165,7 +1165,7 @@ namespace DorviRen.ViewModels
                     {
                         LiveRoom2SP700COBackgroundColor = Color.Red;
                     }
-                    else if (App.SettingsData.iLocation == LOCATION.AUSTRALIA)
+                    else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                     {
                         if (_dRoom2SP700COReadingPPM >= 350)
                         {
@@ -1327,13 +1327,13 @@ namespace DorviRen.ViewModels
                     _sRoom3SP1000CO2ReadingPPMNoUnits = string.Format("{0:F0}", _dRoom3SP1000CO2ReadingPPM);
 
                     // check for changes to LiveRoom3SP1000CO2BackgroundColor
-                    if (App.SettingsData.iLocation == LOCATION.AUSTRALIA)
+                    if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                     {
                         if (_dRoom3SP1000CO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                         {
                             LiveRoom3SP1000CO2BackgroundColor = Color.Red;
                         }
-                        else if (App.SettingsData.iLocation == LOCATION.AUSTRALIA)
+                        else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                         {
                             if (_dRoom3SP1000CO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM && _dRoom3SP1000CO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM)
                             {
@@ -1429,7 +1429,7 @@ namespace DorviRen.ViewModels
                     {
                         LiveRoom3SP700COBackgroundColor = Color.Red;
                     }
-                    else if (App.SettingsData.iLocation == LOCATION.AUSTRALIA)
+                    else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                     {
                         if (_dRoom3SP700COReadingPPM >= 350)
                         {
@@ -1590,13 +1590,13 @@ namespace DorviRen.ViewModels
                     _sRoom4SP1000CO2ReadingPPMNoUnits = string.Format("{0:F0}", _dRoom4SP1000CO2ReadingPPM);
 
                     // check for changes to LiveRoom4SP1000CO2BackgroundColor
-                    if (App.SettingsData.iLocation == LOCATION.AUSTRALIA)
+                    if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                     {
                         if (_dRoom4SP1000CO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                         {
                             LiveRoom4SP1000CO2BackgroundColor = Color.Red;
                         }
-                        else if (App.SettingsData.iLocation == LOCATION.AUSTRALIA)
+                        else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                         {
                             if (_dRoom4SP1000CO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM && _dRoom4SP1000CO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM)
                             {
@@ -1693,7 +1693,7 @@ namespace DorviRen.ViewModels
                     {
                         LiveRoom4SP700COBackgroundColor = Color.Red;
                     }
-                    else if (App.SettingsData.iLocation == LOCATION.AUSTRALIA)
+                    else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                     {
                         if (_dRoom4SP700COReadingPPM >= 350)
                         {

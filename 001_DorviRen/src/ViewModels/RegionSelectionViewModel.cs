@@ -196,7 +196,7 @@ namespace DorviRen.ViewModels
                 // saved.
                 return new RelayCommand(() =>
                 {
-                    App.SettingsData.iLocation = LOCATION.UK;
+                    App.SettingsData.iLocation = LOCATION.UNITEDKINGDOM;
                     bSelectionMade = true;
                     OnBackButtonClicked();
                 });
@@ -284,7 +284,7 @@ namespace DorviRen.ViewModels
         {
             // Only the unit fields below are overwritten, so any earlier manual unit choice is
             // replaced by the region defaults.
-            if (App.SettingsData.iLocation == LOCATION.UK)
+            if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
             {
                 App.SettingsData.iTemperatureUnits = TEMPERATUREUNITS.DegC;
                 App.SettingsData.iPressureUnits = PRESSUREUNITS.MBAR;

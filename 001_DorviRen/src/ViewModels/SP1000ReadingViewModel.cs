@@ -404,12 +404,12 @@ namespace DorviRen.ViewModels
                 else
                 {
                     _sCO2ReadingPPMNoUnits = String.Format("{0:F0}", _dCO2ReadingPPM);
-                    // Colours apply only indoors: red at or above the critical level, orange from
+                    // Colours apply only in the UK: red at or above the critical level, orange from
                     // warning up to critical, default otherwise. Unparsable text shows "----" and
                     // stores NegativeInfinity.
-                    if ((App.SettingsData.iLocation == LOCATIONTYPE.INDOOR) && _dCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
+                    if ((App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM) && _dCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                         LiveCO2BackgroundColor = Color.Red;
-                    else if ((App.SettingsData.iLocation == LOCATIONTYPE.INDOOR) && (_dCO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM) && (_dCO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM))
+                    else if ((App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM) && (_dCO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM) && (_dCO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM))
                         LiveCO2BackgroundColor = Color.Orange;
                     else
                         LiveCO2BackgroundColor = AppResources.OBDELIAReadingBackgroundColor();
@@ -433,9 +433,9 @@ namespace DorviRen.ViewModels
                 else
                 {
                     _sCO2ReadingPPM = String.Format("{0:F0} PPM", _dCO2ReadingPPM);
-                    if ((App.SettingsData.iLocation == LOCATIONTYPE.INDOOR) && _dCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
+                    if ((App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM) && _dCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                         LiveCO2BackgroundColor = Color.Red;
-                    else if ((App.SettingsData.iLocation == LOCATIONTYPE.INDOOR) && (_dCO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM) && (_dCO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM))
+                    else if ((App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM) && (_dCO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM) && (_dCO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM))
                         LiveCO2BackgroundColor = Color.Orange;
                     else
                         LiveCO2BackgroundColor = AppResources.OBDELIAReadingBackgroundColor();
@@ -464,9 +464,9 @@ namespace DorviRen.ViewModels
                 else
                 {
                     _sMinCO2ReadingPPM = String.Format("{0:F0} PPM", _dTotalMinAmbientCO2ReadingPPM);
-                    if ((App.SettingsData.iLocation == LOCATIONTYPE.INDOOR) && _dTotalMinAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
+                    if ((App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM) && _dTotalMinAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                         MinCO2BackgroundColor = Color.Red;
-                    else if ((App.SettingsData.iLocation == LOCATIONTYPE.INDOOR) && (_dTotalMinAmbientCO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM) && (_dTotalMinAmbientCO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM))
+                    else if ((App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM) && (_dTotalMinAmbientCO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM) && (_dTotalMinAmbientCO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM))
                         MinCO2BackgroundColor = Color.Orange;
                     else
                         MinCO2BackgroundColor = AppResources.OBDELIAReadingBackgroundColor();
@@ -487,9 +487,9 @@ namespace DorviRen.ViewModels
                 else
                 {
                     _sMaxCO2ReadingPPM = String.Format("{0:F0} PPM", _dTotalMaxAmbientCO2ReadingPPM);
-                    if ((App.SettingsData.iLocation == LOCATIONTYPE.INDOOR) && _dTotalMaxAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
+                    if ((App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM) && _dTotalMaxAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                         MaxCO2BackgroundColor = Color.Red;
-                    else if ((App.SettingsData.iLocation == LOCATIONTYPE.INDOOR) && (_dTotalMaxAmbientCO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM) && (_dTotalMaxAmbientCO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM))
+                    else if ((App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM) && (_dTotalMaxAmbientCO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM) && (_dTotalMaxAmbientCO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM))
                         MaxCO2BackgroundColor = Color.Orange;
                     else
                         MaxCO2BackgroundColor = AppResources.OBDELIAReadingBackgroundColor();
@@ -510,9 +510,9 @@ namespace DorviRen.ViewModels
                 else
                 {
                     _sAverageCO2ReadingPPM = String.Format("{0:F0} PPM", _dTotalAverageAmbientCO2ReadingPPM);
-                    if ((App.SettingsData.iLocation == LOCATIONTYPE.INDOOR) && _dTotalAverageAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
+                    if ((App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM) && _dTotalAverageAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                         AverageCO2BackgroundColor = Color.Red;
-                    else if ((App.SettingsData.iLocation == LOCATIONTYPE.INDOOR) && (_dTotalAverageAmbientCO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM) && (_dTotalAverageAmbientCO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM))
+                    else if ((App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM) && (_dTotalAverageAmbientCO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM) && (_dTotalAverageAmbientCO2ReadingPPM < App.SettingsData.iCriticalCO2AlertLevelPPM))
                         AverageCO2BackgroundColor = Color.Orange;
                     else
                         AverageCO2BackgroundColor = AppResources.OBDELIAReadingBackgroundColor();

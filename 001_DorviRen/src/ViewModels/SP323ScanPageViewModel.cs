@@ -461,7 +461,7 @@ namespace DorviRen.ViewModels
             // not recognised.
             if (device.sName.StartsWith("SP323") && iType == 0)
             {
-                App.SelectedSecondDeviceType = Enums.DEVICETYPE.SP323;
+                App.SelectedSecondDeviceType = Resources.Enums.DEVICETYPE.SP323;
                 // The reading view model listens for this message token to connect to the chosen
                 // device. The token string must match on both sides.
                 Messenger.Default.Send(new NotificationMessage<DeviceListItemModel>(device, "SP323ReadingViewModel-Connect"));
@@ -470,7 +470,7 @@ namespace DorviRen.ViewModels
             }
             else if (device.sName.StartsWith("SP341") && iType == 0)
             {
-                App.SelectedSecondDeviceType = Enums.DEVICETYPE.SP341;
+                App.SelectedSecondDeviceType = Resources.Enums.DEVICETYPE.SP341;
                 Messenger.Default.Send(new NotificationMessage<DeviceListItemModel>(device, "SP323ReadingViewModel-Connect"));
                 await _navigationService.GoBackXPagesAsync(1);
             }

@@ -17,7 +17,7 @@ using Newtonsoft.Json;
 using System.Threading.Tasks;
 using DorviRen.Pages;
 using DorviRen.Models;
-using static DorviRen.Resources.Enums;
+using DorviRen.Resources.Enums;
 using DorviRen.Navigation;
 using GalaSoft.MvvmLight.Messaging;
 using DorviRen.Controls;
@@ -464,7 +464,7 @@ namespace DorviRen.ViewModels
                 dLowTemperatureAllowedDegC = App.SettingsData.ConvertDegCToCurrentUnits(dLowTemperatureAllowedDegC);
                 dHighTemperatureAllowedDegC = App.SettingsData.ConvertDegCToCurrentUnits(dHighTemperatureAllowedDegC);
 
-                if (App.SettingsData.iTemperatureUnits == TempUnit.Celsius)
+                if (App.SettingsData.iTemperatureUnits == TEMPERATUREUNITS.DegC)
                 {
                     sLabel = string.Format("To Zero Calibrate." + "\r\n" +
                        "Reading must be between {0:F0}{1} and {2:F0}{3}", dLowTemperatureAllowedDegC, sTemperatureUnits,

@@ -17,7 +17,7 @@ using Plugin.BLE.Abstractions;
 using System.Threading;
 using DorviRen.Models;
 using Google.Apis.Drive.v3.Data;
-using static DorviRen.Resources.Enums;
+using DorviRen.Resources.Enums;
 using DorviRen.Interfaces;
 using System.Runtime.CompilerServices;
 using DorviRen.Pages;

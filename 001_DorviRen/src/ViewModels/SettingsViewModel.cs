@@ -322,7 +322,7 @@ namespace DorviRen.ViewModels
         public string sRatioTitle
         {
             get {
-                if (App.SettingsData.iLocation == LOCATION.UK)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     _sRatioTitle = "Ratio (CO/CO2)";
                 }
@@ -721,7 +721,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                return App.SettingsData.iLocation == LOCATION.UK;
+                return App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM;
             }
         }
         /// <summary>
@@ -744,7 +744,7 @@ namespace DorviRen.ViewModels
 
                     // Each assignment goes through the unit property setter, so only units that
                     // actually change raise a notification and call the matching Update method.
-                    if (App.SettingsData.iLocation == LOCATION.UK)
+                    if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                     {
                         this.iTemperatureUnits = TEMPERATUREUNITS.DegC;
                         this.iPressureUnits = PRESSUREUNITS.MBAR;
@@ -1881,7 +1881,7 @@ namespace DorviRen.ViewModels
                 return new RelayCommand(() =>
                 {
                     // Locations other than UK, North America and Canada use the UK portal.
-                    if (App.SettingsData.iLocation == LOCATION.UK)
+                    if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                     {
                         Browser.OpenAsync(new Uri("https://portal-uk.example/customer-portal/"));
                     }

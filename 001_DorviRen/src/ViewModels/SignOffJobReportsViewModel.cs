@@ -346,7 +346,7 @@ namespace DorviRen.ViewModels
                 // This device type is the only thing that marks an entry as a gas safety record.
                 // HandleSelectedDisplayReport and the closing loop on the signature page both rely
                 // on it. readingType is left at its default.
-                tempReport.deviceType = Enums.DEVICETYPE.GASSAFETYRECORD;
+                tempReport.deviceType = Resources.Enums.DEVICETYPE.GASSAFETYRECORD;
                 tempReport.sReferenceID = tempGasSafetyRecord.sRecordID;
                 // Gas safety records sort by their last edit time, while readings sort by the time
                 // taken.
@@ -366,7 +366,7 @@ namespace DorviRen.ViewModels
         //Selected DisplayReport
         private async Task HandleSelectedDisplayReport(SelectableItem<DisplayReportModel> value)
         {
-            if (value.Data.deviceType == Enums.DEVICETYPE.GASSAFETYRECORD)
+            if (value.Data.deviceType == Resources.Enums.DEVICETYPE.GASSAFETYRECORD)
             {
                 GasSafetyRecordModel selectedGasSafetyRecord = App.GasSafetyRecordsDB.GetItem(value.Data.guidItemID, true);
 

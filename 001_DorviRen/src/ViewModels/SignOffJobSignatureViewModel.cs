@@ -241,13 +241,13 @@ namespace DorviRen.ViewModels
 
             // Reminder Message
 
-            if (App.SettingsData.iReminderMessages == Enums.SHOWHIDE.SHOW && !App.VMLocator.AlertPageVM.bVisible)
+            if (App.SettingsData.iReminderMessages == Resources.Enums.SHOWHIDE.SHOW && !App.VMLocator.AlertPageVM.bVisible)
             {
                 App.VMLocator.AlertPageVM.bVisible = true;
 
                 AlertPage page = new AlertPage();
 
-                App.VMLocator.AlertPageVM.enumAlertType = Enums.ALERTPAGETYPE.REMINDERMESSAGE;
+                App.VMLocator.AlertPageVM.enumAlertType = Resources.Enums.ALERTPAGETYPE.REMINDERMESSAGE;
 
                 App.VMLocator.AlertPageVM.SetTitleText(TextHelper.sReminderMessage);
                 App.VMLocator.AlertPageVM.SetMessageText(TextHelper.sSignOffReminderMessage);
@@ -346,7 +346,7 @@ namespace DorviRen.ViewModels
                 {
                     // Gas safety records are skipped, so only readings are marked closed. Each one
                     // is re-fetched by guidItemID before the flag is set.
-                    if (selectedReports[i].deviceType != Enums.DEVICETYPE.GASSAFETYRECORD)
+                    if (selectedReports[i].deviceType != Resources.Enums.DEVICETYPE.GASSAFETYRECORD)
                     {
                         ReadingModel reading = new ReadingModel();
                         reading = App.ReadingsDB.GetItem(selectedReports[i].guidItemID);

@@ -242,7 +242,7 @@ namespace DorviRen.ViewModels
                 displayReportModelToAdd.guidItemID = gasSafetyRecordToAdd.guidItemID;
                 // Readings keep their own deviceType, and GASSAFETYRECORD is the only value
                 // HandleSelectedDisplayReport checks to route a row to the gas safety record page.
-                displayReportModelToAdd.deviceType = Enums.DEVICETYPE.GASSAFETYRECORD;
+                displayReportModelToAdd.deviceType = Resources.Enums.DEVICETYPE.GASSAFETYRECORD;
                 displayReportModelToAdd.sReferenceID = gasSafetyRecordToAdd.sRecordID;
                 // A record sorts by its last edit time, so editing an old record moves it to the
                 // top.
@@ -279,7 +279,7 @@ namespace DorviRen.ViewModels
 
         private async Task HandleSelectedDisplayReport(DisplayReportModel value)
         {
-            if (value.deviceType == Enums.DEVICETYPE.GASSAFETYRECORD)
+            if (value.deviceType == Resources.Enums.DEVICETYPE.GASSAFETYRECORD)
             {
                 GasSafetyRecordModel selectedGasSafetyRecord = App.GasSafetyRecordsDB.GetItem(value.guidItemID, true);
 

@@ -68,15 +68,15 @@ namespace DorviRen.ViewModels
         public string sEditTitle { get { return "Edit"; } }
 
         /// <summary>
-        /// Save is shown only for OPENREPORT, and only when jobs are enabled in settings.
+        /// Save is shown only for NEWTESTINGREADING, and only when jobs are enabled in settings.
         /// </summary>
-        public bool bSaveButtonVisible { get { if (enumReportViewType == REPORTVIEWTYPE.OPENREPORT && App.SettingsData.bJobsEnabled) { return true; } else { return false; } } }
+        public bool bSaveButtonVisible { get { if (enumReportViewType == REPORTVIEWTYPE.NEWTESTINGREADING && App.SettingsData.bJobsEnabled) { return true; } else { return false; } } }
         /// <summary>
-        /// In OPENREPORT, the button shown by bDeleteButtonVisible is captioned "&lt; Back" and
+        /// In NEWTESTINGREADING, the button shown by bDeleteButtonVisible is captioned "&lt; Back" and
         /// goes back rather than deleting.
         /// </summary>
-        public bool bEditButtonVisible { get { if (enumReportViewType == REPORTVIEWTYPE.OPENREPORT || enumReportViewType == REPORTVIEWTYPE.OPENJOB) { return true; } else { return false; } } }
-        public bool bDeleteButtonVisible { get { if (enumReportViewType == REPORTVIEWTYPE.OPENREPORT || enumReportViewType == REPORTVIEWTYPE.OPENJOB) { return true; } else { return false; } } }
+        public bool bEditButtonVisible { get { if (enumReportViewType == REPORTVIEWTYPE.NEWTESTINGREADING || enumReportViewType == REPORTVIEWTYPE.OPENJOB) { return true; } else { return false; } } }
+        public bool bDeleteButtonVisible { get { if (enumReportViewType == REPORTVIEWTYPE.NEWTESTINGREADING || enumReportViewType == REPORTVIEWTYPE.OPENJOB) { return true; } else { return false; } } }
 
         public REPORTVIEWTYPE enumReportViewType
         {

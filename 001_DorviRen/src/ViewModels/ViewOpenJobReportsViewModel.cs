@@ -243,7 +243,7 @@ namespace DorviRen.ViewModels
                 displayReportModelToAdd.guidItemID = gasSafetyRecordToAdd.guidItemID;
                 // GASSAFETYRECORD is the only value HandleSelectedDisplayReport checks, so a
                 // reading carrying that deviceType would be routed as a gas safety record.
-                displayReportModelToAdd.deviceType = Enums.DEVICETYPE.GASSAFETYRECORD;
+                displayReportModelToAdd.deviceType = Resources.Enums.DEVICETYPE.GASSAFETYRECORD;
                 displayReportModelToAdd.sReferenceID = gasSafetyRecordToAdd.sRecordID;
                 // Records sort by last edit time, so an edited record rises to the top.
                 displayReportModelToAdd.dtDateTimeReadingTaken = gasSafetyRecordToAdd.dtLastEditedDateTime;
@@ -278,7 +278,7 @@ namespace DorviRen.ViewModels
 
         private async Task HandleSelectedDisplayReport(DisplayReportModel value)
         {
-            if (value.deviceType == Enums.DEVICETYPE.GASSAFETYRECORD)
+            if (value.deviceType == Resources.Enums.DEVICETYPE.GASSAFETYRECORD)
             {
                 GasSafetyRecordModel selectedGasSafetyRecord = App.GasSafetyRecordsDB.GetItem(value.guidItemID, true);
 

@@ -43,7 +43,7 @@ namespace DorviRen.ViewModels
         /// Gas safety records are shown only when the app location is UK; everywhere else the
         /// button row is collapsed.
         /// </summary>
-        public bool bOnlyForUK => App.SettingsData.iLocation == LOCATION.UK;
+        public bool bOnlyForUK => App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM;
         /// <summary>
         /// A height of 0 hides the Add New Gas Safety Record row without removing it from the
         /// layout, so the other rows keep their star proportions.

@@ -95,7 +95,7 @@ namespace DorviRen.ViewModels {
 			PAGE_X += 15;
 
 			// rectangular ducts use width & height instead of diameter
-			if( currentReading.enumDuctGeometry == EnumDuctGeometry.Rectangular ) {
+			if( currentReading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR ) {
 				// Rectangular ducts need four columns (geometry, width, height, flow). Round ducts
 				// use three (geometry, diameter, flow). The header row and the value row must use
 				// the same widths so the values sit under their titles.
@@ -279,7 +279,7 @@ namespace DorviRen.ViewModels {
 				"<b>" + sVolumeFlowMultiAverageReportTitle + "</b>" + "</center>" + "</p>\n" + "<hr>\n";
 
 			// duct shape column
-			if( currentReading.enumDuctGeometry == EnumDuctGeometry.Rectangular ) {
+			if( currentReading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR ) {
 				// The table uses the same four-or-three column split as the PDF, scaled by the
 				// small font percentage.
 				sReportText += "<table style=\"font-size:" + iHtmlSmallFontSizePercentage + "%; text-align: center; width: 100%;\">\n" + "<tr>\n" + "<th>" + sDuctGeomtryTitle + "</th>\n" + "<th>" +
@@ -324,7 +324,7 @@ namespace DorviRen.ViewModels {
 			sReportText += sReferenceIDTitle + ": " + sReferenceID + "\n" + sSerialNumberTitle + ": " + sSerialNumber + "\n" + sDateTimeTakenTitle + ":\n" + sDateTimeReadingTaken + "\n" +
 				"--------------------------------\n" + ReturnCenteredString( 32, sVolumeFlowMultiAverageReportTitle ) + "\n" + "--------------------------------\n";
 
-			if( currentReading.enumDuctGeometry == EnumDuctGeometry.Rectangular ) {
+			if( currentReading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR ) {
 				// Here the geometry line ends with " \n", while the round-duct branch ends with
 				// "\n".
 				sReportText += sDuctGeomtryTitle + ": " + currentReading.enumDuctGeometry.Description() + " \n" + sDuctWidthWithUnitsTitle + ": " + sDuctWidthNoUnits + "\n" + sDuctHeightWithUnitsTitle +
@@ -371,7 +371,7 @@ namespace DorviRen.ViewModels {
 			asbOutput.AppendLine( sVolumeFlowMultiAverageReportTitle ?? "" );
 			asbOutput.AppendLine( "" );
 
-			if( currentReading.enumDuctGeometry == EnumDuctGeometry.Rectangular ) {
+			if( currentReading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR ) {
 				asbOutput.AppendLine( sDuctGeomtryTitle + "," + currentReading.enumDuctGeometry.Description() );
 				asbOutput.AppendLine( sDuctWidthWithUnitsTitle + "," + sDuctWidthNoUnits );
 				asbOutput.AppendLine( sDuctHeightWithUnitsTitle + "," + sDuctHeightNoUnits );

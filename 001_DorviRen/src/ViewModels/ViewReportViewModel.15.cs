@@ -122,7 +122,7 @@ namespace DorviRen.ViewModels
             // Rectangular ducts need width and height columns (4 columns in all). Every other
             // geometry gets a single diameter column (3 columns). With usableWidth 476 the columns
             // are 119 and about 158.7 points wide.
-            if(currentReading.enumDuctGeometry == DuctGeometry.eDuctGeometryRectangle)
+            if(currentReading.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR)
             {
                 nColumnWidth = usableWidth / 4;
                 xValue = xMargin;

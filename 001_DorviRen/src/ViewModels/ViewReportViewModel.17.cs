@@ -272,7 +272,7 @@ namespace DorviRen.ViewModels
             // Metric meters (both metric types) show the initial and final readings. Every other
             // type shows the dial type in their place. Both branches otherwise list the same rows
             // in the same order, so any change to the shared rows must be made in both.
-            if (currentReading.gasRateType == GASRATETYPE.METRIC1 ||
+            if (currentReading.gasRateType == GASRATETYPE.METRIC ||
                 currentReading.gasRateType == GASRATETYPE.METRIC2)
             {
                 sResult = sResult + "<div>" + sReferenceIDTitle + ":<span style=\"float:right\">" + sReferenceID + "</span></div>\n";
@@ -338,7 +338,7 @@ namespace DorviRen.ViewModels
             if (sJobID != "")
                 sResult = sResult + sJobIDTitle + ": " + sJobID + "\n";
 
-            if (currentReading.gasRateType == GASRATETYPE.METRIC1 ||
+            if (currentReading.gasRateType == GASRATETYPE.METRIC ||
                 currentReading.gasRateType == GASRATETYPE.METRIC2)
             {
                 sResult = sResult + sReferenceIDTitle + ": " + sReferenceID + "\n";
@@ -409,7 +409,7 @@ namespace DorviRen.ViewModels
 
             // The branching here matches the HTML and printer versions: initial and final readings
             // for metric meters, dial type otherwise.
-            if (currentReading.gasRateType == GASRATETYPE.METRIC1 ||
+            if (currentReading.gasRateType == GASRATETYPE.METRIC ||
                 currentReading.gasRateType == GASRATETYPE.METRIC2)
             {
                 asbOutput.AppendLine(sReferenceIDTitle + "," + sReferenceID);

@@ -490,7 +490,7 @@ namespace DorviRen.ViewModels
                 {
                     // PPM is printed whole. Any other unit goes through the settings conversion
                     // and is shown with two decimals.
-                    if (currentReading.iCOUnits == COUNITS.PPM)
+                    if (currentReading.iCOUnits == CO_UNITS.PPM)
                         return String.Format("{0:F0} {1}", currentReading.dCOReadingPPM, currentReading.iCOUnits.Description());
                     else
                         return String.Format("{0:F2} {1}", App.SettingsData.ConvertPPMToCurrentUnits(currentReading.dCOReadingPPM, currentReading.iCOUnits), currentReading.iCOUnits.Description());
@@ -515,7 +515,7 @@ namespace DorviRen.ViewModels
                     {
                         sRetVal = "Red";
                     }
-                    else if (App.SettingsData.iLocation == LOCATION.UK && currentReading.dCOReadingPPM >= 350)
+                    else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM && currentReading.dCOReadingPPM >= 350)
                     {
                         sRetVal = "Orange";
                     }
@@ -539,7 +539,7 @@ namespace DorviRen.ViewModels
                     {
                         xsbRetVal = PdfSharp.Drawing.XBrushes.Red;
                     }
-                    else if (App.SettingsData.iLocation == LOCATION.UK && currentReading.dCOReadingPPM >= 350)
+                    else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM && currentReading.dCOReadingPPM >= 350)
                     {
                         xsbRetVal = PdfSharp.Drawing.XBrushes.Orange;
                     }
@@ -864,7 +864,7 @@ namespace DorviRen.ViewModels
                 {
                     return "----";
                 }
-                else if (currentReading.enumFGAO2CO2DPs == DECIMALPLACES.ONE_DP)
+                else if (currentReading.enumFGAO2CO2DPs == FGAO2CO2DPS.DP1)
                 {
                     return String.Format("{0:F1} %", currentReading.dCO2ReadingPercent);
                 }
@@ -884,9 +884,9 @@ namespace DorviRen.ViewModels
                 // GetHtmlRatioTextColor and GetPDFRatioTextColor. Otherwise the value shown and
                 // its colour would describe different quantities. All other Canada settings and
                 // locations fall to CO air-free.
-                if (App.SettingsData.iLocation == LOCATION.UK ||
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM ||
                     App.SettingsData.iLocation == LOCATION.RESTOFTHEWORLD ||
-                    (App.SettingsData.iLocation == LOCATION.CANADA && App.SettingsData.iRatioOrCOAirFree == RATIOUNITS.RATIO))
+                    (App.SettingsData.iLocation == LOCATION.CANADA && App.SettingsData.iRatioOrCOAirFree == RATIOORCOAIRFREE.RATIO))
                 {
                     if (currentReading.dCOReadingPPM == 0 ||
                         double.IsInfinity(currentReading.dCOReadingPPM) ||
@@ -933,9 +933,9 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (App.SettingsData.iLocation == LOCATION.UK ||
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM ||
                     App.SettingsData.iLocation == LOCATION.RESTOFTHEWORLD ||
-                    (App.SettingsData.iLocation == LOCATION.CANADA && App.SettingsData.iRatioOrCOAirFree == RATIOUNITS.RATIO))
+                    (App.SettingsData.iLocation == LOCATION.CANADA && App.SettingsData.iRatioOrCOAirFree == RATIOORCOAIRFREE.RATIO))
                 {
                     // These guards mirror the "Incalculable" case in sRatio_COAirFree. That way a
                     // value that cannot be calculated is always black rather than coloured.
@@ -979,9 +979,9 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (App.SettingsData.iLocation == LOCATION.UK ||
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM ||
                     App.SettingsData.iLocation == LOCATION.RESTOFTHEWORLD ||
-                    (App.SettingsData.iLocation == LOCATION.CANADA && App.SettingsData.iRatioOrCOAirFree == RATIOUNITS.RATIO))
+                    (App.SettingsData.iLocation == LOCATION.CANADA && App.SettingsData.iRatioOrCOAirFree == RATIOORCOAIRFREE.RATIO))
                 {
                     if (currentReading.dCOReadingPPM == 0 ||
                         double.IsInfinity(currentReading.dCOReadingPPM) ||
@@ -1033,7 +1033,7 @@ namespace DorviRen.ViewModels
                     currentReading.dO2ReadingPercent = 20.9;
                 }
                 
-                if (currentReading.enumFGAO2CO2DPs == DECIMALPLACES.ONE_DP)
+                if (currentReading.enumFGAO2CO2DPs == FGAO2CO2DPS.DP1)
                 {
                     return String.Format("{0:F1} %", currentReading.dO2ReadingPercent);
                 }

@@ -440,7 +440,7 @@ namespace DorviRen.ViewModels
                 {
                     return ("black");
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -470,7 +470,7 @@ namespace DorviRen.ViewModels
                 {
                     return(XBrushes.Black);
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -514,7 +514,7 @@ namespace DorviRen.ViewModels
                 {
                     return ("black");
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dTotalMinAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -544,7 +544,7 @@ namespace DorviRen.ViewModels
                 {
                     return (XBrushes.Black);
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dTotalMinAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -588,7 +588,7 @@ namespace DorviRen.ViewModels
                 {
                     return ("black");
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dTotalMaxAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -618,7 +618,7 @@ namespace DorviRen.ViewModels
                 {
                     return (XBrushes.Black);
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dTotalMaxAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -662,7 +662,7 @@ namespace DorviRen.ViewModels
                 {
                     return ("black");
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dTotalAverageAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -692,7 +692,7 @@ namespace DorviRen.ViewModels
                 {
                     return (XBrushes.Black);
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dTotalAverageAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {

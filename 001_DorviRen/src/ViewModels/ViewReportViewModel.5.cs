@@ -164,9 +164,9 @@ namespace DorviRen.ViewModels
                     return "black";
                 }
 
-                // CO2 colouring happens only indoors. In any other location every finite value
+                // CO2 colouring happens only in the UK. In any other location every finite value
                 // stays black, whatever the alert levels are.
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom1SP1000CO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -178,7 +178,7 @@ namespace DorviRen.ViewModels
                 // critical 2000, 999 is black, 1000 and 1999 are orange, and 2000 was already
                 // returned red above. If warning is set at or above critical, the band is empty
                 // and values are either black or red.
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom1SP1000CO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM)
                     {
@@ -207,7 +207,7 @@ namespace DorviRen.ViewModels
                     return XBrushes.Black;
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom1SP1000CO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -215,7 +215,7 @@ namespace DorviRen.ViewModels
                     }
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom1SP1000CO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM)
                     {
@@ -271,8 +271,8 @@ namespace DorviRen.ViewModels
                     currentReading.dc711Model == DC711MODEL.NO_HCO)
                     return "Black";
 
-                // The high CO alert applies in every location setting, not only indoors. It is
-                // checked before the indoor-only orange band, so a value at or above both limits
+                // The high CO alert applies in every location setting, not only in the UK. It is
+                // checked before the UK-only orange band, so a value at or above both limits
                 // comes out red.
                 if (currentReading.dRoom1SP700COReadingPPM >= App.SettingsData.iHighCOAlertLevelPPM)
                 {
@@ -282,7 +282,7 @@ namespace DorviRen.ViewModels
                 // The orange band is used only when the location is INDOOR and starts at the fixed
                 // 350, not at a setting. If iHighCOAlertLevelPPM is 350 or lower, the red test
                 // above catches every value first and orange never appears.
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom1SP700COReadingPPM >= 350)
                     {
@@ -312,7 +312,7 @@ namespace DorviRen.ViewModels
                     return XBrushes.Red;
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom1SP700COReadingPPM >= 350)
                     {
@@ -361,7 +361,7 @@ namespace DorviRen.ViewModels
                     return "black";
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom2SP1000CO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -369,7 +369,7 @@ namespace DorviRen.ViewModels
                     }
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom2SP1000CO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM)
                     {
@@ -393,7 +393,7 @@ namespace DorviRen.ViewModels
                     return XBrushes.Black;
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom2SP1000CO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -401,7 +401,7 @@ namespace DorviRen.ViewModels
                     }
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom2SP1000CO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM)
                     {
@@ -456,7 +456,7 @@ namespace DorviRen.ViewModels
                     return "Red";
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom2SP700COReadingPPM >= 350)
                     {
@@ -483,7 +483,7 @@ namespace DorviRen.ViewModels
                     return XBrushes.Red;
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom2SP700COReadingPPM >= 350)
                     {
@@ -530,7 +530,7 @@ namespace DorviRen.ViewModels
                     return "black";
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom3SP1000CO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -538,7 +538,7 @@ namespace DorviRen.ViewModels
                     }
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom3SP1000CO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM)
                     {
@@ -562,7 +562,7 @@ namespace DorviRen.ViewModels
                     return XBrushes.Black;
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom3SP1000CO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -570,7 +570,7 @@ namespace DorviRen.ViewModels
                     }
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom3SP1000CO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM)
                     {
@@ -624,7 +624,7 @@ namespace DorviRen.ViewModels
                     return "Red";
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom3SP700COReadingPPM >= 350)
                     {
@@ -649,7 +649,7 @@ namespace DorviRen.ViewModels
                     return XBrushes.Red;
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom3SP700COReadingPPM >= 350)
                     {
@@ -696,7 +696,7 @@ namespace DorviRen.ViewModels
                     return "black";
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom4SP1000CO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -704,7 +704,7 @@ namespace DorviRen.ViewModels
                     }
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom4SP1000CO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM)
                     {
@@ -728,7 +728,7 @@ namespace DorviRen.ViewModels
                     return XBrushes.Black;
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom4SP1000CO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -736,7 +736,7 @@ namespace DorviRen.ViewModels
                     }
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom4SP1000CO2ReadingPPM >= App.SettingsData.iWarningCO2AlertLevelPPM)
                     {
@@ -791,7 +791,7 @@ namespace DorviRen.ViewModels
                     return "Red";
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom4SP700COReadingPPM >= 350)
                     {
@@ -817,7 +817,7 @@ namespace DorviRen.ViewModels
                     return XBrushes.Red;
                 }
 
-                if (App.SettingsData.iLocation == LOCATION.INDOOR)
+                if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dRoom4SP700COReadingPPM >= 350)
                     {

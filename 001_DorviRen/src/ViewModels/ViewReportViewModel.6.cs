@@ -30,7 +30,7 @@ namespace DorviRen.ViewModels
         async Task PrintReport()
         {
 
-            if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.NONE)
+            if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.BT608)
             {
                 if (currentReading.readingType == READINGTYPE.LIVEPRESSURE)
                 {
@@ -40,10 +40,8 @@ namespace DorviRen.ViewModels
                 {
                     App.VMLocator.PrinterScanPageVM.SetPrintText(GetManometerMiniWorkingPressureReadingReportForBLEPrinter());
                 }
-                else if (currentReading.readingType == READINGTYPE.NONE)
+                else if (currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
-                    // A reading type of NONE on a manometer is a leak-by test (LBT) reading, not a
-                    // missing type.
                     App.VMLocator.PrinterScanPageVM.SetPrintText(GetManometerMiniLBTReadingReportForBLEPrinter());
                 }
             }
@@ -69,7 +67,7 @@ namespace DorviRen.ViewModels
                 {
                     App.VMLocator.PrinterScanPageVM.SetPrintText(GetManometerMiniWorkingPressureReadingReportForBLEPrinter());
                 }
-                else if (currentReading.deviceType == DEVICETYPE.DC711 && currentReading.readingType == READINGTYPE.NONE)
+                else if (currentReading.deviceType == DEVICETYPE.DC711 && currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
                     App.VMLocator.PrinterScanPageVM.SetPrintText(GetManometerMiniLBTReadingReportForBLEPrinter());
                 }
@@ -298,12 +296,12 @@ namespace DorviRen.ViewModels
             {
                 lsEmailSubject = "DorviRen Differential Temperature Report";
             }
-            else if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.NONE)
+            else if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.BT608)
             {
                 // LBT subjects carry the overall outcome, for example "DorviRen - <type> <title>
                 // (<failed title>) -". FAILURE and INCOMPLETE are checked explicitly, and every
                 // other outcome is labelled as passed.
-                if (currentReading.readingType == READINGTYPE.NONE)
+                if (currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
                     if (currentReading.outComeOverall == OUTCOME.FAILURE)
                     {
@@ -428,7 +426,7 @@ namespace DorviRen.ViewModels
             // when they move on to a new page.
             XGraphics gfx = XGraphics.FromPdfPage(page);
 
-            if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.NONE)
+            if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.BT608)
             {
                 if (currentReading.readingType == READINGTYPE.LIVEPRESSURE)
                 {
@@ -438,7 +436,7 @@ namespace DorviRen.ViewModels
                 {
                     CreateManometerMiniWorkingPressureReportPDF(ref gfx, page);
                 }
-                else if (currentReading.readingType == READINGTYPE.NONE)
+                else if (currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
                     CreateManometerMiniLBTReportPDF(ref gfx, page);
                 }
@@ -469,7 +467,7 @@ namespace DorviRen.ViewModels
                 {
                     CreateManometerMiniWorkingPressureReportPDF(ref gfx, page);
                 }
-                else if (currentReading.deviceType == DEVICETYPE.DC711 && currentReading.readingType == READINGTYPE.NONE)
+                else if (currentReading.deviceType == DEVICETYPE.DC711 && currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
                     CreateManometerMiniLBTReportPDF(ref gfx, page);
                 }

@@ -1822,8 +1822,8 @@ namespace DorviRen.ViewModels
             get
             {
                 // The test-type check comes before the date check, so a stored start time is
-                // hidden when the test type is NONE.
-                if (SelectedLBTTestType == LBTTESTTYPE.NONE)
+                // hidden when the test type is UNASSIGNED.
+                if (SelectedLBTTestType == LBTTESTTYPE.UNASSIGNED)
                 {
                     return "";
                 }
@@ -1854,7 +1854,7 @@ namespace DorviRen.ViewModels
             {
                 // With no let-by test selected, the result is empty, and the pressure, even if it
                 // is infinite, is not looked at.
-                if (SelectedLBTTestType == LBTTESTTYPE.NONE)
+                if (SelectedLBTTestType == LBTTESTTYPE.UNASSIGNED)
                 {
                     return "";
                 }

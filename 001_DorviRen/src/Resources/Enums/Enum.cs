@@ -129,7 +129,7 @@ namespace DorviRen.Resources.Enums
     }
     public enum REPORTVIEWTYPE
     {
-        NEW,
+        NEWTESTINGREADING,
         OPENJOB,
         CLOSEDJOB,
         SIGNOFFJOB

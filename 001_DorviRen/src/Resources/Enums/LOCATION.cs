@@ -3,12 +3,12 @@ using System.ComponentModel;
 namespace DorviRen.Resources.Enums
 {
 	/// <summary>
-	/// UK is 0, so an unset location reads as UK.
+	/// UNITEDKINGDOM is 0, so an unset location reads as UK.
 	/// </summary>
 	public enum LOCATION
 	{
 		[Description("UK")]
-		UK,
+		UNITEDKINGDOM,
 		[Description("North America")]
 		NORTHAMERICA,
 		[Description("Canada")]
