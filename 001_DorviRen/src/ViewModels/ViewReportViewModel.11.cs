@@ -32,13 +32,13 @@ namespace DorviRen.ViewModels
             #region Determine Fonts
             string devicefont = DependencyService.Get<ISystemHelper>().GetDefaultSystemFont();
             PdfSharp.Drawing.XFont font12 = new PdfSharp.Drawing.XFont(devicefont, 12);
-            PdfSharp.Drawing.XFont font12B = new PdfSharp.Drawing.XFont(devicefont, 12, PdfSharp.Drawing.XFontStyle.Bold);
+            PdfSharp.Drawing.XFont font12B = new PdfSharp.Drawing.XFont(devicefont, 12, PdfSharp.Drawing.XFontStyleEx.Bold);
             PdfSharp.Drawing.XFont font14 = new PdfSharp.Drawing.XFont(devicefont, 14);
             PdfSharp.Drawing.XFont font20 = new PdfSharp.Drawing.XFont(devicefont, 20);
-            PdfSharp.Drawing.XFont font20B = new PdfSharp.Drawing.XFont(devicefont, 20, PdfSharp.Drawing.XFontStyle.Bold);
-            PdfSharp.Drawing.XFont font20I = new PdfSharp.Drawing.XFont(devicefont, 20, PdfSharp.Drawing.XFontStyle.Italic);
+            PdfSharp.Drawing.XFont font20B = new PdfSharp.Drawing.XFont(devicefont, 20, PdfSharp.Drawing.XFontStyleEx.Bold);
+            PdfSharp.Drawing.XFont font20I = new PdfSharp.Drawing.XFont(devicefont, 20, PdfSharp.Drawing.XFontStyleEx.Italic);
 
-            PdfSharp.Drawing.XFont font50B = new PdfSharp.Drawing.XFont(devicefont, 50, PdfSharp.Drawing.XFontStyle.Bold);
+            PdfSharp.Drawing.XFont font50B = new PdfSharp.Drawing.XFont(devicefont, 50, PdfSharp.Drawing.XFontStyleEx.Bold);
             #endregion
 
             double yPoint = 0;
@@ -395,9 +395,9 @@ namespace DorviRen.ViewModels
             // Determine Fonts
             string devicefont = DependencyService.Get<ISystemHelper>().GetDefaultSystemFont();
             PdfSharp.Drawing.XFont font20 = new PdfSharp.Drawing.XFont(devicefont, 20);
-            PdfSharp.Drawing.XFont font20B = new PdfSharp.Drawing.XFont(devicefont, 20, PdfSharp.Drawing.XFontStyle.Bold);
-            PdfSharp.Drawing.XFont font20I = new PdfSharp.Drawing.XFont(devicefont, 20, PdfSharp.Drawing.XFontStyle.Italic);
-            PdfSharp.Drawing.XFont font50B = new PdfSharp.Drawing.XFont(devicefont, 50, PdfSharp.Drawing.XFontStyle.Bold);
+            PdfSharp.Drawing.XFont font20B = new PdfSharp.Drawing.XFont(devicefont, 20, PdfSharp.Drawing.XFontStyleEx.Bold);
+            PdfSharp.Drawing.XFont font20I = new PdfSharp.Drawing.XFont(devicefont, 20, PdfSharp.Drawing.XFontStyleEx.Italic);
+            PdfSharp.Drawing.XFont font50B = new PdfSharp.Drawing.XFont(devicefont, 50, PdfSharp.Drawing.XFontStyleEx.Bold);
 
 
             double yPoint = 0;

@@ -20,15 +20,15 @@ namespace DorviRen.ViewModels
         {
             var sDefaultSystemFont = Xamarin.Forms.DependencyService.Get<Interfaces.ISystemHelper>().GetDefaultSystemFont();
 
-            var docFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 12, PdfSharp.Drawing.XFontStyle.Regular);
-            var docFontB = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 12, PdfSharp.Drawing.XFontStyle.Bold);
-            var docFontI = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 12, PdfSharp.Drawing.XFontStyle.Italic);
+            var docFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 12, PdfSharp.Drawing.XFontStyleEx.Regular);
+            var docFontB = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 12, PdfSharp.Drawing.XFontStyleEx.Bold);
+            var docFontI = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 12, PdfSharp.Drawing.XFontStyleEx.Italic);
 
-            var displayFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 18, PdfSharp.Drawing.XFontStyle.Regular);
-            var displayFontB = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 18, PdfSharp.Drawing.XFontStyle.Bold);
-            var displayFontI = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 18, PdfSharp.Drawing.XFontStyle.Italic);
+            var displayFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 18, PdfSharp.Drawing.XFontStyleEx.Regular);
+            var displayFontB = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 18, PdfSharp.Drawing.XFontStyleEx.Bold);
+            var displayFontI = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 18, PdfSharp.Drawing.XFontStyleEx.Italic);
 
-            var odvFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 48, PdfSharp.Drawing.XFontStyle.Bold);
+            var odvFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 48, PdfSharp.Drawing.XFontStyleEx.Bold);
 
             var yValue = 0.0;
             var xValue = 0.0;
@@ -390,11 +390,11 @@ namespace DorviRen.ViewModels
         {
             var sDefaultSystemFont = Xamarin.Forms.DependencyService.Get<Interfaces.ISystemHelper>().GetDefaultSystemFont();
 
-            var displayFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 20, PdfSharp.Drawing.XFontStyle.Regular);
-            var displayFontB = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 20, PdfSharp.Drawing.XFontStyle.Bold);
-            var displayFontI = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 20, PdfSharp.Drawing.XFontStyle.Italic);
+            var displayFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 20, PdfSharp.Drawing.XFontStyleEx.Regular);
+            var displayFontB = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 20, PdfSharp.Drawing.XFontStyleEx.Bold);
+            var displayFontI = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 20, PdfSharp.Drawing.XFontStyleEx.Italic);
 
-            var odvFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 50, PdfSharp.Drawing.XFontStyle.Bold);
+            var odvFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 50, PdfSharp.Drawing.XFontStyleEx.Bold);
 
             // yValue is the top of the next row. Each row adds its own height, and there is no
             // page-height check.

@@ -168,11 +168,11 @@ namespace DorviRen.ViewModels
             // All five fonts use the platform default system font, so how the page looks depends
             // on the device.
             string sFontName = DependencyService.Get<ISystemHelper>().GetDefaultSystemFont();
-            PdfSharp.Drawing.XFont fontPlain = new PdfSharp.Drawing.XFont(sFontName, 20, PdfSharp.Drawing.XFontStyle.Regular);
-            PdfSharp.Drawing.XFont fontBold = new PdfSharp.Drawing.XFont(sFontName, 20, PdfSharp.Drawing.XFontStyle.Bold);
-            PdfSharp.Drawing.XFont fontItalic = new PdfSharp.Drawing.XFont(sFontName, 20, PdfSharp.Drawing.XFontStyle.Italic);
-            PdfSharp.Drawing.XFont fontTitle = new PdfSharp.Drawing.XFont(sFontName, 30, PdfSharp.Drawing.XFontStyle.Bold);
-            PdfSharp.Drawing.XFont fontTitle2 = new PdfSharp.Drawing.XFont(sFontName, 25, PdfSharp.Drawing.XFontStyle.Bold);
+            PdfSharp.Drawing.XFont fontPlain = new PdfSharp.Drawing.XFont(sFontName, 20, PdfSharp.Drawing.XFontStyleEx.Regular);
+            PdfSharp.Drawing.XFont fontBold = new PdfSharp.Drawing.XFont(sFontName, 20, PdfSharp.Drawing.XFontStyleEx.Bold);
+            PdfSharp.Drawing.XFont fontItalic = new PdfSharp.Drawing.XFont(sFontName, 20, PdfSharp.Drawing.XFontStyleEx.Italic);
+            PdfSharp.Drawing.XFont fontTitle = new PdfSharp.Drawing.XFont(sFontName, 30, PdfSharp.Drawing.XFontStyleEx.Bold);
+            PdfSharp.Drawing.XFont fontTitle2 = new PdfSharp.Drawing.XFont(sFontName, 25, PdfSharp.Drawing.XFontStyleEx.Bold);
 
             double fLinesDrawn = 0;
             // centerX is 1% of the page width and is not used when drawing.
