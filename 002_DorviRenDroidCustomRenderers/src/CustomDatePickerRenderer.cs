@@ -4,6 +4,7 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(DorviRen.Resources.CustomRenderers.CustomDatePicker), typeof(DorviRen.Droid.CustomRenderers.CustomDatePickerRenderer))]
 namespace DorviRen.Droid.CustomRenderers
 {
     class CustomDatePickerRenderer : DatePickerRenderer

@@ -8,6 +8,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using AndroidX.Core.Content;
 
+[assembly: ExportRenderer(typeof(DorviRen.Resources.CustomRenderers.CustomPicker), typeof(DorviRen.Droid.CustomRenderers.CustomPickerRenderer))]
 namespace DorviRen.Droid.CustomRenderers
 {
     class CustomPickerRenderer : PickerRenderer

@@ -4,6 +4,7 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(DorviRen.Resources.CustomRenderers.CustomTimePicker), typeof(DorviRen.Droid.CustomRenderers.CustomTimePickerRenderer))]
 namespace DorviRen.Droid.CustomRenderers
 {
     /// <summary>

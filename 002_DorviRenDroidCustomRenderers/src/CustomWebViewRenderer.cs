@@ -5,6 +5,7 @@ using DorviRen.Droid.CustomRenderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(DorviRen.Resources.CustomRenderers.CustomWebView), typeof(DorviRen.Droid.CustomRenderers.CustomWebViewRenderer))]
 namespace DorviRen.Droid.CustomRenderers
 {
     public class CustomWebViewRenderer : WebViewRenderer 

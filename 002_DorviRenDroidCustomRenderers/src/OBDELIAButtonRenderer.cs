@@ -4,6 +4,7 @@ using DorviRen.Resources.CustomRenderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(DorviRen.Resources.CustomRenderers.OBDELIAButton), typeof(DorviRen.Droid.CustomRenderers.OBDELIAButtonRenderer))]
 namespace DorviRen.Droid.CustomRenderers
 {
     /// <summary>

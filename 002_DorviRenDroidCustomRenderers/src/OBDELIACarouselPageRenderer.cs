@@ -3,6 +3,7 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.CarouselPage), typeof(DorviRen.Droid.CustomRenderers.OBDELIACarouselPageRenderer))]
 namespace DorviRen.Droid.CustomRenderers
 {
     /// <summary>

@@ -4,6 +4,7 @@ using Android.Graphics.Drawables;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(DorviRen.Resources.CustomRenderers.OBDELIAEmptyEditor), typeof(DorviRen.Droid.CustomRenderers.OBDELIAEmptyEditorRenderer))]
 namespace DorviRen.Droid.CustomRenderers
 {
     /// <summary>

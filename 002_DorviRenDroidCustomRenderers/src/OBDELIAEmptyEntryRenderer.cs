@@ -4,6 +4,7 @@ using Android.Graphics.Drawables;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(DorviRen.Resources.CustomRenderers.OBDELIAEmptyEntry), typeof(DorviRen.Droid.CustomRenderers.OBDELIAEmptyEntryRenderer))]
 namespace DorviRen.Droid.CustomRenderers
 {
     /// <summary>

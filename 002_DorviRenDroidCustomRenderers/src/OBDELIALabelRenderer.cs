@@ -6,6 +6,7 @@ using DorviRen.Resources.CustomRenderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(DorviRen.Resources.CustomRenderers.OBDELIALabel), typeof(DorviRen.Droid.CustomRenderers.OBDELIALabelRenderer))]
 namespace DorviRen.Droid.CustomRenderers
 {
     /// <summary>

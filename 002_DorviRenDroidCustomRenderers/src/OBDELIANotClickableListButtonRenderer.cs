@@ -3,6 +3,7 @@ using DorviRen.Resources.CustomRenderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(DorviRen.Resources.CustomRenderers.OBDELIANotClickableListButton), typeof(DorviRen.Droid.CustomRenderers.OBDELIANotClickableListButtonRenderer))]
 namespace DorviRen.Droid.CustomRenderers
 {
     public class OBDELIANotClickableListButtonRenderer : ButtonRenderer

@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Widget;
 
+[assembly: ExportRenderer(typeof(DorviRen.Resources.CustomRenderers.SelectableEntry), typeof(DorviRen.Droid.CustomRenderers.SelectableEntryRenderer))]
 namespace DorviRen.Droid.CustomRenderers
 {
     class SelectableEntryRenderer : EntryRenderer

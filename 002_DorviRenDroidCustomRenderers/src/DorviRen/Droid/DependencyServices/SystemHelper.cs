@@ -8,6 +8,7 @@ using Plugin.CurrentActivity;
 using DorviRen.Interfaces;
 using DorviRen.Resources.Enums;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DorviRen.Droid.DependencyServices.SystemHelper))]
 namespace DorviRen.Droid.DependencyServices
 {
     /// <summary>
