@@ -421,12 +421,16 @@ namespace Android.Graphics
     {
         #region Public Methods
         /// <summary>
-        /// The image coded in stream (PNG, JPEG, ...), or null if it isn't one.
+        /// The image coded in stream (PNG, JPEG, ...), or null if it isn't one; the stream is read to its end and
+        /// left open.
         /// </summary>
         public static Bitmap DecodeStream(Stream stream)
         {
-            SKBitmap bitmap = SKBitmap.Decode(stream);
-            return bitmap == null ? null : new Bitmap(bitmap);
+            using (SKData data = SKData.Create(stream))
+            {
+                SKBitmap bitmap = data == null ? null : SKBitmap.Decode(data);
+                return bitmap == null ? null : new Bitmap(bitmap);
+            }
         }
         #endregion
     }
