@@ -1,4 +1,4 @@
-using DorviRen.Dependecies;
+using DorviRen.Pages;
 using DorviRen.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -2,7 +2,7 @@ namespace DorviRen.Pages {
     
     
     [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class SP341ParentTabbedPage : global::DorviRen.BaseTabbedPage {
+    public partial class SP341ParentTabbedPage : global::DorviRen.Pages.BaseTabbedPage {
         public SP341ParentTabbedPage() {
             InitializeComponent();
             BindingContext = App.VMLocator.SP341ReadingVM;

@@ -969,21 +969,21 @@ namespace DorviRen.ViewModels
         private async Task<string> InputReadingDialog(string titleText, string placeHolderText, string saveButtonText, string cancelButtonText, string validationText, bool abMustBeGreaterThanValueValidation = false, double adMustBeGreaterThanValue = 0, string asMustbeBeGreaterThanText = "")
         {
             // We set the result of text is not null and number is valid
-            var view = new TextInputCancellableView(titleText, placeHolderText, saveButtonText, cancelButtonText, validationText);
+            var view = new CodeInputCancellableView(titleText, placeHolderText, saveButtonText, cancelButtonText, validationText);
 
             // Setup our InputPopup with the Xamarin.Forms view we just created
-            var popup = new InputAlertDialogBase<String>(inputView: view);
+            var popup = new InputAlertDialogBase<String>(contentBody: view);
 
             view.SaveButtonEventHandler += (sender, obj) =>
             {
-                var result = ((TextInputCancellableView)sender).TextInputResult;
+                var result = ((CodeInputCancellableView)sender).TextInputResult;
                 if (!string.IsNullOrEmpty(result))
                 {
                     double value = 0;
                     if (!(Double.TryParse(result, out value) && result.Contains(".")))  // Needs to contain a DECIMAL POINT
                     {
-                        ((TextInputCancellableView)sender).sValidationLabelText = validationText;
-                        ((TextInputCancellableView)sender).IsValidationLabelVisible = true;
+                        ((CodeInputCancellableView)sender).sValidationLabelText = validationText;
+                        ((CodeInputCancellableView)sender).IsValidationLabelVisible = true;
                     }
                     else // Valid number
                     {
@@ -991,26 +991,26 @@ namespace DorviRen.ViewModels
                         {
                             if (value >= adMustBeGreaterThanValue)
                             {
-                                ((TextInputCancellableView)sender).IsValidationLabelVisible = false;
+                                ((CodeInputCancellableView)sender).IsValidationLabelVisible = false;
                                 popup.PageClosedTaskCompletionSource.SetResult(result);
                             }
                             else
                             {
-                                ((TextInputCancellableView)sender).sValidationLabelText = asMustbeBeGreaterThanText;
-                                ((TextInputCancellableView)sender).IsValidationLabelVisible = true;
+                                ((CodeInputCancellableView)sender).sValidationLabelText = asMustbeBeGreaterThanText;
+                                ((CodeInputCancellableView)sender).IsValidationLabelVisible = true;
                             }
                         }
                         else
                         {
-                            ((TextInputCancellableView)sender).IsValidationLabelVisible = false;
+                            ((CodeInputCancellableView)sender).IsValidationLabelVisible = false;
                             popup.PageClosedTaskCompletionSource.SetResult(result);
                         }
                     }
                 }
                 else // Input number
                 {
-                    ((TextInputCancellableView)sender).sValidationLabelText = validationText;
-                    ((TextInputCancellableView)sender).IsValidationLabelVisible = true;
+                    ((CodeInputCancellableView)sender).sValidationLabelText = validationText;
+                    ((CodeInputCancellableView)sender).IsValidationLabelVisible = true;
                 }
             };
 

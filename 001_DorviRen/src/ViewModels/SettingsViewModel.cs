@@ -1834,7 +1834,7 @@ namespace DorviRen.ViewModels
                 else if (App.SettingsData.sThemeColourName == "Renlemex Beck Blue")
                 {
 					App.SettingsData.sThemeColourName = "Renlemex Beck Blue";
-					color = AppResources.RenlemexBeckBlueColor();
+					color = AppResources.LorlaNiaBlueColor();
                 }
                 else
                 {
@@ -1959,7 +1959,7 @@ namespace DorviRen.ViewModels
                             App.SettingsData.sThemeColourName = "Renlemex Beck Blue";
                             // The resource is set directly so the new colour shows without reading
                             // SelectedThemeColor.
-                            Application.Current.Resources["OBDELIAThemeColor"] = AppResources.RenlemexBeckBlueColor();
+                            Application.Current.Resources["OBDELIAThemeColor"] = AppResources.LorlaNiaBlueColor();
                         }
                         else if (result == "MES0821")
                         {

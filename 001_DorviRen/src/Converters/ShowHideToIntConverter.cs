@@ -1,0 +1,11 @@
+using DorviRen.Resources.Enums;
+
+namespace DorviRen.Converters
+{
+    /// <summary>
+    /// SHOWHIDE to its picker index and back.
+    /// </summary>
+    public class ShowHideToIntConverter : EnumToIntConverter<SHOWHIDE>
+    {
+    }
+}
