@@ -7,7 +7,7 @@ using Dropbox.Api;
 using Dropbox.Api.Files;
 using POCODropbox = global::DorviRen.Models.Dropbox;
 using POCOGoogle = global::DorviRen.Models.GoogleDrive;
-using POCO = global::DorviRen.Models;
+using POCO = global::DorviRen;
 using System.Net.Http;
 using System.Text;
 using Xamarin.Forms;

@@ -179,7 +179,7 @@ namespace DorviRen.ViewModels
         /// </summary>
         public string GetReadingReportInHtml()
         {
-            if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.NONE)
+            if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.BT608)
             {
                 if (currentReading.readingType == READINGTYPE.LIVEPRESSURE)
                 {
@@ -189,7 +189,7 @@ namespace DorviRen.ViewModels
                 {
                     return GetManometerMiniWorkingPressureReadingReportInHtml();
                 }
-                else if (currentReading.readingType == READINGTYPE.NONE)
+                else if (currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
                     return GetManometerMiniLBTReadingReportInHtml();
                 }
@@ -216,7 +216,7 @@ namespace DorviRen.ViewModels
                 {
                     return GetManometerMiniWorkingPressureReadingReportInHtml();
                 }
-                else if (currentReading.deviceType == DEVICETYPE.DC711 && currentReading.readingType == READINGTYPE.NONE)
+                else if (currentReading.deviceType == DEVICETYPE.DC711 && currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
                     return GetManometerMiniLBTReadingReportInHtml();
                 }
@@ -524,7 +524,7 @@ namespace DorviRen.ViewModels
 
             StringBuilder sbOutput = new StringBuilder();
 
-            if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.NONE)
+            if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.BT608)
             {
                 if (currentReading.readingType == READINGTYPE.LIVEPRESSURE)
                 {
@@ -534,7 +534,7 @@ namespace DorviRen.ViewModels
                 {
                     CreateManometerMiniWorkingPressureReportCSV(sbOutput);
                 }
-                else if (currentReading.readingType == READINGTYPE.NONE)
+                else if (currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
                     CreateManometerMiniLBTReadingReportCSV(sbOutput);
                 }
@@ -565,7 +565,7 @@ namespace DorviRen.ViewModels
                 {
                     CreateManometerMiniWorkingPressureReportCSV(sbOutput);
                 }
-                else if (currentReading.deviceType == DEVICETYPE.DC711 && currentReading.readingType == READINGTYPE.NONE)
+                else if (currentReading.deviceType == DEVICETYPE.DC711 && currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
                     CreateManometerMiniLBTReadingReportCSV(sbOutput);
                 }
