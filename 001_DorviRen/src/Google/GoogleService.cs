@@ -17,6 +17,7 @@ using DorviRen.BackupRestore;
 using DorviRen.Models;
 using DorviRen.Resources;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using File = Google.Apis.Drive.v3.Data.File;
 
 namespace DorviRen.Google

@@ -115,7 +115,7 @@ namespace DorviRen.ViewModels
 			        try
 			        {
 				        //1.0.66 file download 실패 처리
-				        if (type == Resources.Enums.BACKUPSERVICETYPE.DropBox)
+				        if (type == Resources.Enums.BACKUPSERVICETYPE.Dropbox)
 				        {
 					        // DropBox file restore
 					        if (string.IsNullOrEmpty(FileName)) return;
