@@ -41,6 +41,34 @@ namespace PhoneHost
         #endregion
 
         #region Start
+        /// <summary>
+        /// What MainActivity does before the app: the phone's storage (the app's documents and data folders)
+        /// lies under sDataFolder, and the Android SystemHelper of DorviRen.Droid gets a context whose cache
+        /// folder is a folder there.
+        /// </summary>
+        private static void StartAndroidPart()
+        {
+            string sHome = Path.Combine(sDataFolder, "home");
+            Directory.CreateDirectory(Path.Combine(sHome, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", sHome);
+            Xamarin.Essentials.FileSystem.DataRoot = sDataFolder;
+            double dDensity = 2.625;
+            var activity = new Android.App.Activity
+            {
+                ExternalCacheDir = new Java.IO.File(Path.Combine(sDataFolder, "cache")),
+                PackageName = "com.dorviren.app",
+                Resources = new Android.Content.Res.Resources(null, new Android.Util.DisplayMetrics
+                {
+                    WidthPixels = (int)(ScreenSize.Width * dDensity),
+                    HeightPixels = (int)(ScreenSize.Height * dDensity),
+                    Density = (float)dDensity
+                })
+            };
+            Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = activity;
+            DorviRen.Droid.DependencyServices.SystemHelper.Init(activity);
+            DependencyService.Register<DorviRen.Interfaces.ISystemHelper, DorviRen.Droid.DependencyServices.SystemHelper>();
+        }
+
         private static bool bStarted;
         private static int iMainThreadId;
         private static PhoneSynchronizationContext context;
@@ -57,6 +85,7 @@ namespace PhoneHost
                 Device.SetIdiom(TargetIdiom.Phone);
                 DependencyService.Register<ISystemResourcesProvider, PhoneSystemResources>();
                 Ticker.SetDefault(new PhoneTicker());
+                StartAndroidPart();
                 bStarted = true;
             }
             iMainThreadId = Thread.CurrentThread.ManagedThreadId;
