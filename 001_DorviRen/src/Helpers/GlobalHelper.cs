@@ -6,7 +6,7 @@ namespace DorviRen.Helpers
 {
 	public static class GlobalHelper
 	{
-        public static (double wetbulb, double dewpoint, double enthalpy) CalculateWetDewAndEnthalpy
+        public static (double dWETBulbTemperatureDegsC, double dDewbulbTemperatureDegsC, double dEnthalpyBTULb) CalculateWetDewAndEnthalpy
             (double temp, double humidity)
 
         {

@@ -3,7 +3,7 @@ using DorviRen.Resources.CustomRenderers;
 using DorviRen.ViewModels;
 using Xamarin.Forms;
 using static DorviRen.Resources.Enums.EnumExtensions;
-using static DorviRen.Resources.Enums;
+using DorviRen.Resources.Enums;
 using System;
 using GalaSoft.MvvmLight;
 using System.ComponentModel;
@@ -112,7 +112,7 @@ namespace DorviRen.Models
                         {
                             // Limit is 1 mbar for LP gas and 2.5 mbar otherwise; a row at or above
                             // the limit gets a red border and Check is false.
-                            if (App.VMLocator.PipeSizingPageVM.GasType == GAS_TYPE.LP)
+                            if (App.VMLocator.PipeSizingPageVM.GasType == GASTYPE.PROPANE)
                                 Check = value < 1;
                             else
                                 Check = value < 2.5;
@@ -277,7 +277,7 @@ namespace DorviRen.Models
             Views.Add(V_DeleteButton);
 
             RaisePropertyChanged(nameof(Index));
-            RaisePropertyChanged(nameof(iLabelFontSize));
+            RaisePropertyChanged(nameof(bind.iLabelFontSize));
         }
 
         public int AddPickerView(PipeSizingPageViewModel bind)

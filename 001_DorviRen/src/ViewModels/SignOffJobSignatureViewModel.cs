@@ -336,7 +336,7 @@ namespace DorviRen.ViewModels
                 // Change Job Details to Closed Job
                 currentJobDetails.bJobClosed = true;
                 // This single save writes both the closed flag and the signature stored above.
-                App.JobsDB.SaveUpdateItem(currentJobDetails);
+                App.JobsDB.SaveUpdateItem(currentJobDetails, null);
 
                 //Set the Current Job to the Closed Job Details
                 App.SelectedJobDetails = currentJobDetails;
