@@ -8,6 +8,14 @@ namespace DorviRen.Pages;
 
 public partial class PipeSizingMultiPipeModelSettingPopupPage : BaseContentPage
 {    
+    // MARK: Named Controls
+
+    // The entries the code-behind focuses; built in InitializeComponent.
+    private OBDELIAEntry pipe1;
+    private OBDELIAEntry pipe2;
+    private OBDELIAEntry heat;
+    private OBDELIAEntry pipe;
+
     // MARK: Private Methods
 
     private void InitializeComponent () {
