@@ -1,4 +1,3 @@
-using DorviRen.ViewModels.GasRatePageVMs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -9,11 +9,8 @@ using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Services;
 using GalaSoft.MvvmLight.Messaging;
 using ImageFromXamarinUI;
-using DorviRen.Popup.Pages;
 using DorviRen.ViewModels;
-using DorviRen.Models.API.Request;
 using DorviRen.Models;
-using DorviRen.Common.Enums;
 namespace DorviRen.Pages
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,4 +1,3 @@
-using DorviRen.Services.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
