@@ -1,3 +1,5 @@
+using OxyPlot;
+
 namespace DorviRen.Extentions
 {
     public static class ValueExtension
@@ -36,6 +38,14 @@ namespace DorviRen.Extentions
             {
                 return -1;
             }
+        }
+
+        /// <summary>
+        /// Attaches the plot model to the view that shows it.
+        /// </summary>
+        public static void AttachToView(this PlotModel model, IPlotView view)
+        {
+            ((IPlotModel)model).AttachPlotView(view);
         }
     }
 }

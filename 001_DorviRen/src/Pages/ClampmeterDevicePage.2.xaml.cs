@@ -12,7 +12,7 @@ namespace DorviRen.Pages
         {
             Resources = new ResourceDictionary();
             Resources.Add("InverseBoolean", new InverseBooleanValueConverter());
-            SetBinding(TitleProperty, "sDeviceClampMeterTabHeading");
+            this.SetBinding(TitleProperty, "sDeviceClampMeterTabHeading");
 
             var rootGrid = new Grid
             {
@@ -36,7 +36,7 @@ namespace DorviRen.Pages
                 {
                     new Setter { Property = Frame.CornerRadiusProperty, Value = 15f },
                     new Setter { Property = BackgroundColorProperty, Value = Color.FromHex("#10101010") },
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(10) }
+                    new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(10) }
                 }
             });
             rootGrid.Resources.Add(new Style(typeof(Image))

@@ -37,14 +37,14 @@ namespace DorviRen.Pages
             Resources.Add("dropDownIndexToPlusOneInt", new DropDownIndexToPlusOneInt());
 
             SetValue(EnableBackButtonOverrideProperty, true);
-            SetBinding(TitleProperty, "sAmbientCOTabHeading");
+            this.SetBinding(TitleProperty, "sAmbientCOTabHeading");
             if (Device.RuntimePlatform == Device.iOS)
             {
                 Icon = "TabIcon.png";
             }
 
             Grid mainGrid = new Grid { BackgroundColor = (Color)GetStaticResource("OBDELIABackGroundColor") };
-            mainGrid.SetBinding(Layout.PaddingProperty, "paddingMainGrid");
+            mainGrid.SetBinding(Xamarin.Forms.Layout.PaddingProperty, "paddingMainGrid");
             AddRows(mainGrid,
                 new GridLength(2),
                 GridLength.Auto,

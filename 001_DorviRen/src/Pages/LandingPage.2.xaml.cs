@@ -18,7 +18,7 @@ namespace DorviRen.Pages
 
 			Grid mainGrid = new Grid();
 			mainGrid.BackgroundColor = (Color)GetStaticResource("OBDELIABackGroundColor");
-			mainGrid.SetBinding(Layout.PaddingProperty, "paddingMainGrid");
+			mainGrid.SetBinding(Xamarin.Forms.Layout.PaddingProperty, "paddingMainGrid");
 
 			for (int i = 0; i < 5; i++)
 			{

@@ -125,7 +125,7 @@ public partial class PipeSizingMultiPipeModelSettingPopupPage : BaseContentPage
 
         var frameStyle = new Style (typeof (Frame)) {
             Setters = {
-                new Setter { Property = Layout.PaddingProperty, Value = new Binding ("iFramePadding") },
+                new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Binding ("iFramePadding") },
                 new Setter { Property = Frame.CornerRadiusProperty, Value = new Binding ("iFrameCornerRadius") },
                 new Setter { Property = Frame.HasShadowProperty, Value = true },
                 new Setter { Property = VisualElement.BackgroundColorProperty, Value = new Binding ("iFrameBackGround") },
@@ -144,7 +144,7 @@ public partial class PipeSizingMultiPipeModelSettingPopupPage : BaseContentPage
         };
         // Converters are declared on the main grid, so any binding inside it can find them by key
         // through resource lookup.
-        mainGrid.SetBinding (Layout.PaddingProperty, new Binding ("paddingMainGrid"));
+        mainGrid.SetBinding (Xamarin.Forms.Layout.PaddingProperty, new Binding ("paddingMainGrid"));
         mainGrid.RowDefinitions.Add (new RowDefinition ());
         // Row 0 uses the default star height, so the scrolling content takes all remaining space.
         // Row 1 sizes to the buttons, which keeps them visible below the scroll area.

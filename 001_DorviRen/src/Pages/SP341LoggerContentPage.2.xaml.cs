@@ -28,7 +28,7 @@ namespace DorviRen.Pages
             {
                 BackgroundColor = (Color)GetStaticResource("OBDELIABackGroundColor")
             };
-            mainGrid.SetBinding(Layout.PaddingProperty, "paddingMainGrid");
+            mainGrid.SetBinding(Xamarin.Forms.Layout.PaddingProperty, "paddingMainGrid");
             mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(2) });
             mainGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(2) });

@@ -19,7 +19,7 @@ namespace DorviRen.Pages
             Resources.Add("InverseBoolean", new InverseBooleanValueConverter());
 
             SetValue(BaseContentPage.EnableBackButtonOverrideProperty, true);
-            SetBinding(TitleProperty, "sLoggerTabHeading");
+            this.SetBinding(TitleProperty, "sLoggerTabHeading");
             Icon = Device.RuntimePlatform == Device.iOS ? (FileImageSource)"TabIcon.png" : null;
 
             var mainGrid = new Grid
@@ -35,7 +35,7 @@ namespace DorviRen.Pages
                     new RowDefinition { Height = GridLength.Auto }
                 }
             };
-            mainGrid.SetBinding(Layout.PaddingProperty, "paddingMainGrid");
+            mainGrid.SetBinding(Xamarin.Forms.Layout.PaddingProperty, "paddingMainGrid");
 
             mainGrid.Children.Add(CreateSeparator(0, LayoutOptions.Start));
 

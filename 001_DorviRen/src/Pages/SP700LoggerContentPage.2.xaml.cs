@@ -9,7 +9,7 @@ namespace DorviRen.Pages {
                 { "InverseBoolean", new InverseBooleanValueConverter() }
             };
             SetValue(BaseContentPage.EnableBackButtonOverrideProperty, true);
-            SetBinding(Page.TitleProperty, "sLoggerTabHeading");
+            this.SetBinding(Page.TitleProperty, "sLoggerTabHeading");
             var iconSource = new OnPlatform<FileImageSource> {
                 iOS = (FileImageSource)new FileImageSourceConverter().ConvertFromInvariantString("TabIcon.png")
             };
@@ -17,7 +17,7 @@ namespace DorviRen.Pages {
 
             var mainGrid = new Grid();
             mainGrid.BackgroundColor = (Color)GetStaticResource("OBDELIABackGroundColor");
-            mainGrid.SetBinding(Layout.PaddingProperty, "paddingMainGrid");
+            mainGrid.SetBinding(Xamarin.Forms.Layout.PaddingProperty, "paddingMainGrid");
             mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(2) });
             mainGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(2) });

@@ -265,7 +265,7 @@ namespace DorviRen.ViewModels
             {
                 // Opens the mail composer addressed to the regional email. A device without email
                 // support raises FeatureNotSupportedException, which is shown as an alert.
-                return new Command(async delegate
+                return new Command(async delegate ()
                 {
                     try
                     {
@@ -304,7 +304,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                return new Command(delegate
+                return new Command(delegate ()
                 {
                     // The website strings have no scheme, so one is prefixed here. The task is
                     // discarded, so an error on open is not observed.

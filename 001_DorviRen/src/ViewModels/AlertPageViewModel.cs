@@ -185,7 +185,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                return new Command(delegate
+                return new Command(delegate ()
                 {
                     _ = Browser.OpenAsync(new Uri(String.Format("https://" + sHyperLinkText)));
                 });
