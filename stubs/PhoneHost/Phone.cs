@@ -85,9 +85,9 @@ namespace PhoneHost
                 Device.SetIdiom(TargetIdiom.Phone);
                 DependencyService.Register<ISystemResourcesProvider, PhoneSystemResources>();
                 Ticker.SetDefault(new PhoneTicker());
-                StartAndroidPart();
                 bStarted = true;
             }
+            StartAndroidPart();
             iMainThreadId = Thread.CurrentThread.ManagedThreadId;
             SynchronizationContext.SetSynchronizationContext(context);
         }
