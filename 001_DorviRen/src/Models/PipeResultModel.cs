@@ -277,7 +277,7 @@ namespace DorviRen.Models
             Views.Add(V_DeleteButton);
 
             RaisePropertyChanged(nameof(Index));
-            RaisePropertyChanged(nameof(iLabelFontSize));
+            RaisePropertyChanged(nameof(bind.iLabelFontSize));
         }
 
         public int AddPickerView(PipeSizingPageViewModel bind)
