@@ -18,7 +18,6 @@ using CommonServiceLocator;
 using GalaSoft.MvvmLight.Ioc;
 using DorviRen.Interfaces;
 using Rg.Plugins.Popup.Services;
-using DorviRen.Resources.CommonCode;
 using System.Reflection;
 using System.Resources;
 

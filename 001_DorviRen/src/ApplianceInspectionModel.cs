@@ -9,7 +9,6 @@ using DorviRen.Resources.Enums;
 using Xamarin.Essentials;
 using System.Runtime.CompilerServices;
 using Acr.UserDialogs;
-using DorviRen.Views;
 using Rg.Plugins.Popup.Services;
 using Microsoft.Identity.Client;
 using Microsoft.Identity;

@@ -11,7 +11,6 @@ using Acr.UserDialogs;
 using DorviRen.BackupRestore;
 using DorviRen.Models;
 using DorviRen.Resources;
-using DorviRen.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

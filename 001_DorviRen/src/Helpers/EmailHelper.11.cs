@@ -11,7 +11,6 @@ using System.IO;
 using DorviRen.Interfaces;
 using Plugin.Media;
 using Xamarin.Essentials;
-using DorviRen.Views;
 using Plugin.InputKit.Shared.Controls;
 using DorviRen.Helpers;
 

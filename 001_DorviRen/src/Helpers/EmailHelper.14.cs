@@ -5,9 +5,6 @@ using Xamarin.Forms;
 
 using DorviRen.Interfaces;
 using DorviRen.Models;
-using DorviRen.Services.ExportService.CSV;
-using DorviRen.Services.SettingsService;
-using DorviRen.Services.FileLoggingService;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions;
 using PdfSharp.Drawing;

@@ -4,11 +4,9 @@ using Xamarin.Essentials;
 using DorviRen.Models;
 using DorviRen.Interfaces;
 using PdfSharp;
-using System.Drawing.Printing;
 using PdfSharp.Pdf;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
-using DorviRen.Rest;
 
 namespace DorviRen.Helpers
 {

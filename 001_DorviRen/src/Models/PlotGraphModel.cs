@@ -5,7 +5,6 @@ using System;
 using System.ComponentModel;
 using DorviRen.Extentions;
 using DorviRen.Models.VacuumgaugeModels;
-using DorviRen.Resources.Extensions;
 using DorviRen.Utilities.Helpers;
 using DorviRen.ViewModels;
 using DorviRen.Resources.Enums;

@@ -1,5 +1,4 @@
 using DorviRen.ViewModels;
-using DorviRen.Resources.Strings;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Enums;

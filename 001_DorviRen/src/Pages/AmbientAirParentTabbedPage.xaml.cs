@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using DorviRen.ViewModel;
 
 namespace DorviRen.Pages
 {

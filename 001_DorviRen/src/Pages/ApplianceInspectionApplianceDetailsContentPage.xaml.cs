@@ -1,6 +1,4 @@
-using DorviRen.Business;
 using DorviRen.Models;
-using DorviRen.Utility;
 using DorviRen.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

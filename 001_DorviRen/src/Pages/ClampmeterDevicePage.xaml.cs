@@ -1,7 +1,4 @@
 using System;
-using callfunction = DorviRen.Connect.CallPackage;
-using encode = DorviRen.Encryption.Encode;
-using getType = DorviRen.Product.PackageItemProperties;
 using Xamarin.Forms;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

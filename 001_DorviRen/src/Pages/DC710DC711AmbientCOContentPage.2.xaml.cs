@@ -6,8 +6,6 @@ using DorviRen.ViewModels;
 using DorviRen.Utilities;
 using DorviRen.Converters;
 using DorviRen.Resources.CustomRenderers;
-using DorviRen.ToolBox.DeviceFTPLibrary;
-using DorviRen.Views;
 
 namespace DorviRen.Pages
 {

@@ -1,4 +1,3 @@
-using DorviRen.Model;
 using Acr.UserDialogs;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -9,7 +8,6 @@ using OxyPlot.Axes;
 using OxyPlot.Series;
 using DorviRen.Resources.CustomRenderers;
 using Xamarin.Forms.Xaml;
-using DorviRen.DependencyServices;
 
 namespace DorviRen.Pages
 {

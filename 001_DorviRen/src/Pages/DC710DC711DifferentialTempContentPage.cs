@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DorviRen.Resources.CustomRenderers;
 using DorviRen.Resources;
-using DorviRen.Pages.PopUps;
 using DorviRen.Resources.Enums;
 
 namespace DorviRen.Pages

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using System.ComponentModel.Design.Serialization;
 
 using DorviRen.ViewModels;
-using DorviRen.Db;
 using DorviRen.Resources.CustomRenderers;
 
 using Xamarin.Forms.Xaml;

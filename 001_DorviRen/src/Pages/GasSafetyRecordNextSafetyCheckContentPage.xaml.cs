@@ -1,6 +1,4 @@
 using FFImageLoading.Forms;
-using DorviRen.Base;
-using DorviRen.FileRepositoryItemsServices;
 using DorviRen.Helpers;
 using DorviRen.ViewModels;
 using Xamarin.Essentials;

@@ -1,5 +1,3 @@
-using DorviRen.Common;
-using DorviRen.MergeModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using DorviRen.Logging;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -3,7 +3,6 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Enums;
 using Plugin.Media.Abstractions;
-using DorviRen.Resources.Strings;
 using ZXing.Common;
 using WinQRCodeDLL;
 using Xamarin.Forms;
@@ -16,7 +15,6 @@ using Xamarin.Essentials;
 using Device = Xamarin.Forms.Device;
 using ZXing;
 using Xamarin.Forms.Platform;
-using DorviRen.DBObjects;
 
 namespace DorviRen.Pages
 {

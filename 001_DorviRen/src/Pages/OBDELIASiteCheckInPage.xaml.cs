@@ -1,9 +1,4 @@
-using DorviRen.DBObjects;
-using DorviRen.Resources.SharedResources;
-using DorviRen.Core;
-using DorviRen.Resources.Strings;
 using DorviRen.Resources.CustomRenderers;
-using DorviRen.Services;
 using DorviRen.ViewModels;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Animations;

@@ -4,9 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Essentials;
 
 
-using DorviRen.Services;
 using DorviRen.Models;
-using DorviRen.CustomElements;
 using DorviRen.ViewModels;
 
 namespace DorviRen.Pages

@@ -1,10 +1,8 @@
 using DorviRen.ViewModels;
-using DorviRen.DBObjects;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Enums;
 using Plugin.Media.Abstractions;
-using DorviRen.Resources.Strings;
 using ZXing.Common;
 using WinQRCodeDLL;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using DorviRen.Models;
 using DorviRen.Pages;
-using DorviRenXamarin.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

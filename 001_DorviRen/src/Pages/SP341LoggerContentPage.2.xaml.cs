@@ -1,6 +1,5 @@
 using DorviRen.Converters;
 using DorviRen.Resources.CustomRenderers;
-using DorviRen.Resources.Resx;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DorviRen.ViewModel;
 
 namespace DorviRen.Pages
 {

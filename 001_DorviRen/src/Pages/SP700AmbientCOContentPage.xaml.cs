@@ -1,4 +1,3 @@
-using DorviRen.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using DorviRen.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

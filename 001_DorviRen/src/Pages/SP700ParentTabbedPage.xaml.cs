@@ -1,5 +1,4 @@
 using Plugin.InputKit.Shared.Controls;
-using DorviRen.ViewModels.PageViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

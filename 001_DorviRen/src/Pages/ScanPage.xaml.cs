@@ -1,5 +1,4 @@
 using DorviRen.Converters;
-using DorviRen.Items;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DorviRen.Models;

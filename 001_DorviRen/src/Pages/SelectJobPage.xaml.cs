@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using DorviRen.ViewModels;
-using DorviRen.Model;
 
 namespace DorviRen.Pages
 {

@@ -1,7 +1,4 @@
-using DorviRen.Model;
 using DorviRen.Resources.CustomRenderers;
-using DorviRen.View.OrientationManager;
-using DorviRen.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Internals;

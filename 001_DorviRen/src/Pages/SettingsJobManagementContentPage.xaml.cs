@@ -2,8 +2,6 @@ using DorviRen.ViewModels;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DorviRen.Core;
-using DorviRen.Util;
 
 namespace DorviRen.Pages
 {

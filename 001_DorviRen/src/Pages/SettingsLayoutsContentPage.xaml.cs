@@ -1,4 +1,3 @@
-using DorviRen.Gestures;
 using DorviRen.Helpers;
 using DorviRen.Resources.CustomRenderers;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 #region Usings
 
-using OBDELIAController.ViewModels;
 using DorviRen.Resources.CustomRenderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,3 @@
-using DorviRen.Repositories;
-using DorviRen.Shared;
-using DorviRen.Shared.CCT;
 using DorviRen.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

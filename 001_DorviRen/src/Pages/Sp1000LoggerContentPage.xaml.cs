@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DorviRen.Converters;
-using DorviRen.PageModels;
 using DorviRen.Resources.CustomRenderers;
 
 namespace DorviRen.Pages

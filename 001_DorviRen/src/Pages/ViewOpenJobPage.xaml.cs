@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DorviRen.ViewModels;
 using Rg.Plugins.Popup.Services;
-using DorviRen.ViewModels.Job_Management;
 
 namespace DorviRen.Pages
 {

@@ -8,8 +8,6 @@ using System.Text;
 using Xamarin.Essentials;
 using DorviRen.Resources.Enums;
 using DorviRen.Helpers;
-using DorviRen.Services;
-using DorviRen.Data;
 
 namespace DorviRen.ViewModels
 {

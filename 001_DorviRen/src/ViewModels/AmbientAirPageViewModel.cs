@@ -11,7 +11,6 @@ using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using DorviRen.Helpers;
-using DorviRen.Messages;
 using DorviRen.Models;
 using DorviRen.Navigation;
 using DorviRen.Pages;

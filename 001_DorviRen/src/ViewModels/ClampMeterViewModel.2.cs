@@ -5,7 +5,6 @@ using Acr.UserDialogs;
 using DorviRen.Models;
 using DorviRen.Models.RecordModels;
 using DorviRen.Resources.Enums;
-using DorviRen.Views;
 using Xamarin.Forms;
 
 namespace DorviRen.ViewModels

@@ -5,12 +5,10 @@ using DorviRen.Models.RecordModels;
 using DorviRen.Resources.Enums;
 using System.ComponentModel;
 using System.Linq;
-using DorviRen.Essentials;
 using Xamarin.Essentials;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Pages;
-using DorviRen.Views.Devices.HotClamp;
 
 namespace DorviRen.ViewModels
 {

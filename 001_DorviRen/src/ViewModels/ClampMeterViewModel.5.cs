@@ -10,10 +10,8 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using DorviRen.Helpers;
-using DorviRen.Services.BluetoothLE;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using DorviRen.Graphics;
 
 using GalaSoft.MvvmLight.Command;
 using Newtonsoft.Json;

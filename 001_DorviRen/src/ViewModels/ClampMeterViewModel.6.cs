@@ -9,11 +9,8 @@ using GalaSoft.MvvmLight.Messaging;
 using DorviRen.Models.RecordModels;
 using Acr.UserDialogs;
 using Plugin.BLE.Abstractions.EventArgs;
-using DorviRen.MessagingMessages;
 using Xamarin.Essentials;
 using DorviRen.Resources.Enums;
-using DorviRen.Exceptions;
-using DorviRen.SQLite;
 using GalaSoft.MvvmLight.Ioc;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
@@ -23,8 +20,6 @@ using System.Threading;
 using Newtonsoft.Json;
 using Plugin.BLE.Abstractions;
 using GalaSoft.MvvmLight.Views;
-using DorviRen.DataConverters;
-using DorviRen.GraphBespoke;
 
 namespace DorviRen.ViewModels
 {

@@ -15,7 +15,6 @@ using DorviRen.Models;
 using DorviRen.Models.RecordModels;
 using DorviRen.Navigation;
 using DorviRen.Pages;
-using DorviRen.Resources.Constants;
 using DorviRen.Resources.Enums;
 using DorviRen.Utilities.Helpers;
 using Xamarin.Forms;

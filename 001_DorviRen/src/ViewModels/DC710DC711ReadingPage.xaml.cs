@@ -1,6 +1,4 @@
 using Acr.UserDialogs;
-using BluetoothLE;
-using DeviceInformation;
 using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions.EventArgs;
@@ -14,7 +12,6 @@ using DorviRen.Pages;
 using DorviRen.Resources;
 using DorviRen.Resources.Enums;
 using DorviRen.ViewModels;
-using DorviRen.Webservice;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -1,9 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using System;
 using System.Globalization;
-using DorviRen.Managers;
 using DorviRen.Models;
-using DorviRen.Services;
 using DorviRen.Resources.Enums;
 using DorviRen.Utilities.Helpers;
 using Xamarin.Forms;

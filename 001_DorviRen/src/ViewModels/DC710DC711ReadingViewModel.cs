@@ -15,7 +15,6 @@ using DorviRen.Resources.Enums;
 using DorviRen.Models;
 using static System.String;
 using DorviRen.Utilities;
-using DorviRen.Resources.Converters;
 using DV = DorviRen.Resources.DirectoryVariables;
 using AppResources = DorviRen.Utilities.Helpers.AppResources;
 using DorviRen.Navigation;

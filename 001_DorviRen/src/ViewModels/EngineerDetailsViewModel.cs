@@ -17,10 +17,8 @@ using Xamarin.Essentials;
 
 using DorviRen.Utilities.Helpers;
 using DorviRen.Models;
-using DorviRen.Popups;
 using DorviRen.Navigation;
 using DorviRen.Resources.Enums;
-using DorviRen.Resources.Interfaces;
 using DorviRen.Interfaces;
 
 namespace DorviRen.ViewModels

@@ -11,7 +11,6 @@ using Xamarin.Forms;
 using DorviRen.Utilities.Helpers;
 using DorviRen.Models;
 using DorviRen.Resources.Enums;
-using DorviRen.Popups;
 using DorviRen.Navigation;
 
 namespace DorviRen.ViewModels

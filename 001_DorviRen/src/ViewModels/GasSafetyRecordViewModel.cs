@@ -20,7 +20,6 @@ using DorviRen.Navigation;
 using DorviRen.Models;
 using DorviRen.Resources;
 using DorviRen.Resources.Enums;
-using DorviRen.Resources.Languages;
 using DorviRen.Utilities.Helpers;
 
 using Acr.UserDialogs;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using DorviRen.Models;
 using DorviRen.Navigation;
-using DorviRen.Services;
 using DorviRen.Utilities.Helpers;
 using DorviRen.Resources.Enums;
 

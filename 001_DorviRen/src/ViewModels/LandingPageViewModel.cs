@@ -4,12 +4,10 @@ using DorviRen.Models;
 using DorviRen.Navigation;
 using GalaSoft.MvvmLight.Command;
 using Plugin.BLE.Abstractions.Contracts;
-using DorviRen.Services;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Ioc;
-using DorviRen.Views;
 using DorviRen.Utilities.Helpers;
 
 namespace DorviRen.ViewModels

@@ -15,7 +15,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using DorviRen.Interfaces;
 using DorviRen.Models;
-using DorviRen.Mvvm;
 using DorviRen.Navigation;
 using Xamarin.Forms;
 

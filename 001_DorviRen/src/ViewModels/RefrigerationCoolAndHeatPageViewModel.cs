@@ -14,7 +14,6 @@ using System.Globalization;
 using Acr.UserDialogs;
 
 using DorviRen.Navigation;
-using DorviRen.PopupPages;
 using DorviRen.Pages;
 using DorviRen.Models;
 using DorviRen.Resources.Enums;

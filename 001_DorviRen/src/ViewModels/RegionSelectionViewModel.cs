@@ -12,7 +12,6 @@ using DorviRen.Pages;
 using DorviRen.Models;
 using Xamarin.Essentials;
 using System.Xml.Serialization;
-using DorviRen.Services;
 using DorviRen.Controls;
 
 namespace DorviRen.ViewModels

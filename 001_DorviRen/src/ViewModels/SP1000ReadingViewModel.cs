@@ -6,7 +6,6 @@ using Plugin.BLE.Abstractions.Contracts;
 using DorviRen.Models;
 using Acr.UserDialogs;
 using Xamarin.Forms;
-using DorviRen.Ble;
 using System.Globalization;
 using GalaSoft.MvvmLight.Command;
 using System.Threading;
@@ -20,12 +19,9 @@ using DorviRen.Navigation;
 using SkiaSharp;
 using ImageFromXamarinUI;
 using Xamarin.Essentials;
-using DorviRen.Utilities.Monitor;
 using DorviRen.Utilities.Helpers;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
-using DorviRen.Utilities.EventArgs;
-using DorviRen.Utilities.ExtensionMethods;
 
 namespace DorviRen.ViewModels
 {

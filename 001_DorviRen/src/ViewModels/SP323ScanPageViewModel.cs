@@ -20,7 +20,6 @@ using DorviRen.Resources;
 using System.Threading.Tasks;
 using System.Linq;
 using DorviRen.Interfaces;
-using DorviRen.Services;
 
 namespace DorviRen.ViewModels
 {

@@ -28,8 +28,6 @@ using Rg.Plugins.Popup.Services;
 using System.Threading;
 using SkiaSharp;
 using OxyPlot;
-using DorviRen.ViewModels.SP10Calibrate;
-using DorviRen.ViewModels.SP341Calibrate;
 using System.Globalization;
 using DorviRen.Resources;
 

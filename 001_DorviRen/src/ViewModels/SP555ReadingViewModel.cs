@@ -17,11 +17,9 @@ using DorviRen.Navigation;
 using System.Globalization;
 using System.Threading;
 using DorviRen.Pages;
-using DorviRen.Resources.Values;
 using Rg.Plugins.Popup.Services;
 using DorviRen.Helpers;
 using DorviRen.Utilities.Helpers;
-using DorviRen.Utilities.WrappersExtensions;
 
 namespace DorviRen.ViewModels
 {

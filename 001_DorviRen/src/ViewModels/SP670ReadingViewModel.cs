@@ -21,7 +21,6 @@ using System.Threading;
 using DorviRen.Helpers;
 using Rg.Plugins.Popup.Services;
 using System.Globalization;
-using static DorviRen.Utilities.Methods.MethodUtils;
 
 namespace DorviRen.ViewModels
 {

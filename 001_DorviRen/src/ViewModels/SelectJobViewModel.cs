@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using DorviRen.Models;
 using DorviRen.Navigation;
-using DorviRen.Services;
 using DorviRen.Utilities.Helpers;
 
 using GalaSoft.MvvmLight;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 using DorviRen.Models;
 using DorviRen.Navigation;
-using DorviRen.Services;
 using DorviRen.Utilities.Helpers;
 
 using GalaSoft.MvvmLight;

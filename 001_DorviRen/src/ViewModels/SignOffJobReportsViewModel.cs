@@ -18,7 +18,6 @@ using DorviRen.Models;
 using DorviRen.Navigation;
 using DorviRen.Pages;
 using DorviRen.Resources;
-using DorviRen.Services;
 using DorviRen.Utilities.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -13,7 +13,6 @@ using Newtonsoft.Json;
 using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions.EventArgs;
-using DorviRen.Extensions;
 using DorviRen.Helpers;
 using DorviRen.Interfaces;
 using DorviRen.Models;

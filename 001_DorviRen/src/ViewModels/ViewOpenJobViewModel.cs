@@ -3,7 +3,6 @@ using System;
 using DorviRen.Models;
 using DorviRen.Resources.Enums;
 using DorviRen.Utilities;
-using DorviRen.Utilities.Enums;
 using DorviRen.Navigation;
 
 using Xamarin.Forms;

@@ -8,7 +8,6 @@ using DorviRen.Resources.Enums;
 using DorviRen.Utilities;
 using DorviRen.Utilities.Helpers;
 using DorviRen.Navigation;
-using DorviRen.Utilities.Enums;
 
 using Xamarin.Forms;
 using GalaSoft.MvvmLight.Command;

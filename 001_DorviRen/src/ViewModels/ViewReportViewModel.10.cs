@@ -1,5 +1,4 @@
 using System.Text;
-using DorviRen.Common;
 using DorviRen.Interfaces;
 using Xamarin.Essentials;
 using Xamarin.Forms;

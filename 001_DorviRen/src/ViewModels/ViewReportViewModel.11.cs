@@ -9,7 +9,6 @@ using Xamarin.Forms;
 
 using DorviRen.Database;
 using DorviRen.Interfaces;
-using DorviRen.Views;
 
 using CommonServiceLocator;
 using System.Text;

@@ -14,9 +14,6 @@ using PdfSharp.Pdf;
 using PdfSharp.Drawing;
 
 using DorviRen.Resources.Enums;
-using DorviRen.Resources.Helpers;
-using DorviRen.Resources.SP555BLEProtocol;
-using DorviRen.Resources.BLEPrinters;
 
 using DorviRen.Interfaces;
 using DorviRen.Models;

@@ -1,10 +1,6 @@
 using System.Text;
-using DorviRen.HelperClasses;
 using DorviRen.Interfaces;
-using DorviRen.Login;
 using DorviRen.Models;
-using DorviRen.Pages.ModeViews;
-using DorviRen.Services;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Microsoft.Identity.Client;
@@ -18,8 +14,6 @@ using System.Data.Common;
 using System.Resources;
 using DorviRen.Resources;
 using SignaturePad.Forms;
-using DorviRen.Pages.PopupModals;
-using DorviRen.Pages.BasePages.BasePageViewModel;
 
 namespace DorviRen.ViewModels
 {

@@ -3,9 +3,6 @@ using System.Drawing;
 using System.Text;
 using DorviRen.Models;
 using DorviRen.Resources.Enums;
-using DorviRen.Resources.Strings;
-using DorviRen.ViewModels.Base;
-using DorviRen.Views;
 using DorviRen.Interfaces;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -14,7 +11,6 @@ using SkiaSharp.Views.Forms;
 using SignaturePad;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
-using System.Drawing.Drawing2D;
 
 namespace DorviRen.ViewModels
 {

@@ -4,7 +4,6 @@ using System.Text;
 using Xamarin.Forms;
 using DorviRen.Interfaces;
 using DorviRen.Converters;
-using static DorviRen.IConstants.CO2Level;
 
 namespace DorviRen.ViewModels
 {

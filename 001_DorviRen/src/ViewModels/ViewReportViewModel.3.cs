@@ -15,9 +15,7 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Animations;
 using ImageFromXamarinUI;
 
-using DorviRen.Resources.Constants;
 using DorviRen.Resources.Enums;
-using DorviRen.Views;
 
 namespace DorviRen.ViewModels
 {

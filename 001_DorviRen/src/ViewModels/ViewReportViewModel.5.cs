@@ -10,7 +10,6 @@ using Xamarin.Essentials;
 using static DorviRen.ViewModels.SearchOptionsViewModel;
 using DorviRen.Models;
 using DorviRen.Resources.Enums;
-using DorviRen.CustomControl;
 
 namespace DorviRen.ViewModels
 {

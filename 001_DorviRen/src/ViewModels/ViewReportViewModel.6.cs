@@ -11,7 +11,6 @@ using PdfSharp.Pdf;
 using PdfSharp.Drawing;
 using PdfSharp.Fonts;
 using System.Collections.Generic;
-using DorviRen.Resources.Fonts;
 using DorviRen.Resources.Enums;
 using DorviRen.Interfaces;
 using CommonServiceLocator;

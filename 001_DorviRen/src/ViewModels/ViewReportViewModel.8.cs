@@ -4,7 +4,6 @@ using Plugin.BLE.Abstractions.EventArgs;
 using System.Timers;
 using Plugin.BLE;
 using Plugin.BLE.Abstractions.Exceptions;
-using DorviRen.Views;
 using Xamarin.Forms;
 using DorviRen.Resources;
 using DorviRen.Resources.Enums;
@@ -25,7 +24,6 @@ using PdfSharp.Drawing.Layout;
 using DorviRen.Models;
 using DorviRen.Interfaces;
 using Google.Apis.Drive.v3.Data;
-using DorviRen.BluetoothInterfaces;
 using Timer = System.Timers.Timer;
 using Newtonsoft.Json;
 

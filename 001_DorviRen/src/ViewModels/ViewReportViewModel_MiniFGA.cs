@@ -19,11 +19,9 @@ using Rg.Plugins.Popup.Services;
 using Acr.UserDialogs;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions.Extensions;
-using DorviRen.Services;
 using DorviRen.Resources.Enums;
 using OxyPlot.Xamarin.Forms;
 using DorviRen.Interfaces;
-using System.Drawing.Imaging;
 using Stream = System.IO.Stream;
 
 namespace DorviRen.ViewModels

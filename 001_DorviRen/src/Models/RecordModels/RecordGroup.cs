@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using DorviRen.Backgrounds;
 using DorviRen.Models.SubModels;
 using DorviRen.Resources.Enums;
 using DorviRen.ViewModels;
