@@ -5,10 +5,9 @@ using System;
 using System.ComponentModel;
 using DorviRen.Extentions;
 using DorviRen.Models.VacuumgaugeModels;
-using DorviRen.Resources.Extensions;
 using DorviRen.Utilities.Helpers;
 using DorviRen.ViewModels;
-using static DorviRen.Resources.Enums;
+using DorviRen.Resources.Enums;
 using Xamarin.Forms;
 
 namespace DorviRen.Models

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DorviRen.Converters;
-using DorviRen.PageModels;
 using DorviRen.Resources.CustomRenderers;
 using SP1000LOGGRPageModel = DorviRen.ViewModels.SP1000ReadingViewModel;
 

@@ -12,7 +12,6 @@ using DorviRen.Pages;
 using DorviRen.Models;
 using Xamarin.Essentials;
 using System.Xml.Serialization;
-using DorviRen.Services;
 using DorviRen.Controls;
 
 namespace DorviRen.ViewModels
@@ -196,7 +195,7 @@ namespace DorviRen.ViewModels
                 // saved.
                 return new RelayCommand(() =>
                 {
-                    App.SettingsData.iLocation = LOCATION.UK;
+                    App.SettingsData.iLocation = LOCATION.UNITEDKINGDOM;
                     bSelectionMade = true;
                     OnBackButtonClicked();
                 });
@@ -284,7 +283,7 @@ namespace DorviRen.ViewModels
         {
             // Only the unit fields below are overwritten, so any earlier manual unit choice is
             // replaced by the region defaults.
-            if (App.SettingsData.iLocation == LOCATION.UK)
+            if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
             {
                 App.SettingsData.iTemperatureUnits = TEMPERATUREUNITS.DegC;
                 App.SettingsData.iPressureUnits = PRESSUREUNITS.MBAR;

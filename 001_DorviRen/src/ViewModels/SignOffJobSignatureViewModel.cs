@@ -17,10 +17,8 @@ using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using DorviRen.Interfaces;
-using DorviRen.Layouts;
 using DorviRen.Pages;
 using DorviRen.Resources;
-using DorviRen.Services;
 using DorviRen.Utilities;
 using DorviRen.Utilities.Helpers;
 using Rectangle = Xamarin.Forms.Rectangle;
@@ -241,13 +239,13 @@ namespace DorviRen.ViewModels
 
             // Reminder Message
 
-            if (App.SettingsData.iReminderMessages == Enums.SHOWHIDE.SHOW && !App.VMLocator.AlertPageVM.bVisible)
+            if (App.SettingsData.iReminderMessages == Resources.Enums.SHOWHIDE.SHOW && !App.VMLocator.AlertPageVM.bVisible)
             {
                 App.VMLocator.AlertPageVM.bVisible = true;
 
                 AlertPage page = new AlertPage();
 
-                App.VMLocator.AlertPageVM.enumAlertType = Enums.ALERTPAGETYPE.REMINDERMESSAGE;
+                App.VMLocator.AlertPageVM.enumAlertType = Resources.Enums.ALERTPAGETYPE.REMINDERMESSAGE;
 
                 App.VMLocator.AlertPageVM.SetTitleText(TextHelper.sReminderMessage);
                 App.VMLocator.AlertPageVM.SetMessageText(TextHelper.sSignOffReminderMessage);
@@ -336,7 +334,7 @@ namespace DorviRen.ViewModels
                 // Change Job Details to Closed Job
                 currentJobDetails.bJobClosed = true;
                 // This single save writes both the closed flag and the signature stored above.
-                App.JobsDB.SaveUpdateItem(currentJobDetails);
+                App.JobsDB.SaveUpdateItem(currentJobDetails, null);
 
                 //Set the Current Job to the Closed Job Details
                 App.SelectedJobDetails = currentJobDetails;
@@ -346,7 +344,7 @@ namespace DorviRen.ViewModels
                 {
                     // Gas safety records are skipped, so only readings are marked closed. Each one
                     // is re-fetched by guidItemID before the flag is set.
-                    if (selectedReports[i].deviceType != Enums.DEVICETYPE.GASSAFETYRECORD)
+                    if (selectedReports[i].deviceType != Resources.Enums.DEVICETYPE.GASSAFETYRECORD)
                     {
                         ReadingModel reading = new ReadingModel();
                         reading = App.ReadingsDB.GetItem(selectedReports[i].guidItemID);

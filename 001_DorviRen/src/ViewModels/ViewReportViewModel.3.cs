@@ -15,9 +15,7 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Animations;
 using ImageFromXamarinUI;
 
-using DorviRen.Resources.Constants;
 using DorviRen.Resources.Enums;
-using DorviRen.Views;
 
 namespace DorviRen.ViewModels
 {
@@ -440,7 +438,7 @@ namespace DorviRen.ViewModels
                 {
                     return ("black");
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -470,7 +468,7 @@ namespace DorviRen.ViewModels
                 {
                     return(XBrushes.Black);
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -514,7 +512,7 @@ namespace DorviRen.ViewModels
                 {
                     return ("black");
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dTotalMinAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -544,7 +542,7 @@ namespace DorviRen.ViewModels
                 {
                     return (XBrushes.Black);
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dTotalMinAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -588,7 +586,7 @@ namespace DorviRen.ViewModels
                 {
                     return ("black");
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dTotalMaxAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -618,7 +616,7 @@ namespace DorviRen.ViewModels
                 {
                     return (XBrushes.Black);
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dTotalMaxAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -662,7 +660,7 @@ namespace DorviRen.ViewModels
                 {
                     return ("black");
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dTotalAverageAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {
@@ -692,7 +690,7 @@ namespace DorviRen.ViewModels
                 {
                     return (XBrushes.Black);
                 }
-                else if (App.SettingsData.iLocation == LOCATION.UNITEDSTATES)
+                else if (App.SettingsData.iLocation == LOCATION.UNITEDKINGDOM)
                 {
                     if (currentReading.dTotalAverageAmbientCO2ReadingPPM >= App.SettingsData.iCriticalCO2AlertLevelPPM)
                     {

@@ -11,7 +11,6 @@ using PdfSharp.Pdf;
 using PdfSharp.Drawing;
 using PdfSharp.Fonts;
 using System.Collections.Generic;
-using DorviRen.Resources.Fonts;
 using DorviRen.Resources.Enums;
 using DorviRen.Interfaces;
 using CommonServiceLocator;
@@ -30,7 +29,7 @@ namespace DorviRen.ViewModels
         async Task PrintReport()
         {
 
-            if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.NONE)
+            if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.BT608)
             {
                 if (currentReading.readingType == READINGTYPE.LIVEPRESSURE)
                 {
@@ -40,10 +39,8 @@ namespace DorviRen.ViewModels
                 {
                     App.VMLocator.PrinterScanPageVM.SetPrintText(GetManometerMiniWorkingPressureReadingReportForBLEPrinter());
                 }
-                else if (currentReading.readingType == READINGTYPE.NONE)
+                else if (currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
-                    // A reading type of NONE on a manometer is a leak-by test (LBT) reading, not a
-                    // missing type.
                     App.VMLocator.PrinterScanPageVM.SetPrintText(GetManometerMiniLBTReadingReportForBLEPrinter());
                 }
             }
@@ -69,7 +66,7 @@ namespace DorviRen.ViewModels
                 {
                     App.VMLocator.PrinterScanPageVM.SetPrintText(GetManometerMiniWorkingPressureReadingReportForBLEPrinter());
                 }
-                else if (currentReading.deviceType == DEVICETYPE.DC711 && currentReading.readingType == READINGTYPE.NONE)
+                else if (currentReading.deviceType == DEVICETYPE.DC711 && currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
                     App.VMLocator.PrinterScanPageVM.SetPrintText(GetManometerMiniLBTReadingReportForBLEPrinter());
                 }
@@ -298,12 +295,12 @@ namespace DorviRen.ViewModels
             {
                 lsEmailSubject = "DorviRen Differential Temperature Report";
             }
-            else if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.NONE)
+            else if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.BT608)
             {
                 // LBT subjects carry the overall outcome, for example "DorviRen - <type> <title>
                 // (<failed title>) -". FAILURE and INCOMPLETE are checked explicitly, and every
                 // other outcome is labelled as passed.
-                if (currentReading.readingType == READINGTYPE.NONE)
+                if (currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
                     if (currentReading.outComeOverall == OUTCOME.FAILURE)
                     {
@@ -428,7 +425,7 @@ namespace DorviRen.ViewModels
             // when they move on to a new page.
             XGraphics gfx = XGraphics.FromPdfPage(page);
 
-            if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.NONE)
+            if (currentReading.deviceType == DEVICETYPE.SP620 || currentReading.deviceType == DEVICETYPE.BT608)
             {
                 if (currentReading.readingType == READINGTYPE.LIVEPRESSURE)
                 {
@@ -438,7 +435,7 @@ namespace DorviRen.ViewModels
                 {
                     CreateManometerMiniWorkingPressureReportPDF(ref gfx, page);
                 }
-                else if (currentReading.readingType == READINGTYPE.NONE)
+                else if (currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
                     CreateManometerMiniLBTReportPDF(ref gfx, page);
                 }
@@ -469,7 +466,7 @@ namespace DorviRen.ViewModels
                 {
                     CreateManometerMiniWorkingPressureReportPDF(ref gfx, page);
                 }
-                else if (currentReading.deviceType == DEVICETYPE.DC711 && currentReading.readingType == READINGTYPE.NONE)
+                else if (currentReading.deviceType == DEVICETYPE.DC711 && currentReading.readingType == READINGTYPE.LETBYTIGHTNESS)
                 {
                     CreateManometerMiniLBTReportPDF(ref gfx, page);
                 }
