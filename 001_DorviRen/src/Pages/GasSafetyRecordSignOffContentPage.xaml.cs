@@ -4,7 +4,6 @@ using System.Linq;
 using DorviRen.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static DorviRen.Pages.QualificationStatusWorkerContentPage;
 
 namespace DorviRen.Pages
 {

@@ -23,7 +23,6 @@ using GalaSoft.MvvmLight.Views;
 using Xamarin.Essentials;
 using DorviRen.Utilities.Helpers;
 using DorviRen.Pages;
-using static DorviRen.Utilities.Helpers.PDFSupport;
 
 namespace DorviRen.ViewModels
 {

@@ -15,10 +15,8 @@ using DorviRen.Resources.Enums;
 using DorviRen.Models;
 using static System.String;
 using DorviRen.Utilities;
-using DV = DorviRen.Resources.DirectoryVariables;
 using AppResources = DorviRen.Utilities.Helpers.AppResources;
 using DorviRen.Navigation;
-using static DorviRen.Models.PDFData;
 
 namespace DorviRen.ViewModels
 {

@@ -7,7 +7,6 @@ using System.Resources;
 using DorviRen.Resources;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
-using static DorviRen.ViewModels.SearchOptionsViewModel;
 using DorviRen.Models;
 using DorviRen.Resources.Enums;
 
