@@ -8,6 +8,8 @@ namespace PhoneHost
         public static int Main(string[] asArgs)
         {
             Phone.Start();
+            // Google's code exchange goes to a token address on this machine unless one is named.
+            TokenEndpoint.StartIfUnset();
             if (Type.GetType("DorviRen.App, DorviRen") == null)
             {
                 Console.WriteLine("App is not in the build yet");

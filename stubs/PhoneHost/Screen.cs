@@ -141,8 +141,9 @@ namespace PhoneHost
                     item.sText = button.Text;
                     break;
                 case ImageButton imageButton:
+                    // What the phone shows is the image: its file names it.
                     item.sKind = "Button";
-                    item.sText = "";
+                    item.sText = (imageButton.Source as FileImageSource)?.File ?? "";
                     break;
                 case Entry entry:
                     item.sKind = "Entry";
