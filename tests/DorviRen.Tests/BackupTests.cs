@@ -28,7 +28,6 @@ namespace DorviRen.Tests
         {
             Environment.SetEnvironmentVariable("DORVIREN_CLOUD_DIR", sCloudFolder);
             Environment.SetEnvironmentVariable(TokenEndpoint.sEnvironmentVariable, tokenEndpoint.sUrl);
-            FreshApp.Create();
         }
 
         public void Dispose()
@@ -87,6 +86,7 @@ namespace DorviRen.Tests
         [Fact]
         public void DropboxBackupFromTheStartIsListedAndItsRestoreBringsBackTheSetting()
         {
+            FreshApp.Create();
             TestPhone.Run("tap gear.png");
             TestPhone.Run("tap backuprestore.png");
             TestPhone.Run("tap dropbox.png");
@@ -127,6 +127,7 @@ namespace DorviRen.Tests
         [InlineData(BACKUPSERVICETYPE.OneDrive)]
         public void BackupOfTheServiceIsListedAndRestored(BACKUPSERVICETYPE enumService)
         {
+            FreshApp.Create();
             GoogleService googleService = new GoogleService();
             MicrosoftService microsoftService = new MicrosoftService();
             bool bGoogle = enumService == BACKUPSERVICETYPE.GoogleDrive;
@@ -151,6 +152,7 @@ namespace DorviRen.Tests
         [InlineData("", false)]
         public void BackupNameWithAnInvalidCharacterIsRefusedAndCancelLeavesTheDatabaseOpen(string sName, bool bTaken)
         {
+            FreshApp.Create();
             DorviRen.Dropbox.DropBoxService dropBoxService = new DorviRen.Dropbox.DropBoxService();
             Assert.True(Finish(dropBoxService.SignIn()));
             Task<bool> taskBackup = dropBoxService.BackupCurrentDorviRenDB();
@@ -170,6 +172,7 @@ namespace DorviRen.Tests
         [Fact]
         public void GoogleSignInThatTheTokenAddressRefusesLeavesTheUserSignedOut()
         {
+            FreshApp.Create();
             Environment.SetEnvironmentVariable(TokenEndpoint.sEnvironmentVariable, tokenEndpoint.sUrl.Replace("/token/", "/revoked/"));
             TestPhone.Run("tap gear.png");
             TestPhone.Run("tap backuprestore.png");
