@@ -14,7 +14,7 @@ namespace PhoneHost
         /// </summary>
         public static int iSettleMs = 200;
 
-        public const string sHelp = "show | tap TEXT|NAME | type NAME TEXT | pick NAME INDEX|TEXT | toggle NAME | tab N|TITLE | back | wait MS"
+        public const string sHelp = "show | tap TEXT|NAME | type NAME TEXT | pick NAME INDEX|TEXT | toggle NAME | draw [NAME] X,Y X,Y ... | tab N|TITLE | back | wait MS"
             + " | answer TEXT|ok|cancel | ble add NAME [ID] | ble push ID [SERVICE/]CHARACTERISTIC HEX|text:... | ble writes ID | ble drop ID"
             + " | ble remove ID | ble list | quit";
 
@@ -38,13 +38,16 @@ namespace PhoneHost
                         Screen.Tap(Unquote(sRest));
                         break;
                     case "type":
-                        Screen.Type(FirstWord(sRest, out string sText), Unquote(sText));
+                        Screen.Type(FirstArgument(sRest, out string sText), Unquote(sText));
                         break;
                     case "pick":
-                        Screen.Pick(FirstWord(sRest, out string sItem), Unquote(sItem));
+                        Screen.Pick(FirstArgument(sRest, out string sItem), Unquote(sItem));
                         break;
                     case "toggle":
                         Screen.Toggle(Unquote(sRest));
+                        break;
+                    case "draw":
+                        Screen.Draw(sRest.Split(' ', StringSplitOptions.RemoveEmptyEntries));
                         break;
                     case "tab":
                         Screen.Tab(Unquote(sRest));
@@ -87,6 +90,20 @@ namespace PhoneHost
             int iSpace = sLine.IndexOf(' ');
             sRest = iSpace < 0 ? "" : sLine.Substring(iSpace + 1).Trim();
             return iSpace < 0 ? sLine : sLine.Substring(0, iSpace);
+        }
+
+        /// <summary>
+        /// The first word, or the words in quotes at the start ("Job ID").
+        /// </summary>
+        private static string FirstArgument(string sLine, out string sRest)
+        {
+            int iQuote = sLine.StartsWith("\"") ? sLine.IndexOf('"', 1) : -1;
+            if (iQuote < 0)
+            {
+                return FirstWord(sLine, out sRest);
+            }
+            sRest = sLine.Substring(iQuote + 1).Trim();
+            return sLine.Substring(1, iQuote - 1);
         }
 
         private static string Unquote(string s)

@@ -141,8 +141,9 @@ namespace PhoneHost
                     item.sText = button.Text;
                     break;
                 case ImageButton imageButton:
+                    // What the phone shows is the image: its file names it.
                     item.sKind = "Button";
-                    item.sText = "";
+                    item.sText = (imageButton.Source as FileImageSource)?.File ?? "";
                     break;
                 case Entry entry:
                     item.sKind = "Entry";
@@ -151,6 +152,10 @@ namespace PhoneHost
                 case Editor editor:
                     item.sKind = "Editor";
                     item.sText = string.IsNullOrEmpty(editor.Text) ? "[" + editor.Placeholder + "]" : editor.Text;
+                    break;
+                case SearchBar searchBar:
+                    item.sKind = "SearchBar";
+                    item.sText = string.IsNullOrEmpty(searchBar.Text) ? "[" + searchBar.Placeholder + "]" : searchBar.Text;
                     break;
                 case Picker picker:
                     item.sKind = "Picker";
@@ -288,7 +293,8 @@ namespace PhoneHost
 
         #region Finding
         /// <summary>
-        /// The item with that name, else that text (exact, then ignoring case), among those bFits takes.
+        /// The item with that name, else that text (exact, then ignoring case, then with its line breaks as spaces), among those
+        /// bFits takes.
         /// </summary>
         public static ScreenItem Find(string sNameOrText, Func<ScreenItem, bool> bFits)
         {
@@ -296,7 +302,8 @@ namespace PhoneHost
             return listItems.FirstOrDefault(item => item.sName == sNameOrText)
                 ?? listItems.FirstOrDefault(item => item.sText == sNameOrText)
                 ?? listItems.FirstOrDefault(item => string.Equals(item.sText, sNameOrText, StringComparison.OrdinalIgnoreCase))
-                ?? listItems.FirstOrDefault(item => string.Equals(item.sName, sNameOrText, StringComparison.OrdinalIgnoreCase));
+                ?? listItems.FirstOrDefault(item => string.Equals(item.sName, sNameOrText, StringComparison.OrdinalIgnoreCase))
+                ?? listItems.FirstOrDefault(item => item.sText != null && string.Join(" ", item.sText.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) == sNameOrText);
         }
 
         private static ScreenItem FindOrThrow(string sNameOrText, string sWhat, Func<ScreenItem, bool> bFits)
@@ -395,15 +402,26 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// Types into an Entry or Editor: its text becomes sText, then Completed (the keyboard's done key).
+        /// Types into an Entry, Editor or SearchBar (by its name or text, else the first one after the label with that
+        /// text): its text becomes sText, then Completed (the keyboard's done key; a search bar's search key).
         /// </summary>
         public static void Type(string sName, string sText)
         {
-            ScreenItem item = FindOrThrow(sName, "entry or editor", it => it.element is Entry || it.element is Editor);
+            Func<ScreenItem, bool> bTakesText = it => it.element is Entry || it.element is Editor || it.element is SearchBar;
+            List<ScreenItem> listItems = Items();
+            int iLabel = listItems.FindIndex(it => it.sKind == "Label" && string.Equals(it.sText, sName, StringComparison.OrdinalIgnoreCase));
+            ScreenItem item = Find(sName, bTakesText)
+                ?? listItems.Skip(iLabel + 1).FirstOrDefault(it => iLabel >= 0 && bTakesText(it))
+                ?? FindOrThrow(sName, "entry or editor", bTakesText);
             if (item.element is Entry entry)
             {
                 entry.Text = sText;
                 entry.SendCompleted();
+            }
+            else if (item.element is SearchBar searchBar)
+            {
+                searchBar.Text = sText;
+                ((ISearchBarController)searchBar).OnSearchButtonPressed();
             }
             else
             {
@@ -446,6 +464,23 @@ namespace PhoneHost
                 CheckBox checkBox = (CheckBox)item.element;
                 checkBox.IsChecked = !checkBox.IsChecked;
             }
+        }
+
+        /// <summary>
+        /// A finger drawing one stroke (X,Y points in the pad's units) on a signature pad of the top page: the one
+        /// named, else the first. The pad takes it through its AddStroke, as from the phone's touch layer.
+        /// </summary>
+        public static void Draw(string[] asArgs)
+        {
+            string sName = asArgs.Length > 0 && !asArgs[0].Contains(',') ? asArgs[0] : null;
+            List<Point> listPoints = asArgs.Skip(sName == null ? 0 : 1).Select(s => s.Split(','))
+                .Select(a => new Point(double.Parse(a[0], System.Globalization.CultureInfo.InvariantCulture), double.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture))).ToList();
+            Element pad = TopPage()?.Descendants().FirstOrDefault(e => e.GetType().GetMethod("AddStroke") != null && (sName == null || e.StyleId == sName));
+            if (pad == null || listPoints.Count == 0)
+            {
+                throw new ArgumentException("draw [NAME] X,Y X,Y ...: no signature pad" + (sName == null ? "" : " \"" + sName + "\"") + " on the screen, or no points");
+            }
+            pad.GetType().GetMethod("AddStroke").Invoke(pad, new object[] { listPoints });
         }
 
         /// <summary>

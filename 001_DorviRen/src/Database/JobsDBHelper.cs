@@ -40,8 +40,9 @@ namespace DorviRen.Database
         {
             lock (locker)
             {
-                // Rows in App.ReadingsDB linked to this job are removed before the job row itself.
+                // Rows in App.ReadingsDB and App.GasSafetyRecordsDB linked to this job are removed before the job row itself.
                 App.ReadingsDB.DeleteAllLinkedtoJobID(guidItemID);
+                App.GasSafetyRecordsDB.DeleteAllLinkedtoJobID(guidItemID);
                 return (database.Delete<JobModel>(guidItemID));
             }
         }

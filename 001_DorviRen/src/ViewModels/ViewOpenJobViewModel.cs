@@ -536,8 +536,7 @@ namespace DorviRen.ViewModels
         {
             if (await _userDialogs.ConfirmAsync("This will also delete ALL reports for this Job.\r\nAre you sure you want to Delete Job?", "Delete Job", "Yes", "No"))
             {
-                // Only the job item is deleted here, even though the prompt says its reports go
-                // too.
+                // DeleteItem removes the job's readings and gas safety records with it.
                 App.JobsDB.DeleteItem(currentJobDetails.guidItemID);
                 // Going back also clears the selected job, so this screen must not read
                 // currentJobDetails after this call.

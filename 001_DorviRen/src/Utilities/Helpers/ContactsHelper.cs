@@ -1,5 +1,7 @@
+using System.Linq;
 using System.Threading.Tasks;
 using DorviRen.Models;
+using Xamarin.Essentials;
 
 namespace DorviRen.Utilities.Helpers
 {
@@ -10,12 +12,24 @@ namespace DorviRen.Utilities.Helpers
     {
         #region Methods
         /// <summary>
-        /// Null means no contact was picked. The phone part this build runs on offers no contact
-        /// picker, so no contact can be picked and the callers say so.
+        /// Null means no contact was picked (the user cancelled the phone's contact picker).
         /// </summary>
-        public static Task<DeviceContact> PickDeviceContact()
+        public static async Task<DeviceContact> PickDeviceContact()
         {
-            return Task.FromResult<DeviceContact>(null);
+            Contact contact = await Contacts.PickContactAsync();
+            if (contact == null)
+            {
+                return null;
+            }
+
+            return new DeviceContact
+            {
+                DisplayName = contact.DisplayName,
+                CompanyName = contact.CompanyName,
+                Addresses = contact.Addresses.Select(address => new Models.ContactAddress(address.City, address.Street, address.Region, "", address.Neighborhood, address.Postcode, address.Country, "")).ToList(),
+                Emails = contact.Emails.Select(email => new Models.ContactEmail(email.EmailAddress)).ToList(),
+                Phones = contact.Phones.Select(phone => new Models.ContactPhone(phone.PhoneNumber)).ToList()
+            };
         }
         #endregion
     }
