@@ -309,6 +309,7 @@ namespace DorviRen
         protected override void OnStart()
         {
             // Handle when your app starts
+            bStartup = true;
         }
 
         protected override void OnSleep()

@@ -229,17 +229,12 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// Creates DorviRen's App the way the phone does and starts it. Throws if App is not in the build.
+        /// Creates DorviRen's App the way the phone does and starts it.
         /// </summary>
         public static Application CreateApp()
         {
             Start();
-            Type typeApp = Type.GetType("DorviRen.App, DorviRen");
-            if (typeApp == null)
-            {
-                throw new InvalidOperationException("App is not in the build yet");
-            }
-            return Launch((Application)Activator.CreateInstance(typeApp));
+            return Launch(new DorviRen.App());
         }
 
         /// <summary>

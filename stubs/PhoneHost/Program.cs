@@ -8,11 +8,6 @@ namespace PhoneHost
         public static int Main(string[] asArgs)
         {
             Phone.Start();
-            if (Type.GetType("DorviRen.App, DorviRen") == null)
-            {
-                Console.WriteLine("App is not in the build yet");
-                return 1;
-            }
             try
             {
                 Phone.CreateApp();

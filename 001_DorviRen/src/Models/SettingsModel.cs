@@ -396,7 +396,7 @@ namespace DorviRen.Models
             {
                 Application.Current.Resources["OBDELIAThemeColor"] = AppResources.OBDELIAGreenColor();
             }
-            else if (sThemeColourName == "LorlaNia Blue")
+            else if (sThemeColourName == "Renlemex Beck Blue")
             {
                 Application.Current.Resources["OBDELIAThemeColor"] = AppResources.LorlaNiaBlueColor();
             }
