@@ -478,6 +478,7 @@ namespace DorviRen.ViewModels
             RaisePropertyChanged(() => sPageTitle);
 
             RaisePropertyChanged(() => sRecordID);
+            RaisePropertyChanged(() => sRecordIDTitleAndValue);
             RaisePropertyChanged(() => sGasSafetyRecordTitle);
 
             RaisePropertyChanged(() => sCompanyName);
