@@ -121,15 +121,15 @@ namespace DorviRen.Pages
             averageTitleLabel.TextColor = Color.Black;
             AddToGrid(readingsGrid, averageTitleLabel, 1, 2);
 
-            Frame minFrame = CreateReadingFrame(CreateReadingLabel("marginMinMaxAvg", "sMinCOReadingCurrentUnits", "iMinMaxAverageFontSize"));
+            Frame minFrame = CreateReadingFrame(CreateReadingLabel("marginMinMaxAvg", "sMinCOReadingPPM", "iMinMaxAverageFontSize"));
             minFrame.SetBinding(VisualElement.BackgroundColorProperty, "MinAmbientCOBackgroundColor");
             AddToGrid(readingsGrid, minFrame, 2, 0);
 
-            Frame maxFrame = CreateReadingFrame(CreateReadingLabel("marginMinMaxAvg", "sMaxCOReadingCurrentUnits", "iMinMaxAverageFontSize"));
+            Frame maxFrame = CreateReadingFrame(CreateReadingLabel("marginMinMaxAvg", "sMaxCOReadingPPM", "iMinMaxAverageFontSize"));
             maxFrame.SetBinding(VisualElement.BackgroundColorProperty, "MaxAmbientCOBackgroundColor");
             AddToGrid(readingsGrid, maxFrame, 2, 1);
 
-            Frame averageFrame = CreateReadingFrame(CreateReadingLabel("marginMinMaxAvg", "sAverageCOReadingCurrentUnits", "iMinMaxAverageFontSize"));
+            Frame averageFrame = CreateReadingFrame(CreateReadingLabel("marginMinMaxAvg", "sAverageCOReadingPPM", "iMinMaxAverageFontSize"));
             averageFrame.SetBinding(VisualElement.BackgroundColorProperty, "AverageAmbientCOBackgroundColor");
             AddToGrid(readingsGrid, averageFrame, 2, 2);
 
