@@ -157,6 +157,14 @@ namespace PhoneHost
                     item.sText = (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "[" + picker.Title + "]")
                         + " (" + string.Join(", ", picker.Items) + ")";
                     break;
+                case DatePicker datePicker:
+                    item.sKind = "DatePicker";
+                    item.sText = datePicker.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                    break;
+                case TimePicker timePicker:
+                    item.sKind = "TimePicker";
+                    item.sText = timePicker.Time.ToString("hh\\:mm", System.Globalization.CultureInfo.InvariantCulture);
+                    break;
                 case Switch switchView:
                     item.sKind = "Switch";
                     item.sText = switchView.IsToggled ? "on" : "off";
@@ -296,7 +304,8 @@ namespace PhoneHost
             return listItems.FirstOrDefault(item => item.sName == sNameOrText)
                 ?? listItems.FirstOrDefault(item => item.sText == sNameOrText)
                 ?? listItems.FirstOrDefault(item => string.Equals(item.sText, sNameOrText, StringComparison.OrdinalIgnoreCase))
-                ?? listItems.FirstOrDefault(item => string.Equals(item.sName, sNameOrText, StringComparison.OrdinalIgnoreCase));
+                ?? listItems.FirstOrDefault(item => string.Equals(item.sName, sNameOrText, StringComparison.OrdinalIgnoreCase))
+                ?? listItems.FirstOrDefault(item => item.sText != null && string.Join(" ", item.sText.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)) == sNameOrText);
         }
 
         private static ScreenItem FindOrThrow(string sNameOrText, string sWhat, Func<ScreenItem, bool> bFits)
@@ -395,12 +404,21 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// Types into an Entry or Editor: its text becomes sText, then Completed (the keyboard's done key).
+        /// Types into an Entry or Editor: its text becomes sText, then Completed (the keyboard's done key). A
+        /// DatePicker takes a date (yyyy-MM-dd), a TimePicker a time (HH:mm), as chosen in their dialogs.
         /// </summary>
         public static void Type(string sName, string sText)
         {
-            ScreenItem item = FindOrThrow(sName, "entry or editor", it => it.element is Entry || it.element is Editor);
-            if (item.element is Entry entry)
+            ScreenItem item = FindOrThrow(sName, "entry, editor, date or time picker", it => it.element is Entry || it.element is Editor || it.element is DatePicker || it.element is TimePicker);
+            if (item.element is DatePicker datePicker)
+            {
+                datePicker.Date = DateTime.Parse(sText, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            else if (item.element is TimePicker timePicker)
+            {
+                timePicker.Time = TimeSpan.Parse(sText, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            else if (item.element is Entry entry)
             {
                 entry.Text = sText;
                 entry.SendCompleted();
