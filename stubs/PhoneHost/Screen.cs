@@ -288,7 +288,7 @@ namespace PhoneHost
 
         #region Finding
         /// <summary>
-        /// The item with that name, else that text (exact, then ignoring case), among those bFits takes.
+        /// The item with that name, else that text (exact, then ignoring case, then a text of several lines typed on one), among those bFits takes.
         /// </summary>
         public static ScreenItem Find(string sNameOrText, Func<ScreenItem, bool> bFits)
         {
@@ -296,7 +296,8 @@ namespace PhoneHost
             return listItems.FirstOrDefault(item => item.sName == sNameOrText)
                 ?? listItems.FirstOrDefault(item => item.sText == sNameOrText)
                 ?? listItems.FirstOrDefault(item => string.Equals(item.sText, sNameOrText, StringComparison.OrdinalIgnoreCase))
-                ?? listItems.FirstOrDefault(item => string.Equals(item.sName, sNameOrText, StringComparison.OrdinalIgnoreCase));
+                ?? listItems.FirstOrDefault(item => string.Equals(item.sName, sNameOrText, StringComparison.OrdinalIgnoreCase))
+                ?? listItems.FirstOrDefault(item => item.sText != null && string.Join(" ", item.sText.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)) == sNameOrText);
         }
 
         private static ScreenItem FindOrThrow(string sNameOrText, string sWhat, Func<ScreenItem, bool> bFits)

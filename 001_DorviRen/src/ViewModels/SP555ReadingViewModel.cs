@@ -2295,6 +2295,8 @@ namespace DorviRen.ViewModels
             if (!bReportButtonEnabled)
                 return;
 
+            // The sub-readings page sends the reading back by its device type.
+            currentReading.deviceType = App.SelectedDeviceType;
             await _navigationService.NavigateToAsync("ViewReportSubReadingsPage");
             Messenger.Default.Send(new NotificationMessage<ReadingModel>(currentReading, "ViewReportSubReadingsPage-View"));
         }
@@ -2688,9 +2690,8 @@ namespace DorviRen.ViewModels
 
         /// <summary>
         /// Raising the NoUnits and Units properties makes the getters re-parse the latest notified
-        /// text. The velocity and temperature getters must run before volume flow for it to use
-        /// current values, but volume flow is raised first here, so it uses the values from the
-        /// previous refresh.
+        /// text. The velocity and temperature getters run before volume flow, so it uses the
+        /// values of this refresh.
         /// </summary>
         public async Task RefreshPage()
         {
@@ -2719,13 +2720,6 @@ namespace DorviRen.ViewModels
 
             RaisePropertyChanged("sBatteryPercentage");
 
-            RaisePropertyChanged("sVolumeFlowReadingCurrentUnits");
-            RaisePropertyChanged("sVolumeFlowReadingCurrentUnitsNoUnits");
-            RaisePropertyChanged("sVolumeFlowUnits");
-
-
-            RaisePropertyChanged("LiveVolumeFlowBackgroundColor");
-
             RaisePropertyChanged("sVelocityReadingCurrentUnits");
             RaisePropertyChanged("sVelocityReadingCurrentUnitsNoUnits");
             RaisePropertyChanged("sAirVelocityUnits");
@@ -2737,6 +2731,13 @@ namespace DorviRen.ViewModels
             RaisePropertyChanged("sTemperatureUnits");
 
             RaisePropertyChanged("LiveTemperatureBackgroundColor");
+
+            RaisePropertyChanged("sVolumeFlowReadingCurrentUnits");
+            RaisePropertyChanged("sVolumeFlowReadingCurrentUnitsNoUnits");
+            RaisePropertyChanged("sVolumeFlowUnits");
+
+
+            RaisePropertyChanged("LiveVolumeFlowBackgroundColor");
 
             RaisePropertyChanged("bReportButtonEnabled");
             RaisePropertyChanged("bTestButtonEnabled");

@@ -1932,6 +1932,8 @@ namespace DorviRen.ViewModels
 		{
 			if (!bReportButtonEnabled) { return; }
 
+            // The sub-readings page sends the reading back by its device type.
+            currentReading.deviceType = App.SelectedDeviceType;
             await _navigationService.NavigateToAsync("ViewReportSubReadingsPage", true);
             Messenger.Default.Send<NotificationMessage<ReadingModel>>(new NotificationMessage<ReadingModel>(currentReading, "ViewReportSubReadingsPage-View"));
 		}
@@ -2375,11 +2377,6 @@ namespace DorviRen.ViewModels
 
 			// Each NoUnits getter is also evaluated through its WithUnits getter, so parsing and
 			// the volume flow calculation can run more than once per refresh.
-			RaisePropertyChanged("sVolumeFlowReadingCurrentUnits");
-			RaisePropertyChanged("sVolumeFlowReadingCurrentUnitsNoUnits");
-			RaisePropertyChanged("sVolumeFlowUnits");
-			RaisePropertyChanged("LiveVolumeFlowBackgroundColor");
-
 			RaisePropertyChanged("sVelocityReadingCurrentUnits");
 			RaisePropertyChanged("sVelocityReadingCurrentUnitsNoUnits");
 			RaisePropertyChanged("sAirVelocityUnits");
@@ -2389,6 +2386,11 @@ namespace DorviRen.ViewModels
 			RaisePropertyChanged("sTemperatureReadingCurrentUnitsNoUnits");
 			RaisePropertyChanged("sTemperatureUnits");
 			RaisePropertyChanged("LiveTemperatureBackgroundColor");
+
+			RaisePropertyChanged("sVolumeFlowReadingCurrentUnits");
+			RaisePropertyChanged("sVolumeFlowReadingCurrentUnitsNoUnits");
+			RaisePropertyChanged("sVolumeFlowUnits");
+			RaisePropertyChanged("LiveVolumeFlowBackgroundColor");
 
 			RaisePropertyChanged("bReportButtonEnabled");
 			RaisePropertyChanged("bTestButtonEnabled");

@@ -506,6 +506,12 @@ namespace DorviRen.ViewModels
             }
 
             await _navigationService.GoBackXPagesAsync(1);
+
+            // The instrument or calculator screen stopped its updates when it opened this report.
+            if (enumReportViewType == REPORTVIEWTYPE.NEWTESTINGREADING)
+            {
+                Messenger.Default.Send("ClearCurrentReadingAndRestartUpdatesAndTimers");
+            }
         }
         #endregion
 

@@ -8,6 +8,8 @@ namespace DorviRen.Resources.Enums
 	public enum DUCTFLOW
 	{
 		[Description("Return Air")]
-		RETURNAIR
+		RETURNAIR,
+		[Description("Supply Air")]
+		SUPPLYAIR
 	}
 }
