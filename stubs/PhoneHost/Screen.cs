@@ -162,6 +162,14 @@ namespace PhoneHost
                     item.sText = (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "[" + picker.Title + "]")
                         + " (" + string.Join(", ", picker.Items) + ")";
                     break;
+                case DatePicker datePicker:
+                    item.sKind = "DatePicker";
+                    item.sText = datePicker.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                    break;
+                case TimePicker timePicker:
+                    item.sKind = "TimePicker";
+                    item.sText = timePicker.Time.ToString("hh\\:mm", System.Globalization.CultureInfo.InvariantCulture);
+                    break;
                 case Switch switchView:
                     item.sKind = "Switch";
                     item.sText = switchView.IsToggled ? "on" : "off";
@@ -403,17 +411,26 @@ namespace PhoneHost
 
         /// <summary>
         /// Types into an Entry, Editor or SearchBar (by its name or text, else the first one after the label with that
-        /// text): its text becomes sText, then Completed (the keyboard's done key; a search bar's search key).
+        /// text): its text becomes sText, then Completed (the keyboard's done key; a search bar's search key). A
+        /// DatePicker takes a date (yyyy-MM-dd), a TimePicker a time (HH:mm), as chosen in their dialogs.
         /// </summary>
         public static void Type(string sName, string sText)
         {
-            Func<ScreenItem, bool> bTakesText = it => it.element is Entry || it.element is Editor || it.element is SearchBar;
+            Func<ScreenItem, bool> bTakesText = it => it.element is Entry || it.element is Editor || it.element is SearchBar || it.element is DatePicker || it.element is TimePicker;
             List<ScreenItem> listItems = Items();
             int iLabel = listItems.FindIndex(it => it.sKind == "Label" && string.Equals(it.sText, sName, StringComparison.OrdinalIgnoreCase));
             ScreenItem item = Find(sName, bTakesText)
                 ?? listItems.Skip(iLabel + 1).FirstOrDefault(it => iLabel >= 0 && bTakesText(it))
-                ?? FindOrThrow(sName, "entry or editor", bTakesText);
-            if (item.element is Entry entry)
+                ?? FindOrThrow(sName, "entry, editor, date or time picker", bTakesText);
+            if (item.element is DatePicker datePicker)
+            {
+                datePicker.Date = DateTime.Parse(sText, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            else if (item.element is TimePicker timePicker)
+            {
+                timePicker.Time = TimeSpan.Parse(sText, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            else if (item.element is Entry entry)
             {
                 entry.Text = sText;
                 entry.SendCompleted();

@@ -1,14 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using DorviRen.Models;
 using DorviRen.Pages;
-using DorviRen.ViewModels;
-using GalaSoft.MvvmLight.Ioc;
-using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
-using Rg.Plugins.Popup.Services;
 using PhoneHost;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -23,30 +18,6 @@ namespace DorviRen.Tests
     public class JobTests
     {
         #region Steps
-        /// <summary>
-        /// TestPhone.CreateApp on a phone where the app starts anew: what DorviRen keeps in statics is made fresh as
-        /// well (the database opened in the new data folder, ViewModelLocator's view models created anew with the
-        /// messages they listened for dropped, no popup left open).
-        /// </summary>
-        internal static void StartApp()
-        {
-            TestPhone.Start();
-            while (PopupNavigation.Instance.PopupStack.Count > 0)
-            {
-                PopupNavigation.Instance.PopAsync(false);
-            }
-            Messenger.Reset();
-            MethodInfo methodUnregister = typeof(SimpleIoc).GetMethods().Single(m => m.Name == "Unregister" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-            MethodInfo methodRegister = typeof(SimpleIoc).GetMethods().Single(m => m.Name == "Register" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-            foreach (Type typeViewModel in typeof(ViewModelLocator).GetProperties().Select(p => p.PropertyType).Distinct())
-            {
-                methodUnregister.MakeGenericMethod(typeViewModel).Invoke(SimpleIoc.Default, null);
-                methodRegister.MakeGenericMethod(typeViewModel).Invoke(SimpleIoc.Default, null);
-            }
-            App.Database.ReconnectDatabase();
-            Phone.CreateApp();
-        }
-
         /// <summary>
         /// Runs a typed command and fails on what the phone reports as a fault (a command the screen can't take, or
         /// the app throwing).
@@ -186,7 +157,7 @@ namespace DorviRen.Tests
         [Fact]
         public void CreateJobCopiesAnExistingJobThenTakesAPhoneContact()
         {
-            StartApp();
+            FreshApp.Create();
             Do("tap jobmanagement.png");
             On<JobManagementPage>();
             Do("tap Add New Job");
@@ -227,7 +198,7 @@ namespace DorviRen.Tests
         [Fact]
         public void EditedJobIsSavedAndShown()
         {
-            StartApp();
+            FreshApp.Create();
             JobModel job = SaveJob("J-100", "Alice Smith");
             OpenJobsList();
             Do("tap J-100 | Alice Smith");
@@ -250,7 +221,7 @@ namespace DorviRen.Tests
         [InlineData("zzz", "")]
         public void OpenJobsAreSearchedByJobIdAndCustomerName(string sQuery, string sJobsShown)
         {
-            StartApp();
+            FreshApp.Create();
             SaveJob("J-100", "Alice Smith");
             SaveJob("K-200", "Bob Smith");
             SaveJob("L-300", "Carol White", bClosed: true);
@@ -265,7 +236,7 @@ namespace DorviRen.Tests
         [Fact]
         public void DeletedJobTakesItsReadingsAndGasSafetyRecordsWithIt()
         {
-            StartApp();
+            FreshApp.Create();
             JobModel job = SaveJob("J-100", "Alice Smith");
             JobModel jobOther = SaveJob("K-200", "Bob Smith");
             SaveLiveCO2Reading(job, 850);
@@ -292,7 +263,7 @@ namespace DorviRen.Tests
         [Fact]
         public void NewReportFromTheJobPageIsSavedToTheJobAndOpensFromItsReports()
         {
-            StartApp();
+            FreshApp.Create();
             JobModel job = SaveJob("J-100", "Alice Smith");
             OpenJobsList();
             Do("tap J-100 | Alice Smith");
@@ -320,7 +291,7 @@ namespace DorviRen.Tests
         [Fact]
         public void JobReportGetsANewReferenceThenIsDeleted()
         {
-            StartApp();
+            FreshApp.Create();
             JobModel job = SaveJob("J-100", "Alice Smith");
             ReadingModel reading = SaveLiveCO2Reading(job, 850);
             OpenJobsList();
@@ -351,7 +322,7 @@ namespace DorviRen.Tests
         [Fact]
         public void SignedOffJobIsClosedWithItsReadingsAndItsReportsAreEmailed()
         {
-            StartApp();
+            FreshApp.Create();
             EnterCompanyAndEngineer();
             JobModel job = SaveJob("J-100", "Alice Smith");
             ReadingModel reading = SaveLiveCO2Reading(job, 850);
@@ -374,7 +345,7 @@ namespace DorviRen.Tests
         [Fact]
         public void SignOffWithoutCompanyDetailsIsRefusedAndTheJobStaysOpen()
         {
-            StartApp();
+            FreshApp.Create();
             JobModel job = SaveJob("J-100", "Alice Smith");
             ReadingModel reading = SaveLiveCO2Reading(job, 850);
 
@@ -389,7 +360,7 @@ namespace DorviRen.Tests
         [Fact]
         public void ClosedJobIsListedViewedAndItsReportsResent()
         {
-            StartApp();
+            FreshApp.Create();
             EnterCompanyAndEngineer();
             JobModel job = SaveJob("J-100", "Alice Smith", bClosed: true);
             SaveLiveCO2Reading(job, 850, bClosed: true);
