@@ -93,6 +93,25 @@ namespace PhoneHost
         }
 
         /// <summary>
+        /// What a new process of the app starts with: the statics of DorviRen, the popups and the dialogs
+        /// initialised again, the MVVM container and messenger empty.
+        /// </summary>
+        private static void StartFreshProcess()
+        {
+            GalaSoft.MvvmLight.Messaging.Messenger.Reset();
+            GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Reset();
+            var listAssemblies = new[] { typeof(DorviRen.App).Assembly, typeof(Rg.Plugins.Popup.Services.PopupNavigation).Assembly,
+                typeof(Acr.UserDialogs.UserDialogs).Assembly };
+            foreach (Type type in listAssemblies.SelectMany(assembly => assembly.GetTypes()))
+            {
+                if (!type.ContainsGenericParameters && type.TypeInitializer != null)
+                {
+                    type.TypeInitializer.Invoke(null, null);
+                }
+            }
+        }
+
+        /// <summary>
         /// For a test that starts afresh: drops queued work and timers of the app before, and forgets it.
         /// </summary>
         public static void Reset()
@@ -103,6 +122,7 @@ namespace PhoneHost
                 listQueue.Clear();
             }
             Ticker.SetDefault(new PhoneTicker());
+            StartFreshProcess();
             app = null;
             listShown.Clear();
             StandIns.Reset();
