@@ -106,6 +106,7 @@ namespace PhoneHost
             app = null;
             listShown.Clear();
             StandIns.Reset();
+            Xamarin.Essentials.VersionTracking.ForgetTracking();
             bQuit = false;
         }
 
@@ -229,11 +230,13 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// Creates DorviRen's App the way the phone does and starts it.
+        /// Creates DorviRen's App the way the phone does and starts it. As a new process on the phone would, it
+        /// opens the database on the phone's storage (sDataFolder), not the one an app before it kept open.
         /// </summary>
         public static Application CreateApp()
         {
             Start();
+            DorviRen.App.Database.ReconnectDatabase();
             return Launch(new DorviRen.App());
         }
 

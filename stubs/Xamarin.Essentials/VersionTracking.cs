@@ -62,5 +62,18 @@ namespace Xamarin.Essentials
             }
         }
         #endregion
+
+        #region Phone host
+        /// <summary>
+        /// For a phone host whose app process ends: the next start tracks again, as a new process does.
+        /// </summary>
+        public static void ForgetTracking()
+        {
+            lock (oLock)
+            {
+                sTrackedFor = null;
+            }
+        }
+        #endregion
     }
 }
