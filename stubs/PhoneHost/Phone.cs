@@ -93,21 +93,31 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// What a new process of the app starts with: the statics of DorviRen, the popups and the dialogs
-        /// initialised again, the MVVM container and messenger empty.
+        /// What a new process of the app starts with: new view models, an empty messenger, no popups.
         /// </summary>
         private static void StartFreshProcess()
         {
             GalaSoft.MvvmLight.Messaging.Messenger.Reset();
-            GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Reset();
-            var listAssemblies = new[] { typeof(DorviRen.App).Assembly, typeof(Rg.Plugins.Popup.Services.PopupNavigation).Assembly,
-                typeof(Acr.UserDialogs.UserDialogs).Assembly };
-            foreach (Type type in listAssemblies.SelectMany(assembly => assembly.GetTypes()))
+            foreach (Type typeViewModel in typeof(DorviRen.ViewModels.ViewModelLocator).GetProperties().Select(property => property.PropertyType))
             {
-                if (!type.ContainsGenericParameters && type.TypeInitializer != null)
-                {
-                    type.TypeInitializer.Invoke(null, null);
-                }
+                typeof(Phone).GetMethod(nameof(RegisterAnew), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                    .MakeGenericMethod(typeViewModel).Invoke(null, null);
+            }
+            while (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
+            {
+                Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(false);
+            }
+        }
+
+        /// <summary>
+        /// A view model registered in the container again, so that the next app gets a new one.
+        /// </summary>
+        private static void RegisterAnew<T>() where T : class
+        {
+            if (GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.IsRegistered<T>())
+            {
+                GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Unregister<T>();
+                GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Register<T>();
             }
         }
 
@@ -117,12 +127,12 @@ namespace PhoneHost
         public static void Reset()
         {
             Start();
+            StartFreshProcess();
             lock (listQueue)
             {
                 listQueue.Clear();
             }
             Ticker.SetDefault(new PhoneTicker());
-            StartFreshProcess();
             app = null;
             listShown.Clear();
             StandIns.Reset();

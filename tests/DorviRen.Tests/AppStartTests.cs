@@ -58,7 +58,7 @@ namespace DorviRen.Tests
         /// </summary>
         internal static Application StartInRegion(string sRegionImage)
         {
-            Application app = TestPhone.CreateApp();
+            Application app = TestPhone.CreateFreshApp();
             WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 1, "What's New");
             TestPhone.Run("tap OK");
             WaitForPage<RegionSelectionPage>();
@@ -109,7 +109,7 @@ namespace DorviRen.Tests
         [Fact]
         public void FreshPhoneAsksForTheRegionBeforeTheLandingPage()
         {
-            TestPhone.CreateApp();
+            TestPhone.CreateFreshApp();
             WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 1, "What's New");
             Assert.StartsWith("[popup] WhatsNewPage", TestPhone.Run("show"));
             TestPhone.Run("tap OK");

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using PhoneHost;
 using Xamarin.Forms;
 using Xunit;
@@ -29,12 +30,30 @@ namespace DorviRen.Tests
         }
 
         /// <summary>
-        /// DorviRen's App, created and started as the phone does.
+        /// DorviRen's App, created and started as the phone does, on a phone it has never run on.
         /// </summary>
-        public static Application CreateApp()
+        public static Application CreateFreshApp()
         {
             Start();
             return Phone.CreateApp();
+        }
+
+        /// <summary>
+        /// DorviRen's App started on a fresh phone, past its first screens (What's New, the UK region, no details
+        /// now), on the landing page.
+        /// </summary>
+        public static Application CreateApp()
+        {
+            Application app = CreateFreshApp();
+            Phone.RunUntil(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count == 1);
+            Run("tap OK");
+            Phone.RunUntil(() => Screen.Items().Any(item => item.element is ImageButton));
+            Screen.Items().Select(item => item.element).OfType<ImageButton>()
+                .First(button => (button.Source as FileImageSource)?.File == "ukeurope.png").SendClicked();
+            Phone.RunUntil(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Count == 1);
+            Run("answer No");
+            Phone.RunUntil(() => Phone.ShownPages().Any(page => page is DorviRen.Pages.LandingPage));
+            return app;
         }
 
         /// <summary>
