@@ -157,7 +157,7 @@ namespace DorviRen.Tests
         [Fact]
         public void CreateJobCopiesAnExistingJobThenTakesAPhoneContact()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             Do("tap jobmanagement.png");
             On<JobManagementPage>();
             Do("tap Add New Job");
@@ -198,7 +198,7 @@ namespace DorviRen.Tests
         [Fact]
         public void EditedJobIsSavedAndShown()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             JobModel job = SaveJob("J-100", "Alice Smith");
             OpenJobsList();
             Do("tap J-100 | Alice Smith");
@@ -221,7 +221,7 @@ namespace DorviRen.Tests
         [InlineData("zzz", "")]
         public void OpenJobsAreSearchedByJobIdAndCustomerName(string sQuery, string sJobsShown)
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             SaveJob("J-100", "Alice Smith");
             SaveJob("K-200", "Bob Smith");
             SaveJob("L-300", "Carol White", bClosed: true);
@@ -236,7 +236,7 @@ namespace DorviRen.Tests
         [Fact]
         public void DeletedJobTakesItsReadingsAndGasSafetyRecordsWithIt()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             JobModel job = SaveJob("J-100", "Alice Smith");
             JobModel jobOther = SaveJob("K-200", "Bob Smith");
             SaveLiveCO2Reading(job, 850);
@@ -263,7 +263,7 @@ namespace DorviRen.Tests
         [Fact]
         public void NewReportFromTheJobPageIsSavedToTheJobAndOpensFromItsReports()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             JobModel job = SaveJob("J-100", "Alice Smith");
             OpenJobsList();
             Do("tap J-100 | Alice Smith");
@@ -291,7 +291,7 @@ namespace DorviRen.Tests
         [Fact]
         public void JobReportGetsANewReferenceThenIsDeleted()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             JobModel job = SaveJob("J-100", "Alice Smith");
             ReadingModel reading = SaveLiveCO2Reading(job, 850);
             OpenJobsList();
@@ -322,7 +322,7 @@ namespace DorviRen.Tests
         [Fact]
         public void SignedOffJobIsClosedWithItsReadingsAndItsReportsAreEmailed()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             EnterCompanyAndEngineer();
             JobModel job = SaveJob("J-100", "Alice Smith");
             ReadingModel reading = SaveLiveCO2Reading(job, 850);
@@ -345,7 +345,7 @@ namespace DorviRen.Tests
         [Fact]
         public void SignOffWithoutCompanyDetailsIsRefusedAndTheJobStaysOpen()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             JobModel job = SaveJob("J-100", "Alice Smith");
             ReadingModel reading = SaveLiveCO2Reading(job, 850);
 
@@ -360,7 +360,7 @@ namespace DorviRen.Tests
         [Fact]
         public void ClosedJobIsListedViewedAndItsReportsResent()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             EnterCompanyAndEngineer();
             JobModel job = SaveJob("J-100", "Alice Smith", bClosed: true);
             SaveLiveCO2Reading(job, 850, bClosed: true);

@@ -50,7 +50,7 @@ namespace DorviRen.Tests
         [Fact]
         public void LiveCO2ReportGivesAPdfAndACsvWithTheReadingAndEmailsBoth()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             Do("tap Tap to start Scanning for OBDELIA Smart Instruments");
             TakeLiveCO2Report("850");
 
@@ -71,7 +71,7 @@ namespace DorviRen.Tests
         [Fact]
         public void ReportSavedFromTheReportPageGoesToTheOpenJobChosen()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             JobModel job = SaveJob("J-100", "Alice Smith");
             SaveJob("K-200", "Bob Smith");
             SaveJob("L-300", "Carol White", bClosed: true);
@@ -92,7 +92,7 @@ namespace DorviRen.Tests
         [Fact]
         public void EmailedJobReportsAreWrittenToTheCacheFolderAndTheNextEmailSweepsTheOldOnes()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             EnterCompanyAndEngineer();
             JobModel job = SaveJob("J-100", "Alice Smith", bClosed: true);
             ReadingModel reading = SaveLiveCO2Reading(job, 850, bClosed: true);
@@ -115,7 +115,7 @@ namespace DorviRen.Tests
         [Fact]
         public void ImageOfAViewIsWrittenRotatedToTheCacheFolder()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             byte[] abPng;
             using (SKBitmap bitmap = new SKBitmap(40, 20))
             using (SKCanvas canvas = new SKCanvas(bitmap))
