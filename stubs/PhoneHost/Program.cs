@@ -10,11 +10,6 @@ namespace PhoneHost
             Phone.Start();
             // Google's code exchange goes to a token address on this machine unless one is named.
             TokenEndpoint.StartIfUnset();
-            if (Type.GetType("DorviRen.App, DorviRen") == null)
-            {
-                Console.WriteLine("App is not in the build yet");
-                return 1;
-            }
             try
             {
                 Phone.CreateApp();
