@@ -86,7 +86,7 @@ namespace DorviRen.Tests
         [Fact]
         public void DropboxBackupFromTheStartIsListedAndItsRestoreBringsBackTheSetting()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             TestPhone.Run("tap gear.png");
             TestPhone.Run("tap backuprestore.png");
             TestPhone.Run("tap dropbox.png");
@@ -127,7 +127,7 @@ namespace DorviRen.Tests
         [InlineData(BACKUPSERVICETYPE.OneDrive)]
         public void BackupOfTheServiceIsListedAndRestored(BACKUPSERVICETYPE enumService)
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             GoogleService googleService = new GoogleService();
             MicrosoftService microsoftService = new MicrosoftService();
             bool bGoogle = enumService == BACKUPSERVICETYPE.GoogleDrive;
@@ -152,7 +152,7 @@ namespace DorviRen.Tests
         [InlineData("", false)]
         public void BackupNameWithAnInvalidCharacterIsRefusedAndCancelLeavesTheDatabaseOpen(string sName, bool bTaken)
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             DorviRen.Dropbox.DropBoxService dropBoxService = new DorviRen.Dropbox.DropBoxService();
             Assert.True(Finish(dropBoxService.SignIn()));
             Task<bool> taskBackup = dropBoxService.BackupCurrentDorviRenDB();
@@ -172,7 +172,7 @@ namespace DorviRen.Tests
         [Fact]
         public void GoogleSignInThatTheTokenAddressRefusesLeavesTheUserSignedOut()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             Environment.SetEnvironmentVariable(TokenEndpoint.sEnvironmentVariable, tokenEndpoint.sUrl.Replace("/token/", "/revoked/"));
             TestPhone.Run("tap gear.png");
             TestPhone.Run("tap backuprestore.png");

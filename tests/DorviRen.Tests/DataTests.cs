@@ -14,7 +14,7 @@ namespace DorviRen.Tests
         [Fact]
         public void SettingsSavedThroughTheTableHelpersAreReadBackAfterTheDatabaseIsOpenedAgain()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             SettingsModel settings = App.SettingsDB.LoadSettings();
             settings.sCompanyName = "Heat & Gas Ltd";
             settings.iPressureUnits = PRESSUREUNITS.KPA;
@@ -32,7 +32,7 @@ namespace DorviRen.Tests
         [Fact]
         public void JobWithItsReadingsIsFoundByTheOpenJobsQueryAndAClosedOneIsNot()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             JobModel job = new JobModel { sJobID = "J-100", sCustomerName = "Acme Heating", bJobClosed = false };
             App.JobsDB.SaveUpdateItem(job, item => { });
             JobModel jobClosed = new JobModel { sJobID = "J-200", sCustomerName = "Acme Cooling", bJobClosed = true };
@@ -64,7 +64,7 @@ namespace DorviRen.Tests
         [InlineData("R600a", 12.0)]
         public void RefrigerantSaturationTemperatureIsLookedUpForAPressure(string sRefrigerant, double dPSIG)
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             RefrigerantInfoModel info = App.refrigerantDatabase.GetRefrigerantInfo(sRefrigerant, dPSIG);
             Assert.NotNull(info);
             Assert.Equal(sRefrigerant, info.sRefrigerantName);
@@ -78,7 +78,7 @@ namespace DorviRen.Tests
         [InlineData("Rxyz", 30.0)]
         public void RefrigerantLookupOutsideTheTablesGivesNothing(string sRefrigerant, double dPSIG)
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             Assert.Null(App.refrigerantDatabase.GetRefrigerantInfo(sRefrigerant, dPSIG));
         }
     }

@@ -1,11 +1,7 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using DorviRen.Pages;
 using DorviRen.Resources.Enums;
 using DorviRen.ViewModels;
-using GalaSoft.MvvmLight.Ioc;
-using GalaSoft.MvvmLight.Messaging;
 using PhoneHost;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -13,33 +9,6 @@ using Xunit;
 
 namespace DorviRen.Tests
 {
-    /// <summary>
-    /// TestPhone.CreateApp, with what DorviRen keeps in statics made fresh as well, as on a phone where the app
-    /// starts anew: the database opened in the new data folder, the view models of ViewModelLocator created anew
-    /// (the messages they listened for dropped) and no popup left open.
-    /// </summary>
-    internal static class FreshApp
-    {
-        public static App Create()
-        {
-            TestPhone.Start();
-            while (PopupNavigation.Instance.PopupStack.Count > 0)
-            {
-                PopupNavigation.Instance.PopAsync(false);
-            }
-            Messenger.Reset();
-            MethodInfo methodUnregister = typeof(SimpleIoc).GetMethods().Single(m => m.Name == "Unregister" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-            MethodInfo methodRegister = typeof(SimpleIoc).GetMethods().Single(m => m.Name == "Register" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-            foreach (Type typeViewModel in typeof(ViewModelLocator).GetProperties().Select(p => p.PropertyType).Distinct())
-            {
-                methodUnregister.MakeGenericMethod(typeViewModel).Invoke(SimpleIoc.Default, null);
-                methodRegister.MakeGenericMethod(typeViewModel).Invoke(SimpleIoc.Default, null);
-            }
-            App.Database.ReconnectDatabase();
-            return (App)Phone.CreateApp();
-        }
-    }
-
     /// <summary>
     /// Navigation by page key, the converters of the settings pages, and popups.
     /// </summary>
@@ -56,7 +25,7 @@ namespace DorviRen.Tests
         [Fact]
         public void PageOpenedByItsKeyIsPushedOnTheRootAndGoingBackPopsItAndTellsItsViewModel()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             BackupRestoreViewModel viewModelBefore = App.VMLocator.BackupRestoreVM;
             Await(App.nav.NavigateToAsync("BackupRestorePage"));
             Assert.Equal(new[] { typeof(LandingPage), typeof(BackupRestorePage) }, Root.Navigation.NavigationStack.Select(page => page.GetType()));
@@ -72,7 +41,7 @@ namespace DorviRen.Tests
         [Fact]
         public void GoingBackPastAModalClosesThePagesInItAndTellsEachViewModel()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             SettingsViewModel settingsBefore = App.VMLocator.SettingsVM;
             BackupRestoreViewModel backupBefore = App.VMLocator.BackupRestoreVM;
             Await(App.nav.NavigateToAsync("SettingsPage", true));
@@ -91,7 +60,7 @@ namespace DorviRen.Tests
         [Fact]
         public void EnumToIndexConverterOfTheUnitsPageRoundTripsThePressureUnit()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             Await(App.nav.NavigateToAsync("SettingsUnitsContentPage"));
             TestPhone.Run("pick pickerPressureUnits kPa");
             Assert.Equal(PRESSUREUNITS.KPA, App.VMLocator.SettingsVM.iPressureUnits);
@@ -106,7 +75,7 @@ namespace DorviRen.Tests
         [Fact]
         public void DeviceInfoPopupIsPushedAndClosedAndItsAnimationHooksTellTheViewModel()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             App.ShowDeviceInfo("SN-4821", "1.2", "3.4");
             Assert.True(Phone.RunUntil(() => PopupNavigation.Instance.PopupStack.Count == 1));
             string sScreen = TestPhone.Run("show");
@@ -130,7 +99,7 @@ namespace DorviRen.Tests
         [Fact]
         public void TimedAlertIsClosedByTheTimerItsAppearingHookStarts()
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             AlertPage alertPage = new AlertPage();
             App.VMLocator.AlertPageVM.SetTitleText("Leak test passed");
             App.VMLocator.AlertPageVM.SetDuration(100);

@@ -54,7 +54,7 @@ namespace DorviRen.Tests
         [InlineData("DC710DC711FGAContentPage", null, "DC710DC711ReadingVM", "sFGATabHeading", "sLastCalibrationLabel", "")]
         public void PageOpensBoundToItsViewModel(string sPage, string sKey, string sViewModel, string sTitle, string sLabel, string sNames)
         {
-            FreshApp.Create();
+            TestPhone.CreateApp();
             Page page;
             if (sKey != null)
             {
