@@ -22,7 +22,7 @@ namespace DorviRen.Tests
         private readonly string sCloudBefore = Environment.GetEnvironmentVariable("DORVIREN_CLOUD_DIR");
         private readonly string sTokenUrlBefore = Environment.GetEnvironmentVariable(TokenEndpoint.sEnvironmentVariable);
         private readonly TokenEndpoint tokenEndpoint = new TokenEndpoint();
-        private readonly int iDialogsBefore = UserDialogs.ShownDialogs.Count;
+        private int iDialogsBefore;
 
         public BackupTests()
         {
@@ -39,6 +39,15 @@ namespace DorviRen.Tests
             {
                 Directory.Delete(sCloudFolder, true);
             }
+        }
+
+        /// <summary>
+        /// The app on a new phone, on its landing page; the dialogs from here on are this test's.
+        /// </summary>
+        private void StartApp()
+        {
+            TestPhone.CreateApp();
+            iDialogsBefore = UserDialogs.ShownDialogs.Count;
         }
 
         /// <summary>
@@ -86,7 +95,7 @@ namespace DorviRen.Tests
         [Fact]
         public void DropboxBackupFromTheStartIsListedAndItsRestoreBringsBackTheSetting()
         {
-            TestPhone.CreateApp();
+            StartApp();
             TestPhone.Run("tap gear.png");
             TestPhone.Run("tap backuprestore.png");
             TestPhone.Run("tap dropbox.png");
@@ -127,7 +136,7 @@ namespace DorviRen.Tests
         [InlineData(BACKUPSERVICETYPE.OneDrive)]
         public void BackupOfTheServiceIsListedAndRestored(BACKUPSERVICETYPE enumService)
         {
-            TestPhone.CreateApp();
+            StartApp();
             GoogleService googleService = new GoogleService();
             MicrosoftService microsoftService = new MicrosoftService();
             bool bGoogle = enumService == BACKUPSERVICETYPE.GoogleDrive;
@@ -152,7 +161,7 @@ namespace DorviRen.Tests
         [InlineData("", false)]
         public void BackupNameWithAnInvalidCharacterIsRefusedAndCancelLeavesTheDatabaseOpen(string sName, bool bTaken)
         {
-            TestPhone.CreateApp();
+            StartApp();
             DorviRen.Dropbox.DropBoxService dropBoxService = new DorviRen.Dropbox.DropBoxService();
             Assert.True(Finish(dropBoxService.SignIn()));
             Task<bool> taskBackup = dropBoxService.BackupCurrentDorviRenDB();
@@ -172,7 +181,7 @@ namespace DorviRen.Tests
         [Fact]
         public void GoogleSignInThatTheTokenAddressRefusesLeavesTheUserSignedOut()
         {
-            TestPhone.CreateApp();
+            StartApp();
             Environment.SetEnvironmentVariable(TokenEndpoint.sEnvironmentVariable, tokenEndpoint.sUrl.Replace("/token/", "/revoked/"));
             TestPhone.Run("tap gear.png");
             TestPhone.Run("tap backuprestore.png");
