@@ -329,5 +329,90 @@ namespace DorviRen.Tests
             Assert.Equal(2, listInk.Count);
             Assert.All(listInk, iInk => Assert.True(iInk > 100, "ink " + iInk));
         }
+
+        [Fact]
+        public void EmailedAndSharedPdfHoldsTheRecordsValues()
+        {
+            StartWithJob();
+            SignAsEngineer();
+            CreateRecord();
+            ViewRecord();
+            string sLastEmail = Email.LastMessageDirectory;
+            string sLastShare = Share.LastShareDirectory;
+
+            Tap("Email");
+            Assert.True(Phone.RunUntil(() => Email.LastMessageDirectory != sLastEmail, 10000));
+            string sMessage = File.ReadAllText(Path.Combine(Email.LastMessageDirectory, "message.txt"));
+            Assert.Contains("To: alice@example.com", sMessage);
+            Assert.Contains("Subject: DorviRen Gas Safety Record Report", sMessage);
+            string sPdf = PdfText(Email.LastMessageDirectory);
+            foreach (string sValue in new[] { "Landlord Gas Safety Record", "Name: Eve Fitter", "Alice Smith", "LS1 1AA",
+                "Location: Kitchen", "Operating Pressure: 20.50 mbars", "Is Appliance Safe to Use: No", "Carbon Monoxide (CO): 12 PPM",
+                "Loose flue collar", "Collar refitted", "Has Warning Advice Notice Been Issued: Yes",
+                "Outcome of gas supply pipework visual inspection: Fail", "Smoke alarm present & working: N/A",
+                "NEXT SAFETY CHECK: " + new DateTime(2031, 3, 14).ToLongDateString(), "Received By: Bob Jones", "Issued By: Eve Fitter" })
+            {
+                Assert.Contains(sValue, sPdf);
+            }
+            Assert.Matches("Record ID: OBDELIA-LGSR-A-[0-9]{6}", sPdf);
+
+            Tap("Share");
+            Assert.True(Phone.RunUntil(() => Share.LastShareDirectory != sLastShare, 10000));
+            Assert.Equal(sPdf, PdfText(Share.LastShareDirectory));
+        }
+
+        [Fact]
+        public void DeletedRecordGoesWithItsInspections()
+        {
+            JobModel job = StartWithJob();
+            CreateRecord();
+            Guid guidRecord = SavedRecord(job).guidItemID;
+            ViewRecord();
+
+            Tap("Delete");
+            Assert.Equal("Delete Gas Safety Record", UserDialogs.OpenDialogs.Single().Title);
+            TestPhone.Run("answer Yes");
+            // The job's report list, now empty, goes back to the job.
+            WaitFor("ViewOpenJobPage");
+            Assert.DoesNotContain("View Reports", TestPhone.Run("show"));
+            Assert.Null(DorviRen.App.GasSafetyRecordsDB.GetItem(guidRecord));
+            Assert.Empty(DorviRen.App.ApplianceInspectionsDB.GetApplianceInspectionsListForGasSafetyRecord(guidRecord));
+        }
+
+        [Fact]
+        public void EditedRecordIsSavedWithTheInspectionsLeftOnIt()
+        {
+            JobModel job = StartWithJob();
+            CreateRecord();
+            ViewRecord();
+
+            Tap("Edit");
+            WaitFor("GasSafetyRecordAddressesContentPage");
+            Tap("NEXT >");
+            AddInspection("Lounge", "Fire");
+            // Row 0 is the kitchen boiler saved with the record.
+            Tap("Delete");
+            Tap("Edit");
+            WaitFor("ApplianceInspectionApplianceDetailsContentPage");
+            Assert.Equal("Lounge", Text("Location"));
+            Fill("Location", "Living room");
+            Tap("NEXT >");
+            Tap("NEXT >");
+            Tap("NEXT >");
+            Tap("SAVE");
+            WaitFor("GasSafetyRecordApplianceInspectionsContentPage");
+            Tap("NEXT >");
+            Tap("NEXT >");
+            Tap("NEXT >");
+            Fill("Title", "Gas Safety Record (revised)");
+            Tap("NEXT >");
+            Tap("Save");
+            WaitFor("ViewGasSafetyRecordPage");
+
+            Assert.Contains("Location: Living room", TestPhone.Run("show"));
+            GasSafetyRecordModel record = SavedRecord(job);
+            Assert.Equal("Gas Safety Record (revised)", record.sGasSafetyRecordTitle);
+            Assert.Equal(new[] { "Living room" }, record.applianceInspections.Select(inspection => inspection.sLocation));
+        }
     }
 }

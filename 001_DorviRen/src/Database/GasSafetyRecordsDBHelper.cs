@@ -124,6 +124,8 @@ namespace DorviRen.Database
             // Children are saved after the parent so they carry its id, which is new on first
             // save. Their iOrderBy is rewritten to collection position (0, 1, 2…). These saves run
             // outside this helper's lock.
+            // Inspections deleted from the record go from the table; the others are written again.
+            App.ApplianceInspectionsDB.DeleteAllLinkedtoGasSafetyRecordID(item.guidItemID);
             int iOrderByIncrementor = 0;
             foreach(ApplianceInspectionModel applianceInspection in item.applianceInspections)
             {
