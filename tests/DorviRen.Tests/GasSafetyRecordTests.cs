@@ -414,5 +414,52 @@ namespace DorviRen.Tests
             Assert.Equal("Gas Safety Record (revised)", record.sGasSafetyRecordTitle);
             Assert.Equal(new[] { "Living room" }, record.applianceInspections.Select(inspection => inspection.sLocation));
         }
+
+        [Fact]
+        public void SavedFlueGasAndPressureReadingsAreImportedIntoTheInspection()
+        {
+            JobModel job = StartWithJob();
+            foreach (READINGTYPE readingType in new[] { READINGTYPE.FGA, READINGTYPE.LIVEPRESSURE })
+            {
+                ReadingModel reading = new ReadingModel
+                {
+                    guidParentID = job.guidItemID,
+                    deviceType = DEVICETYPE.DC710,
+                    readingType = readingType,
+                    sReferenceID = "Flue " + readingType,
+                    dtDateTimeReadingTaken = DateTime.Now,
+                    dCOReadingPPM = 25,
+                    dCO2ReadingPercent = 9.1,
+                    dPressureReadingMBar = 19.8
+                };
+                DorviRen.App.ReadingsDB.SaveUpdateItem(reading, item => { });
+            }
+            Tap("Add New Gas Safety Record");
+            Tap("NEXT >");
+            Tap("Add New Appliance Inspection");
+            DorviRen.ViewModels.ApplianceInspectionViewModel viewModel = (DorviRen.ViewModels.ApplianceInspectionViewModel)Screen.TopPage().BindingContext;
+            TestPhone.Run("tab 2");
+
+            ((Button)After("Reading 2/Max", item => item.sText == "Select Reading").element).SendClicked();
+            WaitFor("SelectReportPage");
+            string sScreen = TestPhone.Run("show");
+            Assert.Contains("Flue FGA", sScreen);
+            Assert.DoesNotContain("Flue LIVEPRESSURE", sScreen);
+            Tap("list[0]");
+            WaitFor("ApplianceInspectionCombustionAnalysisReadingsContentPage");
+
+            // CO, CO2 and their ratio under each reading.
+            Assert.Equal(new[] { "[]", "[]", "Incalculable", "25", "9.1", "0.0003" }, Screen.Items().Where(item => item.element is Entry).Select(item => item.sText));
+            Assert.Equal(25, viewModel.currentApplianceInspection.dCOMaxReadingPPM);
+
+            TestPhone.Run("tab 1");
+            Choose("INSPECTION DETAILS", "Operating Pressure (mbars)");
+            ((Button)After("Operating Pressure (mbars)", item => item.sText == "Select Reading").element).SendClicked();
+            WaitFor("SelectReportPage");
+            Assert.Contains("Flue LIVEPRESSURE", TestPhone.Run("show"));
+            Tap("list[0]");
+            WaitFor("ApplianceInspectionInspectionDetailsContentPage");
+            Assert.Equal("19.8", Text("Operating Pressure (mbars)"));
+        }
     }
 }
