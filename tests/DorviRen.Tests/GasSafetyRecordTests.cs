@@ -131,10 +131,30 @@ namespace DorviRen.Tests
 
         #region Job helpers
         /// <summary>
+        /// The view models live in SimpleIoc as long as the process: those of pages a test before left open are
+        /// let go as the app lets them go when their page is popped, so the next app starts with fresh ones.
+        /// </summary>
+        private static void CloseOpenPages()
+        {
+            if (Phone.App?.MainPage == null)
+            {
+                return;
+            }
+            foreach (Page page in Phone.App.MainPage.Navigation.ModalStack.Concat(new[] { Phone.App.MainPage }).ToList())
+            {
+                foreach (Page pageOpen in new[] { page }.Concat(page.Descendants().OfType<Page>()))
+                {
+                    (pageOpen.BindingContext as DorviRen.ViewModels.BaseViewModel)?.OnPopAsync(pageOpen);
+                }
+            }
+        }
+
+        /// <summary>
         /// A fresh app (the database lives as long as the process: each test adds a job of its own); a job for Alice Smith is added from Job Management and opened.
         /// </summary>
         private static JobModel StartWithJob()
         {
+            CloseOpenPages();
             TestPhone.CreateApp();
             ImageButton buttonJobs = Screen.Items().Select(item => item.element).OfType<ImageButton>()
                 .First(button => ((FileImageSource)button.Source).File == "jobmanagement.png");
@@ -170,7 +190,7 @@ namespace DorviRen.Tests
         /// <summary>
         /// The four pages of a new inspection, then SAVE; back on the record's inspection list.
         /// </summary>
-        private static void AddInspection(string sLocation, string sType)
+        private static void AddInspection(string sLocation, string sType, string sDefects = "Loose flue collar")
         {
             Tap("Add New Appliance Inspection");
             WaitFor("ApplianceInspectionApplianceDetailsContentPage");
@@ -196,7 +216,7 @@ namespace DorviRen.Tests
             Fill("Carbon Monoxide (CO)(PPM)", "12");
             Fill("Carbon Dioxide (CO2)(%)", "9.4");
             Tap("NEXT >");
-            Fill("Defects Identified?", "Loose flue collar");
+            Fill("Defects Identified?", sDefects);
             Fill("Remedial Action Taken?", "Collar refitted");
             Choose("Has Warning Advice Notice Been Issued?", "Yes");
             Tap("SAVE");
@@ -206,12 +226,12 @@ namespace DorviRen.Tests
         /// <summary>
         /// From the job's page: a new record through its six pages with one inspection, signed and saved.
         /// </summary>
-        private static void CreateRecord()
+        private static void CreateRecord(string sDefects = "Loose flue collar")
         {
             Tap("Add New Gas Safety Record");
             WaitFor("GasSafetyRecordAddressesContentPage");
             Tap("NEXT >");
-            AddInspection("Kitchen", "Boiler");
+            AddInspection("Kitchen", "Boiler", sDefects);
             Tap("NEXT >");
             Choose("Outcome of gas installation pipework visual inspection?", "Pass");
             Choose("Outcome of gas supply pipework visual inspection?", "Fail");
@@ -285,6 +305,11 @@ namespace DorviRen.Tests
             Assert.Equal(9.4, inspection.dCO2MinReadingPercent);
             Assert.Equal("Loose flue collar", inspection.sDefectsIdentified);
             Assert.Equal(YESNO.YES, inspection.enumHasWarningAdviceNoticeBeenIssued);
+
+            // The next record takes the next number.
+            CreateRecord();
+            List<string> listIDs = DorviRen.App.GasSafetyRecordsDB.GetGasSafetyRecordsListForJobID(job.guidItemID).Select(item => item.sRecordID).ToList();
+            Assert.Equal(int.Parse(record.sRecordID.Substring(15)) + 1, int.Parse(listIDs[0].Substring(15)));
         }
 
         /// <summary>
@@ -384,6 +409,7 @@ namespace DorviRen.Tests
         {
             JobModel job = StartWithJob();
             CreateRecord();
+            string sRecordID = SavedRecord(job).sRecordID;
             ViewRecord();
 
             Tap("Edit");
@@ -412,6 +438,7 @@ namespace DorviRen.Tests
             Assert.Contains("Location: Living room", TestPhone.Run("show"));
             GasSafetyRecordModel record = SavedRecord(job);
             Assert.Equal("Gas Safety Record (revised)", record.sGasSafetyRecordTitle);
+            Assert.Equal(sRecordID, record.sRecordID);
             Assert.Equal(new[] { "Living room" }, record.applianceInspections.Select(inspection => inspection.sLocation));
         }
 
@@ -460,6 +487,83 @@ namespace DorviRen.Tests
             Tap("list[0]");
             WaitFor("ApplianceInspectionInspectionDetailsContentPage");
             Assert.Equal("19.8", Text("Operating Pressure (mbars)"));
+        }
+
+        [Fact]
+        public void LongDefectsTextIsWrappedIntoThePdf()
+        {
+            string sDefects = string.Join(" ", Enumerable.Range(1, 150).Select(i => "defect" + i)) + "\r\nFlueterminalobstructedbyclimbingplantsandneedsclearing";
+            StartWithJob();
+            CreateRecord(sDefects);
+            ViewRecord();
+            string sLastEmail = Email.LastMessageDirectory;
+
+            Tap("Email");
+            Assert.True(Phone.RunUntil(() => Email.LastMessageDirectory != sLastEmail, 10000));
+            string sPdf = PdfText(Email.LastMessageDirectory);
+            Assert.Contains(string.Join(" ", Enumerable.Range(1, 150).Select(i => "defect" + i)) + " Flueterminal", sPdf);
+            Assert.Contains("Flueterminalobstructedbyclimbingplantsandneedsclearing", sPdf.Replace(" ", ""));
+            Assert.True(PdfSharp.Pdf.IO.PdfReader.Open(Directory.GetFiles(Email.LastMessageDirectory, "*.pdf").Single(), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).PageCount > 1);
+        }
+
+        [Theory]
+        [InlineData("landlord@example.com", true)]
+        [InlineData("landlord@example", false)]
+        [InlineData("", false)]
+        public void DifferentLandlordNeedsAValidEmailBeforeNext(string sEmail, bool bNextEnabled)
+        {
+            StartWithJob();
+            Tap("Add New Gas Safety Record");
+            WaitFor("GasSafetyRecordAddressesContentPage");
+            Choose("LANDLORD ADDRESS", "Different than Customers");
+            Assert.False(((Button)Screen.Find("NEXT >", item => item.element is Button).element).IsEnabled);
+            Fill("Landlord Name", "Carl Lord");
+            Fill("Address Line 1", "9 Low Rd");
+            Fill("Town/City", "York");
+            Fill("Postcode/Zipcode", "YO1 2AB");
+            Fill("Email", sEmail);
+
+            Assert.Equal(bNextEnabled, ((Button)Screen.Find("NEXT >", item => item.element is Button).element).IsEnabled);
+        }
+
+        [Theory]
+        [InlineData("Yes", 1)]
+        [InlineData("No", 0)]
+        public void LeavingANewRecordAsksWhetherToSaveIt(string sAnswer, int iRecordsSaved)
+        {
+            JobModel job = StartWithJob();
+            Tap("Add New Gas Safety Record");
+            WaitFor("GasSafetyRecordAddressesContentPage");
+            Tap("NEXT >");
+            AddInspection("Hall", "Meter");
+
+            TestPhone.Run("back");
+            Assert.Equal("Save 'Gas Safety Record' before exiting?", UserDialogs.OpenDialogs.Single().Message);
+            TestPhone.Run("answer " + sAnswer);
+            WaitFor("ViewOpenJobPage");
+            Assert.Equal(iRecordsSaved, DorviRen.App.GasSafetyRecordsDB.GetGasSafetyRecordsListForJobID(job.guidItemID).Count);
+        }
+
+        [Fact]
+        public void SignOffSavesOnlyWithANameAndASignature()
+        {
+            JobModel job = StartWithJob();
+            Tap("Add New Gas Safety Record");
+            WaitFor("GasSafetyRecordAddressesContentPage");
+            TestPhone.Run("tab 5");
+
+            Fill("Received By Name", "Bob Jones");
+            Tap("Save");
+            Assert.Equal("GasSafetyRecordSignOffContentPage", PageName());
+            Assert.Empty(DorviRen.App.GasSafetyRecordsDB.GetGasSafetyRecordsListForJobID(job.guidItemID));
+            Sign(10, 10, 60, 40);
+            Tap("Touch here to Clear");
+            Assert.False(((Button)Screen.Find("Save", item => item.element is Button).element).IsEnabled);
+
+            Sign(10, 10, 60, 40);
+            Tap("Save");
+            WaitFor("ViewOpenJobPage");
+            Assert.Equal("Bob Jones", SavedRecord(job).sReceivedByName);
         }
     }
 }

@@ -493,6 +493,13 @@ namespace DorviRen.ViewModels
                 return App.ScaleSize(12);
             }
         }
+        public int iButtonFontSize
+        {
+            get
+            {
+                return App.ScaleSize(10);
+            }
+        }
         public int iSelectionViewColumnSpacing
         {
             get
