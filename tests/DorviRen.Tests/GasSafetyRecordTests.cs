@@ -131,30 +131,10 @@ namespace DorviRen.Tests
 
         #region Job helpers
         /// <summary>
-        /// The view models live in SimpleIoc as long as the process: those of pages a test before left open are
-        /// let go as the app lets them go when their page is popped, so the next app starts with fresh ones.
-        /// </summary>
-        private static void CloseOpenPages()
-        {
-            if (Phone.App?.MainPage == null)
-            {
-                return;
-            }
-            foreach (Page page in Phone.App.MainPage.Navigation.ModalStack.Concat(new[] { Phone.App.MainPage }).ToList())
-            {
-                foreach (Page pageOpen in new[] { page }.Concat(page.Descendants().OfType<Page>()))
-                {
-                    (pageOpen.BindingContext as DorviRen.ViewModels.BaseViewModel)?.OnPopAsync(pageOpen);
-                }
-            }
-        }
-
-        /// <summary>
-        /// A fresh app (the database lives as long as the process: each test adds a job of its own); a job for Alice Smith is added from Job Management and opened.
+        /// A fresh app; a job for Alice Smith is added from Job Management and opened.
         /// </summary>
         private static JobModel StartWithJob()
         {
-            CloseOpenPages();
             TestPhone.CreateApp();
             ImageButton buttonJobs = Screen.Items().Select(item => item.element).OfType<ImageButton>()
                 .First(button => ((FileImageSource)button.Source).File == "jobmanagement.png");
@@ -162,16 +142,15 @@ namespace DorviRen.Tests
             WaitFor("JobManagementPage");
             Tap("Add New Job");
             WaitFor("CreateEditJobPage");
-            string sJobID = "J" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            foreach (string sText in new[] { sJobID, "Alice Smith", "1 High St", "Flat 2", "Leeds", "Yorks", "LS1 1AA", "UK", "0113 496 0000", "alice@example.com" })
+            foreach (string sText in new[] { "J100", "Alice Smith", "1 High St", "Flat 2", "Leeds", "Yorks", "LS1 1AA", "UK", "0113 496 0000", "alice@example.com" })
             {
                 TestPhone.Run("type [] " + sText);
             }
             Tap("Save");
             Tap("View Open Jobs");
-            Tap(sJobID + " | Alice Smith");
+            Tap("J100 | Alice Smith");
             WaitFor("ViewOpenJobPage");
-            return DorviRen.App.JobsDB.GetAllItems().Single(job => job.sJobID == sJobID);
+            return DorviRen.App.JobsDB.GetAllItems().Single();
         }
 
         /// <summary>
@@ -287,7 +266,7 @@ namespace DorviRen.Tests
             CreateRecord();
 
             GasSafetyRecordModel record = SavedRecord(job);
-            Assert.Matches("^OBDELIA-LGSR-A-[0-9]{6}$", record.sRecordID);
+            Assert.Equal("OBDELIA-LGSR-A-000001", record.sRecordID);
             Assert.Equal("Landlord Gas Safety Record", record.sGasSafetyRecordTitle);
             Assert.Equal("Alice Smith", record.sCustomerName);
             Assert.Equal(PASSFAILNA.FAIL, record.enumOutcomeOfGasSupplyPipeworkVisualInspection);
@@ -308,8 +287,7 @@ namespace DorviRen.Tests
 
             // The next record takes the next number.
             CreateRecord();
-            List<string> listIDs = DorviRen.App.GasSafetyRecordsDB.GetGasSafetyRecordsListForJobID(job.guidItemID).Select(item => item.sRecordID).ToList();
-            Assert.Equal(int.Parse(record.sRecordID.Substring(15)) + 1, int.Parse(listIDs[0].Substring(15)));
+            Assert.Equal("OBDELIA-LGSR-A-000002", DorviRen.App.GasSafetyRecordsDB.GetGasSafetyRecordsListForJobID(job.guidItemID)[0].sRecordID);
         }
 
         /// <summary>
@@ -344,7 +322,7 @@ namespace DorviRen.Tests
             ViewRecord();
 
             string sScreen = TestPhone.Run("show");
-            Assert.Contains("Record ID: OBDELIA-LGSR-A-", sScreen);
+            Assert.Contains("Record ID: OBDELIA-LGSR-A-000001", sScreen);
             Assert.Contains("Location: Kitchen", sScreen);
             Assert.Contains("Outcome of gas supply pipework visual inspection: Fail", sScreen);
             Assert.Contains("NEXT SAFETY CHECK: " + new DateTime(2031, 3, 14).ToLongDateString(), sScreen);
@@ -379,7 +357,7 @@ namespace DorviRen.Tests
             {
                 Assert.Contains(sValue, sPdf);
             }
-            Assert.Matches("Record ID: OBDELIA-LGSR-A-[0-9]{6}", sPdf);
+            Assert.Contains("Record ID: OBDELIA-LGSR-A-000001", sPdf);
 
             Tap("Share");
             Assert.True(Phone.RunUntil(() => Share.LastShareDirectory != sLastShare, 10000));
