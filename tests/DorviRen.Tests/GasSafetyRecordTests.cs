@@ -136,9 +136,7 @@ namespace DorviRen.Tests
         private static JobModel StartWithJob()
         {
             TestPhone.CreateApp();
-            ImageButton buttonJobs = Screen.Items().Select(item => item.element).OfType<ImageButton>()
-                .First(button => ((FileImageSource)button.Source).File == "jobmanagement.png");
-            buttonJobs.SendClicked();
+            Tap("jobmanagement.png");
             WaitFor("JobManagementPage");
             Tap("Add New Job");
             WaitFor("CreateEditJobPage");
