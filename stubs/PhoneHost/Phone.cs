@@ -93,11 +93,12 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// For a test that starts afresh: drops queued work and timers of the app before, and forgets it.
+        /// For a test that starts afresh: drops the popups, queued work and timers of the app before, and forgets it.
         /// </summary>
         public static void Reset()
         {
             Start();
+            StandIns.Reset();
             lock (listQueue)
             {
                 listQueue.Clear();
@@ -105,7 +106,6 @@ namespace PhoneHost
             Ticker.SetDefault(new PhoneTicker());
             app = null;
             listShown.Clear();
-            StandIns.Reset();
             Xamarin.Essentials.VersionTracking.ForgetTracking();
             bQuit = false;
         }

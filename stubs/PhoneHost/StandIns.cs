@@ -182,10 +182,15 @@ namespace PhoneHost
 
         #region Reset
         /// <summary>
-        /// For a test that starts afresh: the radio emptied and on, and the dialogs shown so far not printed again.
+        /// For a test that starts afresh: the popups left closed, the radio emptied and on, and the dialogs shown so far not
+        /// printed again.
         /// </summary>
         public static void Reset()
         {
+            while (Popups().Any())
+            {
+                PopPopup();
+            }
             if (Type.GetType(sRadio) != null)
             {
                 CallRadio("Reset");

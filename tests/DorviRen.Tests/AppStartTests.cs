@@ -54,19 +54,36 @@ namespace DorviRen.Tests
         }
 
         /// <summary>
-        /// Starts the app on a fresh phone and answers its first screen: What's New, the region, no details now.
+        /// Starts the app on a fresh phone and answers its first screen.
         /// </summary>
         internal static Application StartInRegion(string sRegionImage)
         {
-            Application app = TestPhone.CreateApp();
+            Application app = FreshApp.Create();
+            PassFirstScreen(sRegionImage);
+            return app;
+        }
+
+        /// <summary>
+        /// Answers what a new app shows first: What's New, the region, and no company details now.
+        /// </summary>
+        internal static void PassFirstScreen(string sRegionImage)
+        {
             WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 1, "What's New");
             TestPhone.Run("tap OK");
             WaitForPage<RegionSelectionPage>();
+            int iShown = Acr.UserDialogs.UserDialogs.ShownDialogs.Count;
             TapImage(sRegionImage);
-            WaitFor(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Count == 1, "details prompt");
-            TestPhone.Run("answer No");
+            AnswerDetailsPrompt(iShown, "No");
             WaitForPage<LandingPage>();
-            return app;
+        }
+
+        /// <summary>
+        /// Answers the company and engineer details prompt shown since iShown dialogs had been shown.
+        /// </summary>
+        internal static void AnswerDetailsPrompt(int iShown, string sAnswer)
+        {
+            WaitFor(() => Acr.UserDialogs.UserDialogs.ShownDialogs.Skip(iShown).Any(d => d.Title == "Company & Engineer Details"), "details prompt");
+            TestPhone.Run("answer " + sAnswer);
         }
 
         /// <summary>
@@ -109,7 +126,7 @@ namespace DorviRen.Tests
         [Fact]
         public void FreshPhoneAsksForTheRegionBeforeTheLandingPage()
         {
-            TestPhone.CreateApp();
+            FreshApp.Create();
             WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 1, "What's New");
             Assert.StartsWith("[popup] WhatsNewPage", TestPhone.Run("show"));
             TestPhone.Run("tap OK");
