@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using DorviRen.Models;
@@ -189,6 +190,32 @@ namespace DorviRen.Tests
             Assert.Contains("Compatible Devices", sScreen);
             Assert.Contains("DC710 & DC711 - Flue Gas Analyser", sScreen);
             Assert.Contains("OBDELIA287 - Clamp On Meter", sScreen);
+        }
+
+        [Fact]
+        public void DeviceInfoShowsWhatTheDeviceTellsAboutItself()
+        {
+            StartInRegion("ukeurope.png");
+            Guid guidInfo = new Guid("0000180a-0000-1000-8000-00805f9b34fb");
+            Plugin.BLE.SimulatedDevice device = Plugin.BLE.SimulatedRadio.AddDevice("SP620-40123", Guid.NewGuid());
+            device.PushText(guidInfo, new Guid("00002a25-0000-1000-8000-00805f9b34fb"), "SN40123");
+            device.PushText(guidInfo, new Guid("00002a27-0000-1000-8000-00805f9b34fb"), "HW2");
+            device.PushText(guidInfo, new Guid("00002a26-0000-1000-8000-00805f9b34fb"), "FW1.7");
+            device.PushText(ManometerTests.guidSP620Service, ManometerTests.guidSP620Units, "mBar");
+            Screen.Items().Select(item => item.element).OfType<Button>().Single(b => b.Text.StartsWith("Tap to start Scanning")).SendClicked();
+            WaitFor(() => Screen.Items().Any(item => item.sName == "ListName[0]"), "SP620 listed");
+            TestPhone.Run("tap ListName[0]");
+            Action actionSend = () => device.PushText(ManometerTests.guidSP620Service, ManometerTests.guidSP620Reading, "1.50");
+            Assert.True(ManometerTests.RunWhileSending(() => Screen.Items().Any(item => item.sText == "1.50"), actionSend));
+
+            ((IMenuItemController)Screen.Items().Single(item => item.sKind == "Toolbar").element).Activate();
+            Assert.True(ManometerTests.RunWhileSending(() => PopupNavigation.Instance.PopupStack.Count == 1, actionSend));
+            string sScreen = TestPhone.Run("show");
+            Assert.Contains("Device Info", sScreen);
+            foreach (string sLine in new[] { "Model Name: SP620", "Serial Number: SN40123", "Hardware Version: HW2", "Firmware Version: FW1.7" })
+            {
+                Assert.Contains(sLine, sScreen);
+            }
         }
 
         [Fact]
