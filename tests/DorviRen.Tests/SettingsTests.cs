@@ -284,6 +284,24 @@ namespace DorviRen.Tests
             Assert.Contains("Picker pickerPressureUnits: kPa", TestPhone.Run("show"));
         }
 
+        [Fact]
+        public void ThemeColourChosenInSettingsOtherColoursTheAppAfterARestart()
+        {
+            StartInRegion("ukeurope.png");
+            OpenSettings("other.png");
+            Page page = WaitForPage<SettingsOtherContentPage>();
+            // The swatch opens the phone's list of colours; the colour is chosen there.
+            View viewSwatch = (View)Screen.Items().Single(item => item.sKind == "Tap").element;
+            viewSwatch.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(viewSwatch);
+            page.FindByName<Picker>("pickerColorPicker").SelectedItem = "Renlemex Beck Blue";
+            TestPhone.Run("back");
+            WaitForPage<SettingsPage>();
+
+            Restart();
+            Assert.Equal("Renlemex Beck Blue", Stored().sThemeColourName);
+            Assert.Equal(Color.FromHex("#005EB8"), (Color)Phone.App.Resources["OBDELIAThemeColor"]);
+        }
+
         [Theory]
         [InlineData("alertlevels.png", "2000", "1999", "High CO Alert Level (PPM):")]
         [InlineData("alertlevels.png", "20", "0", "Ambient CO Alert Level (PPM):")]
