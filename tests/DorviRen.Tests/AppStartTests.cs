@@ -58,16 +58,7 @@ namespace DorviRen.Tests
         /// </summary>
         internal static Application StartInRegion(string sRegionImage)
         {
-            Application app = FreshApp.Create();
-            PassFirstScreen(sRegionImage);
-            return app;
-        }
-
-        /// <summary>
-        /// Answers what a new app shows first: What's New, the region, and no company details now.
-        /// </summary>
-        internal static void PassFirstScreen(string sRegionImage)
-        {
+            Application app = TestPhone.CreateFreshApp();
             WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 1, "What's New");
             TestPhone.Run("tap OK");
             WaitForPage<RegionSelectionPage>();
@@ -75,6 +66,7 @@ namespace DorviRen.Tests
             TapImage(sRegionImage);
             AnswerDetailsPrompt(iShown, "No");
             WaitForPage<LandingPage>();
+            return app;
         }
 
         /// <summary>
@@ -126,7 +118,7 @@ namespace DorviRen.Tests
         [Fact]
         public void FreshPhoneAsksForTheRegionBeforeTheLandingPage()
         {
-            FreshApp.Create();
+            TestPhone.CreateFreshApp();
             WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 1, "What's New");
             Assert.StartsWith("[popup] WhatsNewPage", TestPhone.Run("show"));
             TestPhone.Run("tap OK");
