@@ -27,7 +27,7 @@ namespace DorviRen.Tests
         }
 
         /// <summary>
-        /// The app is closed and started again on the same phone storage.
+        /// The app is closed and started again on the same phone storage; answers how many dialogs had been shown.
         /// </summary>
         private static int Restart()
         {
