@@ -326,6 +326,9 @@ namespace PhoneHost
             switch (item.element)
             {
                 case Button button:
+                    // A finger down and up, then the click, as the renderer reports a touch.
+                    button.SendPressed();
+                    button.SendReleased();
                     button.SendClicked();
                     return;
                 case ImageButton imageButton:

@@ -1934,7 +1934,7 @@ namespace DorviRen.ViewModels
 
             // The sub-readings page sends the reading back by its device type.
             currentReading.deviceType = App.SelectedDeviceType;
-            await _navigationService.NavigateToAsync("ViewReportSubReadingsPage", true);
+            await _navigationService.NavigateToAsync("ViewReportSubReadingsPage");
             Messenger.Default.Send<NotificationMessage<ReadingModel>>(new NotificationMessage<ReadingModel>(currentReading, "ViewReportSubReadingsPage-View"));
 		}
 
