@@ -12,9 +12,9 @@ using Xunit;
 namespace DorviRen.Tests
 {
     /// <summary>
-    /// An instrument in range of a fresh phone, chosen on the scan page as a user does, and kept talking: its
-    /// reading goes out again every half second, as a real one keeps notifying (the view models give up on
-    /// a device silent for 2 s).
+    /// An instrument in range of a fresh phone, chosen on the scan page as a user does, and kept talking once it
+    /// has a reading: the reading goes out again every half second, as a real one keeps notifying (the view
+    /// models give up on a device silent for 2 s).
     /// </summary>
     internal sealed class Instrument
     {

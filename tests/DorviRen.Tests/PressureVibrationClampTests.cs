@@ -92,6 +92,14 @@ namespace DorviRen.Tests
             });
         }
 
+        /// <summary>
+        /// The meter holds: its held reading is shown under a HOLD label.
+        /// </summary>
+        private static bool ShowsHoldReading()
+        {
+            return Screen.Items().Any(item => item.sKind == "Label" && item.sText == "HOLD");
+        }
+
         private static string[] Commands(Instrument instrument)
         {
             return instrument.device.Written.Select(write => write.Text.TrimEnd()).ToArray();
@@ -238,6 +246,21 @@ namespace DorviRen.Tests
         }
 
         [Fact]
+        public void TheGraphGainsAPointEachRefreshUntilCleared()
+        {
+            ConnectVacuumGauge("450");
+            TestPhone.Run("tab 1");
+            OxyPlot.PlotModel plot = Screen.TopPage().Descendants().OfType<OxyPlot.Xamarin.Forms.PlotView>().Single().Model;
+            Func<int> iPoints = () => plot.Series.OfType<OxyPlot.Series.LineSeries>().Sum(line => line.Points.Count);
+            Assert.True(Phone.RunUntil(() => iPoints() >= 2));
+            Assert.Equal(450, plot.Series.OfType<OxyPlot.Series.LineSeries>().SelectMany(line => line.Points).Last().Y);
+
+            TestPhone.Run("tap Clear");
+            Assert.True(iPoints() <= 1);
+            Assert.True(Phone.RunUntil(() => iPoints() >= 2));
+        }
+
+        [Fact]
         public void TheStartUpCountdownIsShownUntilTheFirstReading()
         {
             Instrument gauge = ConnectVacuumGaugeReading("+   5");
@@ -260,8 +283,8 @@ namespace DorviRen.Tests
             Assert.Equal(new[] { "READ_SINGLE@", "GET_BT_FUN@", "GET_BT_REC@", "GET_BT_REL@", "GET_BT_HOLD@", "GET_BT_RNG@", "READ_ON@" }, Commands(clamp));
 
             TestPhone.Run("tap hold");
-            Instrument.WaitFor("HOLD");
-            TestPhone.Run("tap hold");
+            Assert.True(Phone.RunUntil(ShowsHoldReading));
+            // Any other key lets go of hold first.
             TestPhone.Run("tap range");
             Instrument.WaitFor("60.00 V");
             TestPhone.Run("tap 60.00 V");
@@ -273,6 +296,21 @@ namespace DorviRen.Tests
             Assert.Contains("ACV,230.5,V", Instrument.EmailedCsv());
         }
 
+        [Fact]
+        public void ACommandTheMeterRefusesChangesNothing()
+        {
+            Instrument clamp = ConnectClampMeter("RULES");
+            TestPhone.Run("tab 1");
+            Instrument.WaitFor("230.5");
+            TestPhone.Run("tap hold");
+            Assert.True(Phone.RunUntil(() => Commands(clamp).Last() == "SET_BT_HOLD_ON@"));
+            Assert.False(Phone.RunUntil(ShowsHoldReading, 1000));
+
+            int iCommands = Commands(clamp).Length;
+            TestPhone.Run("tap hold");
+            Assert.True(Phone.RunUntil(() => Commands(clamp).Length > iCommands));
+            Assert.Equal("SET_BT_HOLD_ON@", Commands(clamp).Last());
+        }
         #endregion
     }
 }
