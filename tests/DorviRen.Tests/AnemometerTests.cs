@@ -53,21 +53,6 @@ namespace DorviRen.Tests
         }
 
         /// <summary>
-        /// Leaves every page over the main menu, as going back does: their view models are made afresh for the next
-        /// visit (the view model locator keeps one of each for the whole process, so the next test's app would
-        /// otherwise get the instrument's view model in the state this test left it).
-        /// </summary>
-        public static void LeavePages()
-        {
-            INavigation navigation = Phone.App?.MainPage?.Navigation;
-            while (navigation != null && navigation.ModalStack.Count > 0)
-            {
-                navigation.PopModalAsync(false);
-                Phone.Pump(10);
-            }
-        }
-
-        /// <summary>
         /// Sends the reading now and every half second after, while the device stays connected.
         /// </summary>
         public void KeepSending(string sText)
@@ -130,13 +115,8 @@ namespace DorviRen.Tests
     /// <summary>
     /// The SP555 and SP565 anemometers: duct, live velocity and volume flow, the log, the averages and their reports.
     /// </summary>
-    public class AnemometerTests : IDisposable
+    public class AnemometerTests
     {
-        public void Dispose()
-        {
-            Instrument.LeavePages();
-        }
-
         /// <summary>
         /// Taps a duct size button and sets the length in its popup.
         /// </summary>

@@ -11,13 +11,8 @@ namespace DorviRen.Tests
     /// <summary>
     /// The SP9080 vibration meter, the SP670 high pressure probe, the 605BT vacuum gauge and the clamp meter.
     /// </summary>
-    public class PressureVibrationClampTests : IDisposable
+    public class PressureVibrationClampTests
     {
-        public void Dispose()
-        {
-            Instrument.LeavePages();
-        }
-
         #region Devices
         private static readonly Guid guidVibrationService = new Guid("7e2ccf2a-37bc-45b0-9331-128f406da5a2");
         private static readonly Guid guidISO = new Guid("7a2ce54a-37bc-45b0-9331-128f406da5a2");
