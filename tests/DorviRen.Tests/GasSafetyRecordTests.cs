@@ -131,27 +131,24 @@ namespace DorviRen.Tests
 
         #region Job helpers
         /// <summary>
-        /// A fresh app (the database lives as long as the process: each test adds a job of its own); a job for Alice Smith is added from Job Management and opened.
+        /// A fresh app; a job for Alice Smith is added from Job Management and opened.
         /// </summary>
         private static JobModel StartWithJob()
         {
             TestPhone.CreateApp();
-            ImageButton buttonJobs = Screen.Items().Select(item => item.element).OfType<ImageButton>()
-                .First(button => ((FileImageSource)button.Source).File == "jobmanagement.png");
-            buttonJobs.SendClicked();
+            Tap("jobmanagement.png");
             WaitFor("JobManagementPage");
             Tap("Add New Job");
             WaitFor("CreateEditJobPage");
-            string sJobID = "J" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            foreach (string sText in new[] { sJobID, "Alice Smith", "1 High St", "Flat 2", "Leeds", "Yorks", "LS1 1AA", "UK", "0113 496 0000", "alice@example.com" })
+            foreach (string sText in new[] { "J100", "Alice Smith", "1 High St", "Flat 2", "Leeds", "Yorks", "LS1 1AA", "UK", "0113 496 0000", "alice@example.com" })
             {
                 TestPhone.Run("type [] " + sText);
             }
             Tap("Save");
             Tap("View Open Jobs");
-            Tap(sJobID + " | Alice Smith");
+            Tap("J100 | Alice Smith");
             WaitFor("ViewOpenJobPage");
-            return DorviRen.App.JobsDB.GetAllItems().Single(job => job.sJobID == sJobID);
+            return DorviRen.App.JobsDB.GetAllItems().Single();
         }
 
         /// <summary>
@@ -170,7 +167,7 @@ namespace DorviRen.Tests
         /// <summary>
         /// The four pages of a new inspection, then SAVE; back on the record's inspection list.
         /// </summary>
-        private static void AddInspection(string sLocation, string sType)
+        private static void AddInspection(string sLocation, string sType, string sDefects = "Loose flue collar")
         {
             Tap("Add New Appliance Inspection");
             WaitFor("ApplianceInspectionApplianceDetailsContentPage");
@@ -196,7 +193,7 @@ namespace DorviRen.Tests
             Fill("Carbon Monoxide (CO)(PPM)", "12");
             Fill("Carbon Dioxide (CO2)(%)", "9.4");
             Tap("NEXT >");
-            Fill("Defects Identified?", "Loose flue collar");
+            Fill("Defects Identified?", sDefects);
             Fill("Remedial Action Taken?", "Collar refitted");
             Choose("Has Warning Advice Notice Been Issued?", "Yes");
             Tap("SAVE");
@@ -206,12 +203,12 @@ namespace DorviRen.Tests
         /// <summary>
         /// From the job's page: a new record through its six pages with one inspection, signed and saved.
         /// </summary>
-        private static void CreateRecord()
+        private static void CreateRecord(string sDefects = "Loose flue collar")
         {
             Tap("Add New Gas Safety Record");
             WaitFor("GasSafetyRecordAddressesContentPage");
             Tap("NEXT >");
-            AddInspection("Kitchen", "Boiler");
+            AddInspection("Kitchen", "Boiler", sDefects);
             Tap("NEXT >");
             Choose("Outcome of gas installation pipework visual inspection?", "Pass");
             Choose("Outcome of gas supply pipework visual inspection?", "Fail");
@@ -267,7 +264,7 @@ namespace DorviRen.Tests
             CreateRecord();
 
             GasSafetyRecordModel record = SavedRecord(job);
-            Assert.Matches("^OBDELIA-LGSR-A-[0-9]{6}$", record.sRecordID);
+            Assert.Equal("OBDELIA-LGSR-A-000001", record.sRecordID);
             Assert.Equal("Landlord Gas Safety Record", record.sGasSafetyRecordTitle);
             Assert.Equal("Alice Smith", record.sCustomerName);
             Assert.Equal(PASSFAILNA.FAIL, record.enumOutcomeOfGasSupplyPipeworkVisualInspection);
@@ -285,6 +282,10 @@ namespace DorviRen.Tests
             Assert.Equal(9.4, inspection.dCO2MinReadingPercent);
             Assert.Equal("Loose flue collar", inspection.sDefectsIdentified);
             Assert.Equal(YESNO.YES, inspection.enumHasWarningAdviceNoticeBeenIssued);
+
+            // The next record takes the next number.
+            CreateRecord();
+            Assert.Equal("OBDELIA-LGSR-A-000002", DorviRen.App.GasSafetyRecordsDB.GetGasSafetyRecordsListForJobID(job.guidItemID)[0].sRecordID);
         }
 
         /// <summary>
@@ -319,7 +320,7 @@ namespace DorviRen.Tests
             ViewRecord();
 
             string sScreen = TestPhone.Run("show");
-            Assert.Contains("Record ID: OBDELIA-LGSR-A-", sScreen);
+            Assert.Contains("Record ID: OBDELIA-LGSR-A-000001", sScreen);
             Assert.Contains("Location: Kitchen", sScreen);
             Assert.Contains("Outcome of gas supply pipework visual inspection: Fail", sScreen);
             Assert.Contains("NEXT SAFETY CHECK: " + new DateTime(2031, 3, 14).ToLongDateString(), sScreen);
@@ -328,6 +329,217 @@ namespace DorviRen.Tests
             List<int> listInk = PaintedInk();
             Assert.Equal(2, listInk.Count);
             Assert.All(listInk, iInk => Assert.True(iInk > 100, "ink " + iInk));
+        }
+
+        [Fact]
+        public void EmailedAndSharedPdfHoldsTheRecordsValues()
+        {
+            StartWithJob();
+            SignAsEngineer();
+            CreateRecord();
+            ViewRecord();
+            string sLastEmail = Email.LastMessageDirectory;
+            string sLastShare = Share.LastShareDirectory;
+
+            Tap("Email");
+            Assert.True(Phone.RunUntil(() => Email.LastMessageDirectory != sLastEmail, 10000));
+            string sMessage = File.ReadAllText(Path.Combine(Email.LastMessageDirectory, "message.txt"));
+            Assert.Contains("To: alice@example.com", sMessage);
+            Assert.Contains("Subject: DorviRen Gas Safety Record Report", sMessage);
+            string sPdf = PdfText(Email.LastMessageDirectory);
+            foreach (string sValue in new[] { "Landlord Gas Safety Record", "Name: Eve Fitter", "Alice Smith", "LS1 1AA",
+                "Location: Kitchen", "Operating Pressure: 20.50 mbars", "Is Appliance Safe to Use: No", "Carbon Monoxide (CO): 12 PPM",
+                "Loose flue collar", "Collar refitted", "Has Warning Advice Notice Been Issued: Yes",
+                "Outcome of gas supply pipework visual inspection: Fail", "Smoke alarm present & working: N/A",
+                "NEXT SAFETY CHECK: " + new DateTime(2031, 3, 14).ToLongDateString(), "Received By: Bob Jones", "Issued By: Eve Fitter" })
+            {
+                Assert.Contains(sValue, sPdf);
+            }
+            Assert.Contains("Record ID: OBDELIA-LGSR-A-000001", sPdf);
+
+            Tap("Share");
+            Assert.True(Phone.RunUntil(() => Share.LastShareDirectory != sLastShare, 10000));
+            Assert.Equal(sPdf, PdfText(Share.LastShareDirectory));
+        }
+
+        [Fact]
+        public void DeletedRecordGoesWithItsInspections()
+        {
+            JobModel job = StartWithJob();
+            CreateRecord();
+            Guid guidRecord = SavedRecord(job).guidItemID;
+            ViewRecord();
+
+            Tap("Delete");
+            Assert.Equal("Delete Gas Safety Record", UserDialogs.OpenDialogs.Single().Title);
+            TestPhone.Run("answer Yes");
+            // The job's report list, now empty, goes back to the job.
+            WaitFor("ViewOpenJobPage");
+            Assert.DoesNotContain("View Reports", TestPhone.Run("show"));
+            Assert.Null(DorviRen.App.GasSafetyRecordsDB.GetItem(guidRecord));
+            Assert.Empty(DorviRen.App.ApplianceInspectionsDB.GetApplianceInspectionsListForGasSafetyRecord(guidRecord));
+        }
+
+        [Fact]
+        public void EditedRecordIsSavedWithTheInspectionsLeftOnIt()
+        {
+            JobModel job = StartWithJob();
+            CreateRecord();
+            string sRecordID = SavedRecord(job).sRecordID;
+            ViewRecord();
+
+            Tap("Edit");
+            WaitFor("GasSafetyRecordAddressesContentPage");
+            Tap("NEXT >");
+            AddInspection("Lounge", "Fire");
+            // Row 0 is the kitchen boiler saved with the record.
+            Tap("Delete");
+            Tap("Edit");
+            WaitFor("ApplianceInspectionApplianceDetailsContentPage");
+            Assert.Equal("Lounge", Text("Location"));
+            Fill("Location", "Living room");
+            Tap("NEXT >");
+            Tap("NEXT >");
+            Tap("NEXT >");
+            Tap("SAVE");
+            WaitFor("GasSafetyRecordApplianceInspectionsContentPage");
+            Tap("NEXT >");
+            Tap("NEXT >");
+            Tap("NEXT >");
+            Fill("Title", "Gas Safety Record (revised)");
+            Tap("NEXT >");
+            Tap("Save");
+            WaitFor("ViewGasSafetyRecordPage");
+
+            Assert.Contains("Location: Living room", TestPhone.Run("show"));
+            GasSafetyRecordModel record = SavedRecord(job);
+            Assert.Equal("Gas Safety Record (revised)", record.sGasSafetyRecordTitle);
+            Assert.Equal(sRecordID, record.sRecordID);
+            Assert.Equal(new[] { "Living room" }, record.applianceInspections.Select(inspection => inspection.sLocation));
+        }
+
+        [Fact]
+        public void SavedFlueGasAndPressureReadingsAreImportedIntoTheInspection()
+        {
+            JobModel job = StartWithJob();
+            foreach (READINGTYPE readingType in new[] { READINGTYPE.FGA, READINGTYPE.LIVEPRESSURE })
+            {
+                ReadingModel reading = new ReadingModel
+                {
+                    guidParentID = job.guidItemID,
+                    deviceType = DEVICETYPE.DC710,
+                    readingType = readingType,
+                    sReferenceID = "Flue " + readingType,
+                    dtDateTimeReadingTaken = DateTime.Now,
+                    dCOReadingPPM = 25,
+                    dCO2ReadingPercent = 9.1,
+                    dPressureReadingMBar = 19.8
+                };
+                DorviRen.App.ReadingsDB.SaveUpdateItem(reading, item => { });
+            }
+            Tap("Add New Gas Safety Record");
+            Tap("NEXT >");
+            Tap("Add New Appliance Inspection");
+            DorviRen.ViewModels.ApplianceInspectionViewModel viewModel = (DorviRen.ViewModels.ApplianceInspectionViewModel)Screen.TopPage().BindingContext;
+            TestPhone.Run("tab 2");
+
+            ((Button)After("Reading 2/Max", item => item.sText == "Select Reading").element).SendClicked();
+            WaitFor("SelectReportPage");
+            string sScreen = TestPhone.Run("show");
+            Assert.Contains("Flue FGA", sScreen);
+            Assert.DoesNotContain("Flue LIVEPRESSURE", sScreen);
+            Tap("list[0]");
+            WaitFor("ApplianceInspectionCombustionAnalysisReadingsContentPage");
+
+            // CO, CO2 and their ratio under each reading.
+            Assert.Equal(new[] { "[]", "[]", "Incalculable", "25", "9.1", "0.0003" }, Screen.Items().Where(item => item.element is Entry).Select(item => item.sText));
+            Assert.Equal(25, viewModel.currentApplianceInspection.dCOMaxReadingPPM);
+
+            TestPhone.Run("tab 1");
+            Choose("INSPECTION DETAILS", "Operating Pressure (mbars)");
+            ((Button)After("Operating Pressure (mbars)", item => item.sText == "Select Reading").element).SendClicked();
+            WaitFor("SelectReportPage");
+            Assert.Contains("Flue LIVEPRESSURE", TestPhone.Run("show"));
+            Tap("list[0]");
+            WaitFor("ApplianceInspectionInspectionDetailsContentPage");
+            Assert.Equal("19.8", Text("Operating Pressure (mbars)"));
+        }
+
+        [Fact]
+        public void LongDefectsTextIsWrappedIntoThePdf()
+        {
+            string sDefects = string.Join(" ", Enumerable.Range(1, 150).Select(i => "defect" + i)) + "\r\nFlueterminalobstructedbyclimbingplantsandneedsclearing";
+            StartWithJob();
+            CreateRecord(sDefects);
+            ViewRecord();
+            string sLastEmail = Email.LastMessageDirectory;
+
+            Tap("Email");
+            Assert.True(Phone.RunUntil(() => Email.LastMessageDirectory != sLastEmail, 10000));
+            string sPdf = PdfText(Email.LastMessageDirectory);
+            Assert.Contains(string.Join(" ", Enumerable.Range(1, 150).Select(i => "defect" + i)) + " Flueterminal", sPdf);
+            Assert.Contains("Flueterminalobstructedbyclimbingplantsandneedsclearing", sPdf.Replace(" ", ""));
+            Assert.True(PdfSharp.Pdf.IO.PdfReader.Open(Directory.GetFiles(Email.LastMessageDirectory, "*.pdf").Single(), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).PageCount > 1);
+        }
+
+        [Theory]
+        [InlineData("landlord@example.com", true)]
+        [InlineData("landlord@example", false)]
+        [InlineData("", false)]
+        public void DifferentLandlordNeedsAValidEmailBeforeNext(string sEmail, bool bNextEnabled)
+        {
+            StartWithJob();
+            Tap("Add New Gas Safety Record");
+            WaitFor("GasSafetyRecordAddressesContentPage");
+            Choose("LANDLORD ADDRESS", "Different than Customers");
+            Assert.False(((Button)Screen.Find("NEXT >", item => item.element is Button).element).IsEnabled);
+            Fill("Landlord Name", "Carl Lord");
+            Fill("Address Line 1", "9 Low Rd");
+            Fill("Town/City", "York");
+            Fill("Postcode/Zipcode", "YO1 2AB");
+            Fill("Email", sEmail);
+
+            Assert.Equal(bNextEnabled, ((Button)Screen.Find("NEXT >", item => item.element is Button).element).IsEnabled);
+        }
+
+        [Theory]
+        [InlineData("Yes", 1)]
+        [InlineData("No", 0)]
+        public void LeavingANewRecordAsksWhetherToSaveIt(string sAnswer, int iRecordsSaved)
+        {
+            JobModel job = StartWithJob();
+            Tap("Add New Gas Safety Record");
+            WaitFor("GasSafetyRecordAddressesContentPage");
+            Tap("NEXT >");
+            AddInspection("Hall", "Meter");
+
+            TestPhone.Run("back");
+            Assert.Equal("Save 'Gas Safety Record' before exiting?", UserDialogs.OpenDialogs.Single().Message);
+            TestPhone.Run("answer " + sAnswer);
+            WaitFor("ViewOpenJobPage");
+            Assert.Equal(iRecordsSaved, DorviRen.App.GasSafetyRecordsDB.GetGasSafetyRecordsListForJobID(job.guidItemID).Count);
+        }
+
+        [Fact]
+        public void SignOffSavesOnlyWithANameAndASignature()
+        {
+            JobModel job = StartWithJob();
+            Tap("Add New Gas Safety Record");
+            WaitFor("GasSafetyRecordAddressesContentPage");
+            TestPhone.Run("tab 5");
+
+            Fill("Received By Name", "Bob Jones");
+            Tap("Save");
+            Assert.Equal("GasSafetyRecordSignOffContentPage", PageName());
+            Assert.Empty(DorviRen.App.GasSafetyRecordsDB.GetGasSafetyRecordsListForJobID(job.guidItemID));
+            Sign(10, 10, 60, 40);
+            Tap("Touch here to Clear");
+            Assert.False(((Button)Screen.Find("Save", item => item.element is Button).element).IsEnabled);
+
+            Sign(10, 10, 60, 40);
+            Tap("Save");
+            WaitFor("ViewOpenJobPage");
+            Assert.Equal("Bob Jones", SavedRecord(job).sReceivedByName);
         }
     }
 }
