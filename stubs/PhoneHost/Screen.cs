@@ -142,7 +142,8 @@ namespace PhoneHost
                     break;
                 case ImageButton imageButton:
                     item.sKind = "Button";
-                    item.sText = "";
+                    // The phone shows the picture: its file name stands for it.
+                    item.sText = imageButton.Source is FileImageSource fileSource ? fileSource.File : "";
                     break;
                 case Entry entry:
                     item.sKind = "Entry";
@@ -288,11 +289,20 @@ namespace PhoneHost
 
         #region Finding
         /// <summary>
-        /// The item with that name, else that text (exact, then ignoring case), among those bFits takes.
+        /// The item with that name, else that text (exact, then ignoring case), among those bFits takes; "TEXT#N" the
+        /// N-th of that name or text.
         /// </summary>
         public static ScreenItem Find(string sNameOrText, Func<ScreenItem, bool> bFits)
         {
             List<ScreenItem> listItems = Items().Where(bFits).ToList();
+            // "TEXT#N": the N-th item of that name or text (text may be empty; "-" is no name), for a picture, caption or
+            // unnamed view shown more than once.
+            int iHash = sNameOrText.LastIndexOf('#');
+            if (iHash >= 0 && int.TryParse(sNameOrText.Substring(iHash + 1), out int iNth) && iNth >= 1)
+            {
+                string sBase = sNameOrText.Substring(0, iHash);
+                return listItems.Where(item => (item.sName ?? "-") == sBase || (item.sText ?? "") == sBase).Skip(iNth - 1).FirstOrDefault();
+            }
             return listItems.FirstOrDefault(item => item.sName == sNameOrText)
                 ?? listItems.FirstOrDefault(item => item.sText == sNameOrText)
                 ?? listItems.FirstOrDefault(item => string.Equals(item.sText, sNameOrText, StringComparison.OrdinalIgnoreCase))

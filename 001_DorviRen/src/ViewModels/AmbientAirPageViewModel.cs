@@ -90,7 +90,7 @@ namespace DorviRen.ViewModels
 		#endregion
 
 		#region Constructor
-		public AmbientAirPageViewModel(INavigationServiceOBDELIA navigationService, IUserDialogs userDialogs) : base(null)
+		public AmbientAirPageViewModel(INavigationServiceOBDELIA navigationService, IUserDialogs userDialogs) : base(Plugin.BLE.CrossBluetoothLE.Current.Adapter)
 		{
 			_navigationService = navigationService ?? throw new ArgumentNullException(nameof(navigationService));
 			_userDialogs = userDialogs;

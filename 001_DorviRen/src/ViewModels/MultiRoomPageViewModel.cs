@@ -1800,7 +1800,7 @@ namespace DorviRen.ViewModels
         /// The base gets null. The navigation service is required, and the dialogs service is kept
         /// as given.
         /// </summary>
-        public MultiRoomPageViewModel(INavigationServiceOBDELIA navigationService, IUserDialogs userDialogs) : base(null)
+        public MultiRoomPageViewModel(INavigationServiceOBDELIA navigationService, IUserDialogs userDialogs) : base(Plugin.BLE.CrossBluetoothLE.Current.Adapter)
         {
             _navigationService = navigationService ?? throw new ArgumentNullException(nameof(navigationService));
             _userDialogs = userDialogs;

@@ -1297,7 +1297,7 @@ namespace DorviRen.ViewModels
         private int _pageRefreshmS = 1000;
         private bool _pageRefreshTimerRunning = true;
 
-        public RefrigerationCoolAndHeatPageViewModel(INavigationServiceOBDELIA navigationService, IUserDialogs userDialogs) : base(null)
+        public RefrigerationCoolAndHeatPageViewModel(INavigationServiceOBDELIA navigationService, IUserDialogs userDialogs) : base(Plugin.BLE.CrossBluetoothLE.Current.Adapter)
         {
             _navigationService = navigationService ?? throw new ArgumentNullException(nameof(navigationService));
 
