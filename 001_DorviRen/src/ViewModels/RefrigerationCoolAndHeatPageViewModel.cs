@@ -1827,7 +1827,7 @@ namespace DorviRen.ViewModels
             {
                 //Heating Needs to Occur (Air Sensible Heat Factor) * (Assumed Airflow) * (Supply Air Temperature - Return Air Temperature)
                 //                       (1.08) * (Assumed Airflow) * (Supply Air Temperature - Return Air Temperature) = BTU/hr
-                _dEnergyValueBTUh = dAssumedAirflow * 1.08 * (_dSupplyAirDryBulbTemperatureReadingDegsC - _dReturnAirDryBulbTemperatureReadingDegsC);
+                _dEnergyValueBTUh = dAssumedAirflow * 1.08 * (_dSupplyAirDryBulbTemperatureReadingDegsC - _dReturnAirDryBulbTemperatureReadingDegsC) * 1.8;
             }
 
 

@@ -1,0 +1,300 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using DorviRen.Helpers;
+using DorviRen.Models;
+using DorviRen.Resources.Enums;
+using GalaSoft.MvvmLight.Ioc;
+using PhoneHost;
+using Plugin.BLE;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DorviRen.Tests
+{
+    /// <summary>
+    /// The screens that read several meters at once (Refrigeration, Cool &amp; Heat, Ambient Air, Multi Room), each
+    /// meter reached through SelectableScanPage and read through BLEHelper.
+    /// </summary>
+    public class MultiDeviceTests
+    {
+        #region Helpers
+        /// <summary>
+        /// The app on a fresh phone, with fresh view models for these screens: the locator's view models live in the
+        /// process (as on a phone, until it restarts), and a screen renews its own only when it is closed.
+        /// </summary>
+        internal static void StartApp()
+        {
+            TestPhone.CreateApp();
+            Renew<ViewModels.RefrigerationCoolAndHeatPageViewModel>();
+            Renew<ViewModels.AmbientAirPageViewModel>();
+            Renew<ViewModels.MultiRoomPageViewModel>();
+            Renew<ViewModels.GasRatePageViewModel>();
+            Renew<ViewModels.EnergyPageViewModel>();
+            Renew<ViewModels.PipeSizingPageViewModel>();
+        }
+
+        private static void Renew<T>() where T : class
+        {
+            if (SimpleIoc.Default.ContainsCreated<T>())
+            {
+                (SimpleIoc.Default.GetInstance<T>() as GalaSoft.MvvmLight.ViewModelBase)?.Cleanup();
+            }
+            SimpleIoc.Default.Unregister<T>();
+            SimpleIoc.Default.Register<T>();
+        }
+
+        private static readonly Guid guidReading = new Guid("f758e745-300f-4f56-9d66-dabce7cc05a3");
+
+        /// <summary>
+        /// Taps the first "Tap to connect device" on the screen and picks the first meter the scan page lists.
+        /// </summary>
+        internal static void ConnectNext()
+        {
+            TestPhone.Run("tap Tap to connect device");
+            Assert.True(Phone.RunUntil(() => Screen.Find("ListName[0]", item => item.sKind == "Row") != null, 5000), TestPhone.Run("show"));
+            TestPhone.Run("tap ListName[0]");
+            Assert.True(Phone.RunUntil(() => Screen.TopPage() is not Pages.SelectableScanPage, 5000));
+        }
+
+        /// <summary>
+        /// Pushes each meter's reading until bDone (the meters stay "alive" for BLEHelper's 2 s watchdog).
+        /// </summary>
+        internal static bool PushUntil(Dictionary<SimulatedDevice, string> dictReadings, Func<bool> bDone, int iTimeoutMs = 8000)
+        {
+            return Phone.RunUntil(() =>
+            {
+                foreach (KeyValuePair<SimulatedDevice, string> pair in dictReadings)
+                {
+                    pair.Key.PushText(guidReading, pair.Value);
+                }
+                return bDone();
+            }, iTimeoutMs);
+        }
+
+        /// <summary>
+        /// The text of the label after the iOccurrence-th one reading sCaption (its value on these screens), iSkip
+        /// labels further on.
+        /// </summary>
+        internal static string ValueAfter(string sCaption, int iSkip = 0, int iOccurrence = 1)
+        {
+            List<ScreenItem> listItems = Screen.Items().Where(item => item.sKind == "Label").ToList();
+            int iIndex = Enumerable.Range(0, listItems.Count).Where(i => listItems[i].sText == sCaption).Skip(iOccurrence - 1).DefaultIfEmpty(-1).First();
+            Assert.True(iIndex >= 0, "no label " + sCaption);
+            return listItems[iIndex + 1 + iSkip].sText;
+        }
+
+        private static SimulatedDevice Add(string sName)
+        {
+            return SimulatedRadio.AddDevice(sName, Guid.NewGuid());
+        }
+
+        private static string Report()
+        {
+            Assert.True(Phone.RunUntil(() => Screen.TopPage() is Pages.ViewReportPage && !string.IsNullOrEmpty(App.VMLocator.ViewReportVM.sHTMLReport), 5000));
+            return App.VMLocator.ViewReportVM.sHTMLReport;
+        }
+        #endregion
+
+        [Fact]
+        public void RefrigerationGivesSuperheatAndSubcoolingFromFourMetersAndReportsThem()
+        {
+            StartApp();
+            SimulatedDevice suctionPressure = Add("SP670-1001");
+            SimulatedDevice suctionTemperature = Add("SP323-2002");
+            SimulatedDevice liquidPressure = Add("SP670-1003");
+            SimulatedDevice liquidTemperature = Add("SP323-2004");
+            TestPhone.Run("tap refrigeration.png");
+            TestPhone.Run("pick -#1 R407C");
+            for (int i = 0; i < 4; i++)
+            {
+                ConnectNext();
+            }
+
+            // R407C, a blend: 60.0 psig has its dew point at 36.9 °F (2.7 °C), 250.0 psig its bubble point at
+            // 108.34 °F (42.4 °C); superheat is taken from the dew point, subcooling from the bubble point.
+            Dictionary<SimulatedDevice, string> dictReadings = new Dictionary<SimulatedDevice, string>
+            {
+                { suctionPressure, "60.0" }, { suctionTemperature, "8.0" }, { liquidPressure, "250.0" }, { liquidTemperature, "38.0" },
+            };
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Superheat") != "----" && ValueAfter("Subcooling") != "----"));
+            Assert.Equal("2.7 °C", ValueAfter("Vapor Saturation"));
+            Assert.Equal("42.4 °C", ValueAfter("Liquid Saturation"));
+            Assert.Equal("5.3 °C", ValueAfter("Superheat"));
+            Assert.Equal("4.4 °C", ValueAfter("Subcooling"));
+
+            TestPhone.Run("tap Create Report");
+            string sHtml = Report();
+            Assert.Contains(">5.3 °C<", sHtml);
+            Assert.Contains(">4.4 °C<", sHtml);
+            Assert.Contains("R407C", sHtml);
+        }
+
+        [Theory]
+        [InlineData("8999.00")]
+        [InlineData("nan")]
+        [InlineData("-9999.00")]
+        public void RefrigerationTakesANoProbeReadingAsNoValue(string sNoProbe)
+        {
+            StartApp();
+            SimulatedDevice suctionPressure = Add("SP670-1001");
+            SimulatedDevice suctionTemperature = Add("SP323-2002");
+            TestPhone.Run("tap refrigeration.png");
+            ConnectNext();
+            ConnectNext();
+
+            Dictionary<SimulatedDevice, string> dictReadings = new Dictionary<SimulatedDevice, string> { { suctionPressure, "68.5" }, { suctionTemperature, "12.0" } };
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Superheat") == "7.4 °C"));
+            dictReadings[suctionTemperature] = sNoProbe;
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Low Side Temperature", 2) == "----" && ValueAfter("Superheat") == "----"));
+            Assert.Equal("----", ValueAfter("Vapor Saturation"));
+        }
+
+        [Fact]
+        public void CoolAndHeatGivesEnthalpiesAndCoolingEnergyAndReportsThem()
+        {
+            StartApp();
+            SimulatedDevice returnAir = Add("SP597-3001");
+            SimulatedDevice supplyAir = Add("SP597-3002");
+            TestPhone.Run("tap coolandheat.png");
+            ConnectNext();
+            ConnectNext();
+
+            Dictionary<SimulatedDevice, string> dictReadings = new Dictionary<SimulatedDevice, string> { { returnAir, "24.0,50.0" }, { supplyAir, "14.0,85.0" } };
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Enthalpy") != "----"));
+            // 24 °C 50 % RH: 47.8 kJ/kg, 28.2 BTU/lb (0 °F datum); 14 °C 85 %: 22.9 BTU/lb. Cooling at the assumed
+            // 400 cfm: 4.5 × 400 × Δh.
+            Assert.Equal("28.2 BTU/lb", ValueAfter("Enthalpy", 0, 2));
+            Assert.Equal("22.9 BTU/lb", ValueAfter("Enthalpy", 0, 3));
+            Assert.Equal("17.1 °C", ValueAfter("Wet Bulb"));
+            Assert.Equal("13.0 °C", ValueAfter("Dew Point"));
+            string sEnergy = ValueAfter("Enthalpy");
+            Assert.InRange(double.Parse(sEnergy.Replace(" BTU/h", ""), System.Globalization.CultureInfo.InvariantCulture), 9400, 9650);
+
+            TestPhone.Run("tap Create Report");
+            string sHtml = Report();
+            Assert.Contains("Enthalpy:<span style=\"float:right\">28.2 BTU/lb", sHtml);
+            Assert.Contains("Enthalpy:<span style=\"float:right\">22.9 BTU/lb", sHtml);
+        }
+    
+        [Fact]
+        public void CoolAndHeatHeatingEnergyTakesTheRiseInFahrenheit()
+        {
+            StartApp();
+            SimulatedDevice returnAir = Add("SP597-3001");
+            SimulatedDevice supplyAir = Add("SP597-3002");
+            TestPhone.Run("tap coolandheat.png");
+            ConnectNext();
+            ConnectNext();
+
+            // Heating: 1.08 × 400 cfm × the rise in °F, here 12 °C = 21.6 °F.
+            Dictionary<SimulatedDevice, string> dictReadings = new Dictionary<SimulatedDevice, string> { { returnAir, "18.0,50.0" }, { supplyAir, "30.0,30.0" } };
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Enthalpy") != "----"));
+            Assert.Equal("9331.2 BTU/h", ValueAfter("Enthalpy"));
+        }
+
+        [Fact]
+        public void AmbientAirShowsCO2COAndAirAndReportsThem()
+        {
+            StartApp();
+            SimulatedDevice sp1000 = Add("SP1000-4001");
+            SimulatedDevice sp700 = Add("SP700-5001");
+            SimulatedDevice sp597 = Add("SP597-3001");
+            TestPhone.Run("tap ambientair.png");
+            TestPhone.Run("toggle switchSP1000");
+            TestPhone.Run("toggle switchSP700");
+            TestPhone.Run("toggle switchSP597");
+            for (int i = 0; i < 3; i++)
+            {
+                ConnectNext();
+            }
+
+            Dictionary<SimulatedDevice, string> dictReadings = new Dictionary<SimulatedDevice, string> { { sp1000, "850" }, { sp700, "3" }, { sp597, "21.5,45.0" } };
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Dew Point") != "----" && ValueAfter("Carbon Dioxide (CO2)") == "850" && ValueAfter("Carbon Monoxide (CO)") == "3"));
+            // 21.5 °C at 45 % RH: wet bulb 14.3 °C, dew point 9.1 °C.
+            Assert.Equal("14.3", ValueAfter("Wet Bulb"));
+            Assert.Equal("9.1", ValueAfter("Dew Point"));
+
+            TestPhone.Run("tap Create Report");
+            string sHtml = Report();
+            Assert.Contains("850", sHtml);
+            Assert.Contains("9.1", sHtml);
+        }
+
+        [Fact]
+        public void MultiRoomShowsEachRoomsMetersUnderItsNameAndReportsThem()
+        {
+            StartApp();
+            SimulatedDevice room1CO2 = Add("SP1000-4001");
+            SimulatedDevice room1CO = Add("SP700-5001");
+            SimulatedDevice room2CO2 = Add("SP1000-4002");
+            TestPhone.Run("tap ambientair.png#2");
+            TestPhone.Run("tap Room1");
+            Assert.True(Phone.RunUntil(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Count > 0, 2000));
+            TestPhone.Run("answer Kitchen");
+            for (int i = 0; i < 3; i++)
+            {
+                ConnectNext();
+            }
+
+            Dictionary<SimulatedDevice, string> dictReadings = new Dictionary<SimulatedDevice, string> { { room1CO2, "900" }, { room1CO, "2" }, { room2CO2, "1200" } };
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("CO2 Meter", 2, 2) == "1200"));
+            Assert.Equal("Kitchen", ValueAfter("Tap to Change", -2));
+            Assert.Equal("900", ValueAfter("CO2 Meter", 2));
+            Assert.Equal("2", ValueAfter("CO Meter", 2));
+
+            TestPhone.Run("tap Create Report");
+            string sHtml = Report();
+            Assert.Contains("Kitchen", sHtml);
+            Assert.Contains("1200", sHtml);
+        }
+
+        [Fact]
+        public void BLEHelperGivesAnSP323sPushedReadingAndReconnectsAfterALoss()
+        {
+            TestPhone.CreateApp();
+            SimulatedDevice sp323 = Add("SP323-2002");
+            sp323.PushText(new Guid("0000180a-0000-1000-8000-00805f9b34fb"), new Guid("00002a25-0000-1000-8000-00805f9b34fb"), "2002");
+            sp323.PushValue(new Guid("0000180f-0000-1000-8000-00805f9b34fb"), new Guid("00002a19-0000-1000-8000-00805f9b34fb"), new byte[] { 40 });
+            SemaphoreSlim semaphoreSlimBLE = new SemaphoreSlim(1, 1);
+            BLEHelper helper = new BLEHelper(DEVICETYPE.SP323, ref semaphoreSlimBLE);
+            int iLost = 0;
+            helper.ConnectionLost += (sender, e) => iLost++;
+
+            helper.ConnectToDevice(new DeviceListItemModel(sp323, "SP323", "2002"));
+            Assert.True(Phone.RunUntil(() => helper.bConnectedAndReady, 3000));
+            Assert.Equal("2002", helper.sSerialNumber);
+            Assert.Equal("40%", helper.sBatteryPercentage);
+            sp323.PushText(guidReading, "21.50");
+            Assert.Equal("21.50", helper.sCharacteristicReading);
+
+            sp323.DropConnection();
+            Assert.True(Phone.RunUntil(() => iLost == 1, 3000));
+            Assert.Equal("", helper.sCharacteristicReading);
+            // Still in range: it is connected again on its own.
+            Assert.True(Phone.RunUntil(() => helper.bConnectedAndReady, 5000));
+            sp323.PushText(guidReading, "22.00");
+            Assert.Equal("22.00", helper.sCharacteristicReading);
+
+            helper.bAutoReconnectEnabled = false;
+            helper.DisconnectAndStopUpdatesAndTimersAsync();
+            Assert.True(Phone.RunUntil(() => sp323.State == Plugin.BLE.Abstractions.DeviceState.Disconnected, 2000));
+        }
+
+        [Theory]
+        [InlineData("R22", 68.5, 40.34)]
+        [InlineData("R134a", 35.0, 40.13)]
+        [InlineData("R290", 68.6, 43.78)]
+        [InlineData("R410A", 118.0, 39.35)]
+        [InlineData("R1234yf", 37.04, 38.56)]
+        public void RefrigerantTablesGiveTheSaturationAtAPressure(string sRefrigerant, double dPSIG, double dLiquidDegF)
+        {
+            TestPhone.CreateApp();
+            RefrigerantInfoModel info = App.refrigerantDatabase.GetRefrigerantInfo(sRefrigerant, dPSIG);
+            Assert.NotNull(info);
+            Assert.Equal(dLiquidDegF, info.dLiquidSatuationDegF, 2);
+            Assert.Null(App.refrigerantDatabase.GetRefrigerantInfo(sRefrigerant, 9999.0));
+        }
+    }
+}
