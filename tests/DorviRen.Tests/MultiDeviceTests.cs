@@ -8,6 +8,7 @@ using DorviRen.Resources.Enums;
 using GalaSoft.MvvmLight.Ioc;
 using PhoneHost;
 using Plugin.BLE;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
 
@@ -21,12 +22,18 @@ namespace DorviRen.Tests
     {
         #region Helpers
         /// <summary>
-        /// The app on a fresh phone, with fresh view models for these screens: the locator's view models live in the
-        /// process (as on a phone, until it restarts), and a screen renews its own only when it is closed.
+        /// The app on a fresh phone, with no popup and fresh view models for these screens: the locator's view models
+        /// live in the process (as on a phone, until it restarts), and a screen renews its own only when it is closed.
         /// </summary>
         internal static void StartApp()
         {
             TestPhone.CreateApp();
+            // Popups live in the process too: a test before may have left one open.
+            if (PopupNavigation.Instance.PopupStack.Count > 0)
+            {
+                PopupNavigation.Instance.PopAllAsync(false);
+                Assert.True(Phone.RunUntil(() => PopupNavigation.Instance.PopupStack.Count == 0, 2000));
+            }
             Renew<ViewModels.RefrigerationCoolAndHeatPageViewModel>();
             Renew<ViewModels.AmbientAirPageViewModel>();
             Renew<ViewModels.MultiRoomPageViewModel>();
@@ -230,8 +237,9 @@ namespace DorviRen.Tests
             SimulatedDevice room1CO = Add("SP700-5001");
             SimulatedDevice room2CO2 = Add("SP1000-4002");
             TestPhone.Run("tap ambientair.png#2");
+            int iShown = Acr.UserDialogs.UserDialogs.ShownDialogs.Count;
             TestPhone.Run("tap Room1");
-            Assert.True(Phone.RunUntil(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Count > 0, 2000));
+            Assert.True(Phone.RunUntil(() => Acr.UserDialogs.UserDialogs.ShownDialogs.Skip(iShown).Any(dialog => dialog.Kind == Acr.UserDialogs.DialogKind.Prompt), 2000));
             TestPhone.Run("answer Kitchen");
             for (int i = 0; i < 3; i++)
             {

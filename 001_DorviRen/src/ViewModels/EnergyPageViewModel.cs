@@ -425,7 +425,7 @@ namespace DorviRen.ViewModels
                                 }
                             case ENERGYUNITS.KWH: //...to a value in KWH units
                                 {
-                                    dReturnValue = (adValueFrom * 0.0000003);
+                                    dReturnValue = (adValueFrom * 0.0000002778);
                                     break;
                                 }
                             case ENERGYUNITS.M3: //...to a value in M3 units
