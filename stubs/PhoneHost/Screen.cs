@@ -141,9 +141,9 @@ namespace PhoneHost
                     item.sText = button.Text;
                     break;
                 case ImageButton imageButton:
+                    // What the phone shows is the image: its file names it.
                     item.sKind = "Button";
-                    // The phone shows the picture: its file name stands for it.
-                    item.sText = imageButton.Source is FileImageSource fileSource ? fileSource.File : "";
+                    item.sText = (imageButton.Source as FileImageSource)?.File ?? "";
                     break;
                 case Entry entry:
                     item.sKind = "Entry";
@@ -157,6 +157,14 @@ namespace PhoneHost
                     item.sKind = "Picker";
                     item.sText = (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "[" + picker.Title + "]")
                         + " (" + string.Join(", ", picker.Items) + ")";
+                    break;
+                case DatePicker datePicker:
+                    item.sKind = "DatePicker";
+                    item.sText = datePicker.Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+                    break;
+                case TimePicker timePicker:
+                    item.sKind = "TimePicker";
+                    item.sText = timePicker.Time.ToString("hh\\:mm", System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case Switch switchView:
                     item.sKind = "Switch";
@@ -289,8 +297,8 @@ namespace PhoneHost
 
         #region Finding
         /// <summary>
-        /// The item with that name, else that text (exact, then ignoring case), among those bFits takes; "TEXT#N" the
-        /// N-th of that name or text.
+        /// The item with that name, else that text (exact, then ignoring case, then with its line breaks as spaces), among those
+        /// bFits takes; "TEXT#N" the N-th of that name or text.
         /// </summary>
         public static ScreenItem Find(string sNameOrText, Func<ScreenItem, bool> bFits)
         {
@@ -306,7 +314,8 @@ namespace PhoneHost
             return listItems.FirstOrDefault(item => item.sName == sNameOrText)
                 ?? listItems.FirstOrDefault(item => item.sText == sNameOrText)
                 ?? listItems.FirstOrDefault(item => string.Equals(item.sText, sNameOrText, StringComparison.OrdinalIgnoreCase))
-                ?? listItems.FirstOrDefault(item => string.Equals(item.sName, sNameOrText, StringComparison.OrdinalIgnoreCase));
+                ?? listItems.FirstOrDefault(item => string.Equals(item.sName, sNameOrText, StringComparison.OrdinalIgnoreCase))
+                ?? listItems.FirstOrDefault(item => item.sText != null && string.Join(" ", item.sText.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) == sNameOrText);
         }
 
         private static ScreenItem FindOrThrow(string sNameOrText, string sWhat, Func<ScreenItem, bool> bFits)
@@ -405,12 +414,21 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// Types into an Entry or Editor: its text becomes sText, then Completed (the keyboard's done key).
+        /// Types into an Entry or Editor: its text becomes sText, then Completed (the keyboard's done key). A
+        /// DatePicker takes a date (yyyy-MM-dd), a TimePicker a time (HH:mm), as chosen in their dialogs.
         /// </summary>
         public static void Type(string sName, string sText)
         {
-            ScreenItem item = FindOrThrow(sName, "entry or editor", it => it.element is Entry || it.element is Editor);
-            if (item.element is Entry entry)
+            ScreenItem item = FindOrThrow(sName, "entry, editor, date or time picker", it => it.element is Entry || it.element is Editor || it.element is DatePicker || it.element is TimePicker);
+            if (item.element is DatePicker datePicker)
+            {
+                datePicker.Date = DateTime.Parse(sText, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            else if (item.element is TimePicker timePicker)
+            {
+                timePicker.Time = TimeSpan.Parse(sText, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            else if (item.element is Entry entry)
             {
                 entry.Text = sText;
                 entry.SendCompleted();
