@@ -54,7 +54,7 @@ namespace DorviRen.Tests
         [Fact]
         public void GasRateMetricTimesTheMeterAndGivesRateKwAndReport()
         {
-            MultiDeviceTests.StartApp();
+            TestPhone.CreateApp();
             TestPhone.Run("tap gasrate.png");
             TestPhone.Run("tap Start Test");
             EnterReading("1234.500");
@@ -86,7 +86,7 @@ namespace DorviRen.Tests
         [Fact]
         public void GasRateImperialTimesOneDialRevolution()
         {
-            MultiDeviceTests.StartApp();
+            TestPhone.CreateApp();
             TestPhone.Run("tap gasrate.png");
             TestPhone.Run("tab 2");
             TestPhone.Run("tap Start Test");
@@ -105,7 +105,7 @@ namespace DorviRen.Tests
         [Fact]
         public void EnergyConverterConvertsTheTypedValueBetweenThePickedUnits()
         {
-            MultiDeviceTests.StartApp();
+            TestPhone.CreateApp();
             TestPhone.Run("tap energy.png");
             TestPhone.Run("type entryEnergyValueFrom 25");
             TestPhone.Run("pick pickerEnergyUnitsFrom kWh");
@@ -117,7 +117,7 @@ namespace DorviRen.Tests
         [Fact]
         public void EnergyConversionsAgreeBothWaysAndThroughKWh()
         {
-            MultiDeviceTests.StartApp();
+            TestPhone.CreateApp();
             EnergyPageViewModel viewModel = App.VMLocator.EnergyPageVM;
             foreach (ENERGYUNITS enumFrom in Enum.GetValues(typeof(ENERGYUNITS)))
             {
@@ -138,7 +138,7 @@ namespace DorviRen.Tests
         public void SinglePipeRunGivesEachSizesDropAndTheSmallestWithinTheLimit(int iGasType, string sKW, string sMetres, string sMinSize,
             double dRelativeDensity, double dCalorificValue, double dBoreMM)
         {
-            MultiDeviceTests.StartApp();
+            TestPhone.CreateApp();
             TestPhone.Run("tap pipesizing.png");
             TestPhone.Run("pick -#1 " + iGasType);
             TestPhone.Run("type []#1 " + sKW);
@@ -161,7 +161,7 @@ namespace DorviRen.Tests
         [Fact]
         public void MultiPipeRunsCombineTheirDropsAndACombinationOverTheLimitIsFlagged()
         {
-            MultiDeviceTests.StartApp();
+            TestPhone.CreateApp();
             TestPhone.Run("tap pipesizing.png");
             TestPhone.Run("tab 1");
             string[][] aasRuns = { new[] { "Meter", "Boiler", "24", "10", "15 mm = 1.5948 mbar" }, new[] { "Boiler", "Hob", "8", "4", "8 mm = 3.3845 mbar" } };
@@ -206,7 +206,7 @@ namespace DorviRen.Tests
         [InlineData("sCompanyCounty", false)]
         public void CompanyDetailsAreRefusedOnlyWithARequiredFieldEmpty(string sEmptyField, bool bRefused)
         {
-            MultiDeviceTests.StartApp();
+            TestPhone.CreateApp();
             CompanyDetailsViewModel viewModel = App.VMLocator.CompanyDetailsVM;
             foreach (string sField in new[] { "sCompanyName", "sCompanyAddress1", "sCompanyTown", "sCompanyCounty", "sCompanyPostcode", "sCompanyEmails" })
             {

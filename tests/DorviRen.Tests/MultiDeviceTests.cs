@@ -5,10 +5,8 @@ using System.Threading;
 using DorviRen.Helpers;
 using DorviRen.Models;
 using DorviRen.Resources.Enums;
-using GalaSoft.MvvmLight.Ioc;
 using PhoneHost;
 using Plugin.BLE;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
 
@@ -21,37 +19,6 @@ namespace DorviRen.Tests
     public class MultiDeviceTests
     {
         #region Helpers
-        /// <summary>
-        /// The app on a fresh phone, with no popup and fresh view models for these screens: the locator's view models
-        /// live in the process (as on a phone, until it restarts), and a screen renews its own only when it is closed.
-        /// </summary>
-        internal static void StartApp()
-        {
-            TestPhone.CreateApp();
-            // Popups live in the process too: a test before may have left one open.
-            if (PopupNavigation.Instance.PopupStack.Count > 0)
-            {
-                PopupNavigation.Instance.PopAllAsync(false);
-                Assert.True(Phone.RunUntil(() => PopupNavigation.Instance.PopupStack.Count == 0, 2000));
-            }
-            Renew<ViewModels.RefrigerationCoolAndHeatPageViewModel>();
-            Renew<ViewModels.AmbientAirPageViewModel>();
-            Renew<ViewModels.MultiRoomPageViewModel>();
-            Renew<ViewModels.GasRatePageViewModel>();
-            Renew<ViewModels.EnergyPageViewModel>();
-            Renew<ViewModels.PipeSizingPageViewModel>();
-        }
-
-        private static void Renew<T>() where T : class
-        {
-            if (SimpleIoc.Default.ContainsCreated<T>())
-            {
-                (SimpleIoc.Default.GetInstance<T>() as GalaSoft.MvvmLight.ViewModelBase)?.Cleanup();
-            }
-            SimpleIoc.Default.Unregister<T>();
-            SimpleIoc.Default.Register<T>();
-        }
-
         private static readonly Guid guidReading = new Guid("f758e745-300f-4f56-9d66-dabce7cc05a3");
 
         /// <summary>
@@ -107,7 +74,7 @@ namespace DorviRen.Tests
         [Fact]
         public void RefrigerationGivesSuperheatAndSubcoolingFromFourMetersAndReportsThem()
         {
-            StartApp();
+            TestPhone.CreateApp();
             SimulatedDevice suctionPressure = Add("SP670-1001");
             SimulatedDevice suctionTemperature = Add("SP323-2002");
             SimulatedDevice liquidPressure = Add("SP670-1003");
@@ -144,7 +111,7 @@ namespace DorviRen.Tests
         [InlineData("-9999.00")]
         public void RefrigerationTakesANoProbeReadingAsNoValue(string sNoProbe)
         {
-            StartApp();
+            TestPhone.CreateApp();
             SimulatedDevice suctionPressure = Add("SP670-1001");
             SimulatedDevice suctionTemperature = Add("SP323-2002");
             TestPhone.Run("tap refrigeration.png");
@@ -161,7 +128,7 @@ namespace DorviRen.Tests
         [Fact]
         public void CoolAndHeatGivesEnthalpiesAndCoolingEnergyAndReportsThem()
         {
-            StartApp();
+            TestPhone.CreateApp();
             SimulatedDevice returnAir = Add("SP597-3001");
             SimulatedDevice supplyAir = Add("SP597-3002");
             TestPhone.Run("tap coolandheat.png");
@@ -188,7 +155,7 @@ namespace DorviRen.Tests
         [Fact]
         public void CoolAndHeatHeatingEnergyTakesTheRiseInFahrenheit()
         {
-            StartApp();
+            TestPhone.CreateApp();
             SimulatedDevice returnAir = Add("SP597-3001");
             SimulatedDevice supplyAir = Add("SP597-3002");
             TestPhone.Run("tap coolandheat.png");
@@ -204,7 +171,7 @@ namespace DorviRen.Tests
         [Fact]
         public void AmbientAirShowsCO2COAndAirAndReportsThem()
         {
-            StartApp();
+            TestPhone.CreateApp();
             SimulatedDevice sp1000 = Add("SP1000-4001");
             SimulatedDevice sp700 = Add("SP700-5001");
             SimulatedDevice sp597 = Add("SP597-3001");
@@ -232,7 +199,7 @@ namespace DorviRen.Tests
         [Fact]
         public void MultiRoomShowsEachRoomsMetersUnderItsNameAndReportsThem()
         {
-            StartApp();
+            TestPhone.CreateApp();
             SimulatedDevice room1CO2 = Add("SP1000-4001");
             SimulatedDevice room1CO = Add("SP700-5001");
             SimulatedDevice room2CO2 = Add("SP1000-4002");
