@@ -93,7 +93,7 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// What a new process of the app starts with: new view models, an empty messenger, no popups.
+        /// What a new process of the app starts with: new view models, an empty messenger, no popups or dialogs.
         /// </summary>
         private static void StartFreshProcess()
         {
@@ -106,6 +106,11 @@ namespace PhoneHost
             while (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
             {
                 Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(false);
+            }
+            foreach (Acr.UserDialogs.PendingDialog dialog in Acr.UserDialogs.UserDialogs.OpenDialogs)
+            {
+                dialog.Answer("cancel");
+                dialog.Hide();
             }
         }
 
