@@ -21,6 +21,7 @@ namespace DorviRen.Tests
         private static readonly Guid guidPressure = new Guid("bc5c00db-4c53-4cc8-ac63-d7a694603b38");
         private static readonly Guid guidT1 = new Guid("64ecb722-d523-4ed5-8460-a40a6ae3981e");
         private static readonly Guid guidT2 = new Guid("5f0c3328-b29e-4633-ac75-f07099dca600");
+        private static readonly Guid guidNextCalibration = new Guid("5558181f-c281-4c0a-8dec-9f18e3a597fd");
         private static readonly Guid guidPumpControl = new Guid("89b5f6f6-35b8-43d9-8c75-a45f3a28cab2");
         private static readonly Guid guidPumpRunning = new Guid("53427144-ba66-4307-ba31-616ba296d26f");
         private static readonly Guid guidPumpFlow = new Guid("63e3783f-1bdb-42a7-834d-319f0a33ac90");
@@ -57,9 +58,9 @@ namespace DorviRen.Tests
         /// <summary>
         /// Scans, chooses the analyser and waits for the FGA tab to show its readings.
         /// </summary>
-        private static Analyser Connect(string sAdvertisedName = "DC710-5555")
+        private static Analyser Connect(string sAdvertisedName = "DC710-5555", Action<SimulatedDevice> actionBeforeChoosing = null)
         {
-            Analyser analyser = new Analyser { device = ManometerTests.ScanAndChoose(sAdvertisedName) };
+            Analyser analyser = new Analyser { device = ManometerTests.ScanAndChoose(sAdvertisedName, actionBeforeChoosing) };
             Assert.True(analyser.RunUntil(() => Shows("3.5 %")));
             return analyser;
         }
@@ -94,8 +95,8 @@ namespace DorviRen.Tests
             analyser.device.PushValue(guidService, guidPumpRunning, new byte[] { 1 });
             Assert.True(analyser.RunUntil(() => Shows("Stop Pump")));
 
-            // Still in flue gas (CO 45 ppm, O2 3.5 %): the pump keeps running.
-            TestPhone.Run("tap Stop Pump");
+            // Still in flue gas (CO 45 ppm, O2 3.5 %): the pump can't be stopped.
+            Assert.Contains("disabled", TestPhone.Run("tap Stop Pump"));
             Assert.Single(pumpCommands());
 
             analyser.sCO = "4";
@@ -141,6 +142,108 @@ namespace DorviRen.Tests
             Console.WriteLine(Report);
             Assert.Contains("65.0 °C", Report);
             Assert.Contains("41.5 °C", Report);
+        }
+            [Theory]
+        [InlineData("1", true)]
+        [InlineData("2", false)]
+        [InlineData("NO", false)]
+        public void DC711ModelQueryShowsNitricOxideOnlyForNOModels(string sModelReply, bool bShowsNO)
+        {
+            // The DC711 answers the model query on the factory characteristic as the command arrives.
+            Analyser analyser = Connect("DC711-7777", device => device.WriteReceived += (sender, write) =>
+            {
+                if (write.CharacteristicId == guidFactory && write.Text == "CMD*GETMODEL")
+                {
+                    device.PushText(guidFactoryService, guidFactory, sModelReply);
+                }
+            });
+            analyser.device.PushText(guidService, guidNO, "12");
+            Assert.True(analyser.RunUntil(() => analyser.device.Written.Any(write => write.CharacteristicId == guidFactory)));
+            analyser.RunUntil(() => Shows("12 PPM"), bShowsNO ? 5000 : 1500);
+            Assert.Equal(bShowsNO, Shows("Nitric Oxide (NO):") && Shows("12 PPM"));
+        }
+            [Fact]
+        public void TwoManometersOnTheFlueGasScreenAndInItsReport()
+        {
+            Analyser analyser = Connect();
+            SimulatedDevice deviceSP620 = SimulatedRadio.AddDevice("SP620-40123", Guid.NewGuid());
+            SimulatedDevice device608 = SimulatedRadio.AddDevice("608BT-60811", Guid.NewGuid());
+            Action actionSend = () =>
+            {
+                analyser.Send();
+                deviceSP620.PushText(ManometerTests.guidSP620Service, ManometerTests.guidSP620Reading, "19.25");
+                device608.PushText(ManometerTests.guid608Service, ManometerTests.guid608Reading, "0.5");
+            };
+
+            TestPhone.Run("tap Tap to connect Manometer");
+            Assert.True(ManometerTests.RunWhileSending(() => Shows("SP620 | Device ID: 40123"), actionSend));
+            TestPhone.Run("tap SP620 | Device ID: 40123");
+            Assert.True(ManometerTests.RunWhileSending(() => Shows("19.25 mBar"), actionSend));
+            deviceSP620.PushText(ManometerTests.guidSP620Service, ManometerTests.guidSP620Reading, "0.25");
+            TestPhone.Run("tap Zero Reading");
+            Assert.True(ManometerTests.RunWhileSending(() => Shows("19.00 mBar"), actionSend));
+
+            TestPhone.Run("tap Tap to connect Manometer");
+            Assert.True(ManometerTests.RunWhileSending(() => Shows("608BT | Device ID: 60811"), actionSend));
+            TestPhone.Run("tap 608BT | Device ID: 60811");
+            device608.PushText(ManometerTests.guid608Service, ManometerTests.guid608Units, "kPa");
+            Assert.True(ManometerTests.RunWhileSending(() => Shows("5.00 mBar"), actionSend));
+            Console.WriteLine(TestPhone.Run("show"));
+
+            TestPhone.Run("tap Create Report");
+            Assert.True(ManometerTests.RunWhileSending(() => Report.Contains("Flue Gas"), actionSend));
+            Console.WriteLine(Report);
+            Assert.Contains("19.00 mBar", Report);
+            Assert.Contains("5.00 mBar", Report);
+        }
+            [Theory]
+        [InlineData("purge error", "Initialisation Error")]
+        [InlineData("low flow", "WARNING - Flow Error")]
+        [InlineData("high CO", "ALERT!! High CO Levels")]
+        [InlineData("calibration overdue", "URGENT")]
+        public void WarningsShowTheirAlert(string sCase, string sTitle)
+        {
+            Analyser analyser = new Analyser
+            {
+                device = ManometerTests.ScanAndChoose("DC710-5555", device => device.PushText(guidService, guidNextCalibration, sCase == "calibration overdue" ? "2020/01/31" : "2099/01/31"))
+            };
+            Func<string[]> pumpCommands = () => analyser.device.Written.Where(write => write.CharacteristicId == guidPumpControl).Select(write => write.Text).ToArray();
+            switch (sCase)
+            {
+                case "purge error":
+                    analyser.sO2 = "PurgeError";
+                    break;
+                case "low flow":
+                    Assert.True(analyser.RunUntil(() => Shows("3.5 %")));
+                    analyser.device.PushValue(guidService, guidPumpRunning, new byte[] { 1 });
+                    analyser.device.PushValue(guidService, guidPumpFlow, new byte[] { 1 });
+                    break;
+                case "high CO":
+                    analyser.sCO = "2500";
+                    break;
+            }
+            Assert.True(analyser.RunUntil(() => Screen.Items().Any(item => item.sText == sTitle)));
+            switch (sCase)
+            {
+                case "purge error":
+                case "calibration overdue":
+                    // The readings can't be trusted (UK: nor an instrument overdue calibration): the analyser is
+                    // let go.
+                    Assert.True(analyser.RunUntil(() => analyser.device.State == Plugin.BLE.Abstractions.DeviceState.Disconnected));
+                    break;
+                case "low flow":
+                    // The pump is stopped though there is gas in the probe; closing the alert starts it again.
+                    Assert.True(analyser.RunUntil(() => pumpCommands().SequenceEqual(new[] { "CMD*PUMP=OFF" })));
+                    analyser.device.PushValue(guidService, guidPumpRunning, new byte[] { 0 });
+                    analyser.device.PushValue(guidService, guidPumpFlow, new byte[] { 0 });
+                    TestPhone.Run("tap OK");
+                    Assert.True(analyser.RunUntil(() => pumpCommands().SequenceEqual(new[] { "CMD*PUMP=OFF", "CMD*PUMP=ON" })));
+                    break;
+                case "high CO":
+                    // The pump is started to draw the gas out of the sensor.
+                    Assert.True(analyser.RunUntil(() => pumpCommands().SequenceEqual(new[] { "CMD*PUMP=ON" })));
+                    break;
+            }
         }
     }
 }

@@ -55,10 +55,11 @@ namespace DorviRen.Tests
         /// <summary>
         /// Starts the app with one device in range, scans and chooses it.
         /// </summary>
-        public static SimulatedDevice ScanAndChoose(string sAdvertisedName)
+        public static SimulatedDevice ScanAndChoose(string sAdvertisedName, Action<SimulatedDevice> actionBeforeChoosing = null)
         {
             StartFreshApp();
             SimulatedDevice device = SimulatedRadio.AddDevice(sAdvertisedName, Guid.NewGuid());
+            actionBeforeChoosing?.Invoke(device);
             TestPhone.Run("tap Tap to start Scanning for OBDELIA Smart Instruments");
             Assert.True(Phone.RunUntil(() => Screen.Items().Any(item => item.sName == "ListName[0]"), 3000));
             TestPhone.Run("tap ListName[0]");
