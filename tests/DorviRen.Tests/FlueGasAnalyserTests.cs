@@ -70,6 +70,19 @@ namespace DorviRen.Tests
             return Screen.Items().Any(item => item.sText == sText);
         }
 
+        /// <summary>
+        /// Row and column of the reading's place in the FGA grid.
+        /// </summary>
+        private static (int, int) Cell(string sReading)
+        {
+            Element element = Screen.Items().Single(item => item.sText == sReading).element;
+            while (!(element.Parent is Grid grid && grid.ColumnDefinitions.Count == 2 && grid.RowDefinitions.Count > 2))
+            {
+                element = element.Parent;
+            }
+            return (Grid.GetRow((BindableObject)element), Grid.GetColumn((BindableObject)element));
+        }
+
         private static string Report => DorviRen.App.VMLocator.ViewReportVM.sHTMLReport;
         #endregion
 
@@ -244,6 +257,26 @@ namespace DorviRen.Tests
                     Assert.True(analyser.RunUntil(() => pumpCommands().SequenceEqual(new[] { "CMD*PUMP=ON" })));
                     break;
             }
+        }
+            [Fact]
+        public void CustomLayoutFromSettingsPutsReadingsSideBySide()
+        {
+            ManometerTests.StartFreshApp();
+            DorviRen.App.VMLocator.LandingPageVM.OnSettingsButtonClicked.Execute(null);
+            Phone.Pump(100);
+            DorviRen.App.VMLocator.SettingsVM.OnLayoutClicked.Execute(null);
+            Phone.Pump(100);
+            TestPhone.Run("pick pickerFGALayoutType Custom TPI");
+            TestPhone.Run("back");
+            TestPhone.Run("back");
+
+            Analyser analyser = new Analyser { device = ManometerTests.ChooseOnScanPage("DC710-5555") };
+            Assert.True(analyser.RunUntil(() => Shows("0.0005")));
+            // CO and CO2 share the first row of readings, O2 and the ratio the next.
+            Assert.Equal((2, 0), Cell("45 PPM"));
+            Assert.Equal((2, 1), Cell("9.9 %"));
+            Assert.Equal((3, 0), Cell("3.5 %"));
+            Assert.Equal((3, 1), Cell("0.0005"));
         }
     }
 }

@@ -58,6 +58,14 @@ namespace DorviRen.Tests
         public static SimulatedDevice ScanAndChoose(string sAdvertisedName, Action<SimulatedDevice> actionBeforeChoosing = null)
         {
             StartFreshApp();
+            return ChooseOnScanPage(sAdvertisedName, actionBeforeChoosing);
+        }
+
+        /// <summary>
+        /// From the main menu: brings one device in range, scans and chooses it.
+        /// </summary>
+        public static SimulatedDevice ChooseOnScanPage(string sAdvertisedName, Action<SimulatedDevice> actionBeforeChoosing = null)
+        {
             SimulatedDevice device = SimulatedRadio.AddDevice(sAdvertisedName, Guid.NewGuid());
             actionBeforeChoosing?.Invoke(device);
             TestPhone.Run("tap Tap to start Scanning for OBDELIA Smart Instruments");
@@ -83,14 +91,24 @@ namespace DorviRen.Tests
             return false;
         }
 
-        public static string Label(string sText)
-        {
-            return Screen.Items().FirstOrDefault(item => item.sKind == "Label" && item.sText == sText)?.sText;
-        }
-
         private static bool Shows(string sText)
         {
             return Screen.Items().Any(item => item.sText == sText);
+        }
+
+        private static string Report => DorviRen.App.VMLocator.ViewReportVM.sHTMLReport;
+
+        /// <summary>
+        /// The colour of the frame the reading sits in.
+        /// </summary>
+        private static Color ReadingBackground(string sReading)
+        {
+            Element element = Screen.Items().First(item => item.sText == sReading).element;
+            while (!(element is Frame))
+            {
+                element = element.Parent;
+            }
+            return ((Frame)element).BackgroundColor;
         }
         #endregion
 
@@ -111,10 +129,68 @@ namespace DorviRen.Tests
             Assert.True(RunWhileSending(() => Shows("inH2O"), actionSend));
 
             TestPhone.Run("tap Create Report");
-            Assert.True(RunWhileSending(() => Screen.TopPage() is DorviRen.Pages.ViewReportPage, actionSend));
-            Phone.Pump(200);
-            Console.WriteLine(DorviRen.App.VMLocator.ViewReportVM.sHTMLReport);
-            Assert.Contains("8.03", DorviRen.App.VMLocator.ViewReportVM.sHTMLReport);
+            Assert.True(Phone.RunUntil(() => Report.Contains("Live Pressure Report")));
+            Assert.Contains(">8.03 inH2O<", Report);
+        }
+
+        [Fact]
+        public void WorkingPressureAgainstTheChosenStandardAndReport()
+        {
+            SimulatedDevice device = ScanAndChoose("SP620-40123");
+            Action actionSend = () => device.PushText(guidSP620Service, guidSP620Reading, "18.70");
+            TestPhone.Run("tab Working Pressure");
+            Assert.True(RunWhileSending(() => Shows("18.70"), actionSend));
+            Assert.True(Shows("Standard: BS6400 (19 to 23 mBar)"));
+            Assert.Equal(Color.Red, ReadingBackground("18.70"));
+
+            TestPhone.Run("tap Standard: BS6400 (19 to 23 mBar)");
+            Assert.True(RunWhileSending(() => Shows("Standard: IGEM 13 (18.5 to 23 mBar)") && ReadingBackground("18.70") == Color.Green, actionSend));
+
+            TestPhone.Run("tap Create Report");
+            Assert.True(RunWhileSending(() => Report.Contains("Working Pressure Report"), actionSend));
+            Assert.Contains("color:green\">18.70 mBar<", Report);
+            Assert.Contains("IGEM 13", Report);
+        }
+
+        [Fact]
+        public void BT608ReadingInItsOwnUnitsWithBatteryAndAdvertisedSerial()
+        {
+            SimulatedDevice device = ScanAndChoose("608BT-60811", deviceChosen =>
+            {
+                deviceChosen.PushText(guid608Service, guid608Units, "inH20");
+                deviceChosen.PushText(guid608Service, guid608Battery, "40");
+            });
+            Action actionSend = () => device.PushText(guid608Service, guid608Reading, "8.00");
+            // 8 inH2O is 19.93 mBar: shown in mBar, and as the device sends it.
+            Assert.True(RunWhileSending(() => Shows("19.93") && Shows("8.00 inH20"), actionSend));
+            Assert.True(Shows("40%"));
+            Assert.False(Shows("Zero Reading"));
+
+            TestPhone.Run("tap Create Report");
+            Assert.True(RunWhileSending(() => Report.Contains("Live Pressure Report"), actionSend));
+            Assert.Contains(">60811<", Report);
+        }
+
+        [Theory]
+        [InlineData("Yes")]
+        [InlineData("No")]
+        public void LostManometerReconnectsOrGoesBack(string sAnswer)
+        {
+            SimulatedDevice device = ScanAndChoose("SP620-40123");
+            Assert.True(RunWhileSending(() => Shows("20.00"), () => device.PushText(guidSP620Service, guidSP620Reading, "20.00")));
+
+            // The manometer falls silent: after 2 s without a reading the link counts as lost.
+            Assert.True(Phone.RunUntil(() => StandIns.OpenDialogs().Any(sDialog => sDialog.Contains("Connection has been lost")), 5000));
+            TestPhone.Run("answer " + sAnswer);
+            if (sAnswer == "Yes")
+            {
+                Assert.True(RunWhileSending(() => device.State == Plugin.BLE.Abstractions.DeviceState.Connected && Shows("21.00"), () => device.PushText(guidSP620Service, guidSP620Reading, "21.00")));
+            }
+            else
+            {
+                Assert.True(Phone.RunUntil(() => Phone.PagePath().Last() is DorviRen.Pages.ScanPage));
+                Assert.Equal(Plugin.BLE.Abstractions.DeviceState.Disconnected, device.State);
+            }
         }
     }
 }
