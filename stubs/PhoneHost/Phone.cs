@@ -93,6 +93,25 @@ namespace PhoneHost
         }
 
         /// <summary>
+        /// What a new process of the app starts with: the statics of DorviRen, the popups and the dialogs
+        /// initialised again, the MVVM container and messenger empty.
+        /// </summary>
+        private static void StartFreshProcess()
+        {
+            GalaSoft.MvvmLight.Messaging.Messenger.Reset();
+            GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Reset();
+            var listAssemblies = new[] { typeof(DorviRen.App).Assembly, typeof(Rg.Plugins.Popup.Services.PopupNavigation).Assembly,
+                typeof(Acr.UserDialogs.UserDialogs).Assembly };
+            foreach (Type type in listAssemblies.SelectMany(assembly => assembly.GetTypes()))
+            {
+                if (!type.ContainsGenericParameters && type.TypeInitializer != null)
+                {
+                    type.TypeInitializer.Invoke(null, null);
+                }
+            }
+        }
+
+        /// <summary>
         /// For a test that starts afresh: drops queued work and timers of the app before, and forgets it.
         /// </summary>
         public static void Reset()
@@ -103,9 +122,11 @@ namespace PhoneHost
                 listQueue.Clear();
             }
             Ticker.SetDefault(new PhoneTicker());
+            StartFreshProcess();
             app = null;
             listShown.Clear();
             StandIns.Reset();
+            Xamarin.Essentials.VersionTracking.ForgetTracking();
             bQuit = false;
         }
 
@@ -229,17 +250,14 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// Creates DorviRen's App the way the phone does and starts it. Throws if App is not in the build.
+        /// Creates DorviRen's App the way the phone does and starts it. As a new process on the phone would, it
+        /// opens the database on the phone's storage (sDataFolder), not the one an app before it kept open.
         /// </summary>
         public static Application CreateApp()
         {
             Start();
-            Type typeApp = Type.GetType("DorviRen.App, DorviRen");
-            if (typeApp == null)
-            {
-                throw new InvalidOperationException("App is not in the build yet");
-            }
-            return Launch((Application)Activator.CreateInstance(typeApp));
+            DorviRen.App.Database.ReconnectDatabase();
+            return Launch(new DorviRen.App());
         }
 
         /// <summary>
