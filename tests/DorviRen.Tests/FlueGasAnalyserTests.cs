@@ -261,11 +261,9 @@ namespace DorviRen.Tests
             [Fact]
         public void CustomLayoutFromSettingsPutsReadingsSideBySide()
         {
-            ManometerTests.StartFreshApp();
-            DorviRen.App.VMLocator.LandingPageVM.OnSettingsButtonClicked.Execute(null);
-            Phone.Pump(100);
-            DorviRen.App.VMLocator.SettingsVM.OnLayoutClicked.Execute(null);
-            Phone.Pump(100);
+            AppStartTests.StartInRegion("ukeurope.png");
+            AppStartTests.TapImage("gear.png");
+            AppStartTests.TapImage("dragimage.png");
             TestPhone.Run("pick pickerFGALayoutType Custom TPI");
             TestPhone.Run("back");
             TestPhone.Run("back");

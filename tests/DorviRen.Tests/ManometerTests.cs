@@ -1,12 +1,7 @@
 using System;
 using System.Linq;
-using System.Reflection;
-using DorviRen.ViewModels;
-using GalaSoft.MvvmLight.Ioc;
-using GalaSoft.MvvmLight.Messaging;
 using PhoneHost;
 using Plugin.BLE;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
 
@@ -29,35 +24,11 @@ namespace DorviRen.Tests
 
         #region Helpers
         /// <summary>
-        /// TestPhone.CreateApp with what DorviRen keeps in statics made fresh too, as on a phone where the app starts
-        /// anew: the view models created again (their messages dropped), no popup left open, the database in the new
-        /// data folder. (The same as FreshApp on the infrastructure branch.)
-        /// </summary>
-        public static void StartFreshApp()
-        {
-            TestPhone.Start();
-            while (PopupNavigation.Instance.PopupStack.Count > 0)
-            {
-                PopupNavigation.Instance.PopAsync(false);
-            }
-            Messenger.Reset();
-            MethodInfo methodUnregister = typeof(SimpleIoc).GetMethods().Single(m => m.Name == "Unregister" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-            MethodInfo methodRegister = typeof(SimpleIoc).GetMethods().Single(m => m.Name == "Register" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-            foreach (Type typeViewModel in typeof(ViewModelLocator).GetProperties().Select(p => p.PropertyType).Distinct())
-            {
-                methodUnregister.MakeGenericMethod(typeViewModel).Invoke(SimpleIoc.Default, null);
-                methodRegister.MakeGenericMethod(typeViewModel).Invoke(SimpleIoc.Default, null);
-            }
-            DorviRen.App.Database.ReconnectDatabase();
-            Phone.CreateApp();
-        }
-
-        /// <summary>
         /// Starts the app with one device in range, scans and chooses it.
         /// </summary>
         public static SimulatedDevice ScanAndChoose(string sAdvertisedName, Action<SimulatedDevice> actionBeforeChoosing = null)
         {
-            StartFreshApp();
+            AppStartTests.StartInRegion("ukeurope.png");
             return ChooseOnScanPage(sAdvertisedName, actionBeforeChoosing);
         }
 
