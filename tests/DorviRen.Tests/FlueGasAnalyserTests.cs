@@ -40,9 +40,17 @@ namespace DorviRen.Tests
             public string sCO = "45";
             public string sT1 = "180.5";
             public string sT2 = "20.0";
+            /// <summary>
+            /// The DC711's own pressure sensor, in mBar.
+            /// </summary>
+            public string sPressure = null;
 
             public void Send()
             {
+                if (sPressure != null)
+                {
+                    device.PushText(guidService, guidPressure, sPressure);
+                }
                 device.PushText(guidService, guidO2, sO2);
                 device.PushText(guidService, guidCO, sCO);
                 device.PushText(guidService, guidT1, sT1);
@@ -125,13 +133,15 @@ namespace DorviRen.Tests
             Analyser analyser = Connect();
             analyser.sCO = "2";
             TestPhone.Run("tab Ambient CO");
+            Assert.True(analyser.RunUntil(() => Shows("2 PPM")));
             TestPhone.Run("tap Start Test");
             // The test runs with the pump on, and shows only its own tab until it ends.
             Assert.Contains(analyser.device.Written, write => write.CharacteristicId == guidPumpControl && write.Text == "CMD*PUMP=ON");
             Assert.Equal("0* Ambient CO", TestPhone.Run("show").Split('\n')[1].Substring("tabs: ".Length).Trim());
-            Assert.True(analyser.RunUntil(() => Shows("2 PPM") && Screen.Items().Count(item => item.sText == "2 PPM") == 4));
+            // Live, minimum, maximum and average.
+            Assert.True(analyser.RunUntil(() => Screen.Items().Count(item => item.sText == "2 PPM") == 4));
             analyser.sCO = "8";
-            Assert.True(analyser.RunUntil(() => Shows("8 PPM") && Screen.Items().Any(item => item.sText == "5 PPM" || item.sText == "4 PPM")));
+            Assert.True(analyser.RunUntil(() => Screen.Items().Count(item => item.sText == "8 PPM") == 2));
 
             TestPhone.Run("tap Create Report");
             Assert.Equal("answered Yes", TestPhone.Run("answer Yes").Trim().Split('\n')[0].Trim());
@@ -261,7 +271,7 @@ namespace DorviRen.Tests
             [Fact]
         public void CustomLayoutFromSettingsPutsReadingsSideBySide()
         {
-            AppStartTests.StartInRegion("ukeurope.png");
+            TestPhone.CreateApp();
             AppStartTests.TapImage("gear.png");
             AppStartTests.TapImage("dragimage.png");
             TestPhone.Run("pick pickerFGALayoutType Custom TPI");
@@ -275,6 +285,34 @@ namespace DorviRen.Tests
             Assert.Equal((2, 1), Cell("9.9 %"));
             Assert.Equal((3, 0), Cell("3.5 %"));
             Assert.Equal((3, 1), Cell("0.0005"));
+        }
+            [Fact]
+        public void DC711PressureScreenReportsAndGoesBackToTheFlueGas()
+        {
+            Analyser analyser = Connect("DC711-7777", device => device.WriteReceived += (sender, write) => device.PushText(guidFactoryService, guidFactory, "0"));
+            analyser.sPressure = "20.50";
+            Assert.True(analyser.RunUntil(() => Shows("20.50 mBar")));
+
+            TestPhone.Run("tap Live & Working Pressure + Let-by Tightness");
+            Assert.True(analyser.RunUntil(() => Screen.TopPage() is DorviRen.Pages.ManometerLivePressureContentPage && Shows("20.50")));
+            TestPhone.Run("tab Working Pressure");
+            TestPhone.Run("tap Create Report");
+            Assert.True(analyser.RunUntil(() => Report.Contains("Working Pressure Report")));
+            Assert.Contains("<center>DC711</center>", Report);
+            Assert.Contains("color:green\">20.50 mBar<", Report);
+
+            // Back from the report the pressure goes on; back from the pressure screen the analyser is still
+            // connected and its FGA screen reports flue gas again.
+            TestPhone.Run("tap < Back");
+            analyser.sPressure = "22.00";
+            Assert.True(analyser.RunUntil(() => Shows("22.00")));
+            TestPhone.Run("back");
+            Assert.True(analyser.RunUntil(() => Screen.Items().Any(item => item.sText == "OK")));
+            TestPhone.Run("tap OK");
+            Assert.True(analyser.RunUntil(() => Shows("22.00 mBar")));
+            TestPhone.Run("tap Create Report");
+            Assert.True(analyser.RunUntil(() => Report.Contains("Flue Gas Analysis Report")));
+            Assert.Equal(Plugin.BLE.Abstractions.DeviceState.Connected, analyser.device.State);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace DorviRen.Tests
         /// </summary>
         public static SimulatedDevice ScanAndChoose(string sAdvertisedName, Action<SimulatedDevice> actionBeforeChoosing = null)
         {
-            AppStartTests.StartInRegion("ukeurope.png");
+            TestPhone.CreateApp();
             return ChooseOnScanPage(sAdvertisedName, actionBeforeChoosing);
         }
 
@@ -102,6 +102,11 @@ namespace DorviRen.Tests
             TestPhone.Run("tap Create Report");
             Assert.True(Phone.RunUntil(() => Report.Contains("Live Pressure Report")));
             Assert.Contains(">8.03 inH2O<", Report);
+
+            // Back on the manometer the readings go on.
+            TestPhone.Run("tap < Back");
+            sReading = "26.50";
+            Assert.True(RunWhileSending(() => Shows("10.04"), actionSend));
         }
 
         [Fact]

@@ -21,9 +21,9 @@ using Xamarin.Forms;
 namespace DorviRen.ViewModels
 {
     /// <summary>
-    /// View model for the manometer pages (608BT and SP620) chosen on the scan page: live pressure
-    /// in the user's pressure units, and working pressure in mBar checked against the chosen
-    /// standard. It connects over BLE, takes the reading and the device's units from their
+    /// View model for the manometer pages (608BT and SP620) chosen on the scan page, and for the
+    /// DC711's own pressure sensor opened from its FGA screen: live pressure in the user's pressure
+    /// units, and working pressure in mBar checked against the chosen standard. It connects over BLE, takes the reading and the device's units from their
     /// characteristics, polls the battery, and uses two one-shot timers, one to refresh the page
     /// and one to watch for a stalled data stream, as SP670ReadingViewModel does.
     /// </summary>
@@ -50,6 +50,12 @@ namespace DorviRen.ViewModels
         private Guid SP620serviceUUID = new Guid("BA2CC24B-9BA4-4316-A285-6687FFC3B6AE");
         private Guid SP620readingUUID = new Guid("F758E745-300F-4F56-9D66-DABCE7CC05A3");
         private Guid SP620unitsUUID = new Guid("D9987261-696F-4C67-B325-0EF17529BB2B");
+        /// <summary>
+        /// DC711: its pressure sensor (text, mBar) in the analyser's service. The analyser stays
+        /// connected to its FGA screen underneath, so this page neither connects nor disconnects it.
+        /// </summary>
+        private Guid DC711serviceUUID = new Guid("fa4935cf-3b82-44b6-bd4f-575ea5294300");
+        private Guid DC711pressureUUID = new Guid("bc5c00db-4c53-4cc8-ac63-d7a694603b38");
         private Guid batteryserviceUUID = new Guid("0000180f-0000-1000-8000-00805f9b34fb");
         private Guid batteryUUID = new Guid("00002a19-0000-1000-8000-00805f9b34fb");
         private Guid deviceserviceUUID = new Guid("0000180a-0000-1000-8000-00805f9b34fb");
@@ -131,6 +137,9 @@ namespace DorviRen.ViewModels
                 if (IsManometerSelected() && message == "ClearCurrentReadingAndRestartUpdatesAndTimers")
                 {
                     currentReading.ClearDetails();
+                    // The reading type follows the tab on show (the DC711's FGA screen underneath
+                    // hears this message too and sets its own).
+                    App.SelectedReadingType = tabbedPages?.CurrentPage is ManometerWorkingPressureContentPage ? READINGTYPE.WORKINGPRESSURE : READINGTYPE.LIVEPRESSURE;
                     Task.Run(async () =>
                     {
                         await StartUpdatesAndTimersAsync();
@@ -384,7 +393,7 @@ namespace DorviRen.ViewModels
         #region Connection
         private bool IsManometerSelected()
         {
-            return App.SelectedDeviceType == DEVICETYPE.BT608 || App.SelectedDeviceType == DEVICETYPE.SP620;
+            return App.SelectedDeviceType == DEVICETYPE.BT608 || App.SelectedDeviceType == DEVICETYPE.SP620 || App.SelectedDeviceType == DEVICETYPE.DC711;
         }
 
         /// <summary>
@@ -437,7 +446,7 @@ namespace DorviRen.ViewModels
 
             foreach (IDevice connectedDevice in Adapter.ConnectedDevices)
             {
-                if (connectedDevice.Id != selectedDevice.Id)
+                if (connectedDevice.Id != selectedDevice.Id && App.SelectedDeviceType != DEVICETYPE.DC711)
                 {
                     await Adapter.DisconnectDeviceAsync(connectedDevice);
                 }
@@ -504,15 +513,16 @@ namespace DorviRen.ViewModels
                 }
                 else
                 {
-                    IService service = await device.Device.GetServiceAsync(SP620serviceUUID);
+                    IService service = await device.Device.GetServiceAsync(App.SelectedDeviceType == DEVICETYPE.DC711 ? DC711serviceUUID : SP620serviceUUID);
                     IService batteryService = await device.Device.GetServiceAsync(batteryserviceUUID);
                     IService deviceService = await device.Device.GetServiceAsync(deviceserviceUUID);
                     if (service == null || batteryService == null || deviceService == null)
                     {
                         return "reading";
                     }
-                    readingCharacteristic = await service.GetCharacteristicAsync(SP620readingUUID);
-                    unitsCharacteristic = await service.GetCharacteristicAsync(SP620unitsUUID);
+                    readingCharacteristic = await service.GetCharacteristicAsync(App.SelectedDeviceType == DEVICETYPE.DC711 ? DC711pressureUUID : SP620readingUUID);
+                    // The DC711 has no units characteristic: its pressure is in mBar.
+                    unitsCharacteristic = App.SelectedDeviceType == DEVICETYPE.DC711 ? null : await service.GetCharacteristicAsync(SP620unitsUUID);
                     batteryCharacteristic = await batteryService.GetCharacteristicAsync(batteryUUID);
                     serialnumberCharacteristic = await deviceService.GetCharacteristicAsync(serialnumberUUID);
                     hardwareversionCharacteristic = await deviceService.GetCharacteristicAsync(hardwareversionUUID);
@@ -527,7 +537,7 @@ namespace DorviRen.ViewModels
                 {
                     return "reading";
                 }
-                if (unitsCharacteristic == null)
+                if (unitsCharacteristic == null && App.SelectedDeviceType != DEVICETYPE.DC711)
                 {
                     return "Units";
                 }
@@ -536,7 +546,7 @@ namespace DorviRen.ViewModels
                     return "Battery";
                 }
 
-                sPressureUnitsCharacteristicReading = await ReadString(unitsCharacteristic);
+                sPressureUnitsCharacteristicReading = unitsCharacteristic == null ? "" : await ReadString(unitsCharacteristic);
                 await ReadBattery();
                 // The 608BT has no Device Information service: its serial is the one it
                 // advertises.
@@ -651,16 +661,20 @@ namespace DorviRen.ViewModels
                 return;
             }
 
-            try
+            // The DC711 has no units characteristic.
+            if (unitsCharacteristic != null)
             {
-                unitsCharacteristic.ValueUpdated -= unitsCharacteristicOnValueUpdated;
-                unitsCharacteristic.ValueUpdated += unitsCharacteristicOnValueUpdated;
-                await unitsCharacteristic.StartUpdatesAsync();
-            }
-            catch (Exception)
-            {
-                // The units read at connect stay in use.
-                unitsCharacteristic.ValueUpdated -= unitsCharacteristicOnValueUpdated;
+                try
+                {
+                    unitsCharacteristic.ValueUpdated -= unitsCharacteristicOnValueUpdated;
+                    unitsCharacteristic.ValueUpdated += unitsCharacteristicOnValueUpdated;
+                    await unitsCharacteristic.StartUpdatesAsync();
+                }
+                catch (Exception)
+                {
+                    // The units read at connect stay in use.
+                    unitsCharacteristic.ValueUpdated -= unitsCharacteristicOnValueUpdated;
+                }
             }
 
             bConnectedAndReady = true;
@@ -693,7 +707,8 @@ namespace DorviRen.ViewModels
             {
                 unitsCharacteristic.ValueUpdated -= unitsCharacteristicOnValueUpdated;
             }
-            if (!(_selectedDevice?.IsConnected ?? false))
+            // The DC711's FGA screen underneath still takes its pressure updates.
+            if (!(_selectedDevice?.IsConnected ?? false) || App.SelectedDeviceType == DEVICETYPE.DC711)
             {
                 return;
             }
@@ -743,13 +758,20 @@ namespace DorviRen.ViewModels
         #region Disconnection
         /// <summary>
         /// Stops the updates, disconnects, shows the manometer reminder if it is switched on, and
-        /// goes back.
+        /// goes back. A DC711 stays connected: its FGA screen is underneath.
         /// </summary>
         private async void DisconnectAndGoBackXPages(int iNumberofPages)
         {
             _userDialogs.ShowLoading("Please wait");
             await StopUpdatesAndTimersAsync();
-            await DisconnectDevice(_selectedDevice);
+            if (App.SelectedDeviceType == DEVICETYPE.DC711)
+            {
+                App.SelectedReadingType = READINGTYPE.FGA;
+            }
+            else
+            {
+                await DisconnectDevice(_selectedDevice);
+            }
             _userDialogs.HideLoading();
 
             if (App.SettingsData.iReminderMessages == SHOWHIDE.SHOW && !App.VMLocator.AlertPageVM.bVisible)
