@@ -101,11 +101,20 @@ namespace DorviRen.Tests
             Assert.True(analyser.RunUntil(() => Shows("93.66 %")));
             Assert.True(Shows("45 PPM") && Shows("9.9 %") && Shows("0.0005") && Shows("20%") && Shows("160.5 °C"));
 
+            // Taps: gross efficiency, temperatures in °F.
+            TestPhone.Run("tap 93.66 %");
+            TestPhone.Run("tap 180.5 °C");
+            Assert.True(analyser.RunUntil(() => Shows("Gross Efficiency") && Shows("82.90 %") && Shows("356.9 °F")));
+
             TestPhone.Run("tap Create Report");
-            Assert.True(analyser.RunUntil(() => Report.Contains("Flue Gas")));
-            Console.WriteLine(Report);
+            Assert.True(analyser.RunUntil(() => Report.Contains("Flue Gas Analysis Report")));
+            foreach (string sLine in new[] { ">45 PPM<", ">9.9 %<", ">0.0005<", ">3.5 %<", ">20 %<", ">356.9 °F<", ">68.0 °F<", "Gross Efficiency:", ">82.90 %<" })
+            {
+                Assert.Contains(sLine, Report);
+            }
         }
-            [Fact]
+
+        [Fact]
         public void PumpStartsAndStopsOnlyInCleanAir()
         {
             Analyser analyser = Connect();
@@ -137,16 +146,16 @@ namespace DorviRen.Tests
             TestPhone.Run("tap Start Test");
             // The test runs with the pump on, and shows only its own tab until it ends.
             Assert.Contains(analyser.device.Written, write => write.CharacteristicId == guidPumpControl && write.Text == "CMD*PUMP=ON");
-            Assert.Equal("0* Ambient CO", TestPhone.Run("show").Split('\n')[1].Substring("tabs: ".Length).Trim());
+            Assert.Equal(new[] { "Ambient CO" }, Phone.PagePath().OfType<TabbedPage>().Single().Children.Select(page => page.Title));
             // Live, minimum, maximum and average.
             Assert.True(analyser.RunUntil(() => Screen.Items().Count(item => item.sText == "2 PPM") == 4));
             analyser.sCO = "8";
             Assert.True(analyser.RunUntil(() => Screen.Items().Count(item => item.sText == "8 PPM") == 2));
 
             TestPhone.Run("tap Create Report");
-            Assert.Equal("answered Yes", TestPhone.Run("answer Yes").Trim().Split('\n')[0].Trim());
+            // Asked to cancel the running test first.
+            Assert.StartsWith("answered Yes", TestPhone.Run("answer Yes"));
             Assert.True(analyser.RunUntil(() => Report.Contains("Ambient CO")));
-            Console.WriteLine(Report);
             Assert.Contains(">2 PPM<", Report);
             Assert.Contains(">8 PPM<", Report);
         }
@@ -162,11 +171,11 @@ namespace DorviRen.Tests
 
             TestPhone.Run("tap Create Report");
             Assert.True(analyser.RunUntil(() => Report.Contains("23.5 °C")));
-            Console.WriteLine(Report);
             Assert.Contains("65.0 °C", Report);
             Assert.Contains("41.5 °C", Report);
         }
-            [Theory]
+
+        [Theory]
         [InlineData("1", true)]
         [InlineData("2", false)]
         [InlineData("NO", false)]
@@ -185,7 +194,8 @@ namespace DorviRen.Tests
             analyser.RunUntil(() => Shows("12 PPM"), bShowsNO ? 5000 : 1500);
             Assert.Equal(bShowsNO, Shows("Nitric Oxide (NO):") && Shows("12 PPM"));
         }
-            [Fact]
+
+        [Fact]
         public void TwoManometersOnTheFlueGasScreenAndInItsReport()
         {
             Analyser analyser = Connect();
@@ -211,15 +221,14 @@ namespace DorviRen.Tests
             TestPhone.Run("tap 608BT | Device ID: 60811");
             device608.PushText(ManometerTests.guid608Service, ManometerTests.guid608Units, "kPa");
             Assert.True(ManometerTests.RunWhileSending(() => Shows("5.00 mBar"), actionSend));
-            Console.WriteLine(TestPhone.Run("show"));
 
             TestPhone.Run("tap Create Report");
             Assert.True(ManometerTests.RunWhileSending(() => Report.Contains("Flue Gas"), actionSend));
-            Console.WriteLine(Report);
             Assert.Contains("19.00 mBar", Report);
             Assert.Contains("5.00 mBar", Report);
         }
-            [Theory]
+
+        [Theory]
         [InlineData("purge error", "Initialisation Error")]
         [InlineData("low flow", "WARNING - Flow Error")]
         [InlineData("high CO", "ALERT!! High CO Levels")]
@@ -268,7 +277,8 @@ namespace DorviRen.Tests
                     break;
             }
         }
-            [Fact]
+
+        [Fact]
         public void CustomLayoutFromSettingsPutsReadingsSideBySide()
         {
             TestPhone.CreateApp();
@@ -286,7 +296,8 @@ namespace DorviRen.Tests
             Assert.Equal((3, 0), Cell("3.5 %"));
             Assert.Equal((3, 1), Cell("0.0005"));
         }
-            [Fact]
+
+        [Fact]
         public void DC711PressureScreenReportsAndGoesBackToTheFlueGas()
         {
             Analyser analyser = Connect("DC711-7777", device => device.WriteReceived += (sender, write) => device.PushText(guidFactoryService, guidFactory, "0"));

@@ -87,7 +87,7 @@ namespace DorviRen.Tests
         public void SP620LivePressureZeroUnitsAndReport()
         {
             SimulatedDevice device = ScanAndChoose("SP620-40123");
-            device.PushText(ManometerTests.guidSP620Service, guidSP620Units, "mBar");
+            device.PushText(guidSP620Service, guidSP620Units, "mBar");
             string sReading = "1.50";
             Action actionSend = () => device.PushText(guidSP620Service, guidSP620Reading, sReading);
             Assert.True(RunWhileSending(() => Shows("1.50"), actionSend));
