@@ -153,6 +153,10 @@ namespace PhoneHost
                     item.sKind = "Editor";
                     item.sText = string.IsNullOrEmpty(editor.Text) ? "[" + editor.Placeholder + "]" : editor.Text;
                     break;
+                case SearchBar searchBar:
+                    item.sKind = "SearchBar";
+                    item.sText = string.IsNullOrEmpty(searchBar.Text) ? "[" + searchBar.Placeholder + "]" : searchBar.Text;
+                    break;
                 case Picker picker:
                     item.sKind = "Picker";
                     item.sText = (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "[" + picker.Title + "]")
@@ -336,6 +340,9 @@ namespace PhoneHost
             switch (item.element)
             {
                 case Button button:
+                    // A finger down and up, then the click, as the renderer reports a touch.
+                    button.SendPressed();
+                    button.SendReleased();
                     button.SendClicked();
                     return;
                 case ImageButton imageButton:
@@ -406,12 +413,18 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// Types into an Entry or Editor: its text becomes sText, then Completed (the keyboard's done key). A
+        /// Types into an Entry, Editor or SearchBar (by its name or text, else the first one after the label with that
+        /// text): its text becomes sText, then Completed (the keyboard's done key; a search bar's search key). A
         /// DatePicker takes a date (yyyy-MM-dd), a TimePicker a time (HH:mm), as chosen in their dialogs.
         /// </summary>
         public static void Type(string sName, string sText)
         {
-            ScreenItem item = FindOrThrow(sName, "entry, editor, date or time picker", it => it.element is Entry || it.element is Editor || it.element is DatePicker || it.element is TimePicker);
+            Func<ScreenItem, bool> bTakesText = it => it.element is Entry || it.element is Editor || it.element is SearchBar || it.element is DatePicker || it.element is TimePicker;
+            List<ScreenItem> listItems = Items();
+            int iLabel = listItems.FindIndex(it => it.sKind == "Label" && string.Equals(it.sText, sName, StringComparison.OrdinalIgnoreCase));
+            ScreenItem item = Find(sName, bTakesText)
+                ?? listItems.Skip(iLabel + 1).FirstOrDefault(it => iLabel >= 0 && bTakesText(it))
+                ?? FindOrThrow(sName, "entry, editor, date or time picker", bTakesText);
             if (item.element is DatePicker datePicker)
             {
                 datePicker.Date = DateTime.Parse(sText, System.Globalization.CultureInfo.InvariantCulture);
@@ -424,6 +437,11 @@ namespace PhoneHost
             {
                 entry.Text = sText;
                 entry.SendCompleted();
+            }
+            else if (item.element is SearchBar searchBar)
+            {
+                searchBar.Text = sText;
+                ((ISearchBarController)searchBar).OnSearchButtonPressed();
             }
             else
             {
@@ -466,6 +484,23 @@ namespace PhoneHost
                 CheckBox checkBox = (CheckBox)item.element;
                 checkBox.IsChecked = !checkBox.IsChecked;
             }
+        }
+
+        /// <summary>
+        /// A finger drawing one stroke (X,Y points in the pad's units) on a signature pad of the top page: the one
+        /// named, else the first. The pad takes it through its AddStroke, as from the phone's touch layer.
+        /// </summary>
+        public static void Draw(string[] asArgs)
+        {
+            string sName = asArgs.Length > 0 && !asArgs[0].Contains(',') ? asArgs[0] : null;
+            List<Point> listPoints = asArgs.Skip(sName == null ? 0 : 1).Select(s => s.Split(','))
+                .Select(a => new Point(double.Parse(a[0], System.Globalization.CultureInfo.InvariantCulture), double.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture))).ToList();
+            Element pad = TopPage()?.Descendants().FirstOrDefault(e => e.GetType().GetMethod("AddStroke") != null && (sName == null || e.StyleId == sName));
+            if (pad == null || listPoints.Count == 0)
+            {
+                throw new ArgumentException("draw [NAME] X,Y X,Y ...: no signature pad" + (sName == null ? "" : " \"" + sName + "\"") + " on the screen, or no points");
+            }
+            pad.GetType().GetMethod("AddStroke").Invoke(pad, new object[] { listPoints });
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace DorviRen.Tests
         }
 
         /// <summary>
-        /// Starts the app on a fresh phone and answers its first screen: What's New, the region, no details now.
+        /// Starts the app on a fresh phone and answers its first screen.
         /// </summary>
         internal static Application StartInRegion(string sRegionImage)
         {
@@ -62,11 +62,20 @@ namespace DorviRen.Tests
             WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 1, "What's New");
             TestPhone.Run("tap OK");
             WaitForPage<RegionSelectionPage>();
+            int iShown = Acr.UserDialogs.UserDialogs.ShownDialogs.Count;
             TapImage(sRegionImage);
-            WaitFor(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Count == 1, "details prompt");
-            TestPhone.Run("answer No");
+            AnswerDetailsPrompt(iShown, "No");
             WaitForPage<LandingPage>();
             return app;
+        }
+
+        /// <summary>
+        /// Answers the company and engineer details prompt shown since iShown dialogs had been shown.
+        /// </summary>
+        internal static void AnswerDetailsPrompt(int iShown, string sAnswer)
+        {
+            WaitFor(() => Acr.UserDialogs.UserDialogs.ShownDialogs.Skip(iShown).Any(d => d.Title == "Company & Engineer Details"), "details prompt");
+            TestPhone.Run("answer " + sAnswer);
         }
 
         /// <summary>
