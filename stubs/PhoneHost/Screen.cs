@@ -142,7 +142,7 @@ namespace PhoneHost
                     break;
                 case ImageButton imageButton:
                     item.sKind = "Button";
-                    item.sText = "";
+                    item.sText = (imageButton.Source as FileImageSource)?.File ?? "";
                     break;
                 case Entry entry:
                     item.sKind = "Entry";

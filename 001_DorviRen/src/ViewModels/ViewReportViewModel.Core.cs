@@ -506,6 +506,12 @@ namespace DorviRen.ViewModels
             }
 
             await _navigationService.GoBackXPagesAsync(1);
+
+            // Back on the instrument that made this reading: it resumes its live updates.
+            if (enumReportViewType == REPORTVIEWTYPE.NEWTESTINGREADING)
+            {
+                Messenger.Default.Send("ClearCurrentReadingAndRestartUpdatesAndTimers");
+            }
         }
         #endregion
 
