@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DorviRen.Models;
+
+using DorviRen.Resources.Enums;
 using PhoneHost;
 using Plugin.BLE;
 using Xunit;
@@ -112,6 +113,11 @@ namespace DorviRen.Tests
             return Screen.Items().Any(item => item.sText == sText);
         }
 
+        public static int Count(string sText)
+        {
+            return Screen.Items().Count(item => item.sText == sText);
+        }
+
         /// <summary>
         /// Runs the phone until a text is on the screen; fails with the screen if it never comes.
         /// </summary>
@@ -179,5 +185,218 @@ namespace DorviRen.Tests
     /// </summary>
     public class MonitorTests
     {
+        private const string sNoLog = "L:0 D:-1/-1/-1 T:-1/-1/-1 I:-1/-1/-1 B:10000 x";
+
+        [Fact]
+        public void Sp1000LiveCo2ReportCarriesTheReading()
+        {
+            SimulatedDevice device = Instruments.Start("SP1000-12345", "FW:1.00");
+            Instruments.Live(device, "812");
+            Instruments.Connect(0);
+            Instruments.WaitFor("812");
+
+            Instruments.Tap("Create Report");
+            ReadingModel reading = Instruments.Report();
+            Assert.Equal(812, reading.dCO2ReadingPPM);
+            Assert.Equal(READINGTYPE.LIVECO2, reading.readingType);
+            Assert.Equal("12345", reading.sSerialNumber);
+            Assert.Contains("812", App.VMLocator.ViewReportVM.sHTMLReport);
+        }
+
+        [Fact]
+        public void ReadingsGoOnAfterBackFromTheReport()
+        {
+            SimulatedDevice device = Instruments.Start("SP1000-12345", "FW:1.00");
+            Instruments.Live(device, "812");
+            Instruments.Connect(0);
+            Instruments.Tap("Create Report");
+            Instruments.Report();
+
+            TestPhone.Run("back");
+            Instruments.Live(device, "905");
+            Instruments.WaitFor("905");
+        }
+
+        [Fact]
+        public void ReadingsThatStopLoseTheConnection()
+        {
+            SimulatedDevice device = Instruments.Start("SP1000-12345", "FW:1.00");
+            Instruments.Live(device, "812");
+            Instruments.Connect(0);
+            Instruments.WaitFor("812");
+
+            // The instrument goes quiet: after 2 s without a reading the app lets it go and offers to reconnect.
+            Assert.True(Phone.RunUntil(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Any(dialog => dialog.ToString().Contains("Connection has been lost")), 5000));
+            Assert.Equal(Plugin.BLE.Abstractions.DeviceState.Disconnected, device.State);
+            Acr.UserDialogs.UserDialogs.AnswerDialog("No");
+            Assert.True(Phone.RunUntil(() => Screen.TopPage() is DorviRen.Pages.ScanPage));
+        }
+
+        [Fact]
+        public void Sp1000AmbientTestKeepsMinMaxAndAverageOfTheOneMinuteTimer()
+        {
+            SimulatedDevice device = Instruments.Start("SP1000-12345", "FW:1.00");
+            Instruments.Live(device, "800");
+            Instruments.Connect(0);
+            Instruments.Tab("Ambient CO2");
+            TestPhone.Run("pick TimerPicker 1 min");
+            Instruments.WaitFor("1 Min 0 Secs");
+
+            // The first tick puts the live value in min, max and average alike.
+            Instruments.Tap("Start Test");
+            Assert.True(Instruments.Until(() => Instruments.Count("800 PPM") == 4));
+            Instruments.Live(device, "840");
+            Assert.True(Instruments.Until(() => Instruments.Count("840 PPM") == 2 && Screen.Items().Any(item => item.sText != null && item.sText.EndsWith(" Secs") && !item.sText.Contains("Min"))));
+
+            // A report while the test runs asks to cancel it; the report then holds what the test has seen.
+            Instruments.Tap("Create Report");
+            Assert.True(Acr.UserDialogs.UserDialogs.AnswerDialog("Yes"));
+            ReadingModel reading = Instruments.Report();
+            Assert.Equal(READINGTYPE.AMBIENTCO2, reading.readingType);
+            Assert.Equal(800, reading.dTotalMinAmbientCO2ReadingPPM);
+            Assert.Equal(840, reading.dTotalMaxAmbientCO2ReadingPPM);
+            Assert.InRange(reading.dTotalAverageAmbientCO2ReadingPPM, 800.1, 839.9);
+            Assert.InRange(reading.iAmbientCO2TestTotalTimeSecs, 1, 59);
+        }
+
+        [Fact]
+        public void Sp1000LoggerStartsWithTheSettingsThenStopsAndDownloadsIntoAReport()
+        {
+            SimulatedDevice device = Instruments.Start("SP1000-12345", "FW:1.00-LOG");
+            FakeLogger logger = new FakeLogger(device, sNoLog);
+            Instruments.Live(device, "812");
+            Instruments.Connect(0);
+            Instruments.Tab("Logger");
+
+            // End in an hour, a log every 5 s (the default): 720 logs.
+            DateTime dtEnd = DateTime.Now.AddHours(1).AddSeconds(30);
+            ScreenItem itemDate = Screen.Items().Single(item => item.sKind == "DatePicker");
+            ScreenItem itemTime = Screen.Items().Single(item => item.sKind == "TimePicker");
+            TestPhone.Run("type " + itemDate.sText + " " + dtEnd.ToString("yyyy-MM-dd"));
+            TestPhone.Run("type " + itemTime.sText + " " + dtEnd.ToString("HH:mm"));
+            Instruments.Tap("Start Logging");
+            Instruments.WaitFor("Stop Logging");
+
+            List<string> listStart = logger.listCommands.SkipWhile(s => !s.StartsWith("CMD*LOGSETDATE")).ToList();
+            Assert.Equal("CMD*LOGSETDATE=" + DateTime.Now.ToString("yyyy/MM/dd") + "/ \r\n", listStart[0]);
+            Assert.StartsWith("CMD*LOGSETTIME=", listStart[1]);
+            Assert.Equal("CMD*LOGSETINTERVAL=0/0/5/ \r\n", listStart[2]);
+            Assert.Matches(@"^CMD\*LOGSETBOOK=7[12]\d/ \r\n$", listStart[3]);
+            Assert.Equal("CMD*LOGSTART \r\n", listStart[4]);
+
+            // Three logs taken; stopping offers the download.
+            logger.sInfo = "L:3 D:2026/03/05 T:09/30/00 I:00/00/05 B:720 x";
+            logger.asData = new[] { "0:800 1:820", "2:790 \r\n" };
+            Instruments.Tap("Stop Logging");
+            Assert.True(Instruments.Until(() => Acr.UserDialogs.UserDialogs.AnswerDialog("Yes")));
+            ReadingModel reading = Instruments.Report();
+            Assert.Equal(READINGTYPE.LOGGER, reading.readingType);
+            Assert.Equal(new double[] { 800, 820, 790 }, reading.subReadings.Select(sub => sub.dCO2ReadingPPM));
+            Assert.Equal(new DateTime(2026, 3, 5, 9, 30, 5), reading.subReadings[0].dtDateTimeReadingTaken);
+            Assert.Equal(790, reading.dLoggerMinCO2ReadingPPM);
+            Assert.Equal(820, reading.dLoggerMaxCO2ReadingPPM);
+            Assert.Equal(new DateTime(2026, 3, 5, 9, 30, 10), reading.dtLoggerMaxReadingDateTime);
+            Assert.Equal(2410.0 / 3, reading.dLoggerAverageCO2ReadingPPM, 6);
+            Assert.Equal("CMD*LOGGETDATA STOP \r\n", logger.listCommands.Last());
+        }
+
+        [Theory]
+        [InlineData("0:800 2:820")]
+        [InlineData("0:800 1:abc")]
+        [InlineData("0:800 1:820:5")]
+        public void LogDataOutOfOrderOrUnreadableOffersARetryAndNoReport(string sLine)
+        {
+            SimulatedDevice device = Instruments.Start("SP1000-12345", "FW:1.00-LOG");
+            FakeLogger logger = new FakeLogger(device, "L:3 D:2026/03/05 T:09/30/00 I:00/00/05 B:720 x");
+            logger.asData = new[] { sLine };
+            Instruments.Live(device, "812");
+            Instruments.Connect(0);
+            Instruments.Tab("Logger");
+            Instruments.Tap("Download Log & Create Report");
+
+            Assert.True(Instruments.Until(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Any(dialog => dialog.ToString().Contains("Would you like to retry?"))));
+            Assert.Equal("CMD*LOGGETDATA STOP \r\n", logger.listCommands.Last());
+            Acr.UserDialogs.UserDialogs.AnswerDialog("No");
+            Instruments.Until(() => false, 600);
+            Assert.IsNotType<DorviRen.Pages.ViewReportPage>(Screen.TopPage());
+        }
+
+        [Fact]
+        public void StartingOverAnUndownloadedLogAsksFirstAndNoKeepsIt()
+        {
+            SimulatedDevice device = Instruments.Start("SP1000-12345", "FW:1.00-LOG");
+            FakeLogger logger = new FakeLogger(device, "L:3 D:2026/03/05 T:09/30/00 I:00/00/05 B:720 x");
+            Instruments.Live(device, "812");
+            Instruments.Connect(0);
+            Instruments.Tab("Logger");
+            DateTime dtEnd = DateTime.Now.AddHours(1).AddSeconds(30);
+            TestPhone.Run("type " + Screen.Items().Single(item => item.sKind == "DatePicker").sText + " " + dtEnd.ToString("yyyy-MM-dd"));
+            TestPhone.Run("type " + Screen.Items().Single(item => item.sKind == "TimePicker").sText + " " + dtEnd.ToString("HH:mm"));
+            int iCommands = logger.listCommands.Count;
+
+            Instruments.Tap("Start Logging");
+            Assert.True(Instruments.Until(() => Acr.UserDialogs.UserDialogs.AnswerDialog("No")));
+            Instruments.Until(() => false, 600);
+            Assert.Equal(iCommands, logger.listCommands.Count);
+            Assert.True(Instruments.Shows("Start Logging"));
+        }
+
+        [Fact]
+        public void Sp700InitialisingShowsThePurgeWaitThenTheLiveCoReport()
+        {
+            SimulatedDevice device = Instruments.Start("SP700-777", "FW:1.00");
+            Instruments.Live(device, "Initializing");
+            Instruments.Connect(0);
+            Assert.True(Instruments.Until(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any() && Instruments.Shows("Initialising, Please Wait")));
+
+            Instruments.Live(device, "12");
+            Assert.True(Instruments.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any()));
+            Instruments.WaitFor("12");
+            Instruments.Tap("Create Report");
+            ReadingModel reading = Instruments.Report();
+            Assert.Equal(12, reading.dCOReadingPPM);
+            Assert.Equal(READINGTYPE.LIVECO, reading.readingType);
+        }
+
+        [Fact]
+        public void Sp700AmbientTestKeepsMinMaxAndAverage()
+        {
+            SimulatedDevice device = Instruments.Start("SP700-777", "FW:1.00");
+            Instruments.Live(device, "5");
+            Instruments.Connect(0);
+            Instruments.Tab("Ambient CO");
+            TestPhone.Run("pick TimerPicker 1 min");
+            Instruments.Tap("Start Test");
+            Assert.True(Instruments.Until(() => Instruments.Count("5 PPM") == 4));
+            Instruments.Live(device, "9");
+            Assert.True(Instruments.Until(() => Instruments.Count("9 PPM") == 2));
+
+            Instruments.Tap("Stop Test");
+            Assert.True(Acr.UserDialogs.UserDialogs.AnswerDialog("Yes"));
+            Instruments.WaitFor("Cancelled");
+            Instruments.Tap("Create Report");
+            ReadingModel reading = Instruments.Report();
+            Assert.Equal(READINGTYPE.AMBIENTCO, reading.readingType);
+            Assert.Equal(5, reading.dTotalMinAmbientCOReadingPPM);
+            Assert.Equal(9, reading.dTotalMaxAmbientCOReadingPPM);
+            Assert.InRange(reading.dTotalAverageAmbientCOReadingPPM, 5.1, 8.9);
+        }
+
+        [Fact]
+        public void Sp700LoggerDownloadMakesAReport()
+        {
+            SimulatedDevice device = Instruments.Start("SP700-777", "FW:1.00-LOG");
+            FakeLogger logger = new FakeLogger(device, "L:2 D:2026/12/13 T:10/00/00 I:00/01/00 B:5000 x");
+            logger.asData = new[] { "0:3 1:4" };
+            Instruments.Live(device, "5");
+            Instruments.Connect(0);
+            Instruments.Tab("Logger");
+            Instruments.Tap("Download Log & Create Report");
+
+            ReadingModel reading = Instruments.Report();
+            Assert.Equal(new double[] { 3, 4 }, reading.subReadings.Select(sub => sub.dCOReadingPPM));
+            Assert.Equal(new DateTime(2026, 12, 13, 10, 2, 0), reading.subReadings[1].dtDateTimeReadingTaken);
+            Assert.Equal(3.5, reading.dLoggerAverageCOReadingPPM);
+        }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using DorviRen.Models;
+
 using PhoneHost;
 using Plugin.BLE;
 using Xunit;
