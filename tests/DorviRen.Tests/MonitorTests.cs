@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 using DorviRen.Resources.Enums;
+using DorviRen.ViewModels;
+using GalaSoft.MvvmLight.Ioc;
 using PhoneHost;
 using Plugin.BLE;
 using Xunit;
@@ -27,15 +29,34 @@ namespace DorviRen.Tests
         #endregion
 
         private static readonly Dictionary<SimulatedDevice, string> dictLive = new Dictionary<SimulatedDevice, string>();
+        private static int iDialogsBefore;
 
         /// <summary>
         /// A fresh app on a fresh phone, with an instrument "MODEL-SERIAL" in range reporting that firmware.
         /// </summary>
         public static SimulatedDevice Start(string sName, string sFirmware)
         {
+            // The view models outlive an app in this process: the ones an earlier test left on screen are let go
+            // as leaving their page does, or they would answer this test's device messages too.
+            EndSession<SP1000ReadingViewModel>();
+            EndSession<SP700ReadingViewModel>();
+            EndSession<SP323ReadingViewModel>();
+            EndSession<SP341ReadingViewModel>();
+            EndSession<SP597ReadingViewModel>();
+            EndSession<SP341FieldCalibrationViewModel>();
+            EndSession<AlertPageViewModel>();
             TestPhone.CreateApp();
+            iDialogsBefore = Acr.UserDialogs.UserDialogs.ShownDialogs.Count;
             dictLive.Clear();
             return Add(sName, sFirmware);
+        }
+
+        private static void EndSession<T>() where T : BaseViewModel
+        {
+            if (SimpleIoc.Default.ContainsCreated<T>())
+            {
+                SimpleIoc.Default.GetInstance<T>().OnPopAsync(null);
+            }
         }
 
         public static SimulatedDevice Add(string sName, string sFirmware)
@@ -111,6 +132,29 @@ namespace DorviRen.Tests
         public static bool Shows(string sText)
         {
             return Screen.Items().Any(item => item.sText == sText);
+        }
+
+        /// <summary>
+        /// Whether a dialog this test brought up is open with that text.
+        /// </summary>
+        public static bool DialogOpen(string sText)
+        {
+            return OpenDialog(sText) != null;
+        }
+
+        private static Acr.UserDialogs.PendingDialog OpenDialog(string sText)
+        {
+            List<Acr.UserDialogs.PendingDialog> listShown = Acr.UserDialogs.UserDialogs.ShownDialogs.ToList();
+            return Acr.UserDialogs.UserDialogs.OpenDialogs.LastOrDefault(dialog => listShown.IndexOf(dialog) >= iDialogsBefore && dialog.ToString().Contains(sText));
+        }
+
+        /// <summary>
+        /// Waits for a dialog of this test with that text, then answers it.
+        /// </summary>
+        public static void Answer(string sText, string sAnswer)
+        {
+            Assert.True(Until(() => DialogOpen(sText)), "no dialog: " + sText + "\n" + Screen.Show());
+            Assert.True(OpenDialog(sText).Answer(sAnswer));
         }
 
         public static int Count(string sText)
@@ -226,9 +270,9 @@ namespace DorviRen.Tests
             Instruments.WaitFor("812");
 
             // The instrument goes quiet: after 2 s without a reading the app lets it go and offers to reconnect.
-            Assert.True(Phone.RunUntil(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Any(dialog => dialog.ToString().Contains("Connection has been lost")), 5000));
+            Assert.True(Phone.RunUntil(() => Instruments.DialogOpen("Connection has been lost"), 5000));
             Assert.Equal(Plugin.BLE.Abstractions.DeviceState.Disconnected, device.State);
-            Acr.UserDialogs.UserDialogs.AnswerDialog("No");
+            Instruments.Answer("Connection has been lost", "No");
             Assert.True(Phone.RunUntil(() => Screen.TopPage() is DorviRen.Pages.ScanPage));
         }
 
@@ -250,7 +294,7 @@ namespace DorviRen.Tests
 
             // A report while the test runs asks to cancel it; the report then holds what the test has seen.
             Instruments.Tap("Create Report");
-            Assert.True(Acr.UserDialogs.UserDialogs.AnswerDialog("Yes"));
+            Instruments.Answer("Cancel Test", "Yes");
             ReadingModel reading = Instruments.Report();
             Assert.Equal(READINGTYPE.AMBIENTCO2, reading.readingType);
             Assert.Equal(800, reading.dTotalMinAmbientCO2ReadingPPM);
@@ -288,7 +332,7 @@ namespace DorviRen.Tests
             logger.sInfo = "L:3 D:2026/03/05 T:09/30/00 I:00/00/05 B:720 x";
             logger.asData = new[] { "0:800 1:820", "2:790 \r\n" };
             Instruments.Tap("Stop Logging");
-            Assert.True(Instruments.Until(() => Acr.UserDialogs.UserDialogs.AnswerDialog("Yes")));
+            Instruments.Answer("download the logged data", "Yes");
             ReadingModel reading = Instruments.Report();
             Assert.Equal(READINGTYPE.LOGGER, reading.readingType);
             Assert.Equal(new double[] { 800, 820, 790 }, reading.subReadings.Select(sub => sub.dCO2ReadingPPM));
@@ -314,9 +358,9 @@ namespace DorviRen.Tests
             Instruments.Tab("Logger");
             Instruments.Tap("Download Log & Create Report");
 
-            Assert.True(Instruments.Until(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Any(dialog => dialog.ToString().Contains("Would you like to retry?"))));
+            Assert.True(Instruments.Until(() => Instruments.DialogOpen("Would you like to retry?")));
             Assert.Equal("CMD*LOGGETDATA STOP \r\n", logger.listCommands.Last());
-            Acr.UserDialogs.UserDialogs.AnswerDialog("No");
+            Instruments.Answer("Would you like to retry?", "No");
             Instruments.Until(() => false, 600);
             Assert.IsNotType<DorviRen.Pages.ViewReportPage>(Screen.TopPage());
         }
@@ -335,7 +379,7 @@ namespace DorviRen.Tests
             int iCommands = logger.listCommands.Count;
 
             Instruments.Tap("Start Logging");
-            Assert.True(Instruments.Until(() => Acr.UserDialogs.UserDialogs.AnswerDialog("No")));
+            Instruments.Answer("overwrite any logged data", "No");
             Instruments.Until(() => false, 600);
             Assert.Equal(iCommands, logger.listCommands.Count);
             Assert.True(Instruments.Shows("Start Logging"));
@@ -372,7 +416,7 @@ namespace DorviRen.Tests
             Assert.True(Instruments.Until(() => Instruments.Count("9 PPM") == 2));
 
             Instruments.Tap("Stop Test");
-            Assert.True(Acr.UserDialogs.UserDialogs.AnswerDialog("Yes"));
+            Instruments.Answer("Cancel Test", "Yes");
             Instruments.WaitFor("Cancelled");
             Instruments.Tap("Create Report");
             ReadingModel reading = Instruments.Report();
