@@ -345,6 +345,37 @@ namespace DorviRen.Tests
         }
 
         [Theory]
+        [InlineData("SP700-777", "5")]
+        [InlineData("SP323-100", "20.0")]
+        [InlineData("SP597-900", "25.0,50.0")]
+        public void LoggerStartsAndStopsOnTheOtherModels(string sName, string sReading)
+        {
+            SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");
+            new FakeFieldZero(device, "0.0");
+            FakeLogger logger = new FakeLogger(device, sNoLog);
+            Instruments.Live(device, sReading);
+            Instruments.Connect(0);
+            Instruments.Tab("Logger");
+            DateTime dtEnd = DateTime.Now.AddMinutes(10).AddSeconds(30);
+            TestPhone.Run("type " + Screen.Items().Single(item => item.sKind == "DatePicker").sText + " " + dtEnd.ToString("yyyy-MM-dd"));
+            TestPhone.Run("type " + Screen.Items().Single(item => item.sKind == "TimePicker").sText + " " + dtEnd.ToString("HH:mm"));
+            Instruments.Tap("Start Logging");
+            Instruments.WaitFor("Stop Logging");
+            List<string> listStart = logger.listCommands.SkipWhile(s => !s.StartsWith("CMD*LOGSETDATE")).ToList();
+            Assert.Equal("CMD*LOGSETDATE=" + DateTime.Now.ToString("yyyy/MM/dd") + "/ \r\n", listStart[0]);
+            Assert.StartsWith("CMD*LOGSETTIME=", listStart[1]);
+            Assert.Equal("CMD*LOGSETINTERVAL=0/0/5/ \r\n", listStart[2]);
+            Assert.Matches(@"^CMD\*LOGSETBOOK=1[12]\d/ \r\n$", listStart[3]);
+            Assert.Equal("CMD*LOGSTART \r\n", listStart[4]);
+
+            logger.sInfo = "L:1 D:2026/03/05 T:09/30/00 I:00/00/05 B:120 x";
+            Instruments.Tap("Stop Logging");
+            Instruments.Answer("download the logged data", "No");
+            Instruments.WaitFor("Start Logging");
+            Assert.Contains("CMD*LOGSTOP \r\n", logger.listCommands);
+        }
+
+        [Theory]
         [InlineData("0:800 2:820")]
         [InlineData("0:800 1:abc")]
         [InlineData("0:800 1:820:5")]

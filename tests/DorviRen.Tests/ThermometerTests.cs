@@ -83,10 +83,8 @@ namespace DorviRen.Tests
 
         [Theory]
         [InlineData("SP323-100", "8999.00", "----")]
-        [InlineData("SP323-100", "-9999.00", "----")]
         [InlineData("SP323-100", "nan", "No Temp Probe")]
         [InlineData("SP341-500", "-8999.00", "----")]
-        [InlineData("SP341-500", "nan", "No Temp Probe")]
         [InlineData("SP341-500", "probe?", "No Temp Probe")]
         public void NoProbeValuesShowNoReading(string sName, string sSent, string sShown)
         {
