@@ -93,11 +93,41 @@ namespace PhoneHost
         }
 
         /// <summary>
+        /// What a new process of the app starts with: new view models, an empty messenger, no popups.
+        /// </summary>
+        private static void StartFreshProcess()
+        {
+            GalaSoft.MvvmLight.Messaging.Messenger.Reset();
+            foreach (Type typeViewModel in typeof(DorviRen.ViewModels.ViewModelLocator).GetProperties().Select(property => property.PropertyType))
+            {
+                typeof(Phone).GetMethod(nameof(RegisterAnew), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                    .MakeGenericMethod(typeViewModel).Invoke(null, null);
+            }
+            while (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
+            {
+                Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(false);
+            }
+        }
+
+        /// <summary>
+        /// A view model registered in the container again, so that the next app gets a new one.
+        /// </summary>
+        private static void RegisterAnew<T>() where T : class
+        {
+            if (GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.IsRegistered<T>())
+            {
+                GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Unregister<T>();
+                GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.Register<T>();
+            }
+        }
+
+        /// <summary>
         /// For a test that starts afresh: drops queued work and timers of the app before, and forgets it.
         /// </summary>
         public static void Reset()
         {
             Start();
+            StartFreshProcess();
             lock (listQueue)
             {
                 listQueue.Clear();
@@ -106,6 +136,7 @@ namespace PhoneHost
             app = null;
             listShown.Clear();
             StandIns.Reset();
+            Xamarin.Essentials.VersionTracking.ForgetTracking();
             bQuit = false;
         }
 
@@ -229,17 +260,14 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// Creates DorviRen's App the way the phone does and starts it. Throws if App is not in the build.
+        /// Creates DorviRen's App the way the phone does and starts it. As a new process on the phone would, it
+        /// opens the database on the phone's storage (sDataFolder), not the one an app before it kept open.
         /// </summary>
         public static Application CreateApp()
         {
             Start();
-            Type typeApp = Type.GetType("DorviRen.App, DorviRen");
-            if (typeApp == null)
-            {
-                throw new InvalidOperationException("App is not in the build yet");
-            }
-            return Launch((Application)Activator.CreateInstance(typeApp));
+            DorviRen.App.Database.ReconnectDatabase();
+            return Launch(new DorviRen.App());
         }
 
         /// <summary>

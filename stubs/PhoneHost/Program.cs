@@ -8,11 +8,8 @@ namespace PhoneHost
         public static int Main(string[] asArgs)
         {
             Phone.Start();
-            if (Type.GetType("DorviRen.App, DorviRen") == null)
-            {
-                Console.WriteLine("App is not in the build yet");
-                return 1;
-            }
+            // Google's code exchange goes to a token address on this machine unless one is named.
+            TokenEndpoint.StartIfUnset();
             try
             {
                 Phone.CreateApp();

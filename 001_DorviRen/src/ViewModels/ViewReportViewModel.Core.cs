@@ -507,7 +507,7 @@ namespace DorviRen.ViewModels
 
             await _navigationService.GoBackXPagesAsync(1);
 
-            // Back on the instrument that made this reading: it resumes its live updates.
+            // The instrument or calculator screen stopped its updates when it opened this report.
             if (enumReportViewType == REPORTVIEWTYPE.NEWTESTINGREADING)
             {
                 Messenger.Default.Send("ClearCurrentReadingAndRestartUpdatesAndTimers");
