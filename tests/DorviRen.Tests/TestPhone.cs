@@ -47,10 +47,14 @@ namespace DorviRen.Tests
             Application app = CreateFreshApp();
             Phone.RunUntil(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count == 1);
             Run("tap OK");
-            Phone.RunUntil(() => Screen.Items().Any(item => item.element is ImageButton));
-            Screen.Items().Select(item => item.element).OfType<ImageButton>()
-                .First(button => (button.Source as FileImageSource)?.File == "ukeurope.png").SendClicked();
-            Phone.RunUntil(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Count == 1);
+            Phone.RunUntil(() => Phone.ShownPages().Any(page => page is DorviRen.Pages.RegionSelectionPage)
+                || Acr.UserDialogs.UserDialogs.OpenDialogs.Count > 0);
+            if (Phone.ShownPages().Any(page => page is DorviRen.Pages.RegionSelectionPage))
+            {
+                Screen.Items().Select(item => item.element).OfType<ImageButton>()
+                    .First(button => (button.Source as FileImageSource)?.File == "ukeurope.png").SendClicked();
+                Phone.RunUntil(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Count == 1);
+            }
             Run("answer No");
             Phone.RunUntil(() => Phone.ShownPages().Any(page => page is DorviRen.Pages.LandingPage));
             return app;
