@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using DorviRen.Resources.Enums;
-using DorviRen.ViewModels;
-using GalaSoft.MvvmLight.Ioc;
 using PhoneHost;
 using Plugin.BLE;
 using Xunit;
@@ -36,27 +34,10 @@ namespace DorviRen.Tests
         /// </summary>
         public static SimulatedDevice Start(string sName, string sFirmware)
         {
-            // The view models outlive an app in this process: the ones an earlier test left on screen are let go
-            // as leaving their page does, or they would answer this test's device messages too.
-            EndSession<SP1000ReadingViewModel>();
-            EndSession<SP700ReadingViewModel>();
-            EndSession<SP323ReadingViewModel>();
-            EndSession<SP341ReadingViewModel>();
-            EndSession<SP597ReadingViewModel>();
-            EndSession<SP341FieldCalibrationViewModel>();
-            EndSession<AlertPageViewModel>();
             TestPhone.CreateApp();
             iDialogsBefore = Acr.UserDialogs.UserDialogs.ShownDialogs.Count;
             dictLive.Clear();
             return Add(sName, sFirmware);
-        }
-
-        private static void EndSession<T>() where T : BaseViewModel
-        {
-            if (SimpleIoc.Default.ContainsCreated<T>())
-            {
-                SimpleIoc.Default.GetInstance<T>().OnPopAsync(null);
-            }
         }
 
         public static SimulatedDevice Add(string sName, string sFirmware)
