@@ -1,9 +1,7 @@
-using System;
 using System.Linq;
-using System.Reflection;
+using DorviRen.Pages;
+using DorviRen.Resources.Enums;
 using DorviRen.ViewModels;
-using GalaSoft.MvvmLight.Ioc;
-using GalaSoft.MvvmLight.Messaging;
 using PhoneHost;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -12,29 +10,105 @@ using Xunit;
 namespace DorviRen.Tests
 {
     /// <summary>
-    /// TestPhone.CreateApp, with what DorviRen keeps in statics made fresh as well, as on a phone where the app
-    /// starts anew: the database opened in the new data folder, the view models of ViewModelLocator created anew
-    /// (the messages they listened for dropped) and no popup left open.
+    /// Navigation by page key, the converters of the settings pages, and popups.
     /// </summary>
-    internal static class FreshApp
+    public class InfrastructureTests
     {
-        public static App Create()
+        private static NavigationPage Root => (NavigationPage)Phone.App.MainPage;
+
+        private static void Await(System.Threading.Tasks.Task task)
         {
-            TestPhone.Start();
-            while (PopupNavigation.Instance.PopupStack.Count > 0)
-            {
-                PopupNavigation.Instance.PopAsync(false);
-            }
-            Messenger.Reset();
-            MethodInfo methodUnregister = typeof(SimpleIoc).GetMethods().Single(m => m.Name == "Unregister" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-            MethodInfo methodRegister = typeof(SimpleIoc).GetMethods().Single(m => m.Name == "Register" && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-            foreach (Type typeViewModel in typeof(ViewModelLocator).GetProperties().Select(p => p.PropertyType).Distinct())
-            {
-                methodUnregister.MakeGenericMethod(typeViewModel).Invoke(SimpleIoc.Default, null);
-                methodRegister.MakeGenericMethod(typeViewModel).Invoke(SimpleIoc.Default, null);
-            }
-            App.Database.ReconnectDatabase();
-            return (App)Phone.CreateApp();
+            Assert.True(Phone.RunUntil(() => task.IsCompleted, 2000));
+            task.GetAwaiter().GetResult();
+        }
+
+        [Fact]
+        public void PageOpenedByItsKeyIsPushedOnTheRootAndGoingBackPopsItAndTellsItsViewModel()
+        {
+            TestPhone.CreateApp();
+            BackupRestoreViewModel viewModelBefore = App.VMLocator.BackupRestoreVM;
+            Await(App.nav.NavigateToAsync("BackupRestorePage"));
+            Assert.Equal(new[] { typeof(LandingPage), typeof(BackupRestorePage) }, Root.Navigation.NavigationStack.Select(page => page.GetType()));
+            Assert.Same(viewModelBefore, Root.CurrentPage.BindingContext);
+            Assert.Contains("[page] BackupRestorePage \"Backup & Restore\"", TestPhone.Run("show"));
+
+            Await(App.nav.GoBackXPagesAsync(1));
+            Assert.IsType<LandingPage>(Root.CurrentPage);
+            // BackupRestoreViewModel.OnPopAsync registers the view model anew: the next visit gets a fresh one.
+            Assert.NotSame(viewModelBefore, App.VMLocator.BackupRestoreVM);
+        }
+
+        [Fact]
+        public void GoingBackPastAModalClosesThePagesInItAndTellsEachViewModel()
+        {
+            TestPhone.CreateApp();
+            SettingsViewModel settingsBefore = App.VMLocator.SettingsVM;
+            BackupRestoreViewModel backupBefore = App.VMLocator.BackupRestoreVM;
+            Await(App.nav.NavigateToAsync("SettingsPage", true));
+            Await(App.nav.NavigateToAsync("BackupRestorePage"));
+            Assert.Single(Root.Navigation.NavigationStack);
+            NavigationPage modal = (NavigationPage)Assert.Single(Root.Navigation.ModalStack);
+            Assert.Equal(new[] { typeof(SettingsPage), typeof(BackupRestorePage) }, modal.Navigation.NavigationStack.Select(page => page.GetType()));
+
+            Await(App.nav.GoBackXPagesAsync(5));
+            Assert.Empty(Root.Navigation.ModalStack);
+            Assert.IsType<LandingPage>(Root.CurrentPage);
+            Assert.NotSame(settingsBefore, App.VMLocator.SettingsVM);
+            Assert.NotSame(backupBefore, App.VMLocator.BackupRestoreVM);
+        }
+
+        [Fact]
+        public void EnumToIndexConverterOfTheUnitsPageRoundTripsThePressureUnit()
+        {
+            TestPhone.CreateApp();
+            Await(App.nav.NavigateToAsync("SettingsUnitsContentPage"));
+            TestPhone.Run("pick pickerPressureUnits kPa");
+            Assert.Equal(PRESSUREUNITS.KPA, App.VMLocator.SettingsVM.iPressureUnits);
+
+            App.VMLocator.SettingsVM.iPressureUnits = PRESSUREUNITS.INHG;
+            Assert.Contains("Picker pickerPressureUnits: inHg (", TestPhone.Run("show"));
+            // A picker with nothing chosen leaves the setting as it is.
+            ((Picker)((Page)Root.CurrentPage).FindByName("pickerPressureUnits")).SelectedIndex = -1;
+            Assert.Equal(PRESSUREUNITS.INHG, App.VMLocator.SettingsVM.iPressureUnits);
+        }
+
+        [Fact]
+        public void DeviceInfoPopupIsPushedAndClosedAndItsAnimationHooksTellTheViewModel()
+        {
+            TestPhone.CreateApp();
+            App.ShowDeviceInfo("SN-4821", "1.2", "3.4");
+            Assert.True(Phone.RunUntil(() => PopupNavigation.Instance.PopupStack.Count == 1));
+            string sScreen = TestPhone.Run("show");
+            Assert.Contains("[popup] AlertPage", sScreen);
+            Assert.Contains("Label -: Device Info", sScreen);
+            Assert.Contains("Serial Number: SN-4821", sScreen);
+            // The popup open, a second call shows nothing more.
+            App.ShowDeviceInfo("SN-9999", "", "");
+            Phone.Pump(50);
+            Assert.Single(PopupNavigation.Instance.PopupStack);
+
+            TestPhone.Run("tap OK");
+            // OnDisappearingAnimationBegin of the page lets the view model know, so the next device info shows.
+            Assert.True(Phone.RunUntil(() => !App.VMLocator.AlertPageVM.bVisible, 3000));
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            App.ShowDeviceInfo("SN-9999", "", "");
+            Assert.True(Phone.RunUntil(() => PopupNavigation.Instance.PopupStack.Count == 1));
+            Assert.Contains("Serial Number: SN-9999", TestPhone.Run("show"));
+        }
+
+        [Fact]
+        public void TimedAlertIsClosedByTheTimerItsAppearingHookStarts()
+        {
+            TestPhone.CreateApp();
+            AlertPage alertPage = new AlertPage();
+            App.VMLocator.AlertPageVM.SetTitleText("Leak test passed");
+            App.VMLocator.AlertPageVM.SetDuration(100);
+            PopupNavigation.Instance.PushAsync(alertPage);
+            Assert.True(Phone.RunUntil(() => App.VMLocator.AlertPageVM.bVisible));
+            Assert.Contains("Label -: Leak test passed", TestPhone.Run("show"));
+            // The timer closes the popup, and OnDisappearingAnimationBegin of the page lets the view model know.
+            Assert.True(Phone.RunUntil(() => !App.VMLocator.AlertPageVM.bVisible, 3000));
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
         }
     }
 }
