@@ -27,7 +27,7 @@ namespace DorviRen.ViewModels
     /// characteristics, polls the battery, and uses two one-shot timers, one to refresh the page
     /// and one to watch for a stalled data stream, as SP670ReadingViewModel does.
     /// </summary>
-    public class ManometerReadingViewModel : BaseViewModel
+    public partial class ManometerReadingViewModel : BaseViewModel
     {
         #region Pages
         public ManometerLivePressureContentPage livePressurePage;
@@ -363,11 +363,13 @@ namespace DorviRen.ViewModels
             workingPressurePage = new ManometerWorkingPressureContentPage();
             tabbedPages.Children.Add(livePressurePage);
             tabbedPages.Children.Add(workingPressurePage);
+            letByTightnessPage = new ManometerLetByTightnessContentPage();
+            tabbedPages.Children.Add(letByTightnessPage);
         }
 
         public override void OnCurrentTabbedPageChanged(Page currentPage)
         {
-            App.SelectedReadingType = currentPage is ManometerWorkingPressureContentPage ? READINGTYPE.WORKINGPRESSURE : READINGTYPE.LIVEPRESSURE;
+            App.SelectedReadingType = currentPage is ManometerWorkingPressureContentPage ? READINGTYPE.WORKINGPRESSURE : currentPage is ManometerLetByTightnessContentPage ? READINGTYPE.LETBYTIGHTNESS : READINGTYPE.LIVEPRESSURE;
             RaisePropertyChanged(nameof(sPressureUnits));
             RefreshPage();
         }
@@ -935,6 +937,7 @@ namespace DorviRen.ViewModels
             RaisePropertyChanged(nameof(sPressureReadingCurrentUnits));
             RaisePropertyChanged(nameof(s608BTReadingDeviceUnits));
             RaisePropertyChanged(nameof(sWorkingPressureStandardLabel));
+            RaiseLBTProperties();
         }
         #endregion
 
