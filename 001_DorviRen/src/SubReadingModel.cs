@@ -21,7 +21,7 @@ namespace DorviRen
         #region Public Methods
         /// <summary>
         /// Negative infinity marks a reading not taken, so it stays apart from a real zero. The
-        /// getters below format it as-is, with no check.
+        /// getters below show it as "----".
         /// </summary>
         public void ClearDetails()
         {
@@ -97,7 +97,7 @@ namespace DorviRen
         {
             get
             {
-                return (String.Format("Volume Flow: {0:F2} {1}", dVolumeFlowReadingCFM * App.SettingsData.fVolumeFlowUnitsMultiplierFromCFM, App.SettingsData.sVolumeFlowUnits));
+                return (String.Format("Volume Flow: {0} {1}", double.IsInfinity(dVolumeFlowReadingCFM) ? "----" : String.Format("{0:F2}", dVolumeFlowReadingCFM * App.SettingsData.fVolumeFlowUnitsMultiplierFromCFM), App.SettingsData.sVolumeFlowUnits));
             }
         }
         public String sVelocityReading
@@ -106,14 +106,14 @@ namespace DorviRen
             {
                 // Stored in m/s and converted to the user's velocity units by the settings
                 // multiplier.
-                return (String.Format("Velocity: {0:F2} {1}", dVelocityReadingMS * App.SettingsData.fAirVelocityUnitsMultiplierFromMS, App.SettingsData.sAirVelocityUnits));
+                return (String.Format("Velocity: {0} {1}", double.IsInfinity(dVelocityReadingMS) ? "----" : String.Format("{0:F2}", dVelocityReadingMS * App.SettingsData.fAirVelocityUnitsMultiplierFromMS), App.SettingsData.sAirVelocityUnits));
             }
         }
         public String sTemperatureReading
         {
             get
             {
-                return (String.Format("Temperature: {0:F1} {1}", App.SettingsData.ConvertDegCToCurrentUnits(dTemperatureReadingDegsC), App.SettingsData.sTemperatureUnits));
+                return (String.Format("Temperature: {0} {1}", double.IsInfinity(dTemperatureReadingDegsC) ? "----" : String.Format("{0:F1}", App.SettingsData.ConvertDegCToCurrentUnits(dTemperatureReadingDegsC)), App.SettingsData.sTemperatureUnits));
             }
         }
         /// <summary>
@@ -142,8 +142,8 @@ namespace DorviRen
             }
         }
         /// <summary>
-        /// Rectangular ducts show width here; every other geometry shows diameter. The size is read
-        /// from App.SettingsData, not from this record's own dDuct fields.
+        /// Rectangular ducts show width here; every other geometry shows diameter. The size is this
+        /// record's own, shown in the current length units.
         /// </summary>
         public String sDuctSizeColumn1Reading
         {
@@ -153,11 +153,11 @@ namespace DorviRen
 
                 if (enumDuctGeometry == DorviRen.Resources.Enums.DUCTGEOMETRY.RECTANGULAR)
                 {
-                    sData = String.Format("Width: {0:F2} {1}", App.SettingsData.dDuctWidthCM * App.SettingsData.fLengthUnitsMultiplierFromCM, App.SettingsData.sLengthUnits);
+                    sData = String.Format("Width: {0:F2} {1}", dDuctWidthCM * App.SettingsData.fLengthUnitsMultiplierFromCM, App.SettingsData.sLengthUnits);
                 }
                 else
                 {
-                    sData = String.Format("Diameter: {0:F2} {1}", App.SettingsData.dDuctDiameterCM * App.SettingsData.fLengthUnitsMultiplierFromCM, App.SettingsData.sLengthUnits);
+                    sData = String.Format("Diameter: {0:F2} {1}", dDuctDiameterCM * App.SettingsData.fLengthUnitsMultiplierFromCM, App.SettingsData.sLengthUnits);
                 }
 
                 return (sData);
@@ -174,7 +174,7 @@ namespace DorviRen
             {
                 if (enumDuctGeometry == DorviRen.Resources.Enums.DUCTGEOMETRY.RECTANGULAR)
                 {
-                    return (String.Format("Height: {0:F2} {1}", App.SettingsData.dDuctHeightCM * App.SettingsData.fLengthUnitsMultiplierFromCM, App.SettingsData.sLengthUnits));
+                    return (String.Format("Height: {0:F2} {1}", dDuctHeightCM * App.SettingsData.fLengthUnitsMultiplierFromCM, App.SettingsData.sLengthUnits));
                 }
 
                 return ("");

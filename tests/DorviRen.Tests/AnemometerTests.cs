@@ -170,10 +170,18 @@ namespace DorviRen.Tests
             Assert.Contains(",889.93,7.0,22.0", sCsv);
         }
 
-        [Fact]
-        public void MultiAverageReportCarriesTheSupplyAirDuctAndTheAverages()
+        /// <summary>
+        /// A point logged before the test stays out of the average and its count.
+        /// </summary>
+        [Theory]
+        [InlineData("SP555-1006")]
+        [InlineData("SP565-2001")]
+        public void MultiAverageReportCarriesTheSupplyAirDuctAndTheAveragesOfItsOwnSamples(string sName)
         {
-            Instrument anemometer = ConnectWithRectangularDuct("SP565-2001");
+            Instrument anemometer = ConnectWithRectangularDuct(sName);
+            TestPhone.Run("tab 0");
+            TestPhone.Run("tap Add To Log");
+            TestPhone.Run("tab 1");
             TestPhone.Run("tap Supply Air");
             TestPhone.Run("tap Start Test");
             anemometer.Send("4.0,20.0");
@@ -187,25 +195,34 @@ namespace DorviRen.Tests
             TestPhone.Run("tap Create Report");
 
             string sCsv = Instrument.EmailedCsv();
-            Assert.Contains("SP565", sCsv);
+            Assert.Contains(sName.Substring(0, 5), sCsv);
             Assert.Contains("Duct Flow,Supply Air", sCsv);
             Assert.Contains("Average Volume Flow,635.66 CFM", sCsv);
             Assert.Contains("Average Velocity,5.0 m/s", sCsv);
             Assert.Contains("Averages calculated from 2 readings", sCsv);
         }
 
-        [Fact]
-        public void TimedAverageSamplesARoundDuctUntilStopped()
+        /// <summary>
+        /// Pause then Continue before the next sample is due leaves one sampling timer.
+        /// </summary>
+        [Theory]
+        [InlineData("SP555-1003")]
+        [InlineData("SP565-2003")]
+        public void TimedAverageSamplesARoundDuctUntilStopped(string sName)
         {
-            Instrument anemometer = Instrument.Connect("SP555-1003", Instrument.guidReadingService, Instrument.guidReading, "4.0,20.0");
+            Instrument anemometer = Instrument.Connect(sName, Instrument.guidReadingService, Instrument.guidReading, "4.0,20.0");
             TestPhone.Run("tab 2");
             TestPhone.Run("tap Round");
             EnterLength("Diameter 0.00 cm", "25");
             Instrument.WaitFor("416.04");
             TestPhone.Run("tap Start Test");
             Instrument.WaitFor("Average Velocity (1)");
+            TestPhone.Run("tap Pause");
+            TestPhone.Run("tap Continue");
             anemometer.Send("6.0,20.0");
             Instrument.WaitFor("Average Velocity (2)");
+            TestPhone.Run("wait 1000");
+            Assert.True(Instrument.Shows("Average Velocity (2)"), Screen.Show());
             TestPhone.Run("tap Stop Test");
             TestPhone.Run("tap Create Report");
 
@@ -217,16 +234,28 @@ namespace DorviRen.Tests
             Assert.Contains("Average Velocity,5.0 m/s", sCsv);
         }
 
+        /// <summary>
+        /// Each row shows the duct it was logged with, and "----" for a value the probe did not give.
+        /// </summary>
         [Fact]
-        public void LoggedReadingsAreDeletedOneByOneAndAllTogether()
+        public void LoggedReadingsShowTheirOwnDuctAndAreDeletedOneByOneAndAllTogether()
         {
-            ConnectWithRectangularDuct("SP565-2002");
+            Instrument anemometer = ConnectWithRectangularDuct("SP565-2002");
             TestPhone.Run("tab 0");
             TestPhone.Run("tap Add To Log");
+            anemometer.Send("5.0");
+            Assert.True(Phone.RunUntil(() => Instrument.ValueBefore("CFM") == "----"));
             TestPhone.Run("tap Add To Log (1)");
+            TestPhone.Run("tab 1");
+            EnterLength("Width 30.00 cm", "40");
+            Instrument.WaitFor("Width 40.00 cm");
+            TestPhone.Run("tab 0");
             TestPhone.Run("tap Add To Log (2)");
             TestPhone.Run("tap View");
             Instrument.WaitFor("list[2]");
+            string sRows = TestPhone.Run("show");
+            Assert.Matches(@"list\[0\]: .*\| Width: 30\.00 cm \|", sRows);
+            Assert.Contains("| Volume Flow: ---- CFM | Velocity: ---- m/s | Temperature: ---- °C |", sRows);
             TestPhone.Run("tap list[0]");
             TestPhone.Run("answer Yes");
             Assert.False(Instrument.Shows("list[2]"));

@@ -126,6 +126,13 @@ namespace DorviRen.ViewModels
         /// </summary>
         int iTimedAverageVolumeFlowMs = 2000;
 
+        /// <summary>
+        /// Samples of the running average test, apart from the points already in the log, and the
+        /// number of the latest sampling timer (an older one ends on its next tick).
+        /// </summary>
+        int _iAverageSampleCount = 0;
+        int _iAddReadingToAverageTimer = 0;
+
 
         public int iBatteryRefreshPageCount = 0;
 
@@ -406,6 +413,7 @@ namespace DorviRen.ViewModels
             bStartTestVisible = true;
             bAddStopTestVisible = false;
             bReportExitTestVisible = false;
+            _iAverageSampleCount = 0;
             _dAverageVolumeFlowReadingCFM = double.NegativeInfinity;
             _dAverageVelocityReadingMS = double.NegativeInfinity;
             _dAverageTemperatureReadingDegsC = double.NegativeInfinity;
@@ -1416,9 +1424,9 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (currentReading.subReadings.Count > 0)
+                if (_iAverageSampleCount > 0)
                 {
-                    return String.Format("Average Volume Flow ({0})", currentReading.subReadings.Count);
+                    return String.Format("Average Volume Flow ({0})", _iAverageSampleCount);
                 }
 
                 return "Average Volume Flow";
@@ -1429,9 +1437,9 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (currentReading.subReadings.Count > 0)
+                if (_iAverageSampleCount > 0)
                 {
-                    return String.Format("Average Velocity ({0})", currentReading.subReadings.Count);
+                    return String.Format("Average Velocity ({0})", _iAverageSampleCount);
                 }
 
                 return "Average Velocity";
@@ -1442,9 +1450,9 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (currentReading.subReadings.Count > 0)
+                if (_iAverageSampleCount > 0)
                 {
-                    return String.Format("Average Temperature ({0})", currentReading.subReadings.Count);
+                    return String.Format("Average Temperature ({0})", _iAverageSampleCount);
                 }
 
                 return "Average Temperature";
@@ -1497,9 +1505,9 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (currentReading.subReadings.Count > 0)
+                if (_iAverageSampleCount > 0)
                 {
-                    return String.Format("Add To Average ({0})", currentReading.subReadings.Count);
+                    return String.Format("Add To Average ({0})", _iAverageSampleCount);
                 }
 
                 return "Add To Average";
@@ -2373,7 +2381,7 @@ namespace DorviRen.ViewModels
 
         /// <summary>
         /// Pausing just sets the stop flag, and the running timer returns false on its next tick.
-        /// Continuing starts a new timer.
+        /// Continuing starts a new timer, which ends the old one if it has not ticked yet.
         /// </summary>
         public async Task PauseContinueTest()
         {
@@ -2457,14 +2465,17 @@ namespace DorviRen.ViewModels
         }
 
         /// <summary>
-        /// Device.StartTimer keeps firing while the callback returns true. The stop flag is read on
-        /// each tick, so a pause takes effect within one interval.
+        /// Device.StartTimer keeps firing while the callback returns true. The stop flag and the
+        /// timer's number are read on each tick, so a pause or a newer timer ends it within one
+        /// interval.
         /// </summary>
         private void StartAddReadingToAverageTimer(int timeoutmS)
         {
+            int iTimer = ++_iAddReadingToAverageTimer;
+
             Device.StartTimer(TimeSpan.FromMilliseconds(timeoutmS), () =>
             {
-                if (bStopAddReadingToAverageTimer == true)
+                if (bStopAddReadingToAverageTimer == true || iTimer != _iAddReadingToAverageTimer)
                     return false;
 
                 AddToAverage();
@@ -2479,8 +2490,8 @@ namespace DorviRen.ViewModels
         }
 
         /// <summary>
-        /// Does nothing unless a test is between Start and Stop. The divisor is the full
-        /// subReadings count, so entries already in the log before the test are included. For
+        /// Does nothing unless a test is between Start and Stop. The divisor is the test's own
+        /// sample count; entries already in the log before the test stay out of it. For
         /// example, samples 10 and 20 CFM give a sum of 30 and an average of 15.
         /// </summary>
         private void AddToAverage()
@@ -2505,7 +2516,7 @@ namespace DorviRen.ViewModels
 
             currentReading.subReadings.Add(newReading);
 
-            int iCount = currentReading.subReadings.Count();
+            int iCount = ++_iAverageSampleCount;
 
 
             // The first sample seeds the sum, which replaces the NegativeInfinity marker. Adding
@@ -2628,7 +2639,7 @@ namespace DorviRen.ViewModels
             }
             else if (reportType == READINGTYPE.MULTIAVERAGE)
             {
-                currentReading.iSubReadingCount = currentReading.subReadings.Count;
+                currentReading.iSubReadingCount = _iAverageSampleCount;
 
                 currentReading.dAverageVolumeFlowReadingCFM = _dAverageVolumeFlowReadingCFM;
                 currentReading.dAverageVelocityReadingMS = _dAverageVelocityReadingMS;
@@ -2644,7 +2655,7 @@ namespace DorviRen.ViewModels
             }
             else if (reportType == READINGTYPE.TIMEDAVERAGE)
             {
-                currentReading.iSubReadingCount = currentReading.subReadings.Count;
+                currentReading.iSubReadingCount = _iAverageSampleCount;
 
                 currentReading.dAverageVolumeFlowReadingCFM = _dAverageVolumeFlowReadingCFM;
                 currentReading.dAverageVelocityReadingMS = _dAverageVelocityReadingMS;

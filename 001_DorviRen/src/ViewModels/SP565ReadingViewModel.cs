@@ -83,6 +83,11 @@ namespace DorviRen.ViewModels
 		// Timed Average Interval
 		private int iTimedAverageVolumeFlowMs = 2000;
 
+		// Samples of the running average test, apart from the points already in the log, and the
+		// number of the latest sampling timer (an older one ends on its next tick).
+		private int _iAverageSampleCount = 0;
+		private int _iAddReadingToAverageTimer = 0;
+
 		public TabbedPage tabbedPages;
 
 		public ReadingModel currentReading = new ReadingModel();
@@ -549,13 +554,13 @@ namespace DorviRen.ViewModels
 		{
 			get
 			{
-				if (currentReading.subReadings.Count == 0)
+				if (_iAverageSampleCount == 0)
 				{
 					return "Average Volume Flow";
 				}
 				else
 				{
-					return string.Format($"Average Volume Flow ({currentReading.subReadings.Count})");
+					return string.Format($"Average Volume Flow ({_iAverageSampleCount})");
 				}
 			}
 		}
@@ -563,13 +568,13 @@ namespace DorviRen.ViewModels
 		{
 			get
 			{
-				if (currentReading.subReadings.Count == 0)
+				if (_iAverageSampleCount == 0)
 				{
 					return "Average Velocity";
 				}
 				else
 				{
-					return string.Format($"Average Velocity ({currentReading.subReadings.Count})");
+					return string.Format($"Average Velocity ({_iAverageSampleCount})");
 				}
 			}
 		}
@@ -577,13 +582,13 @@ namespace DorviRen.ViewModels
 		{
 			get
 			{
-				if (currentReading.subReadings.Count == 0)
+				if (_iAverageSampleCount == 0)
 				{
 					return "Average Temperature";
 				}
 				else
 				{
-					return string.Format($"Average Temperature ({currentReading.subReadings.Count})");
+					return string.Format($"Average Temperature ({_iAverageSampleCount})");
 				}
 
 			}
@@ -612,13 +617,13 @@ namespace DorviRen.ViewModels
 		{
 			get
 			{
-				if (currentReading.subReadings.Count == 0)
+				if (_iAverageSampleCount == 0)
 				{
 					return "Add To Average";
 				}
 				else
 				{
-					return string.Format($"Add To Average ({currentReading.subReadings.Count})");
+					return string.Format($"Add To Average ({_iAverageSampleCount})");
 				}
 			}
 		}
@@ -1175,6 +1180,7 @@ namespace DorviRen.ViewModels
 			bStartTestVisible = true;
 			bAddStopTestVisible = false;
 			bReportExitTestVisible = false;
+			_iAverageSampleCount = 0;
 
 			_dAverageVolumeFlowReadingCFM = Double.NegativeInfinity;
 			_dAverageVelocityReadingMS = Double.NegativeInfinity;
@@ -2021,8 +2027,8 @@ namespace DorviRen.ViewModels
             else
             {
 				bStopAddReadingToAverageTimer = false;
-				// Continue starts a fresh timer. Pause relies on the old one seeing the flag on
-				// its next tick and returning false.
+				// Continue starts a fresh timer, which ends the old one on its next tick if Pause
+				// came too soon for it to see the flag.
 				StartAddReadingToAverageTimer(iTimedAverageVolumeFlowMs);
             }
 			RaisePropertyChanged("sPauseContinueTestButtonLabel");
@@ -2105,13 +2111,15 @@ namespace DorviRen.ViewModels
 
         /// <summary>
         /// Device.StartTimer keeps firing every interval until the callback returns false. Pausing
-        /// or stopping only sets the flag, and the next tick ends the timer.
+        /// or stopping only sets the flag, and the next tick ends the timer, as it ends one that a
+        /// newer timer has replaced.
         /// </summary>
         private void StartAddReadingToAverageTimer(int timeoutmS)
 		{
+			int iTimer = ++_iAddReadingToAverageTimer;
 			Device.StartTimer(TimeSpan.FromMilliseconds(timeoutmS), () =>
 			{
-				if (bStopAddReadingToAverageTimer)
+				if (bStopAddReadingToAverageTimer || iTimer != _iAddReadingToAverageTimer)
 				{
 					return false;
 				}
@@ -2137,8 +2145,8 @@ namespace DorviRen.ViewModels
 		/// <summary>
 		/// Takes a snapshot of the current live values and duct settings and folds it into running
 		/// averages. The first sample seeds the sum; later ones add to it and divide by the
-		/// sub-reading count. Ignored unless a test is running, which is what bAddStopTestVisible
-		/// signals.
+		/// test's own sample count, not the points logged before it. Ignored unless a test is
+		/// running, which is what bAddStopTestVisible signals.
 		/// </summary>
 		private void AddToAverage()
         {
@@ -2159,12 +2167,11 @@ namespace DorviRen.ViewModels
 			subReading.dDuctHeightCM = App.SettingsData.dDuctHeightCM;
 			subReading.dDuctDiameterCM = App.SettingsData.dDuctDiameterCM;
 
-			// The sample must be added before the count is read below, because the count is the
-			// divisor. For example, samples of 2.0 and 3.0 m/s give a sum of 5.0 and a count of 2,
-			// so the average is 2.5.
+			// The count is the divisor, and it takes this sample in. For example, samples of 2.0
+			// and 3.0 m/s give a sum of 5.0 and a count of 2, so the average is 2.5.
 			currentReading.subReadings.Add(subReading);
 
-			var iNumberOfManualReadings = currentReading.subReadings.Count;
+			var iNumberOfManualReadings = ++_iAverageSampleCount;
 			// A sentinel average means this is the first sample. Assigning instead of adding keeps
 			// the negative-infinity start value out of the sum.
 			if (double.IsInfinity(_dAverageVolumeFlowReadingCFM))
@@ -2294,7 +2301,7 @@ namespace DorviRen.ViewModels
 				currentReading.sHardwareVersion = sHardwareVersion;
 				currentReading.sFirmwareVersion = sFirmwareVersion;
 				currentReading.dtDateTimeReadingTaken = DateTime.Now;
-				currentReading.iSubReadingCount = currentReading.subReadings.Count;
+				currentReading.iSubReadingCount = _iAverageSampleCount;
 				currentReading.dAverageVolumeFlowReadingCFM = _dAverageVolumeFlowReadingCFM;
 				currentReading.dAverageVelocityReadingMS = _dAverageVelocityReadingMS;
 				currentReading.dAverageTemperatureReadingDegsC = _dAverageTemperatureReadingDegsC;
@@ -2311,7 +2318,7 @@ namespace DorviRen.ViewModels
 				currentReading.sHardwareVersion = sHardwareVersion;
 				currentReading.sFirmwareVersion = sFirmwareVersion;
 				currentReading.dtDateTimeReadingTaken = DateTime.Now;
-				currentReading.iSubReadingCount = currentReading.subReadings.Count;
+				currentReading.iSubReadingCount = _iAverageSampleCount;
 				currentReading.dAverageVolumeFlowReadingCFM = _dAverageVolumeFlowReadingCFM;
 				currentReading.dAverageVelocityReadingMS = _dAverageVelocityReadingMS;
 				currentReading.dAverageTemperatureReadingDegsC = _dAverageTemperatureReadingDegsC;
