@@ -224,6 +224,9 @@ namespace DorviRen.Tests
             TestPhone.Run("tap Stop");
             TestPhone.Run("tap Save");
             Instrument.WaitFor("Record Title");
+            // A blank title is refused; one Save with a title then stores the record as it was stopped.
+            Assert.Contains("Record titles cannot be blank.", TestPhone.Run("tap Save"));
+            gauge.Send("300");
             TestPhone.Run("type [] evacuation");
             TestPhone.Run("tap Save");
             Assert.True(Phone.RunUntil(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count == 0));
@@ -264,6 +267,80 @@ namespace DorviRen.Tests
             gauge.device.PushText(guidVacuumService, guidVacuumUnits, "Micron");
             Instrument.WaitFor("500");
             Assert.True(Instrument.Shows("Microns"));
+        }
+
+        [Fact]
+        public void MbarIsShownWithDecimalsLiveAndOnTheGraph()
+        {
+            ConnectVacuumGauge("850");
+            TestPhone.Run("tab 1");
+            OxyPlot.PlotModel plot = Screen.TopPage().Descendants().OfType<OxyPlot.Xamarin.Forms.PlotView>().Single().Model;
+            Assert.True(Phone.RunUntil(() => plot.Series.OfType<OxyPlot.Series.LineSeries>().Any(line => line.Points.Count > 0)));
+            TestPhone.Run("tab 0");
+            TestPhone.Run("tap Microns");
+            Instrument.WaitFor("list[5]");
+            TestPhone.Run("tap mbar");
+
+            // 850 microns is 1.133 mbar: the live reading, and the graph redrawn in mbar.
+            Instrument.WaitFor("1.133");
+            Assert.Equal(1.133, plot.Series.OfType<OxyPlot.Series.LineSeries>().Single().Points[0].Y);
+        }
+
+        /// <summary>
+        /// Records the gauge from RECORD to Stop and saves the record under this title.
+        /// </summary>
+        private static void SaveVacuumRecord(string sTitle)
+        {
+            TestPhone.Run("tap RECORD");
+            Instrument.WaitFor("Start");
+            TestPhone.Run("tap Start");
+            TestPhone.Run("wait 1000");
+            TestPhone.Run("tap Stop");
+            TestPhone.Run("tap Save");
+            Instrument.WaitFor("Record Title");
+            TestPhone.Run("type [] " + sTitle);
+            TestPhone.Run("tap Save");
+            Assert.True(Phone.RunUntil(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count == 0));
+        }
+
+        [Fact]
+        public void AVacuumRecordReportIsDatedAndPrintedAsAVacuumRecord()
+        {
+            ConnectVacuumGauge("450");
+            SaveVacuumRecord("evacuation");
+            TestPhone.Run("tab 2");
+            Instrument.WaitFor("list[0]");
+            TestPhone.Run("tap list[0]");
+            Instrument.WaitFor("Report");
+            TestPhone.Run("tap Report");
+            Assert.True(Phone.RunUntil(() => Screen.TopPage() is Pages.ViewReportPage && !string.IsNullOrEmpty(App.VMLocator.ViewReportVM.sHTMLReport)));
+            Assert.Contains("Date/Time Taken:<span style=\"float:right\">" + DateTime.Now.ToString("d"), App.VMLocator.ViewReportVM.sHTMLReport);
+
+            SimulatedDevice printer = SimulatedRadio.AddDevice("A740BT", Guid.NewGuid());
+            printer.GetOrAddCharacteristic(new Guid("e7810a71-73ae-499d-8c15-faa9aef0c3f2"), new Guid("bef8d6c9-9c21-4c9e-b632-bd58c1009f9f"));
+            TestPhone.Run("tap Print");
+            Instrument.WaitFor("ListName[0]");
+            TestPhone.Run("tap ListName[0]");
+            Assert.True(Phone.RunUntil(() => printer.Written.Any(write => write.Text.Contains("- Vacuumgauge Record Report -"))));
+        }
+
+        [Fact]
+        public void AnUnreadableRecordFileIsPassedOverAtTheNextConnection()
+        {
+            ConnectVacuumGauge("450");
+            SaveVacuumRecord("evacuation");
+            string sFile = Directory.GetFiles(Phone.sDataFolder, "evacuation", SearchOption.AllDirectories).Single();
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(sFile), "unreadable"), "not a record");
+
+            // Back to the scan list past the reminder, and connect again.
+            TestPhone.Run("back");
+            Instrument.WaitFor("Reminder Message");
+            TestPhone.Run("back");
+            Instrument.WaitFor("ListName[0]");
+            TestPhone.Run("tap ListName[0]");
+            TestPhone.Run("tab 2");
+            Instrument.WaitFor("list[0]");
+            Assert.True(File.Exists(sFile));
         }
         #endregion
 

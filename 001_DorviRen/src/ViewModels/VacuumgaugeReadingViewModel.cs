@@ -669,8 +669,7 @@ namespace DorviRen.ViewModels
 
 		/// <summary>
 		/// Resets the view model for a new device. Saved records are loaded from one JSON line per
-		/// file, and if any file fails to load, the whole records directory is deleted while the
-		/// records already read stay in the list.
+		/// file; a file that fails to load is passed over and the other records are still listed.
 		/// </summary>
 		private bool ClearData()
 		{
@@ -691,18 +690,16 @@ namespace DorviRen.ViewModels
 				if (Files != null && Files != null && Files.Length != 0)
 				{
 					List<VacuumDataListModel> records = new List<VacuumDataListModel>();
-					try
+					for (int i = 0; i < Files.Length; i++)
 					{
-						for (int i = 0; i < Files.Length; i++)
+						try
 						{
 							var sr = File.OpenText(Files[i]);
 							records.Add(new VacuumDataListModel(JsonConvert.DeserializeObject<VacuumRecordSaveModel>(sr.ReadLine())));
-
 						}
-					}
-					catch
-					{
-						Directory.Delete(directory, true);
+						catch
+						{
+						}
 					}
 					RecordList = new ObservableCollection<VacuumDataListModel>(records);
 					RaisePropertyChanged("RecordList");
@@ -1745,10 +1742,12 @@ namespace DorviRen.ViewModels
 			var mbarvalue = value;
 			var decimalPoint = 0;
 			// The second step turns millibar into the unit the user picked, with a number of
-			// decimals for each unit. A View_Unit of mbar matches no case, so the millibar value
-			// is shown unchanged and rounded to 0 decimals.
+			// decimals for each unit. A View_Unit of mbar keeps the millibar value.
 			switch (View_Unit)
 			{
+				case VACUUMGAUGE_UNIT.mbar:
+					decimalPoint = 3;
+					break;
 				case VACUUMGAUGE_UNIT.Pa:
 					value = value * 100;
 					decimalPoint = 1;
@@ -1787,6 +1786,9 @@ namespace DorviRen.ViewModels
 			var decimalPoint = 0;
 			switch (View_Unit)
 			{
+				case VACUUMGAUGE_UNIT.mbar:
+					decimalPoint = 3;
+					break;
 				case VACUUMGAUGE_UNIT.Pa:
 					value = value * 100;
 					decimalPoint = 1;
@@ -2377,10 +2379,6 @@ namespace DorviRen.ViewModels
 						}
 						else if (Record_State == VACUUMRECORD_STATE.SAVE)
 						{
-							// The state is set to NONE before the title is checked, so a blank or
-							// duplicate name ends the save and the record is not stored.
-							Record_State = VACUUMRECORD_STATE.NONE;
-
 							if (string.IsNullOrEmpty(RecordTitle))
 							{
 								_userDialogs.Toast("Record titles cannot be blank.");
@@ -2398,6 +2396,9 @@ namespace DorviRen.ViewModels
 										return;
 									}
 								}
+								// The state stays SAVE until the title is accepted, so after a blank or
+								// duplicate name the next Save stores the record as it was stopped.
+								Record_State = VACUUMRECORD_STATE.NONE;
 								RecordModel.Title = RecordTitle;
 
 								RecordList.Add(RecordModel);

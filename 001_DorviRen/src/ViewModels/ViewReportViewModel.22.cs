@@ -304,8 +304,7 @@ namespace DorviRen.ViewModels
 
         /// <summary>
         /// Same layout as the single-reading report, but it shows the record time and the start and
-        /// end values, each with the reading unit. The "time taken" row here displays
-        /// currentReading.timeSpanLogInterval rather than sDateTimeReadingTaken.
+        /// end values, each with the reading unit.
         /// </summary>
         public string GetVacuumRecordReportInHtml()
         {
@@ -318,7 +317,7 @@ namespace DorviRen.ViewModels
             }
             html += "<div>" + sReferenceIDTitle + ":" + "<span style=\"float:right\">" + sReferenceID + "</span></div>\n" +
             "<div>" + sSerialNumberTitle + ":" + "<span style=\"float:right\">" + sSerialNumber + "</span></div>\n" +
-            $"<div>{sDateTimeTakenTitle}:<span style=\"float:right\">{currentReading.timeSpanLogInterval}</span></div>\n" +
+            $"<div>{sDateTimeTakenTitle}:<span style=\"float:right\">{sDateTimeReadingTaken}</span></div>\n" +
             "<hr>\n" +
             "<p><center><b>" + sVacuumgaugeRecordReportTitle + "</b></center></p>\n" +
             "<hr>\n" +
@@ -362,7 +361,7 @@ namespace DorviRen.ViewModels
             sDateTimeTakenTitle + ":\n" +
             sDateTimeReadingTaken + "\n" +
             "--------------------------------\n" +
-            ReturnCenteredString(32, sWorkingPressureReportTitle) + "\n" +
+            ReturnCenteredString(32, Resources.Enums.READINGTYPE.LISTVACUUMGAUGE == readingType ? sVacuumgaugeRecordReportTitle : sVacuumgaugeReportTitle) + "\n" +
             "--------------------------------\n" +
             "\n";
             // A LISTVACUUMGAUGE reading prints the recording fields: time, start and end. Every
