@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Xamarin.Essentials;
 
 namespace Microsoft.Identity.Client
 {
@@ -13,34 +14,29 @@ namespace Microsoft.Identity.Client
     internal class PublicClientApplication : IPublicClientApplication
     {
         #region Fields
-        /// <summary>
-        /// Token caches by client ID and keychain group: the signed-in accounts.
-        /// </summary>
-        private static readonly Dictionary<string, List<Account>> dictCaches = new Dictionary<string, List<Account>>();
+        private static readonly object oCacheLock = new object();
 
-        private readonly List<Account> listAccounts;
+        /// <summary>
+        /// Key of the token cache (by client ID and keychain group) in the phone's secure storage,
+        /// where the signed-in accounts are kept from one start of the app to the next, as MSAL
+        /// keeps its token cache on the phone.
+        /// </summary>
+        private readonly string sCacheKey;
         #endregion
 
         #region Constructor
         public PublicClientApplication(string sCacheKey)
         {
-            lock (dictCaches)
-            {
-                if (!dictCaches.TryGetValue(sCacheKey, out listAccounts))
-                {
-                    listAccounts = new List<Account>();
-                    dictCaches[sCacheKey] = listAccounts;
-                }
-            }
+            this.sCacheKey = "msal.tokencache." + sCacheKey;
         }
         #endregion
 
         #region IPublicClientApplication
         public Task<IEnumerable<IAccount>> GetAccountsAsync()
         {
-            lock (listAccounts)
+            lock (oCacheLock)
             {
-                return Task.FromResult<IEnumerable<IAccount>>(listAccounts.ToList());
+                return Task.FromResult<IEnumerable<IAccount>>(LoadAccounts());
             }
         }
 
@@ -56,9 +52,11 @@ namespace Microsoft.Identity.Client
 
         public Task RemoveAsync(IAccount account)
         {
-            lock (listAccounts)
+            lock (oCacheLock)
             {
-                listAccounts.Remove(account as Account);
+                List<Account> listAccounts = LoadAccounts();
+                listAccounts.RemoveAll(a => a.sUsername == (account as Account)?.sUsername);
+                SaveAccounts(listAccounts);
             }
             return Task.CompletedTask;
         }
@@ -70,10 +68,10 @@ namespace Microsoft.Identity.Client
         /// </summary>
         internal AuthenticationResult TokenFromCache(IEnumerable<string> scopes, IAccount account)
         {
-            lock (listAccounts)
+            lock (oCacheLock)
             {
-                Account accountCached = account as Account;
-                if (accountCached == null || !listAccounts.Contains(accountCached))
+                Account accountCached = LoadAccounts().FirstOrDefault(a => a.sUsername == (account as Account)?.sUsername);
+                if (accountCached == null)
                 {
                     throw new MsalUiRequiredException("No account or login hint was passed, or the account is not signed in.");
                 }
@@ -91,8 +89,9 @@ namespace Microsoft.Identity.Client
         /// </summary>
         internal AuthenticationResult SignIn(IEnumerable<string> scopes)
         {
-            lock (listAccounts)
+            lock (oCacheLock)
             {
+                List<Account> listAccounts = LoadAccounts();
                 string sUsername = Environment.UserName;
                 Account account = listAccounts.FirstOrDefault(a => a.sUsername == sUsername);
                 if (account == null)
@@ -102,8 +101,30 @@ namespace Microsoft.Identity.Client
                 }
                 account.setScopes.UnionWith(scopes);
                 account.sAccessToken = Guid.NewGuid().ToString("N");
+                SaveAccounts(listAccounts);
                 return new AuthenticationResult(account.sAccessToken);
             }
+        }
+        #endregion
+
+        #region Token cache
+        /// <summary>
+        /// The accounts in the cache, one a line: user, token, then the scopes.
+        /// </summary>
+        private List<Account> LoadAccounts()
+        {
+            string sCache = SecureStorage.GetAsync(sCacheKey).Result ?? "";
+            return sCache.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(sLine => sLine.Split('\t')).Select(asParts =>
+            {
+                Account account = new Account { sUsername = asParts[0], sAccessToken = asParts[1] };
+                account.setScopes.UnionWith(asParts.Skip(2));
+                return account;
+            }).ToList();
+        }
+
+        private void SaveAccounts(List<Account> listAccounts)
+        {
+            SecureStorage.SetAsync(sCacheKey, string.Join("\n", listAccounts.Select(a => string.Join("\t", new[] { a.sUsername, a.sAccessToken }.Concat(a.setScopes))))).Wait();
         }
         #endregion
 

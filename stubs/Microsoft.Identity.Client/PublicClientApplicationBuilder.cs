@@ -46,7 +46,7 @@ namespace Microsoft.Identity.Client
 
         /// <summary>
         /// The application. Its accounts live in a cache shared by every application built for
-        /// the same client ID and keychain group while the program runs.
+        /// the same client ID and keychain group, kept on the phone from one start to the next.
         /// </summary>
         public IPublicClientApplication Build()
         {

@@ -1,5 +1,6 @@
 // The phone's typed input: one command a line, as a person would touch the screen.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace PhoneHost
@@ -14,8 +15,9 @@ namespace PhoneHost
         /// </summary>
         public static int iSettleMs = 200;
 
-        public const string sHelp = "show | tap TEXT|NAME | type NAME TEXT | pick NAME INDEX|TEXT | toggle NAME | draw [NAME] X,Y X,Y ... | tab N|TITLE | back | wait MS"
-            + " | answer TEXT|ok|cancel | ble add NAME [ID] | ble push ID [SERVICE/]CHARACTERISTIC HEX|text:... | ble writes ID | ble drop ID"
+        public const string sHelp = "show | tap TEXT|NAME | hold TEXT|NAME MS | type NAME TEXT | pick NAME INDEX|TEXT | toggle NAME | draw [NAME] X,Y X,Y ..."
+            + " | drag [NAME] TEXT TEXT | tab N|TITLE | back | wait MS | answer TEXT|ok|cancel | photo FILE|cancel | contact NAME;PHONE;EMAIL"
+            + " | location LAT,LON[,METRES]|off | ble add NAME [ID] | ble push ID [SERVICE/]CHARACTERISTIC HEX|text:... | ble writes ID | ble drop ID"
             + " | ble remove ID | ble list | quit";
 
         /// <summary>
@@ -37,6 +39,10 @@ namespace PhoneHost
                     case "tap":
                         Screen.Tap(Unquote(sRest));
                         break;
+                    case "hold":
+                        int iLastSpace = sRest.LastIndexOf(' ');
+                        Screen.Hold(Unquote(sRest.Substring(0, Math.Max(iLastSpace, 0)).Trim()), int.Parse(sRest.Substring(iLastSpace + 1)));
+                        break;
                     case "type":
                         Screen.Type(FirstArgument(sRest, out string sText), Unquote(sText));
                         break;
@@ -48,6 +54,9 @@ namespace PhoneHost
                         break;
                     case "draw":
                         Screen.Draw(sRest.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+                        break;
+                    case "drag":
+                        Screen.Drag(Arguments(sRest));
                         break;
                     case "tab":
                         Screen.Tab(Unquote(sRest));
@@ -61,8 +70,18 @@ namespace PhoneHost
                     case "answer":
                         Phone.Log.WriteLine(StandIns.Answer(Unquote(sRest)));
                         break;
+                    case "photo":
+                        Phone.Log.WriteLine(StandIns.Photo(Unquote(sRest)));
+                        break;
+                    case "contact":
+                        Phone.Log.WriteLine(StandIns.Contact(Unquote(sRest)));
+                        break;
+                    case "location":
+                        Phone.Log.WriteLine(StandIns.Location(sRest));
+                        break;
                     case "ble":
-                        Phone.Log.WriteLine(StandIns.Ble(sRest.Split(' ', StringSplitOptions.RemoveEmptyEntries)));
+                        // The line as typed, so that text pushed keeps its spaces.
+                        Phone.Log.WriteLine(StandIns.Ble(sLine.Substring(sLine.IndexOf("ble") + 3)));
                         break;
                     case "quit":
                         Phone.Sleep();
@@ -104,6 +123,19 @@ namespace PhoneHost
             }
             sRest = sLine.Substring(iQuote + 1).Trim();
             return sLine.Substring(1, iQuote - 1);
+        }
+
+        /// <summary>
+        /// The words of the line, those in quotes taken as one.
+        /// </summary>
+        private static string[] Arguments(string sLine)
+        {
+            List<string> listArguments = new List<string>();
+            while (sLine.Length > 0)
+            {
+                listArguments.Add(FirstArgument(sLine, out sLine));
+            }
+            return listArguments.ToArray();
         }
 
         private static string Unquote(string s)

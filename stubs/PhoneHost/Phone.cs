@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -67,6 +68,7 @@ namespace PhoneHost
             Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = activity;
             DorviRen.Droid.DependencyServices.SystemHelper.Init(activity);
             DependencyService.Register<DorviRen.Interfaces.ISystemHelper, DorviRen.Droid.DependencyServices.SystemHelper>();
+            StandIns.SwitchLocationProvider();
         }
 
         private static bool bStarted;
@@ -85,6 +87,13 @@ namespace PhoneHost
                 Device.SetIdiom(TargetIdiom.Phone);
                 DependencyService.Register<ISystemResourcesProvider, PhoneSystemResources>();
                 Ticker.SetDefault(new PhoneTicker());
+                // The installed app package's version, which AppInfo reads from DORVIREN_APP_VERSION: unless that
+                // names one, PhoneHost's own (the newest the app's notes name).
+                if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DORVIREN_APP_VERSION")))
+                {
+                    Environment.SetEnvironmentVariable("DORVIREN_APP_VERSION",
+                        typeof(Phone).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion.Split('+')[0]);
+                }
                 bStarted = true;
             }
             StartAndroidPart();
@@ -141,6 +150,7 @@ namespace PhoneHost
             app = null;
             listShown.Clear();
             StandIns.Reset();
+            Screen.ClosePickerList();
             Xamarin.Essentials.VersionTracking.ForgetTracking();
             bQuit = false;
         }
@@ -303,6 +313,11 @@ namespace PhoneHost
             {
                 page.PropertyChanged -= OnPropertyChanged;
                 page.PropertyChanged += OnPropertyChanged;
+            }
+            else if (element is Picker picker)
+            {
+                picker.FocusChangeRequested -= Screen.OnPickerFocusChangeRequested;
+                picker.FocusChangeRequested += Screen.OnPickerFocusChangeRequested;
             }
         }
 

@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
+using Sharpnado.HorizontalListView.RenderedViews;
 using Xamarin.Forms;
 
 namespace PhoneHost
@@ -98,6 +100,10 @@ namespace PhoneHost
             {
                 sb.AppendLine("dialog: " + sDialog);
             }
+            if (pickerOpen != null)
+            {
+                sb.AppendLine("dialog: " + PickerList(pickerOpen));
+            }
             foreach (ScreenItem item in listItems)
             {
                 if (item.itemRow != null && (item.sKind == "Label" || item.sKind == "Tap"))
@@ -178,6 +184,10 @@ namespace PhoneHost
                     item.sKind = "CheckBox";
                     item.sText = checkBox.IsChecked ? "checked" : "unchecked";
                     break;
+                case WebView webView:
+                    item.sKind = "WebView";
+                    item.sText = WebViewText(webView);
+                    break;
                 case ListView listView:
                     WalkListView(listView, sName, listItems);
                     return;
@@ -200,6 +210,26 @@ namespace PhoneHost
             {
                 Walk(child, listItems, itemRow);
             }
+        }
+
+        /// <summary>
+        /// What a web view shows, as text: its HTML without the tags, a line for each block or table row (the cells
+        /// of a row side by side, a floated part apart); else its address.
+        /// </summary>
+        public static string WebViewText(WebView webView)
+        {
+            if (!(webView.Source is HtmlWebViewSource source))
+            {
+                return (webView.Source as UrlWebViewSource)?.Url ?? "";
+            }
+            RegexOptions options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
+            string sHtml = Regex.Replace(source.Html ?? "", @"<(head|style|script)\b.*?</\1\s*>|<!--.*?-->", "", options);
+            sHtml = Regex.Replace(sHtml, @"</t[dh]\s*>", " | ", options);
+            sHtml = Regex.Replace(sHtml, @"<\w+[^>]*float\s*:[^>]*>", " ", options);
+            sHtml = Regex.Replace(sHtml, @"<br\s*/?>|</?(p|div|tr|table|h[1-6]|li|ul|ol|body)\b[^>]*>", "\n", options);
+            sHtml = System.Net.WebUtility.HtmlDecode(Regex.Replace(sHtml, "<[^>]*>", ""));
+            return string.Join(Environment.NewLine, sHtml.Split('\n').Select(sLine => Regex.Replace(sLine, @"\s+", " ").Trim().TrimEnd('|').TrimEnd())
+                .Where(sLine => sLine.Length > 0));
         }
 
         private static void WalkListView(ListView listView, string sName, List<ScreenItem> listItems)
@@ -347,14 +377,11 @@ namespace PhoneHost
             }
             switch (item.element)
             {
-                case Button button:
+                case IButtonController button:
                     // A finger down and up, then the click, as the renderer reports a touch.
                     button.SendPressed();
                     button.SendReleased();
                     button.SendClicked();
-                    return;
-                case ImageButton imageButton:
-                    imageButton.SendClicked();
                     return;
                 case ToolbarItem toolbarItem:
                     ((IMenuItemController)toolbarItem).Activate();
@@ -370,6 +397,24 @@ namespace PhoneHost
                 return;
             }
             TapRow(item.sKind == "Row" ? item : item.itemRow);
+        }
+
+        /// <summary>
+        /// A finger held on a button or picture button (found by name or text): pressed, the main thread runs iMs
+        /// milliseconds, released, then the click, as the renderer reports a long touch.
+        /// </summary>
+        public static void Hold(string sNameOrText, int iMs)
+        {
+            ScreenItem item = FindOrThrow(sNameOrText, "button", it => it.element is IButtonController);
+            if (!((VisualElement)item.element).IsEnabled)
+            {
+                throw new InvalidOperationException(item + " is disabled");
+            }
+            IButtonController button = (IButtonController)item.element;
+            button.SendPressed();
+            Phone.Pump(iMs);
+            button.SendReleased();
+            button.SendClicked();
         }
 
         /// <summary>
@@ -460,11 +505,14 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// Picks an entry of a Picker by its index or its text.
+        /// Picks an entry of a Picker by its index or its text: of the list a picker opened (by its name or title),
+        /// else of a picker on the screen.
         /// </summary>
         public static void Pick(string sName, string sIndexOrText)
         {
-            Picker picker = (Picker)FindOrThrow(sName, "picker", it => it.element is Picker).element;
+            bool bOpenList = pickerOpen != null && (string.Equals(sName, pickerOpen.StyleId, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(sName, pickerOpen.Title, StringComparison.OrdinalIgnoreCase));
+            Picker picker = bOpenList ? pickerOpen : (Picker)FindOrThrow(sName, "picker", it => it.element is Picker).element;
             int iIndex = picker.Items.IndexOf(sIndexOrText);
             if (iIndex < 0 && !int.TryParse(sIndexOrText, out iIndex))
             {
@@ -475,7 +523,48 @@ namespace PhoneHost
                 throw new ArgumentException("the picker has no \"" + sIndexOrText + "\" (" + string.Join(", ", picker.Items) + ")");
             }
             picker.SelectedIndex = iIndex;
+            if (bOpenList)
+            {
+                picker.Unfocus();
+            }
         }
+
+        #region The picker's list
+        /// <summary>
+        /// The picker whose list is open: one that asked for focus (Focus()), as a phone then shows its entries in a
+        /// dialog, until pick answers it or back closes it.
+        /// </summary>
+        private static Picker pickerOpen;
+
+        /// <summary>
+        /// A picker asks for focus (its list opens, and is printed) or gives it up (its list closes), as the renderer
+        /// answers VisualElement.FocusChangeRequested.
+        /// </summary>
+        public static void OnPickerFocusChangeRequested(object sender, VisualElement.FocusRequestArgs e)
+        {
+            Picker picker = (Picker)sender;
+            e.Result = true;
+            picker.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+            pickerOpen = e.Focus ? picker : (pickerOpen == picker ? null : pickerOpen);
+            if (e.Focus)
+            {
+                Phone.Log.WriteLine(PickerList(picker));
+            }
+        }
+
+        /// <summary>
+        /// For a test that starts afresh: no list open.
+        /// </summary>
+        public static void ClosePickerList()
+        {
+            pickerOpen = null;
+        }
+
+        private static string PickerList(Picker picker)
+        {
+            return "[picker " + (string.IsNullOrEmpty(picker.StyleId) ? "-" : picker.StyleId) + "] " + picker.Title + ": " + string.Join(", ", picker.Items) + " (Cancel)";
+        }
+        #endregion
 
         /// <summary>
         /// Turns a Switch or CheckBox over.
@@ -512,6 +601,41 @@ namespace PhoneHost
         }
 
         /// <summary>
+        /// A finger dragging a row of a list that takes drag and drop (the one named, else the first on the top page)
+        /// onto another: the item of the row showing the first text moves to the place of the item of the row showing
+        /// the second, in the list's items source, as the renderer's drag and drop does.
+        /// </summary>
+        public static void Drag(string[] asArgs)
+        {
+            string sName = asArgs.Length == 3 ? asArgs[0] : null;
+            HorizontalListView list = TopPage()?.Descendants().OfType<HorizontalListView>()
+                .FirstOrDefault(l => l.IsVisible && l.EnableDragAndDrop && (sName == null || l.StyleId == sName));
+            if (asArgs.Length < 2 || asArgs.Length > 3 || !(list?.ItemsSource is System.Collections.IList listItems))
+            {
+                throw new ArgumentException("drag [NAME] TEXT TEXT: no list that takes drag and drop" + (sName == null ? "" : " \"" + sName + "\"") + " on the screen");
+            }
+            int iFrom = DragRow(list, listItems, asArgs[asArgs.Length - 2]);
+            int iTo = DragRow(list, listItems, asArgs[asArgs.Length - 1]);
+            object objItem = listItems[iFrom];
+            listItems.RemoveAt(iFrom);
+            listItems.Insert(iTo, objItem);
+        }
+
+        /// <summary>
+        /// The index in the items source of the row with a label of that text.
+        /// </summary>
+        private static int DragRow(View list, System.Collections.IList listItems, string sText)
+        {
+            Label label = list.Descendants().OfType<Label>().FirstOrDefault(l => string.Equals(LabelText(l), sText, StringComparison.OrdinalIgnoreCase));
+            int iRow = label == null ? -1 : listItems.IndexOf(label.BindingContext);
+            if (iRow < 0)
+            {
+                throw new ArgumentException("no row \"" + sText + "\" in the list");
+            }
+            return iRow;
+        }
+
+        /// <summary>
         /// Goes to a tab (or carousel page) of the innermost tabbed page on the screen, by index or title.
         /// </summary>
         public static void Tab(string sIndexOrTitle)
@@ -538,11 +662,16 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// The phone's back button: the top popup first, else the top modal, else the navigation stack; on the
-        /// first page the app goes to the background (OnSleep). Answers what it did.
+        /// The phone's back button: a picker's open list first, then the top popup, else the top modal, else the
+        /// navigation stack; on the first page the app goes to the background (OnSleep). Answers what it did.
         /// </summary>
         public static string Back()
         {
+            if (pickerOpen != null)
+            {
+                pickerOpen.Unfocus();
+                return "back: the picker's list";
+            }
             Page popup = StandIns.Popups().LastOrDefault();
             if (popup != null)
             {

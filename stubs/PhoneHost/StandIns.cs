@@ -1,4 +1,4 @@
-// Where the phone reaches the stand-ins in stubs/ (Rg.Plugins.Popup, Acr.UserDialogs, Plugin.BLE).
+// Where the phone reaches the stand-ins in stubs/ (Rg.Plugins.Popup, Acr.UserDialogs, Plugin.BLE, Plugin.Media, Xamarin.Essentials).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +11,7 @@ using Xamarin.Forms;
 namespace PhoneHost
 {
     /// <summary>
-    /// The phone's calls into the stand-ins of the popup, dialog and Bluetooth packages.
+    /// The phone's calls into the stand-ins of the popup, dialog, Bluetooth, photo, contact and location packages.
     /// </summary>
     public static class StandIns
     {
@@ -87,8 +87,9 @@ namespace PhoneHost
         /// ble add NAME [ID] | ble push ID|NAME [SERVICE/]CHARACTERISTIC HEX|text:... | ble writes ID|NAME | ble drop ID|NAME
         /// (the connection is lost) | ble remove ID|NAME (out of range) | ble list
         /// </summary>
-        public static string Ble(string[] asArgs)
+        public static string Ble(string sArguments)
         {
+            string[] asArgs = sArguments.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             string sVerb = asArgs.Length > 0 ? asArgs[0] : "";
             switch (sVerb)
             {
@@ -98,7 +99,8 @@ namespace PhoneHost
                     return "in range: " + SimulatedRadio.AddDevice(asArgs[1], id);
                 case "push" when asArgs.Length >= 4:
                     SimulatedDevice device = Device(asArgs[1]);
-                    string sData = string.Join(" ", asArgs.Skip(3));
+                    // Text as typed, spaces and all (a vacuum gauge counts down "+   29 ").
+                    string sData = asArgs[3].StartsWith("text:") ? sArguments.Substring(sArguments.IndexOf("text:")) : string.Join(" ", asArgs.Skip(3));
                     byte[] abData = sData.StartsWith("text:") ? System.Text.Encoding.UTF8.GetBytes(sData.Substring(5))
                         : Convert.FromHexString(new string(sData.Where(Uri.IsHexDigit).ToArray()));
                     string[] asIds = asArgs[2].Split('/');
@@ -120,6 +122,76 @@ namespace PhoneHost
         }
         #endregion
 
+        #region Plugin.Media, Xamarin.Essentials and the Android part
+        /// <summary>
+        /// photo FILE|cancel: the file the next photo pick answers (CrossMedia.NextPhotoPath), or a cancelled pick.
+        /// </summary>
+        public static string Photo(string sFile)
+        {
+            if (sFile == "cancel")
+            {
+                Plugin.Media.CrossMedia.NextPhotoPath = null;
+                return "the next photo pick is cancelled";
+            }
+            if (!System.IO.File.Exists(sFile))
+            {
+                throw new ArgumentException("photo FILE|cancel: no file \"" + sFile + "\"");
+            }
+            Plugin.Media.CrossMedia.NextPhotoPath = System.IO.Path.GetFullPath(sFile);
+            return "the next photo picked: " + Plugin.Media.CrossMedia.NextPhotoPath;
+        }
+
+        /// <summary>
+        /// contact NAME;PHONE;EMAIL: the contact the next pick answers (Contacts.NextContact); an empty part is left out.
+        /// </summary>
+        public static string Contact(string sContact)
+        {
+            string[] asParts = (sContact + ";;").Split(';').Select(s => s.Trim()).ToArray();
+            Xamarin.Essentials.Contact contact = new Xamarin.Essentials.Contact { DisplayName = asParts[0] };
+            if (asParts[1].Length > 0)
+            {
+                contact.Phones.Add(new Xamarin.Essentials.ContactPhone(asParts[1]));
+            }
+            if (asParts[2].Length > 0)
+            {
+                contact.Emails.Add(new Xamarin.Essentials.ContactEmail(asParts[2]));
+            }
+            Xamarin.Essentials.Contacts.NextContact = contact;
+            return "the next contact picked: " + string.Join("; ", asParts.Take(3));
+        }
+
+        /// <summary>
+        /// location LAT,LON[,METRES]|off: the phone's location services on with that fix (and accuracy), or off. The
+        /// Android part's check (the GPS provider) and the Geolocation stand-in both follow it.
+        /// </summary>
+        public static string Location(string sFix)
+        {
+            Xamarin.Essentials.Location location = null;
+            if (sFix != "off")
+            {
+                double[] adValues = sFix.Split(',').Select(s => double.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                if (adValues.Length < 2 || adValues.Length > 3)
+                {
+                    throw new ArgumentException("location LAT,LON[,METRES]|off");
+                }
+                location = new Xamarin.Essentials.Location(adValues[0], adValues[1]) { Accuracy = adValues.Length == 3 ? adValues[2] : (double?)null };
+            }
+            Xamarin.Essentials.Geolocation.CurrentLocation = location;
+            SwitchLocationProvider();
+            return location == null ? "location services off" : "location services on at " + sFix;
+        }
+
+        /// <summary>
+        /// The GPS provider of the Android part's location manager on while the phone has a fix.
+        /// </summary>
+        public static void SwitchLocationProvider()
+        {
+            Android.Locations.LocationManager manager = (Android.Locations.LocationManager)Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity
+                .GetSystemService(Android.Content.Context.LocationService);
+            manager.SetTestProviderEnabled(Android.Locations.LocationManager.GpsProvider, Xamarin.Essentials.Geolocation.CurrentLocation != null);
+        }
+        #endregion
+
         #region Reset
         /// <summary>
         /// For a test that starts afresh: the radio emptied and on, and the dialogs shown so far not printed again.
@@ -127,6 +199,9 @@ namespace PhoneHost
         public static void Reset()
         {
             SimulatedRadio.Reset();
+            Plugin.Media.CrossMedia.NextPhotoPath = null;
+            Xamarin.Essentials.Contacts.NextContact = null;
+            Xamarin.Essentials.Geolocation.CurrentLocation = null;
             iDialogsPrinted = UserDialogs.ShownDialogs.Count;
         }
         #endregion

@@ -120,7 +120,11 @@ namespace DorviRen.Tests
         {
             TestPhone.CreateFreshApp();
             WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 1, "What's New");
-            Assert.StartsWith("[popup] WhatsNewPage", TestPhone.Run("show"));
+            // The phone has version 5.08 of the app installed: its notes are shown.
+            string sWhatsNew = TestPhone.Run("show");
+            Assert.StartsWith("[popup] WhatsNewPage", sWhatsNew);
+            Assert.Contains("Label -: What's New in Version: 5.08", sWhatsNew);
+            Assert.Contains("-Update: Gas Rate calculator information text has been updated.", sWhatsNew);
             TestPhone.Run("tap OK");
             WaitForPage<RegionSelectionPage>();
 

@@ -193,5 +193,36 @@ namespace DorviRen.Tests
             Assert.Contains("Label -: Sign in to Google", TestPhone.Run("show"));
             Assert.Null(Finish(Xamarin.Essentials.SecureStorage.GetAsync(new GoogleService().sTokenStorageKey)));
         }
+
+        [Fact]
+        public void MicrosoftSignInIsKeptOnThePhoneForItsNextStart()
+        {
+            StartApp();
+            OpenOneDrive();
+            TestPhone.Run("tap onedrive.png");
+            Assert.True(Phone.RunUntil(() => Instrument.Shows("Sign out from Microsoft")));
+
+            Phone.Sleep();
+            Phone.Reset();
+            Phone.CreateApp();
+            Assert.True(Phone.RunUntil(() => UserDialogs.OpenDialogs.Count == 1));
+            TestPhone.Run("answer No");
+            OpenOneDrive();
+            Assert.True(Phone.RunUntil(() => Instrument.Shows("Sign out from Microsoft")));
+
+            // Another phone has no one signed in.
+            StartApp();
+            OpenOneDrive();
+            Assert.Contains("Label -: Sign in to Microsoft", TestPhone.Run("show"));
+        }
+
+        private static void OpenOneDrive()
+        {
+            Assert.True(Phone.RunUntil(() => Screen.TopPage() is Pages.LandingPage));
+            TestPhone.Run("tap gear.png");
+            TestPhone.Run("tap backuprestore.png");
+            TestPhone.Run("tap onedrive.png");
+            Phone.Pump(500);
+        }
     }
 }

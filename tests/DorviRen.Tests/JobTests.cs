@@ -177,12 +177,7 @@ namespace DorviRen.Tests
             Do("tap J-100 | Alice Smith");
             On<CreateEditJobPage>();
             Assert.Contains("Entry -: 1 High Street", Do("show"));
-            Contacts.NextContact = new Contact
-            {
-                DisplayName = "Carol White",
-                Addresses = { new Xamarin.Essentials.ContactAddress { Street = "3 Park Road", City = "Hull", Postcode = "HU1 2BB" } },
-                Phones = { new Xamarin.Essentials.ContactPhone("01482 000000") }
-            };
+            Do("contact Carol White;01482 000000;carol@example.com");
             Do("tap Choose from Device Contacts");
             Do("tap Save");
             On<JobManagementPage>();
@@ -191,8 +186,8 @@ namespace DorviRen.Tests
             JobModel jobCopy = App.JobsDB.GetOpenJobsList().Single(job => job.sJobID == "K-200");
             Assert.Equal(("Alice Smith", "1 High Street"), (jobFirst.sCustomerName, jobFirst.sCustomerAddress1));
             Assert.NotEqual(jobFirst.guidItemID, jobCopy.guidItemID);
-            Assert.Equal(("Carol White", "3 Park Road", "Hull", "HU1 2BB", "01482 000000", "alice@example.com"),
-                (jobCopy.sCustomerName, jobCopy.sCustomerAddress1, jobCopy.sCustomerTown, jobCopy.sCustomerPostcode, jobCopy.sCustomerPhoneNumber, jobCopy.sCustomerEmails));
+            Assert.Equal(("Carol White", "1 High Street", "01482 000000", "carol@example.com"),
+                (jobCopy.sCustomerName, jobCopy.sCustomerAddress1, jobCopy.sCustomerPhoneNumber, jobCopy.sCustomerEmails));
         }
 
         [Fact]

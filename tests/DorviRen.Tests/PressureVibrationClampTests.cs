@@ -260,6 +260,9 @@ namespace DorviRen.Tests
         {
             Instrument gauge = ConnectVacuumGaugeReading("+   5");
             Instrument.WaitFor("5 sec\nLoading");
+            // A count typed as the gauge sends it keeps its spaces, so the countdown goes on.
+            TestPhone.Run("ble push 605BT-4001 " + guidVacuumService + "/" + guidVacuumReading + " text:+   29 ");
+            Assert.True(Screen.Items().Any(item => (item.sText ?? "").EndsWith(" sec\nLoading")), Screen.Show());
             gauge.Send("500");
             gauge.device.PushText(guidVacuumService, guidVacuumUnits, "Micron");
             Instrument.WaitFor("500");

@@ -51,8 +51,14 @@ namespace DorviRen.Tests
         public void LiveCO2ReportGivesAPdfAndACsvWithTheReadingAndEmailsBoth()
         {
             TestPhone.CreateApp();
+            Do("location 53.7457,-0.3367,12");
             Do("tap Tap to start Scanning for OBDELIA Smart Instruments");
+            Assert.DoesNotContain("Location Services Disabled", Do("show"));
             TakeLiveCO2Report("850");
+            // The report on the screen, with the phone's position.
+            string sReport = Do("show");
+            Assert.Contains("CO2: 850 PPM", sReport);
+            Assert.Contains("53°44'44.5\"N 0°20'12.1\"W" + System.Environment.NewLine + "Estimated Accuracy 12 metres", sReport);
 
             Do("tap Email");
             Assert.True(Phone.RunUntil(() => Outbox().Length == 1));
