@@ -148,6 +148,12 @@ namespace DorviRen.Tests
                 TestPhone.Run("tap info@vendor-ca.example");
                 Assert.Contains("To: info@vendor-ca.example", File.ReadAllText(Path.Combine(Xamarin.Essentials.Email.LastMessageDirectory, "message.txt")));
 
+                // A long press offers the log and opens nothing else.
+                File.WriteAllText(Path.Combine(Phone.sDataFolder, "home", "Documents", "DorviRen.log"), "log line");
+                Assert.Contains("[confirm] View DorviRen.log file?", TestPhone.Run("hold What's New 1500"));
+                TestPhone.Run("answer No");
+                Assert.Empty(PopupNavigation.Instance.PopupStack);
+
                 TestPhone.Run("tap What's New");
                 WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 1, "What's New");
                 string sScreen = TestPhone.Run("show");
@@ -161,20 +167,21 @@ namespace DorviRen.Tests
         }
 
         [Fact]
-        public void LongPressOnAboutTogglesDemoModeAndSleepSavesIt()
+        public void LongPressOnAboutTogglesDemoModeWhichANewStartKeeps()
         {
             StartInRegion("ukeurope.png");
-            ImageButton buttonAbout = Screen.Items().Select(item => item.element).OfType<ImageButton>().Single(b => b.AutomationId == "AboutButton");
             foreach (string sQuestion in new[] { "Enable Demo Mode?", "Disable Demo Mode?" })
             {
-                buttonAbout.SendPressed();
+                TestPhone.Run("hold icon.png 1500");
                 WaitFor(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Any(d => d.Title == sQuestion), sQuestion);
-                buttonAbout.SendReleased();
+                // Only the question: the About page stays shut.
+                Assert.IsType<LandingPage>(TopPage());
                 TestPhone.Run("answer Yes");
                 bool bDemo = sQuestion.StartsWith("Enable");
                 WaitFor(() => App.VMLocator.LandingPageVM.SettingsData.bDemoModeEnabled == bDemo, "demo mode " + bDemo);
-                TestPhone.Run("back");
-                Assert.Equal(bDemo, Stored().bDemoModeEnabled);
+                AnswerDetailsPrompt(Restart(), "No");
+                WaitForPage<LandingPage>();
+                Assert.Equal(bDemo, App.VMLocator.LandingPageVM.SettingsData.bDemoModeEnabled);
             }
         }
 
@@ -260,10 +267,7 @@ namespace DorviRen.Tests
             TapImage("dragimage.png");
             WaitForPage<SettingsLayoutsContentPage>();
             TestPhone.Run("pick pickerFGALayoutFontSize Large");
-            // Dragging CO to the top, as the list's drag and drop does.
-            var listLayout = (System.Collections.ObjectModel.ObservableCollection<FGALayoutModel>)TopPage().Descendants()
-                .OfType<Sharpnado.HorizontalListView.RenderedViews.HorizontalListView>().Single().ItemsSource;
-            listLayout.Move(listLayout.IndexOf(listLayout.Single(item => item.enumID == FGAREADINGTYPE.CO)), 0);
+            TestPhone.Run("drag \"Carbon Monoxide (CO)\" Pressure");
             TestPhone.Run("back");
             WaitForPage<SettingsPage>();
 
@@ -289,11 +293,11 @@ namespace DorviRen.Tests
         {
             StartInRegion("ukeurope.png");
             OpenSettings("other.png");
-            Page page = WaitForPage<SettingsOtherContentPage>();
-            // The swatch opens the phone's list of colours; the colour is chosen there.
-            View viewSwatch = (View)Screen.Items().Single(item => item.sKind == "Tap").element;
-            viewSwatch.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(viewSwatch);
-            page.FindByName<Picker>("pickerColorPicker").SelectedItem = "Renlemex Beck Blue";
+            WaitForPage<SettingsOtherContentPage>();
+            // The swatch opens the hidden picker's list of colours; the colour is chosen there.
+            Assert.Contains("[picker pickerColorPicker] Select Theme Colour: OBDELIAGreen, Renlemex Beck Blue", TestPhone.Run("tap #1"));
+            TestPhone.Run("pick pickerColorPicker \"Renlemex Beck Blue\"");
+            Assert.DoesNotContain("dialog:", TestPhone.Run("show"));
             TestPhone.Run("back");
             WaitForPage<SettingsPage>();
 
@@ -346,8 +350,8 @@ namespace DorviRen.Tests
             string sLogo = Path.Combine(Phone.sDataFolder, "logo.png");
             byte[] abyteLogo = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 1, 2, 3 };
             File.WriteAllBytes(sLogo, abyteLogo);
-            Plugin.Media.CrossMedia.NextPhotoPath = sLogo;
-            TapButton("Set Logo");
+            TestPhone.Run("photo " + sLogo);
+            TestPhone.Run("tap Set Logo");
             WaitFor(() => Stored().byteArrayCompanyLogoPng?.Length == abyteLogo.Length, "logo stored");
             Assert.Equal(abyteLogo, Stored().byteArrayCompanyLogoPng);
 
@@ -365,6 +369,17 @@ namespace DorviRen.Tests
             Assert.Equal(asCompany, EntryTexts());
             Image imageLogo = TopPage().Descendants().OfType<Image>().Single(image => image.Source is StreamImageSource);
             Assert.NotNull(imageLogo);
+        }
+
+        [Fact]
+        public void PersonFromTheContactsGivesTheNumberAndEMailAndKeepsTheCompanyName()
+        {
+            StartInRegion("ukeurope.png");
+            OpenCompanyDetails();
+            FillCompany();
+            TestPhone.Run("contact Sam Fitter;0113 496 0000;sam@boilers.example");
+            TestPhone.Run("tap Choose from Device Contacts");
+            Assert.Equal(new[] { "Boilers Ltd", "0113 496 0000", "sam@boilers.example" }, EntryTexts().Where((s, i) => i == 0 || i >= 7));
         }
 
         [Fact]

@@ -398,8 +398,6 @@ namespace DorviRen.ViewModels
                     });
                 }
 
-                bStopWhatsNewButtonClick = false;
-
                 // Returning false makes the timer fire only once.
                 return false;
             });

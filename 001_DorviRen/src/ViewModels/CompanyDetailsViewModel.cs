@@ -195,10 +195,12 @@ namespace DorviRen.ViewModels
 
                 if (objDeviceContact != null)
                 {                        
-                    // The company name is overwritten even when the contact has none. Only the
-                    // first address, phone and email are used; fields with no matching entry keep
-                    // their old values.
-                    sCompanyName = objDeviceContact.CompanyName;
+                    // Only the first address, phone and email are used; fields with no matching
+                    // entry (a person has no company name) keep their old values.
+                    if (!String.IsNullOrEmpty(objDeviceContact.CompanyName))
+                    {
+                        sCompanyName = objDeviceContact.CompanyName;
+                    }
 
                     if (objDeviceContact.Addresses.Count > 0)
                     {                            

@@ -654,10 +654,6 @@ namespace DorviRen.ViewModels
                         });
                     }
 
-                    // This resets the swallow flag in the same timer tick that set it, before the
-                    // user has released the button. So whether the next click is suppressed
-                    // depends on when the Clicked command reads it.
-                    bStopAboutButtonClick = false;
                     return false;
                 }
                 return false;
