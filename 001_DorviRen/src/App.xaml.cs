@@ -319,10 +319,14 @@ namespace DorviRen
             //Hold onto the settings when we sleep...
             SettingsDB.SaveUpdateItem(SettingsData, updatedValues => SettingsData = updatedValues);
 
-            // Applies ENABLED no matter what iDeviceSleepMode holds, so keep-screen-on is not kept
-            // while the app is in the background. The stored setting in SettingsData is left
-            // unchanged.
+            // The screen may sleep while the app is in the background; OnResume applies the
+            // stored setting in SettingsData again.
             DeviceSleepMode(ENABLEDISABLE2.ENABLED);
+        }
+
+        protected override void OnResume()
+        {
+            DeviceSleepMode(SettingsData.iDeviceSleepMode);
         }
         #endregion
         #region Screen Size

@@ -131,6 +131,59 @@ namespace DorviRen.Tests
             Assert.Contains("Picker pickerTemperatureUnits: °C", TestPhone.Run("show"));
         }
 
+        /// <summary>
+        /// From the landing page to the service's backup page, signed in there.
+        /// </summary>
+        private static void SignInOnThePageOf(string sService)
+        {
+            TestPhone.Run("tap gear.png");
+            TestPhone.Run("tap backuprestore.png");
+            TestPhone.Run("tap " + sService + ".png");
+            TestPhone.Run("tap " + sService + ".png");
+            ScreenViewModel();
+        }
+
+        [Theory]
+        [InlineData("dropbox", "")]
+        [InlineData("googledrive", "OBDELIA View")]
+        [InlineData("onedrive", "OBDELIA View")]
+        public void BackupThatCannotBeWrittenIsNotReportedAsCompleted(string sService, string sBackupFolder)
+        {
+            StartApp();
+            // A folder on the drive already has the backup's name, so the file can't be written.
+            Directory.CreateDirectory(Path.Combine(sCloudFolder, sService, sBackupFolder, "Monday_db.bak"));
+            SignInOnThePageOf(sService);
+            TestPhone.Run("tap backup.png");
+            WaitForNamePrompt();
+            TestPhone.Run("answer Monday");
+            Assert.True(Phone.RunUntil(() => UserDialogs.OpenDialogs.All(d => d.Kind != DialogKind.Loading)));
+            Assert.DoesNotContain(UserDialogs.ShownDialogs.Skip(iDialogsBefore), d => d.Title == "Backup Completed Successfully");
+        }
+
+        [Theory]
+        [InlineData("dropbox", "")]
+        [InlineData("googledrive", "OBDELIA View")]
+        public void RestoreWhoseDownloadFailsLeavesTheDatabaseOpen(string sService, string sBackupFolder)
+        {
+            StartApp();
+            SignInOnThePageOf(sService);
+            TestPhone.Run("tap backup.png");
+            WaitForNamePrompt();
+            TestPhone.Run("answer Monday");
+            string sBackup = Path.Combine(sCloudFolder, sService, sBackupFolder, "Monday_db.bak");
+            Assert.True(Phone.RunUntil(() => File.Exists(sBackup) && UserDialogs.OpenDialogs.All(d => d.Kind != DialogKind.Loading)));
+            TestPhone.Run("tap restore.png");
+            Assert.True(Phone.RunUntil(() => Screen.Items().Any(item => item.sKind == "Row")));
+
+            // The backup goes from the drive before it is chosen.
+            File.Delete(sBackup);
+            TestPhone.Run("tap listView[0]");
+            Assert.True(Phone.RunUntil(() => UserDialogs.ShownDialogs.Skip(iDialogsBefore).Any(d => d.Message == "Error restoring Database")));
+            Assert.DoesNotContain(UserDialogs.ShownDialogs.Skip(iDialogsBefore), d => d.Title == "Restore Completed Successfully");
+            SaveCompanyName("After the restore Ltd");
+            Assert.Equal("After the restore Ltd", App.SettingsDB.LoadSettings().sCompanyName);
+        }
+
         [Theory]
         [InlineData(BACKUPSERVICETYPE.GoogleDrive)]
         [InlineData(BACKUPSERVICETYPE.OneDrive)]

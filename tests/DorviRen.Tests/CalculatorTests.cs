@@ -185,9 +185,13 @@ namespace DorviRen.Tests
                 Assert.True(Phone.RunUntil(() => Screen.TopPage() is not Pages.PipeSizingMultiPipeSettingSelectPage, 2000));
             }
 
+            // Two combinations; the first one's X takes that one away and leaves the second with its picks.
             TestPhone.Run("tap Pipe Run Combinations & Calculations  +");
-            TestPhone.Run("pick -#6 0");
-            TestPhone.Run("pick -#7 1");
+            TestPhone.Run("tap Pipe Run Combinations & Calculations  +");
+            TestPhone.Run("pick -#6 1");
+            TestPhone.Run("pick -#8 0");
+            TestPhone.Run("pick -#9 1");
+            TestPhone.Run("tap X#1");
             PipeResultModel result = App.VMLocator.PipeSizingPageVM.PipeResults.Single();
             Assert.Equal(1.5948 + 3.3845, result.dPipePressure, 4);
             Assert.False(result.Check);

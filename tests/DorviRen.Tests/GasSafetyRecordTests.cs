@@ -255,6 +255,22 @@ namespace DorviRen.Tests
             process.WaitForExit();
             return Norm(sText);
         }
+
+        /// <summary>
+        /// The viewed record e-mailed, and its PDF's first page as a picture (greyscale, from pdftoppm).
+        /// </summary>
+        private static byte[] EmailedPdfPicture()
+        {
+            string sLastEmail = Email.LastMessageDirectory;
+            Tap("Email");
+            Assert.True(Phone.RunUntil(() => Email.LastMessageDirectory != sLastEmail, 10000));
+            string sPdf = Directory.GetFiles(Email.LastMessageDirectory, "*.pdf").Single();
+            Process process = Process.Start(new ProcessStartInfo("pdftoppm", "-r 50 -gray -f 1 -l 1 \"" + sPdf + "\"") { RedirectStandardOutput = true });
+            MemoryStream stream = new MemoryStream();
+            process.StandardOutput.BaseStream.CopyTo(stream);
+            process.WaitForExit();
+            return stream.ToArray();
+        }
         #endregion
 
         [Fact]
@@ -356,10 +372,38 @@ namespace DorviRen.Tests
                 Assert.Contains(sValue, sPdf);
             }
             Assert.Contains("Record ID: OBDELIA-LGSR-A-000001", sPdf);
+            // The heading's image is drawn (no company logo is set here, so it is the only one).
+            PdfSharp.Pdf.PdfPage page = PdfSharp.Pdf.IO.PdfReader.Open(Directory.GetFiles(Email.LastMessageDirectory, "*.pdf").Single(), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).Pages[0];
+            Assert.Equal(1, page.Resources.Elements.GetDictionary("/XObject")?.Elements.Count);
 
             Tap("Share");
             Assert.True(Phone.RunUntil(() => Share.LastShareDirectory != sLastShare, 10000));
             Assert.Equal(sPdf, PdfText(Share.LastShareDirectory));
+        }
+
+        [Fact]
+        public void RecordKeepsTheEngineersSignatureItWasSignedOffWith()
+        {
+            StartWithJob();
+            SignAsEngineer();
+            CreateRecord();
+            ViewRecord();
+            List<int> listInk = PaintedInk();
+            byte[] abytePicture = EmailedPdfPicture();
+
+            // The engineer signs again, differently; the record keeps the signature it was signed off with.
+            TestPhone.Run("back");
+            TestPhone.Run("back");
+            WaitFor("ViewOpenJobPage");
+            DorviRen.App.nav.NavigateToAsync("EngineerDetailsPage", true);
+            WaitFor("EngineerDetailsPage");
+            Tap("Touch here to Clear");
+            Sign(20, 80, 140, 20);
+            Tap("Save");
+            WaitFor("ViewOpenJobPage");
+            ViewRecord();
+            Assert.Equal(listInk, PaintedInk());
+            Assert.Equal(abytePicture, EmailedPdfPicture());
         }
 
         [Fact]

@@ -229,9 +229,11 @@ namespace DorviRen.Tests
             Assert.False(Xamarin.Essentials.DeviceDisplay.KeepScreenOn);
             TestPhone.Run("pick pickerSleepMode Disabled");
             Assert.True(Xamarin.Essentials.DeviceDisplay.KeepScreenOn);
-            // In the background the screen may always sleep.
+            // In the background the screen may always sleep; back in the foreground the setting applies again.
             Phone.Sleep();
             Assert.False(Xamarin.Essentials.DeviceDisplay.KeepScreenOn);
+            Phone.App.SendResume();
+            Assert.True(Xamarin.Essentials.DeviceDisplay.KeepScreenOn);
         }
 
         [Fact]
@@ -317,24 +319,31 @@ namespace DorviRen.Tests
             Assert.Same(page, TopPage());
         }
 
-        [Fact]
-        public void CompanyCodeFillsTheCompanyDetails()
+        [Theory]
+        [InlineData("MES0821", "Calriria Energy Services", CUSTOMID.CALRIRIAENERGYSERVICES, "659001", "Exampletown")]
+        [InlineData("LB1220", "Renlemex Beck", CUSTOMID.LOWRIBECK, "", ".")]
+        public void CompanyCodeFillsTheCompanyDetails(string sCode, string sCompanyName, CUSTOMID enumCustomID, string sGasSafeRegNo, string sTown)
         {
             StartInRegion("ukeurope.png");
             OpenSettings("jobmanagement.png");
             WaitForPage<SettingsJobManagementContentPage>();
             TapImage("passcode.png");
             WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 1, "company code");
-            TestPhone.Run("type InputEntry MES0821");
+            TestPhone.Run("type InputEntry " + sCode);
             TestPhone.Run("tap Set");
-            WaitFor(() => App.VMLocator.CompanyDetailsVM.sCompanyName == "Calriria Energy Services", "company details from the code");
+            WaitFor(() => App.VMLocator.CompanyDetailsVM.sCompanyName == sCompanyName, "company details from the code");
             TestPhone.Run("back");
             WaitForPage<SettingsPage>();
-            Assert.Equal(("Calriria Energy Services", CUSTOMID.CALRIRIAENERGYSERVICES, "659001"), (Stored().sCompanyName, Stored().iCustomID, Stored().sEngineerGasSafeRegNo));
+            Assert.Equal((sCompanyName, enumCustomID, sGasSafeRegNo), (Stored().sCompanyName, Stored().iCustomID, Stored().sEngineerGasSafeRegNo));
+            if (enumCustomID == CUSTOMID.LOWRIBECK)
+            {
+                // This code sets its company's logo from the app's resources.
+                Assert.NotEmpty(Stored().byteArrayCompanyLogoPng ?? new byte[0]);
+            }
 
             AnswerDetailsPrompt(Restart(), "No");
             OpenCompanyDetails();
-            Assert.Equal("Exampletown", EntryTexts()[3]);
+            Assert.Equal(sTown, EntryTexts()[3]);
         }
 
         [Fact]

@@ -286,13 +286,18 @@ namespace DorviRen.Dropbox
         }
         /// <summary>
         /// The argument must be a Dropbox path. The database is closed only after the download,
-        /// then overwritten, reopened and reloaded.
+        /// then overwritten, reopened and reloaded. A failed download closes nothing and throws,
+        /// so the caller shows the error.
         /// </summary>
         public async Task RestoreSelectedDorviRenDB(string fileName)
         {
             
             var mainDBPath =App.Database.GetDBFileNameAndPath();
                 var result = await ReadFile(fileName);
+                if (result == null)
+                {
+                    throw new IOException("Download failed: " + fileName);
+                }
                 App.Database.database.Close();
                 System.IO.File.WriteAllBytes(mainDBPath, result);
                 App.Database.ReconnectDatabase();
@@ -303,8 +308,8 @@ namespace DorviRen.Dropbox
         }
 
         /// <summary>
-        /// Closes the database before copying it. Both branches reconnect, and true means only that
-        /// the user confirmed the name.
+        /// Closes the database before copying it. Both branches reconnect, and true means the user
+        /// confirmed the name and the file was written.
         /// </summary>
         public async Task<bool> BackupCurrentDorviRenDB()
         {
@@ -337,7 +342,7 @@ namespace DorviRen.Dropbox
                 var result2 = await WriteFile(memoryStream, sNewBackupfileName);
                 App.Database.ReconnectDatabase();
                 App.InitialiseTableDBs();
-                return true;
+                return result2 != null;
 
             }
             else

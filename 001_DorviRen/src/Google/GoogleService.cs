@@ -432,13 +432,18 @@ namespace DorviRen.Google
       /// <summary>
       /// The argument is passed to ReadFile, so it must be a Drive file ID (sFileID). The download
       /// finishes before the connection closes, so the local file is only overwritten once the
-      /// bytes are in hand.
+      /// bytes are in hand; a failed download closes nothing and throws, so the caller shows the
+      /// error.
       /// </summary>
       public async Task RestoreSelectedDorviRenDB(string fileName)
         {
 
             var mainDBPath =App.Database.GetDBFileNameAndPath();
             var result = await ReadFile(fileName);
+            if (result == null)
+            {
+                throw new IOException("Download failed: " + fileName);
+            }
             App.Database.database.Close();
 
             try
@@ -466,8 +471,8 @@ namespace DorviRen.Google
 
         /// <summary>
         /// Closes the database before copying so the file on disk is not being changed during the
-        /// read. Both branches reconnect. True means the user confirmed the name, not that the
-        /// upload succeeded.
+        /// read. Both branches reconnect. True means the user confirmed the name and the upload
+        /// succeeded.
         /// </summary>
         public async Task<bool> BackupCurrentDorviRenDB()
         {
@@ -503,7 +508,7 @@ namespace DorviRen.Google
                 var result2 = await WriteFile(memoryStream, sNewBackupfileName);
                 App.Database.ReconnectDatabase();
                 App.InitialiseTableDBs();
-                return true;
+                return result2 != null;
 
             }
             else

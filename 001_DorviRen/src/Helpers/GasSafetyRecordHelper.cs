@@ -876,9 +876,9 @@ namespace DorviRen.Helpers
             gfx.DrawLines(XPens.Black, all);
 
             //DRAW Engineers Signature
-            if (!String.IsNullOrEmpty(App.SettingsData.sEngineerSignatureData))
+            if (!String.IsNullOrEmpty(currentGasSafetyRecord.sEngineerSignatureData))
             {
-                SignatureModel signatureDataEngineer = JsonConvert.DeserializeObject<SignatureModel>(App.SettingsData.sEngineerSignatureData) ?? new SignatureModel();
+                SignatureModel signatureDataEngineer = JsonConvert.DeserializeObject<SignatureModel>(currentGasSafetyRecord.sEngineerSignatureData) ?? new SignatureModel();
                 Rectangle rectNewSignatureBox = new Rectangle(dRightMargin - dAdd, dCurrentYCursorPosition, dAdd, dRightSideHeadingXRectHeight);
                 DrawSignature(ref gfx, signatureDataEngineer, rectNewSignatureBox);
             }

@@ -378,12 +378,12 @@ namespace DorviRen.Microsoft
                 // the file.
                 sFilename += "_db.bak";
                 // Save the Locatl onDeviceDB to your OneDrive
-                await WriteFile(fileStream, sFilename);
+                DriveItem driveItem = await WriteFile(fileStream, sFilename);
                 fileStream.Dispose();
                 App.Database.ReconnectDatabase();
                 // Reset the BLE Database Tables
                 App.InitialiseTableDBs();
-                return true;
+                return driveItem != null;
             }
 
             fileStream.Dispose();

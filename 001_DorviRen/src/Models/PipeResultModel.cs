@@ -265,12 +265,11 @@ namespace DorviRen.Models
             
             V_DeleteButton.Clicked += (s, a) =>
             {
-                // Delete always removes the last row and the last height entry, not necessarily
-                // the row whose button was pressed.
+                // Delete removes the row whose button was pressed, with its stack.
                 if (App.VMLocator.PipeSizingPageVM.HeightStackLayout?.Children.Count > 0 && App.VMLocator.PipeSizingPageVM.PipeResults.Count > 0)
                 {
-                    App.VMLocator.PipeSizingPageVM.HeightStackLayout?.Children.RemoveAt(App.VMLocator.PipeSizingPageVM.HeightStackLayout.Children.Count - 1);
-                    App.VMLocator.PipeSizingPageVM.PipeResults.RemoveAt(App.VMLocator.PipeSizingPageVM.PipeResults.Count - 1);
+                    App.VMLocator.PipeSizingPageVM.HeightStackLayout?.Children.Remove(Stack);
+                    App.VMLocator.PipeSizingPageVM.PipeResults.Remove(this);
                 }
             };
 

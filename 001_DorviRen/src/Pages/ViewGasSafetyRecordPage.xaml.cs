@@ -26,8 +26,8 @@ namespace DorviRen.Pages
 
         private void OnPaintIssuedBySignature(object sender, SKPaintSurfaceEventArgs args)
         {
-            // The engineer's signature comes from app settings rather than from the record.
-            PaintSignature(sender, args, App.SettingsData.sEngineerSignatureData);
+            // The engineer's signature stored with the record when it was signed off.
+            PaintSignature(sender, args, App.VMLocator.ViewGasSafetyRecordVM.currentGasSafetyRecord.sEngineerSignatureData);
         }
 
         public void PaintSignature(object sender, SKPaintSurfaceEventArgs args, string asSignatureData)
