@@ -320,6 +320,19 @@ namespace DorviRen.Helpers
             gfx.DrawLine(XPens.Black, new XPoint(leftXCoordinate, currentYCursorPosition), new XPoint(rightXCoordinate, currentYCursorPosition));
             currentYCursorPosition += 5;
 
+            // Add energy
+            textContentHeight = smallFont.Height;
+            gfx.DrawString(ReadingHelper.sEnergyitle + ":", smallFont, XBrushes.Black,
+                          new XRect(leftXCoordinate, currentYCursorPosition, contentWidth, textContentHeight), XStringFormats.CenterLeft);
+            gfx.DrawString(ReadingHelper.GetEnergyValueCurrentUnits(reading) ?? "", smallFont, XBrushes.Black,
+                           new XRect(leftXCoordinate, currentYCursorPosition, contentWidth, textContentHeight), XStringFormats.CenterRight);
+            currentYCursorPosition += textContentHeight;
+
+            // Draw divider
+            currentYCursorPosition += 5;
+            gfx.DrawLine(XPens.Black, new XPoint(leftXCoordinate, currentYCursorPosition), new XPoint(rightXCoordinate, currentYCursorPosition));
+            currentYCursorPosition += 5;
+
             // Add return title
             textContentHeight = titleFont.Height;
             gfx.DrawString(ReadingHelper.sReturnAirTitle ?? "", titleFont, XBrushes.Black,
@@ -481,6 +494,8 @@ namespace DorviRen.Helpers
             asbOutput.AppendLine(ReadingHelper.sDateTimeTakenTitle + "," + ReadingHelper.GetDateTimeReadingTaken(reading));
             // This text output writes a refrigerant type line right after the date line.
             asbOutput.AppendLine(ReadingHelper.sRefrigerantTypeTitle + "," + ReadingHelper.GetRefrigerantType(reading));
+            asbOutput.AppendLine("");
+            asbOutput.AppendLine(ReadingHelper.sEnergyitle + "," + ReadingHelper.GetEnergyValueCurrentUnits(reading));
             asbOutput.AppendLine("");
             asbOutput.AppendLine(ReadingHelper.sReturnAirTitle ?? "");
             asbOutput.AppendLine("");

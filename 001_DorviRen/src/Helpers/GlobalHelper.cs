@@ -51,7 +51,7 @@ namespace DorviRen.Helpers
             }
 
             double ws = 0.62198 * Pv / (atmP - Pv);
-            double h = (1.006 * temp + ws * (2501 + 1.805 * temp)) / 2.336 + 7.686;
+            double h = (1.006 * temp + ws * (2501 + 1.805 * temp)) / 2.326 + 7.686;
 
             return (wetb, dptemp, h);
         }

@@ -783,14 +783,14 @@ namespace DorviRen.Models
             else
             {
                 sEnthalpyUnits = EnumExtensions.Description(ENTHALPYUNITS.kJ_kg);
-                fEnthalpyUnitsMultiplierFromBTUlb = 2.336f;
+                fEnthalpyUnitsMultiplierFromBTUlb = 2.326f;
                 fEnthalpyUnitsAdderFromBTUlb = 7.686f;
             }
         }
 
         /// <summary>
-        /// Subtracts the offset first and then scales. Example: (20 - 7.686) * 2.336 gives about
-        /// 28.77 kJ/kg. With BTU/lb selected, the value passes through unchanged.
+        /// Subtracts the offset first and then scales. Example: (20 - 7.686) * 2.326 gives about
+        /// 28.64 kJ/kg. With BTU/lb selected, the value passes through unchanged.
         /// </summary>
         public double ConvertBTUlbToCurrentUnits(double adBTUlb)
         {
@@ -1240,13 +1240,11 @@ namespace DorviRen.Models
             return adPercent * 10000.0;
         }
 
-        /// <summary>
-        /// Enthalpy and cool-and-heat energy are not refreshed here, so their Update methods must
-        /// be called separately.
-        /// </summary>
         public void UpdateAllUnits()
         {
             UpdateTemperatureUnits();
+            UpdateEnthalpyUnits();
+            UpdateCoolAndHeatEnergyUnits();
             UpdatePressureUnits();
             UpdateHighPressureUnits();
             UpdateLengthUnits();

@@ -1382,13 +1382,18 @@ namespace DorviRen.ViewModels
 			{
 				_dDryBulbTemperatureReadingDegsC = Double.NegativeInfinity;
 			}
-			// Wet bulb and dew point are recalculated only when both inputs parsed. If the split
-			// succeeds but a parse fails, they keep their previous values.
+			// Wet bulb and dew point are calculated only when both inputs parsed; otherwise they
+			// have no value either.
 			if (!Double.IsInfinity(_dRelativeHumidityReadingPercentRH) && !Double.IsInfinity(_dDryBulbTemperatureReadingDegsC))
 			{
 				(double dWetBulbC, double dDewPointC, _) = GlobalHelper.CalculateWetDewAndEnthalpy(_dDryBulbTemperatureReadingDegsC, _dRelativeHumidityReadingPercentRH);
 				_dWetBulbTemperatureReadingDegsC = dWetBulbC;
 				_dDewPointTemperatureReadingDegsC = dDewPointC;
+			}
+			else
+			{
+				_dWetBulbTemperatureReadingDegsC = Double.NegativeInfinity;
+				_dDewPointTemperatureReadingDegsC = Double.NegativeInfinity;
 			}
 		}
 

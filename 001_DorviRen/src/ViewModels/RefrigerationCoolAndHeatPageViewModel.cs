@@ -532,6 +532,20 @@ namespace DorviRen.ViewModels
                                     _sSuctionLinePressureValueCurrentUnits = string.Format("{0:F2}", convertedValue);
                                 }
                             }
+                            else if (SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.INHG)
+                            {
+                                if (Math.Abs(convertedValue) < 1)
+                                    _sSuctionLinePressureValueCurrentUnits = string.Format("{0:F3}", convertedValue);
+                                else
+                                    _sSuctionLinePressureValueCurrentUnits = string.Format("{0:F2}", convertedValue);
+                            }
+                            else if (SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.MMHG)
+                            {
+                                if (Math.Abs(convertedValue) < 30)
+                                    _sSuctionLinePressureValueCurrentUnits = string.Format("{0:F2}", convertedValue);
+                                else
+                                    _sSuctionLinePressureValueCurrentUnits = string.Format("{0:F1}", convertedValue);
+                            }
 
 
                             _sSuctionLinePressureValueCurrentUnits = _sSuctionLinePressureValueCurrentUnits + " " + sPressureUnits;
@@ -829,6 +843,20 @@ namespace DorviRen.ViewModels
                                 {
                                     _sLiquidLinePressureValueCurrentUnits = string.Format("{0:F2}", convertedValue);
                                 }
+                            }
+                            else if (SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.INHG)
+                            {
+                                if (Math.Abs(convertedValue) < 1)
+                                    _sLiquidLinePressureValueCurrentUnits = string.Format("{0:F3}", convertedValue);
+                                else
+                                    _sLiquidLinePressureValueCurrentUnits = string.Format("{0:F2}", convertedValue);
+                            }
+                            else if (SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.MMHG)
+                            {
+                                if (Math.Abs(convertedValue) < 30)
+                                    _sLiquidLinePressureValueCurrentUnits = string.Format("{0:F2}", convertedValue);
+                                else
+                                    _sLiquidLinePressureValueCurrentUnits = string.Format("{0:F1}", convertedValue);
                             }
 
                             _sLiquidLinePressureValueCurrentUnits = _sLiquidLinePressureValueCurrentUnits + " " + sPressureUnits;
@@ -1649,9 +1677,6 @@ namespace DorviRen.ViewModels
             RaisePropertyChanged("sPageTitle");
 
             #region Superheat & Subcoold
-            RaisePropertyChanged("sSuperheatValueCurrentUnits");
-            RaisePropertyChanged("sSuperheatTargetValueCurrentUnits");
-
             RaisePropertyChanged("sSuctionLinePressureBLESerialNumberValue");
             RaisePropertyChanged("sSuctionLinePressureBLEBatteryValue");
             RaisePropertyChanged("sSuctionLinePressureValueCurrentUnits");
@@ -1662,8 +1687,10 @@ namespace DorviRen.ViewModels
 
             RaisePropertyChanged("sVaporSaturationValueCurrentUnits");
 
-            RaisePropertyChanged("sSubcoolingValueCurrentUnits");
-            RaisePropertyChanged("sSubcoolingTargetValueCurrentUnits");
+            // Superheat and subcooling are worked out from their line's pressure, temperature and saturation,
+            // so each is raised after those getters have updated them.
+            RaisePropertyChanged("sSuperheatValueCurrentUnits");
+            RaisePropertyChanged("sSuperheatTargetValueCurrentUnits");
 
             RaisePropertyChanged("sLiquidLinePressureBLESerialNumberValue");
             RaisePropertyChanged("sLiquidLinePressureBLEBatteryValue");
@@ -1674,6 +1701,9 @@ namespace DorviRen.ViewModels
             RaisePropertyChanged("sLiquidLineTemperatureValueCurrentUnits");
 
             RaisePropertyChanged("sLiquidSaturationValueCurrentUnits");
+
+            RaisePropertyChanged("sSubcoolingValueCurrentUnits");
+            RaisePropertyChanged("sSubcoolingTargetValueCurrentUnits");
             #endregion
 
             #region Cool & Heat
@@ -1746,9 +1776,14 @@ namespace DorviRen.ViewModels
             }
 
             // Wet bulb, dew point and enthalpy are calculated only when both dry bulb and humidity
-            // are valid.
+            // are valid; otherwise they have no value either.
             if (double.IsInfinity(_dReturnAirRelativeHumidityReadingPercentRH) || double.IsInfinity(_dReturnAirDryBulbTemperatureReadingDegsC))
+            {
+                _dReturnAirWetBulbTemperatureReadingDegsC = double.NegativeInfinity;
+                _dReturnAirDewPointTemperatureReadingDegsC = double.NegativeInfinity;
+                _dReturnAirEnthalpyReadingBTULb = double.NegativeInfinity;
                 return;
+            }
 
             // Wet bulb, dew point and enthalpy all come from one calculation based on dry bulb and
             // RH. The enthalpy is in BTU/lb, and the two temperatures are in °C.
@@ -1793,7 +1828,12 @@ namespace DorviRen.ViewModels
             }
 
             if (double.IsInfinity(_dSupplyAirRelativeHumidityReadingPercentRH) || double.IsInfinity(_dSupplyAirDryBulbTemperatureReadingDegsC))
+            {
+                _dSupplyAirWetBulbTemperatureReadingDegsC = double.NegativeInfinity;
+                _dSupplyAirDewPointTemperatureReadingDegsC = double.NegativeInfinity;
+                _dSupplyAirEnthalpyReadingBTULb = double.NegativeInfinity;
                 return;
+            }
 
             var dWetDewEnthalpy = GlobalHelper.CalculateWetDewAndEnthalpy(_dSupplyAirDryBulbTemperatureReadingDegsC, _dSupplyAirRelativeHumidityReadingPercentRH);
 

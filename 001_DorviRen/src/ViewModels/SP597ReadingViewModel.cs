@@ -2939,9 +2939,11 @@ namespace DorviRen.ViewModels
             }
 
             // Wet bulb and dew point are only worked out from two valid values; otherwise they
-            // keep their previous values.
+            // have no value either.
             if (double.IsInfinity(_dRelativeHumidityReadingPercentRH) || double.IsInfinity(_dDryBulbTemperatureReadingDegsC))
             {
+                _dWetBulbTemperatureReadingDegsC = double.NegativeInfinity;
+                _dDewPointTemperatureReadingDegsC = double.NegativeInfinity;
                 return;
             }
 

@@ -26,6 +26,8 @@ namespace DorviRen.ViewModels
             asbOutput.AppendLine(sReferenceIDTitle+","+sReferenceID);
             asbOutput.AppendLine(sDateTimeTakenTitle+","+sDateTimeReadingTaken);
             asbOutput.AppendLine("");
+            asbOutput.AppendLine(sEnergyTitle + "," + sEnergyValueCurrentUnits);
+            asbOutput.AppendLine("");
             asbOutput.AppendLine(sReturnAirTitle);
             asbOutput.AppendLine("");
 
@@ -133,6 +135,18 @@ namespace DorviRen.ViewModels
             dHeight = xfontVerySmall.Height;
             gfx.DrawString(sDateTimeTakenTitle + ":", xfontVerySmall, XBrushes.Black, new XRect(dLeft, dMarginForPDFY, dWidth, dHeight), XStringFormats.CenterLeft);
             gfx.DrawString(sDateTimeReadingTaken ?? "", xfontVerySmall, XBrushes.Black, new XRect(dLeft, dMarginForPDFY, dWidth, dHeight), XStringFormats.CenterRight);
+            dMarginForPDFY += dHeight;
+
+            dMarginForPDFY += 5;
+
+            // Draw the Middle Lines
+            gfx.DrawLine(XPens.Black, new XPoint(dLeft, dMarginForPDFY), new XPoint(dRight, dMarginForPDFY));
+            dMarginForPDFY += 5;
+
+            // Display Energy
+            dHeight = xfontVerySmall.Height;
+            gfx.DrawString(sEnergyTitle + ":", xfontVerySmall, XBrushes.Black, new XRect(dLeft, dMarginForPDFY, dWidth, dHeight), XStringFormats.CenterLeft);
+            gfx.DrawString(sEnergyValueCurrentUnits ?? "", xfontVerySmall, XBrushes.Black, new XRect(dLeft, dMarginForPDFY, dWidth, dHeight), XStringFormats.CenterRight);
             dMarginForPDFY += dHeight;
 
             dMarginForPDFY += 5;

@@ -804,6 +804,28 @@ namespace DorviRen.ViewModels
                             sPressureString = String.Format("{0:F2}", pressure);
                         }
                     }
+                    else if (App.SettingsData.iHighPressureUnits == DorviRen.Resources.Enums.HIGHPRESSUREUNITS.INHG)
+                    {
+                        if (Math.Abs(pressure) < 1.0)
+                        {
+                            sPressureString = String.Format("{0:F3}", pressure);
+                        }
+                        else
+                        {
+                            sPressureString = String.Format("{0:F2}", pressure);
+                        }
+                    }
+                    else if (App.SettingsData.iHighPressureUnits == DorviRen.Resources.Enums.HIGHPRESSUREUNITS.MMHG)
+                    {
+                        if (Math.Abs(pressure) < 30.0)
+                        {
+                            sPressureString = String.Format("{0:F2}", pressure);
+                        }
+                        else
+                        {
+                            sPressureString = String.Format("{0:F1}", pressure);
+                        }
+                    }
 
                     return sPressureString + " " + App.SettingsData.sHighPressureUnits;
                 }
@@ -979,6 +1001,28 @@ namespace DorviRen.ViewModels
                         else
                         {
                             sPressureString = String.Format("{0:F2}", pressure);
+                        }
+                    }
+                    else if (App.SettingsData.iHighPressureUnits == DorviRen.Resources.Enums.HIGHPRESSUREUNITS.INHG)
+                    {
+                        if (Math.Abs(pressure) < 1.0)
+                        {
+                            sPressureString = String.Format("{0:F3}", pressure);
+                        }
+                        else
+                        {
+                            sPressureString = String.Format("{0:F2}", pressure);
+                        }
+                    }
+                    else if (App.SettingsData.iHighPressureUnits == DorviRen.Resources.Enums.HIGHPRESSUREUNITS.MMHG)
+                    {
+                        if (Math.Abs(pressure) < 30.0)
+                        {
+                            sPressureString = String.Format("{0:F2}", pressure);
+                        }
+                        else
+                        {
+                            sPressureString = String.Format("{0:F1}", pressure);
                         }
                     }
 

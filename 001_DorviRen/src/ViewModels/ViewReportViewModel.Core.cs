@@ -807,6 +807,7 @@ namespace DorviRen.ViewModels
         public string sHighSideTemperatureTitle { get { return ReadingHelper.sHighSideTemperatureTitle; } }
         public string sLiquidSaturationTitle { get { return ReadingHelper.sLiquidSaturationTitle; } }
         public string sEnthalpyTitle { get { return ReadingHelper.sEnthalpyTitle; } }
+        public string sEnergyTitle { get { return ReadingHelper.sEnergyitle; } }
         public string sAmbientAirTitle { get { return ReadingHelper.sAmbientAirTitle; } }
         public string sMultiRoomTitle { get { return ReadingHelper.sMultiRoomTitle; } }
 
