@@ -137,7 +137,7 @@ namespace DorviRen.Tests
             On<LandingPage>();
         }
 
-        private static void SignOff(JobModel job)
+        internal static void SignOff(JobModel job)
         {
             OpenJobsList();
             Do("tap " + job.sJobID + " | " + job.sCustomerName);

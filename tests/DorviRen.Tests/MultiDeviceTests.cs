@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using DorviRen.Helpers;
@@ -7,6 +8,7 @@ using DorviRen.Models;
 using DorviRen.Resources.Enums;
 using PhoneHost;
 using Plugin.BLE;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -98,11 +100,54 @@ namespace DorviRen.Tests
             Assert.Equal("5.3 °C", ValueAfter("Superheat"));
             Assert.Equal("4.4 °C", ValueAfter("Subcooling"));
 
+            // New line temperatures: superheat and subcooling follow in the same refresh that shows them.
+            dictReadings[suctionTemperature] = "12.0";
+            dictReadings[liquidTemperature] = "36.0";
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Low Side Temperature", 2) == "12.0 °C"));
+            Assert.Equal("36.0 °C", ValueAfter("High Side Temperature", 2));
+            Assert.Equal("9.3 °C", ValueAfter("Superheat"));
+            Assert.Equal("6.4 °C", ValueAfter("Subcooling"));
+
             TestPhone.Run("tap Create Report");
             string sHtml = Report();
-            Assert.Contains(">5.3 °C<", sHtml);
-            Assert.Contains(">4.4 °C<", sHtml);
+            Assert.Contains(">9.3 °C<", sHtml);
+            Assert.Contains(">6.4 °C<", sHtml);
             Assert.Contains("R407C", sHtml);
+        }
+
+        [Theory]
+        [InlineData(4, "122.16 inHg", "509.01 inHg")]
+        [InlineData(5, "3102.9 mmHg", "12928.7 mmHg")]
+        public void RefrigerationPressuresInInHgAndMmHgAreConvertedOnScreenAndInTheReport(int iTaps, string sSuction, string sLiquid)
+        {
+            TestPhone.CreateApp();
+            SimulatedDevice suctionPressure = Add("SP670-1001");
+            SimulatedDevice suctionTemperature = Add("SP323-2002");
+            SimulatedDevice liquidPressure = Add("SP670-1003");
+            SimulatedDevice liquidTemperature = Add("SP323-2004");
+            TestPhone.Run("tap refrigeration.png");
+            for (int i = 0; i < 4; i++)
+            {
+                ConnectNext();
+            }
+
+            // 60.0 and 250.0 PSI; a tap on a pressure goes on to the next unit: Bar, MPa, kPa, inHg, mmHg.
+            Dictionary<SimulatedDevice, string> dictReadings = new Dictionary<SimulatedDevice, string>
+            {
+                { suctionPressure, "60.0" }, { suctionTemperature, "8.0" }, { liquidPressure, "250.0" }, { liquidTemperature, "38.0" },
+            };
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Low Side Pressure", 2) == "60.0 PSI"));
+            for (int i = 0; i < iTaps; i++)
+            {
+                TestPhone.Run("tap " + ValueAfter("Low Side Pressure", 2));
+            }
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("High Side Pressure", 2) == sLiquid));
+            Assert.Equal(sSuction, ValueAfter("Low Side Pressure", 2));
+
+            TestPhone.Run("tap Create Report");
+            string sHtml = Report();
+            Assert.Contains(">" + sSuction + "<", sHtml);
+            Assert.Contains(">" + sLiquid + "<", sHtml);
         }
 
         [Theory]
@@ -137,14 +182,13 @@ namespace DorviRen.Tests
 
             Dictionary<SimulatedDevice, string> dictReadings = new Dictionary<SimulatedDevice, string> { { returnAir, "24.0,50.0" }, { supplyAir, "14.0,85.0" } };
             Assert.True(PushUntil(dictReadings, () => ValueAfter("Enthalpy") != "----"));
-            // 24 °C 50 % RH: 47.8 kJ/kg, 28.2 BTU/lb (0 °F datum); 14 °C 85 %: 22.9 BTU/lb. Cooling at the assumed
-            // 400 cfm: 4.5 × 400 × Δh.
+            // 24 °C 50 % RH: 47.81 kJ/kg, 28.24 BTU/lb (0 °F datum, 1 BTU/lb = 2.326 kJ/kg); 14 °C 85 %: 35.45 kJ/kg,
+            // 22.93 BTU/lb. Cooling at the assumed 400 cfm: 4.5 × 400 × Δh.
             Assert.Equal("28.2 BTU/lb", ValueAfter("Enthalpy", 0, 2));
             Assert.Equal("22.9 BTU/lb", ValueAfter("Enthalpy", 0, 3));
             Assert.Equal("17.1 °C", ValueAfter("Wet Bulb"));
             Assert.Equal("13.0 °C", ValueAfter("Dew Point"));
-            string sEnergy = ValueAfter("Enthalpy");
-            Assert.InRange(double.Parse(sEnergy.Replace(" BTU/h", ""), System.Globalization.CultureInfo.InvariantCulture), 9400, 9650);
+            Assert.Equal("9565.7 BTU/h", ValueAfter("Enthalpy"));
 
             TestPhone.Run("tap Create Report");
             string sHtml = Report();
@@ -166,6 +210,98 @@ namespace DorviRen.Tests
             Dictionary<SimulatedDevice, string> dictReadings = new Dictionary<SimulatedDevice, string> { { returnAir, "18.0,50.0" }, { supplyAir, "30.0,30.0" } };
             Assert.True(PushUntil(dictReadings, () => ValueAfter("Enthalpy") != "----"));
             Assert.Equal("9331.2 BTU/h", ValueAfter("Enthalpy"));
+        }
+
+        [Fact]
+        public void CoolAndHeatReportsCarryTheEnergyInTheUsersUnits()
+        {
+            TestPhone.CreateApp();
+            JobTests.EnterCompanyAndEngineer();
+            JobTests.SaveJob("J-100", "Alice Smith");
+            SimulatedDevice returnAir = Add("SP597-3001");
+            SimulatedDevice supplyAir = Add("SP597-3002");
+            SimulatedDevice printer = Add("A740BT");
+            TestPhone.Run("tap coolandheat.png");
+            ConnectNext();
+            ConnectNext();
+
+            // 26.0 °C 50 % RH over 14.0 °C 85 %: 13509.9 BTU/h, 4.0 kW after a tap on the energy.
+            Dictionary<SimulatedDevice, string> dictReadings = new Dictionary<SimulatedDevice, string> { { returnAir, "26.0,50.0" }, { supplyAir, "14.0,85.0" } };
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Enthalpy") == "13509.9 BTU/h"));
+            TestPhone.Run("tap 13509.9 BTU/h");
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Enthalpy") == "4.0 kW"));
+
+            TestPhone.Run("tap Create Report");
+            Assert.Contains("Energy:<span style=\"float:right\">4.0 kW</span>", Report());
+            JobTests.Do("tap Email");
+            Assert.True(Phone.RunUntil(() => JobTests.Outbox().Length == 1));
+            Assert.Contains("Energy,4.0 kW", File.ReadAllLines(Path.Combine(Email.LastMessageDirectory, "Cool & Heat.csv")));
+            Assert.Contains("4.0 kW", ReportTests.PdfText(Path.Combine(Email.LastMessageDirectory, "Cool & Heat.pdf")));
+            JobTests.Do("tap Print");
+            Assert.True(Phone.RunUntil(() => JobTests.Shows("A740BT"), 5000));
+            JobTests.Do("tap A740BT");
+            Assert.True(Phone.RunUntil(() => printer.Written.Any(write => write.Text == "Energy: 4.0 kW\n"), 5000));
+
+            // Saved to the job and e-mailed when it is signed off.
+            JobTests.Do("tap Save to Job");
+            JobTests.On<Pages.OpenJobsToSaveReportToPage>();
+            JobTests.Do("tap J-100 | Alice Smith");
+            JobTests.On<Pages.CoolAndHeatEnthalpyContentPage>();
+            JobTests.Do("back");
+            JobTests.On<Pages.AlertPage>();
+            JobTests.Do("tap OK");
+            JobTests.SignOff(App.JobsDB.GetAllItems().Single());
+            Assert.True(Phone.RunUntil(() => JobTests.Outbox().Length == 2));
+            Assert.Contains("Energy,4.0 kW", File.ReadAllLines(Path.Combine(Email.LastMessageDirectory, "Cool & Heat.CSV")));
+            Assert.Contains("4.0 kW", ReportTests.PdfText(Path.Combine(Email.LastMessageDirectory, "Cool & Heat.pdf")));
+        }
+
+        [Fact]
+        public void CoolAndHeatUnitsChosenStayAfterARestart()
+        {
+            TestPhone.CreateApp();
+            Guid guidReturnAir = Guid.NewGuid();
+            SimulatedDevice returnAir = SimulatedRadio.AddDevice("SP597-3001", guidReturnAir);
+            TestPhone.Run("tap coolandheat.png");
+            ConnectNext();
+            Dictionary<SimulatedDevice, string> dictReadings = new Dictionary<SimulatedDevice, string> { { returnAir, "26.0,50.0" } };
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Enthalpy", 0, 2) == "30.4 BTU/lb"));
+            TestPhone.Run("tap 30.4 BTU/lb");
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Enthalpy", 0, 2) == "52.9 kJ/kg"));
+
+            // The app is closed and started again on the same phone, with the same meter in range.
+            Phone.Sleep();
+            Phone.Reset();
+            Phone.CreateApp();
+            Assert.True(Phone.RunUntil(() => Acr.UserDialogs.UserDialogs.OpenDialogs.Count == 1));
+            TestPhone.Run("answer No");
+            returnAir = SimulatedRadio.AddDevice("SP597-3001", guidReturnAir);
+            TestPhone.Run("tap coolandheat.png");
+            dictReadings = new Dictionary<SimulatedDevice, string> { { returnAir, "26.0,50.0" } };
+            Assert.True(PushUntil(dictReadings, () => Screen.Items().Any(item => item.sText == "52.9 kJ/kg"), 15000), Screen.Show());
+        }
+
+        [Theory]
+        [InlineData("coolandheat.png", null)]
+        [InlineData("ambientair.png", "switchSP597")]
+        public void AirMeterWithoutADryBulbGivesNoWetBulbDewPointOrEnthalpy(string sScreen, string sSwitch)
+        {
+            TestPhone.CreateApp();
+            SimulatedDevice sp597 = Add("SP597-3001");
+            TestPhone.Run("tap " + sScreen);
+            if (sSwitch != null)
+            {
+                TestPhone.Run("toggle " + sSwitch);
+            }
+            ConnectNext();
+
+            Dictionary<SimulatedDevice, string> dictReadings = new Dictionary<SimulatedDevice, string> { { sp597, "21.5,45.0" } };
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Dew Point").StartsWith("9.1")));
+            dictReadings[sp597] = "Err,45.0";
+            Assert.True(PushUntil(dictReadings, () => ValueAfter("Dry Bulb") == "----"));
+            Assert.Equal("----", ValueAfter("Wet Bulb"));
+            Assert.Equal("----", ValueAfter("Dew Point"));
+            Assert.DoesNotContain(Screen.Items(), item => item.sText.EndsWith("BTU/lb"));
         }
 
         [Fact]

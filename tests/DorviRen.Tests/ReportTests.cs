@@ -26,7 +26,7 @@ namespace DorviRen.Tests
         /// <summary>
         /// The text of a PDF, read back with pdftotext (poppler-utils).
         /// </summary>
-        private static string PdfText(string sPath)
+        internal static string PdfText(string sPath)
         {
             ProcessStartInfo start = new ProcessStartInfo("pdftotext") { ArgumentList = { sPath, "-" }, RedirectStandardOutput = true };
             using (Process process = Process.Start(start))

@@ -302,6 +302,19 @@ namespace DorviRen.Tests
         }
 
         [Fact]
+        public void Sp597DryBulbItCannotReadLeavesNoWetBulbOrDewPoint()
+        {
+            SimulatedDevice device = Instruments.Start("SP597-900", "FW:1.00");
+            Instruments.Live(device, "25.0,50.0");
+            Instruments.Connect(0);
+            Instruments.WaitFor("13.9");
+
+            Instruments.Live(device, "Err,50.0");
+            Assert.True(Instruments.Until(() => !Instruments.Shows("25.0")));
+            Assert.False(Instruments.Shows("18.0") || Instruments.Shows("13.9"), Screen.Show());
+        }
+
+        [Fact]
         public void Sp597LoggerDownloadMakesAReportOfTemperatureAndHumidity()
         {
             SimulatedDevice device = Instruments.Start("SP597-900", "FW:1.00-LOG");
