@@ -283,6 +283,26 @@ namespace DorviRen.Tests
             Assert.InRange(reading.iAmbientCO2TestTotalTimeSecs, 1, 59);
         }
 
+        [Theory]
+        [InlineData("SP1000-12345", "800", "Ambient CO2")]
+        [InlineData("SP700-777", "5", "Ambient CO")]
+        public void AmbientTestRunToItsEndOffersStartTestAndTheTimerAgain(string sName, string sReading, string sTab)
+        {
+            SimulatedDevice device = Instruments.Start(sName, "FW:1.00");
+            // A timer of 0 minutes (below the picker's 1) ends on the first tick, as a full one ends on its last.
+            App.VMLocator.LandingPageVM.SettingsData.iAmbientCO2TimerMins = 0;
+            App.VMLocator.LandingPageVM.SettingsData.iAmbientCOTimerMins = 0;
+            Instruments.Live(device, sReading);
+            Instruments.Connect(0);
+            Instruments.Tab(sTab);
+            Instruments.Tap("Start Test");
+            Assert.True(Instruments.Until(() => Instruments.Count(sReading + " PPM") == 4));
+
+            Assert.True(Instruments.Shows("Completed"));
+            Assert.True(Instruments.Shows("Start Test") && !Instruments.Shows("Stop Test"));
+            Assert.NotNull(Instruments.Find("TimerPicker"));
+        }
+
         [Fact]
         public void Sp1000LoggerStartsWithTheSettingsThenStopsAndDownloadsIntoAReport()
         {

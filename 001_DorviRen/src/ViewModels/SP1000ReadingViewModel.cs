@@ -2774,6 +2774,7 @@ namespace DorviRen.ViewModels
             {
                 _bTestRunning = false;
                 RaisePropertyChanged("sCountDownTimerText");
+                RaisePropertyChanged("sStartStopTestButtonLabel");
 
                 UpdateTabbedPages();
 

@@ -3038,6 +3038,7 @@ namespace DorviRen.ViewModels
                     {
                         _bTestRunning = false; //end
                         RaisePropertyChanged("sCountDownTimerText");
+                        RaisePropertyChanged("sStartStopTestButtonLabel");
                         UpdateTabbedPages();
                         return false;
                     }
