@@ -198,6 +198,31 @@ namespace DorviRen.Tests
             Assert.EndsWith("(SP323 : 600)", reading.sTemperature2Title);
         }
 
+        [Theory]
+        [InlineData("SP323-100", "SP323-200")]
+        [InlineData("SP341-500", "SP323-600")]
+        public void SecondDeviceThatCannotConnectLeavesTheFirstLive(string sName, string sSecond)
+        {
+            SimulatedDevice device = Instruments.Start(sName, "FW:1.05");
+            SimulatedDevice deviceSecond = Instruments.Add(sSecond, "FW:1.05");
+            new FakeFieldZero(device, "0.0");
+            Instruments.Live(device, "30.0");
+            Instruments.Connect(0);
+            Instruments.Tab("Diff Temp (2 Devices)");
+            Instruments.Tap("Tap to connect second device");
+            Assert.True(Instruments.Until(() => Instruments.Find("ListName[1]") != null));
+            SimulatedRadio.RemoveDevice(deviceSecond.Id);
+            Instruments.Tap("ListName[1]");
+            Assert.True(Instruments.Until(() => Acr.UserDialogs.UserDialogs.ShownDialogs.Any(dialog => dialog.ToString().Contains("Cannot Connect to the Selected Device"))));
+
+            // The first probe carries on, and the "Connecting to" box is closed.
+            Instruments.Live(device, "32.5");
+            Instruments.WaitFor("32.5 °C");
+            Assert.DoesNotContain(Acr.UserDialogs.UserDialogs.OpenDialogs, dialog => dialog.ToString().Contains("Connecting to"));
+            Instruments.Tap("Create Report");
+            Assert.Equal(32.5, Instruments.Report().dTemp1ReadingDegsC);
+        }
+
         /// <summary>
         /// Each logger command the view model writes is answered as it arrives; the answer reaches the waiting
         /// command through the read-back event, in order, however fast the answers come.

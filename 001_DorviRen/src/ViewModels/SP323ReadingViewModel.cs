@@ -3277,21 +3277,12 @@ namespace DorviRen.ViewModels
                 // Ready for Second Device
                 await StopUpdatesAndTimersAsync();
 
-                //Connect to device
+                //Connect to device, then Get Services and Characteristics; on failure the first device carries on
                 var bRes = await ConnectSecondDeviceAsync(_selectedSecondDevice, false);
-                if (bRes == true)
+                if (bRes == false || await GetServicesAndCharacteristicsSecondDevice(_selectedSecondDevice) == false)
                 {
-
-                    // Get Services and Characteristics
-                    // Device Connected OK
-                    var bRes2 = await GetServicesAndCharacteristicsSecondDevice(_selectedSecondDevice);
-                    if (bRes2 == false)
-                    {
-                        await _userDialogs.AlertAsync("Cannot Connect to the Selected Device\r\n\r\nPlease try again.");
-                    }
-                }
-                else
-                {
+                    progressSecondDeviceDialog?.Hide();
+                    await StartUpdatesAndTimersAsync();
                     await _userDialogs.AlertAsync("Cannot Connect to the Selected Device\r\n\r\nPlease try again.");
                 }
             }

@@ -2867,15 +2867,11 @@ namespace DorviRen.ViewModels
                 //stop updates and timer for first Device
                 await StopUpdatesAndTimersAsync();
 
-                if (await ConnectSecondDeviceAsync(_selectedSecondDevice, false))
+                // On failure the first device carries on.
+                if (!await ConnectSecondDeviceAsync(_selectedSecondDevice, false) || !await GetServicesAndCharacteristicsSecondDevice(_selectedSecondDevice))
                 {
-                    if (!await GetServicesAndCharacteristicsSecondDevice(_selectedSecondDevice))
-                    {
-                        await _userDialogs.AlertAsync("Cannot Connect to the Selected Device"+"\r\n"+"\r\n"+"Please try again.");
-                    }
-                }
-                else
-                {
+                    progressSecondDeviceDialog?.Hide();
+                    await StartUpdatesAndTimersAsync();
                     await _userDialogs.AlertAsync("Cannot Connect to the Selected Device"+"\r\n"+"\r\n"+"Please try again.");
                 }
             }
