@@ -177,6 +177,46 @@ namespace DorviRen.Tests
             Assert.Equal(21.0, reading.dTemperatureReadingDegsC);
         }
 
+        /// <summary>
+        /// The offsets come from the probe in its own format ("0.9"), as the readings do, whatever the phone's language.
+        /// </summary>
+        [Fact]
+        public void Sp341FieldZeroOffsetsAreReadAsTheReadingsOnAGermanPhone()
+        {
+            System.Globalization.CultureInfo cultureBefore = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                SimulatedDevice device = Instruments.Start("SP341-500", "FW:1.06");
+                SimulatedDevice deviceSecond = Instruments.Add("SP341-501", "FW:1.06");
+                new FakeFieldZero(device, "0.9");
+                new FakeFieldZero(deviceSecond, "0.4");
+                Instruments.Live(device, "21.5");
+                Instruments.Live(deviceSecond, "18.0");
+                Instruments.Connect(0);
+                Instruments.WaitFor("20,6");
+                Instruments.Tab("Diff Temp (2 Devices)");
+                Instruments.Tap("Tap to connect second device");
+                Instruments.Tap("ListName[1]");
+                Instruments.WaitFor("3,0 °C");
+
+                // Back on the main menu (past the reminder to pack up), the calibration page reads its offset too.
+                TestPhone.Run("back");
+                Instruments.Tap("OK");
+                Assert.True(Instruments.Until(() => Screen.TopPage() is DorviRen.Pages.ScanPage));
+                TestPhone.Run("back");
+                Instruments.Tap("gear.png");
+                Instruments.Tap("calibration.png");
+                Instruments.Tap("sp341.png");
+                Instruments.Tap("ListName[0]");
+                Instruments.WaitFor("20,6");
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = cultureBefore;
+            }
+        }
+
         [Fact]
         public void Sp341DiffTempTwoDevicesAnSp323FoundThroughTheSp341ScanPage()
         {

@@ -847,9 +847,8 @@ namespace DorviRen.ViewModels
             }
             else
             {
-                // This parse uses the current culture, unlike the temperature reading, which is
-                // parsed invariantly. A bad reply also falls back to 0.0.
-                if (!double.TryParse(_sFieldZeroValue, out _dFieldZeroOffsetDegC))
+                // Parsed invariantly, as the temperature reading is. A bad reply falls back to 0.0.
+                if (!double.TryParse(_sFieldZeroValue, NumberStyles.Float, CultureInfo.InvariantCulture, out _dFieldZeroOffsetDegC))
                 {
                     _dFieldZeroOffsetDegC = 0.0;
                 }

@@ -1370,9 +1370,8 @@ namespace DorviRen.ViewModels
                 _dFieldZeroOffsetDegC = 0;
             else
             {
-                // This parse uses the current culture, unlike the live readings, which use the
-                // invariant culture.
-                if (!Double.TryParse(sFieldZeroValue, out _dFieldZeroOffsetDegC))
+                // Parsed with the invariant culture, as the live readings are.
+                if (!Double.TryParse(sFieldZeroValue, NumberStyles.Float, CultureInfo.InvariantCulture, out _dFieldZeroOffsetDegC))
                     _dFieldZeroOffsetDegC = 0;
             }
         }
@@ -1464,7 +1463,7 @@ namespace DorviRen.ViewModels
                 _dFieldZeroOffsetDegCSecondDevice = 0;
             else
             {
-                if (!Double.TryParse(sFieldZeroValueSecondDevice, out _dFieldZeroOffsetDegCSecondDevice))
+                if (!Double.TryParse(sFieldZeroValueSecondDevice, NumberStyles.Float, CultureInfo.InvariantCulture, out _dFieldZeroOffsetDegCSecondDevice))
                     _dFieldZeroOffsetDegCSecondDevice = 0;
             }
         }
