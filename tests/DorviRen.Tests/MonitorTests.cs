@@ -396,6 +396,31 @@ namespace DorviRen.Tests
             Assert.IsNotType<DorviRen.Pages.ViewReportPage>(Screen.TopPage());
         }
 
+        [Theory]
+        [InlineData("SP1000-12345", "812")]
+        [InlineData("SP323-100", "20.0")]
+        [InlineData("SP341-500", "20.0")]
+        public void DownloadCancelledThenRepeatedHoldsEachSampleOnce(string sName, string sReading)
+        {
+            SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");
+            new FakeFieldZero(device, "0.0");
+            FakeLogger logger = new FakeLogger(device, "L:3 D:2026/03/05 T:09/30/00 I:00/00/05 B:720 x");
+            logger.asData = new[] { "0:800 1:820" };
+            Instruments.Live(device, sReading);
+            Instruments.Connect(0);
+            Instruments.Tab("Logger");
+
+            // Two of three samples come, then Cancel (seen once the next line arrives).
+            Instruments.Tap("Download Log & Create Report");
+            Instruments.Answer("Downloading Logged Data", "Cancel");
+            device.PushText(Instruments.guidLoggerService, Instruments.guidLogger, "OK");
+            Assert.True(Instruments.Until(() => logger.listCommands.Last() == "CMD*LOGGETDATA STOP \r\n" && !Instruments.DialogOpen("Downloading Logged Data")));
+
+            logger.asData = new[] { "0:800 1:820 2:790" };
+            Instruments.Tap("Download Log & Create Report");
+            Assert.Equal(3, Instruments.Report().subReadings.Count);
+        }
+
         [Fact]
         public void StartingOverAnUndownloadedLogAsksFirstAndNoKeepsIt()
         {

@@ -1056,15 +1056,16 @@ namespace DorviRen.ViewModels
 
 
         /// <summary>
-        /// Repeats the download until it completes or the user declines a retry. Partial
-        /// subReadings are cleared before each retry so readings are not duplicated. Cancel from
-        /// the progress dialog ends the loop without asking.
+        /// Repeats the download until it completes or the user declines a retry. Each attempt
+        /// starts from no subReadings, so the partial ones of a failed or cancelled download are
+        /// not duplicated. Cancel from the progress dialog ends the loop without asking.
         /// </summary>
         public async Task DownloadLogAndCreateReport()
         {
             GETLOGRETURNCODE enumReturnCode;
             do
             {
+                currentReading.subReadings.Clear();
                 enumReturnCode = await GetLoggerDataAndUpdate();
                 if (enumReturnCode == GETLOGRETURNCODE.CANCELLED)
                     break;

@@ -1965,10 +1965,11 @@ namespace DorviRen.ViewModels
 
             GETLOGRETURNCODE getLogReturnCode = GETLOGRETURNCODE.ERROR;
 
-            // The download repeats until it completes or the user cancels. After an error, the
-            // partial sub-readings are cleared so a retry starts from an empty list.
+            // The download repeats until it completes or the user cancels. Each attempt starts
+            // from an empty list, so partial sub-readings of an error or a cancel are not kept.
             while (true)
             {
+                currentReading.subReadings.Clear();
                 getLogReturnCode = await GetLoggerDataAndUpdate();
                 if (getLogReturnCode == GETLOGRETURNCODE.CANCELLED)
                 {

@@ -1144,6 +1144,8 @@ namespace DorviRen.ViewModels
 
         public async Task DownloadLogAndCreateReport()
         {
+            // A download starts from no samples, so those of a cancelled one are not kept.
+            currentReading.subReadings.Clear();
             var getlogReturnCode = await GetLoggerDataAndUpdate();
 
             // A cancelled download neither shows an error nor opens the report.
