@@ -2085,7 +2085,7 @@ namespace DorviRen.ViewModels
 
         /// <summary>
         /// Loops until the download completes, the user cancels, or the user declines a retry;
-        /// partial samples are cleared before each retry.
+        /// each attempt starts from no samples, so none of a failed or cancelled one are kept.
         /// </summary>
         public async Task DownloadLogAndCreateReport()
         {
@@ -2093,6 +2093,7 @@ namespace DorviRen.ViewModels
 
             while (true)
             {
+                currentReading.subReadings.Clear();
                 logReturnCode = await GetLoggerDataAndUpdate();
 
                 if (logReturnCode == GETLOGRETURNCODE.CANCELLED)
