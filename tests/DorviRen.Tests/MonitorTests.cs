@@ -376,6 +376,23 @@ namespace DorviRen.Tests
         }
 
         [Theory]
+        [InlineData("SP700-777", "5")]
+        [InlineData("SP597-900", "25.0,50.0")]
+        public void LoggerIntervalOfNoTimeIsRefused(string sName, string sReading)
+        {
+            SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");
+            new FakeLogger(device, sNoLog);
+            Instruments.Live(device, sReading);
+            Instruments.Connect(0);
+            Instruments.Tab("Logger");
+            TestPhone.Run("type " + Screen.Items().Single(item => item.sKind == "DatePicker").sText + " " + DateTime.Now.AddDays(1).ToString("yyyy-MM-dd"));
+            TestPhone.Run("pick -#1 0 mins");
+            TestPhone.Run("pick -#2 0 secs");
+
+            Instruments.WaitFor("Please change Logging 'Interval' to a valid number");
+        }
+
+        [Theory]
         [InlineData("0:800 2:820")]
         [InlineData("0:800 1:abc")]
         [InlineData("0:800 1:820:5")]

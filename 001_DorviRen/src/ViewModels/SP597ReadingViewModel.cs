@@ -1777,7 +1777,8 @@ namespace DorviRen.ViewModels
             if ((timeSpanSelectedLogInterval.Minutes < 0) ||
                 (timeSpanSelectedLogInterval.Minutes > 59) ||
                 (timeSpanSelectedLogInterval.Seconds < 0) ||
-                (timeSpanSelectedLogInterval.Seconds > 59)
+                (timeSpanSelectedLogInterval.Seconds > 59) ||
+                (timeSpanSelectedLogInterval.TotalSeconds <= 0)
                 )
             {
                 sLoggingSettingsErrorMessage = $"Please change Logging 'Interval' to a valid number";
@@ -1798,7 +1799,7 @@ namespace DorviRen.ViewModels
                     TimeSpan timeTemp = _dtSelectedEndDateTime - dtNow;
 
                     // Whole logs that fit before the end, e.g. 10 minutes at 5 s gives 600/5 =
-                    // 120; a zero interval divides by zero here.
+                    // 120; a zero interval was refused above.
                     _iCalculatedNumberofLogsWanted = (int)(timeTemp.TotalSeconds / timeSpanSelectedLogInterval.TotalSeconds);
 
                     if (_iCalculatedNumberofLogsWanted > iMaxNumberofLogsAvailableOnDevice)

@@ -1121,8 +1121,8 @@ namespace DorviRen.ViewModels
 			// the same instant.
 			DateTime dtDateTimeNow = System.DateTime.Now; //use this so start is the same time for both checks
 			// Minutes and Seconds are read from TimeSpan components, so intervals of an hour or
-			// more never reach this range check as minutes above 59.
-			if (timeSpanSelectedLogInterval.Minutes < 0 || timeSpanSelectedLogInterval.Minutes > 59 || timeSpanSelectedLogInterval.Seconds < 0 || timeSpanSelectedLogInterval.Seconds > 59)
+			// more never reach this range check as minutes above 59. A zero interval is refused.
+			if (timeSpanSelectedLogInterval.Minutes < 0 || timeSpanSelectedLogInterval.Minutes > 59 || timeSpanSelectedLogInterval.Seconds < 0 || timeSpanSelectedLogInterval.Seconds > 59 || timeSpanSelectedLogInterval.TotalSeconds <= 0)
 			{
 				sLoggingSettingsErrorMessage = "Please change Logging 'Interval' to a valid number";
 				bReturn = false;
