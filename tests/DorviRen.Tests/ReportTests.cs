@@ -113,6 +113,28 @@ namespace DorviRen.Tests
         }
 
         [Fact]
+        public void JobLoggerReportWithNoValidSamplesLeavesTheMaxTimesBlankAsTheMin()
+        {
+            TestPhone.CreateApp();
+            EnterCompanyAndEngineer();
+            JobModel job = SaveJob("J-100", "Alice Smith", bClosed: true);
+            // An SP597 log whose samples were all invalid, as the logger saves it: min and max 0, their times unset.
+            ReadingModel reading = new ReadingModel { deviceType = DEVICETYPE.SP597, readingType = READINGTYPE.LOGGER, sReferenceID = "Logger", dtDateTimeReadingTaken = System.DateTime.Now,
+                guidParentID = job.guidItemID, sJobID = job.sJobID, bReadingClosed = true, dLoggerMinTemperatureReadingDegsC = 0, dLoggerMaxTemperatureReadingDegsC = 0 };
+            App.ReadingsDB.SaveUpdateItem(reading, saved => reading = saved);
+            Do("tap jobmanagement.png");
+            Do("tap View Closed Jobs");
+            Do("tap J-100 | Alice Smith");
+            On<ViewClosedJobPage>();
+            ResendClosedJobReports();
+
+            string[] asCsv = File.ReadAllLines(Path.Combine(Directory.GetDirectories(Email.OutboxDirectory).Single(), "Logger.CSV"));
+            Assert.Contains(asCsv, s => s.StartsWith("Min Temperature (),"));
+            Assert.Contains(asCsv, s => s.StartsWith("Max Temperature (),"));
+            Assert.Contains(asCsv, s => s.StartsWith("Max Humidity (),"));
+        }
+
+        [Fact]
         public void ImageOfAViewIsWrittenRotatedToTheCacheFolder()
         {
             TestPhone.CreateApp();

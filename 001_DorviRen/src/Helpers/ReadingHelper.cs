@@ -8,7 +8,7 @@ namespace DorviRen.Helpers
 	/// <summary>
 	/// Static formatting helpers shared by screen and PDF output. Every method reads global
 	/// App.SettingsData, so output changes whenever units, location or alert levels change.
-	/// Readings use double infinity to mean "no value"; date fields use MinValue or MaxValue, and
+	/// Readings use double infinity to mean "no value"; date fields use MinValue, and
 	/// integer times use int.MinValue.
 	/// </summary>
 	public static class ReadingHelper
@@ -301,9 +301,7 @@ namespace DorviRen.Helpers
 
         public static string GetDateTimeLoggerMaxReadingTaken(ReadingModel reading)
         {
-			// The max timestamp uses DateTime.MaxValue as its "unset" marker, unlike the min
-			// timestamp, which uses MinValue. Each check must match how its field is initialised.
-			if (reading.dtLoggerMaxReadingDateTime != DateTime.MaxValue)
+			if (reading.dtLoggerMaxReadingDateTime != DateTime.MinValue)
        			return reading.dtLoggerMaxReadingDateTime.ToString();
 			return "";
         }
@@ -317,8 +315,7 @@ namespace DorviRen.Helpers
 
 		public static string GetDateTimeLoggerMaxReading2Taken(ReadingModel reading)
 		{
-			// Same MaxValue marker as the first max timestamp.
-			if (reading.dtLoggerMaxReading2DateTime != DateTime.MaxValue)
+			if (reading.dtLoggerMaxReading2DateTime != DateTime.MinValue)
 				return reading.dtLoggerMaxReading2DateTime.ToString();
 			return "";
 		}
