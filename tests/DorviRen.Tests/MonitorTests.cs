@@ -283,6 +283,26 @@ namespace DorviRen.Tests
             Assert.InRange(reading.iAmbientCO2TestTotalTimeSecs, 1, 59);
         }
 
+        [Theory]
+        [InlineData("SP1000-12345", "800", "Ambient CO2")]
+        [InlineData("SP700-777", "5", "Ambient CO")]
+        public void AmbientTestRunToItsEndOffersStartTestAndTheTimerAgain(string sName, string sReading, string sTab)
+        {
+            SimulatedDevice device = Instruments.Start(sName, "FW:1.00");
+            // A timer of 0 minutes (below the picker's 1) ends on the first tick, as a full one ends on its last.
+            App.VMLocator.LandingPageVM.SettingsData.iAmbientCO2TimerMins = 0;
+            App.VMLocator.LandingPageVM.SettingsData.iAmbientCOTimerMins = 0;
+            Instruments.Live(device, sReading);
+            Instruments.Connect(0);
+            Instruments.Tab(sTab);
+            Instruments.Tap("Start Test");
+            Assert.True(Instruments.Until(() => Instruments.Count(sReading + " PPM") == 4));
+
+            Assert.True(Instruments.Shows("Completed"));
+            Assert.True(Instruments.Shows("Start Test") && !Instruments.Shows("Stop Test"));
+            Assert.NotNull(Instruments.Find("TimerPicker"));
+        }
+
         [Fact]
         public void Sp1000LoggerStartsWithTheSettingsThenStopsAndDownloadsIntoAReport()
         {
@@ -356,6 +376,23 @@ namespace DorviRen.Tests
         }
 
         [Theory]
+        [InlineData("SP700-777", "5")]
+        [InlineData("SP597-900", "25.0,50.0")]
+        public void LoggerIntervalOfNoTimeIsRefused(string sName, string sReading)
+        {
+            SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");
+            new FakeLogger(device, sNoLog);
+            Instruments.Live(device, sReading);
+            Instruments.Connect(0);
+            Instruments.Tab("Logger");
+            TestPhone.Run("type " + Screen.Items().Single(item => item.sKind == "DatePicker").sText + " " + DateTime.Now.AddDays(1).ToString("yyyy-MM-dd"));
+            TestPhone.Run("pick -#1 0 mins");
+            TestPhone.Run("pick -#2 0 secs");
+
+            Instruments.WaitFor("Please change Logging 'Interval' to a valid number");
+        }
+
+        [Theory]
         [InlineData("0:800 2:820")]
         [InlineData("0:800 1:abc")]
         [InlineData("0:800 1:820:5")]
@@ -374,6 +411,33 @@ namespace DorviRen.Tests
             Instruments.Answer("Would you like to retry?", "No");
             Instruments.Until(() => false, 600);
             Assert.IsNotType<DorviRen.Pages.ViewReportPage>(Screen.TopPage());
+        }
+
+        [Theory]
+        [InlineData("SP1000-12345", "812")]
+        [InlineData("SP323-100", "20.0")]
+        [InlineData("SP341-500", "20.0")]
+        [InlineData("SP700-777", "5")]
+        [InlineData("SP597-900", "25.0,50.0")]
+        public void DownloadCancelledThenRepeatedHoldsEachSampleOnce(string sName, string sReading)
+        {
+            SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");
+            new FakeFieldZero(device, "0.0");
+            FakeLogger logger = new FakeLogger(device, "L:3 D:2026/03/05 T:09/30/00 I:00/00/05 B:720 x");
+            logger.asData = new[] { "0:800 1:820" };
+            Instruments.Live(device, sReading);
+            Instruments.Connect(0);
+            Instruments.Tab("Logger");
+
+            // Two of three samples come, then Cancel (seen once the next line arrives).
+            Instruments.Tap("Download Log & Create Report");
+            Instruments.Answer("Downloading Logged Data", "Cancel");
+            device.PushText(Instruments.guidLoggerService, Instruments.guidLogger, "OK");
+            Assert.True(Instruments.Until(() => logger.listCommands.Last() == "CMD*LOGGETDATA STOP \r\n" && !Instruments.DialogOpen("Downloading Logged Data")));
+
+            logger.asData = new[] { "0:800 1:820 2:790" };
+            Instruments.Tap("Download Log & Create Report");
+            Assert.Equal(3, Instruments.Report().subReadings.Count);
         }
 
         [Fact]

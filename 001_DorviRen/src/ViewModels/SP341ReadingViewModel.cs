@@ -1144,6 +1144,8 @@ namespace DorviRen.ViewModels
 
         public async Task DownloadLogAndCreateReport()
         {
+            // A download starts from no samples, so those of a cancelled one are not kept.
+            currentReading.subReadings.Clear();
             var getlogReturnCode = await GetLoggerDataAndUpdate();
 
             // A cancelled download neither shows an error nor opens the report.
@@ -1370,9 +1372,8 @@ namespace DorviRen.ViewModels
                 _dFieldZeroOffsetDegC = 0;
             else
             {
-                // This parse uses the current culture, unlike the live readings, which use the
-                // invariant culture.
-                if (!Double.TryParse(sFieldZeroValue, out _dFieldZeroOffsetDegC))
+                // Parsed with the invariant culture, as the live readings are.
+                if (!Double.TryParse(sFieldZeroValue, NumberStyles.Float, CultureInfo.InvariantCulture, out _dFieldZeroOffsetDegC))
                     _dFieldZeroOffsetDegC = 0;
             }
         }
@@ -1464,7 +1465,7 @@ namespace DorviRen.ViewModels
                 _dFieldZeroOffsetDegCSecondDevice = 0;
             else
             {
-                if (!Double.TryParse(sFieldZeroValueSecondDevice, out _dFieldZeroOffsetDegCSecondDevice))
+                if (!Double.TryParse(sFieldZeroValueSecondDevice, NumberStyles.Float, CultureInfo.InvariantCulture, out _dFieldZeroOffsetDegCSecondDevice))
                     _dFieldZeroOffsetDegCSecondDevice = 0;
             }
         }
@@ -2867,15 +2868,11 @@ namespace DorviRen.ViewModels
                 //stop updates and timer for first Device
                 await StopUpdatesAndTimersAsync();
 
-                if (await ConnectSecondDeviceAsync(_selectedSecondDevice, false))
+                // On failure the first device carries on.
+                if (!await ConnectSecondDeviceAsync(_selectedSecondDevice, false) || !await GetServicesAndCharacteristicsSecondDevice(_selectedSecondDevice))
                 {
-                    if (!await GetServicesAndCharacteristicsSecondDevice(_selectedSecondDevice))
-                    {
-                        await _userDialogs.AlertAsync("Cannot Connect to the Selected Device"+"\r\n"+"\r\n"+"Please try again.");
-                    }
-                }
-                else
-                {
+                    progressSecondDeviceDialog?.Hide();
+                    await StartUpdatesAndTimersAsync();
                     await _userDialogs.AlertAsync("Cannot Connect to the Selected Device"+"\r\n"+"\r\n"+"Please try again.");
                 }
             }

@@ -1777,7 +1777,8 @@ namespace DorviRen.ViewModels
             if ((timeSpanSelectedLogInterval.Minutes < 0) ||
                 (timeSpanSelectedLogInterval.Minutes > 59) ||
                 (timeSpanSelectedLogInterval.Seconds < 0) ||
-                (timeSpanSelectedLogInterval.Seconds > 59)
+                (timeSpanSelectedLogInterval.Seconds > 59) ||
+                (timeSpanSelectedLogInterval.TotalSeconds <= 0)
                 )
             {
                 sLoggingSettingsErrorMessage = $"Please change Logging 'Interval' to a valid number";
@@ -1798,7 +1799,7 @@ namespace DorviRen.ViewModels
                     TimeSpan timeTemp = _dtSelectedEndDateTime - dtNow;
 
                     // Whole logs that fit before the end, e.g. 10 minutes at 5 s gives 600/5 =
-                    // 120; a zero interval divides by zero here.
+                    // 120; a zero interval was refused above.
                     _iCalculatedNumberofLogsWanted = (int)(timeTemp.TotalSeconds / timeSpanSelectedLogInterval.TotalSeconds);
 
                     if (_iCalculatedNumberofLogsWanted > iMaxNumberofLogsAvailableOnDevice)
@@ -2085,7 +2086,7 @@ namespace DorviRen.ViewModels
 
         /// <summary>
         /// Loops until the download completes, the user cancels, or the user declines a retry;
-        /// partial samples are cleared before each retry.
+        /// each attempt starts from no samples, so none of a failed or cancelled one are kept.
         /// </summary>
         public async Task DownloadLogAndCreateReport()
         {
@@ -2093,6 +2094,7 @@ namespace DorviRen.ViewModels
 
             while (true)
             {
+                currentReading.subReadings.Clear();
                 logReturnCode = await GetLoggerDataAndUpdate();
 
                 if (logReturnCode == GETLOGRETURNCODE.CANCELLED)
