@@ -2086,7 +2086,7 @@ namespace DorviRen.ViewModels
 
         /// <summary>
         /// Loops until the download completes, the user cancels, or the user declines a retry;
-        /// each attempt starts from no samples, so none of a failed or cancelled one are kept.
+        /// partial samples are cleared before each retry.
         /// </summary>
         public async Task DownloadLogAndCreateReport()
         {
@@ -2094,7 +2094,6 @@ namespace DorviRen.ViewModels
 
             while (true)
             {
-                currentReading.subReadings.Clear();
                 logReturnCode = await GetLoggerDataAndUpdate();
 
                 if (logReturnCode == GETLOGRETURNCODE.CANCELLED)

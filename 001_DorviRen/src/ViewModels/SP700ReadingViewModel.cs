@@ -1446,8 +1446,6 @@ namespace DorviRen.ViewModels
             // because they are not COMPLETED.
             while (true)
             {
-                // Each attempt starts from no sub-readings, so those of a cancelled one are not kept.
-                currentReading.subReadings.Clear();
                 getlogReturnCode = await GetLoggerDataAndUpdate();
 
                 if (getlogReturnCode == GETLOGRETURNCODE.CANCELLED)
