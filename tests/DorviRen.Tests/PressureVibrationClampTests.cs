@@ -58,13 +58,13 @@ namespace DorviRen.Tests
         }
 
         /// <summary>
-        /// An OBDELIA285 on ACV that answers the app's commands as the meter does: a reading for READ_SINGLE, its
-        /// states for the GET commands (function on, the others off, range auto), sReply for each SET command, and
-        /// readings from READ_ON on.
+        /// A clamp meter (an OBDELIA285 on ACV unless named) that answers the app's commands as the meter does: its
+        /// reading for READ_SINGLE, its states for the GET commands (sFunction for the function, the others off,
+        /// range auto), sReply for each SET command, and readings from READ_ON on.
         /// </summary>
-        private static Instrument ConnectClampMeter(string sReply = "OK")
+        private static Instrument ConnectClampMeter(string sReply = "OK", string sName = "OBDELIA285-5001", string sReading = "ACV 230.5 V", string sFunction = "ON")
         {
-            return Instrument.Connect("OBDELIA285-5001", Instrument.guidReadingService, guidClampReading, null, instrument =>
+            return Instrument.Connect(sName, Instrument.guidReadingService, guidClampReading, null, instrument =>
             {
                 SimulatedDevice device = instrument.device;
                 device.WriteReceived += (sender, write) =>
@@ -72,10 +72,10 @@ namespace DorviRen.Tests
                     string sCommand = write.Text.TrimEnd();
                     if (sCommand == "READ_ON@")
                     {
-                        Phone.Post(() => instrument.KeepSending("ACV 230.5 V\r\n"));
+                        Phone.Post(() => instrument.KeepSending(sReading + "\r\n"));
                     }
-                    string sAnswer = sCommand == "READ_SINGLE@" ? "ACV 230.5 V"
-                        : sCommand == "GET_BT_FUN@" ? "ON"
+                    string sAnswer = sCommand == "READ_SINGLE@" ? sReading
+                        : sCommand == "GET_BT_FUN@" ? sFunction
                         : sCommand == "GET_BT_RNG@" ? "AUTO"
                         : sCommand.StartsWith("GET_") ? "OFF"
                         : sCommand.StartsWith("SET_") ? sReply : null;
@@ -305,6 +305,118 @@ namespace DorviRen.Tests
             TestPhone.Run("tap hold");
             Assert.True(Phone.RunUntil(() => Commands(clamp).Length > iCommands));
             Assert.Equal("SET_BT_HOLD_ON@", Commands(clamp).Last());
+        }
+
+        /// <summary>
+        /// The FUNC key: the 285's changes AC to DC itself, the 287's opens the list of the dial position and sets the
+        /// function picked.
+        /// </summary>
+        [Theory]
+        [InlineData("OBDELIA285-5001", "ACV 230.5 V", "ON", null, "SET_BT_FUN=DCV@")]
+        [InlineData("OBDELIA287-5002", "ACA 150.0 A", "ACA", "AC amp", "SET_BT_FUN=ACA@")]
+        [InlineData("OBDELIA287-5003", "DCA 112.3 A", "DCA", "DC amp", "SET_BT_FUN=DCA@")]
+        public void TheFunctionKeySetsTheFunctionChosen(string sName, string sReading, string sFunction, string sItem, string sCommand)
+        {
+            Instrument clamp = ConnectClampMeter("OK", sName, sReading, sFunction);
+            TestPhone.Run("tab 1");
+            Instrument.WaitFor(sReading.Split(' ')[1]);
+            TestPhone.Run("tap function");
+            if (sItem != null)
+            {
+                Instrument.WaitFor(sItem);
+                TestPhone.Run("tap " + sItem);
+            }
+            Assert.True(Phone.RunUntil(() => Commands(clamp).Last().StartsWith("SET_BT_FUN")));
+            Assert.Equal(sCommand, Commands(clamp).Last());
+        }
+
+        [Fact]
+        public void AnEEDM5IsListedAndOpensTheClampMeterPage()
+        {
+            ConnectClampMeter("OK", "EEDM5-5006", "ACV 230.5 V", "ACV");
+            Assert.IsType<Pages.ClampmeterDevicePage>(Screen.TopPage());
+            Instrument.WaitFor("230.5");
+        }
+
+        [Fact]
+        public void ReactivePowerIsGraphedUnderItsOwnName()
+        {
+            ConnectClampMeter("OK", "OBDELIA287-5004", "WAT 1.23 kVAr 0.95 PF", "VAR");
+            TestPhone.Run("tab 1");
+            Instrument.WaitFor("AC kVAr");
+            OxyPlot.PlotModel plot = Screen.TopPage().Descendants().OfType<OxyPlot.Xamarin.Forms.PlotView>().Single().Model;
+            Assert.True(Phone.RunUntil(() => plot.Series.OfType<OxyPlot.Series.LineSeries>().Any(line => line.Title == "AC kVAr" && line.Points.Count > 0)));
+            Assert.DoesNotContain(plot.Series, line => line.Title == "DC kW");
+        }
+
+        [Fact]
+        public void EachLineOfANotificationIsAReadingOfItsOwn()
+        {
+            Instrument clamp = ConnectClampMeter();
+            TestPhone.Run("tab 1");
+            Instrument.WaitFor("230.5");
+            clamp.Send("ACV 231.0 V\r\nACV 232.0 V\r\n");
+            Instrument.WaitFor("232.0");
+            Assert.False(Instrument.Shows("231.0"), Screen.Show());
+        }
+
+        [Fact]
+        public void AMeterWhoseStateCannotBeReadIsNotMadeReady()
+        {
+            TestPhone.CreateApp();
+            SimulatedRadio.AddDevice("OBDELIA285-5001", Guid.NewGuid());
+            int iDialogsBefore = Acr.UserDialogs.UserDialogs.ShownDialogs.Count;
+            TestPhone.Run("tap Tap to start Scanning for OBDELIA Smart Instruments");
+            Instrument.WaitFor("ListName[0]");
+            TestPhone.Run("tap ListName[0]");
+            Assert.True(Phone.RunUntil(() => Screen.TopPage() is Pages.ClampmeterDevicePage));
+            TestPhone.Run("tab 1");
+            Button buttonReport = (Button)Screen.Find("Create Report", item => true).element;
+
+            Assert.True(Phone.RunUntil(() => Acr.UserDialogs.UserDialogs.ShownDialogs.Skip(iDialogsBefore).Any(dialog => dialog.ToString().Contains("Unable to start Updates"))));
+            Assert.False(Phone.RunUntil(() => buttonReport.IsEnabled, 1000));
+        }
+
+        /// <summary>
+        /// A job's clamp meter report e-mailed at sign-off: the PDF gives the sub value its own unit, as the CSV does.
+        /// </summary>
+        [Fact]
+        public void ASignedOffClampMeterPdfGivesTheSubValueItsUnit()
+        {
+            Instrument clamp = ConnectClampMeter("OK", "OBDELIA285-5001", "ACA 150.0 A 60.0 Hz", "OFF");
+            JobTests.SaveJob("J-100", "Alice Smith");
+            TestPhone.Run("tab 1");
+            Instrument.WaitFor("060.0");
+            TestPhone.Run("tap Create Report");
+            Instrument.WaitFor("Save to Job");
+            TestPhone.Run("tap Save to Job");
+            Instrument.WaitFor("J-100 | Alice Smith");
+            TestPhone.Run("tap J-100 | Alice Smith");
+            // Back on the meter's page, which reads the meter's state again.
+            Assert.True(Phone.RunUntil(() => Commands(clamp).Count(sCommand => sCommand == "READ_ON@") == 2));
+            TestPhone.Run("back");
+            Instrument.WaitFor("Reminder Message");
+            TestPhone.Run("tap OK");
+            JobTests.On<Pages.ScanPage>();
+            TestPhone.Run("back");
+            JobTests.EnterCompanyAndEngineer();
+            JobTests.OpenJobsList();
+            JobTests.Do("tap J-100 | Alice Smith");
+            JobTests.On<Pages.ViewOpenJobPage>();
+            JobTests.Do("tap Sign Off");
+            JobTests.On<Pages.SignOffJobReportsPage>();
+            JobTests.Do("tap Sign Off Selected Reports");
+            JobTests.On<Pages.AlertPage>();
+            JobTests.Do("tap OK");
+            JobTests.On<Pages.SignOffJobSignaturePage>();
+            JobTests.Do("type Name Bob Jones");
+            JobTests.Do("draw 10,10 60,40 120,15");
+            JobTests.Do("tap Save");
+            Assert.True(Phone.RunUntil(() => JobTests.Outbox().Length == 1));
+
+            string sPdf = Path.Combine(Directory.GetDirectories(Xamarin.Essentials.Email.OutboxDirectory).Single(), "Live Clamp Meter.pdf");
+            using System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext") { ArgumentList = { sPdf, "-" }, RedirectStandardOutput = true });
+            Assert.Contains("060.0 Hz", process.StandardOutput.ReadToEnd());
         }
         #endregion
     }

@@ -269,8 +269,7 @@ namespace DorviRen.Helpers
                 {
                     dContentHeight = fontItemValue.Height;
                     gfx.DrawString(reading.dClampMeterSubTitle + ":", fontItemValue, XBrushes.Black, new XRect(dHorizontalMarginLeft, dCurrentYCursorPosition, dPageContentWidth, dContentHeight), XStringFormats.CenterLeft);
-                    // The secondary value is printed here with the main unit.
-                    gfx.DrawString(reading.dClampMeterSubValue + " " + reading.dClampMeterMainUnit, fontItemValue, XBrushes.Black, new XRect(dHorizontalMarginLeft, dCurrentYCursorPosition, dPageContentWidth, dContentHeight), XStringFormats.CenterRight);
+                    gfx.DrawString(reading.dClampMeterSubValue + " " + reading.dClampMeterSubUnit, fontItemValue, XBrushes.Black, new XRect(dHorizontalMarginLeft, dCurrentYCursorPosition, dPageContentWidth, dContentHeight), XStringFormats.CenterRight);
                     dCurrentYCursorPosition += dContentHeight;
                 }
             }

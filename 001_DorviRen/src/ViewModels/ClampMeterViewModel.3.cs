@@ -961,9 +961,7 @@ namespace DorviRen.ViewModels
                     }
                     else
                     {
-                        // Anything other than DC amp or Unbalance selects ACA Hz, so plain ACA
-                        // cannot be picked from this menu.
-                        state = CLAMP_METER_FUN_STATE.ACA_HZ;
+                        state = CLAMP_METER_FUN_STATE.ACA;
                     }
                 }
 

@@ -426,9 +426,7 @@ namespace DorviRen.ViewModels
                         Enable_RANGE = false;
                         States_FUN = CLAMP_METER_FUN_STATE.AC_KVAR;
                         States_RNG = CLAMP_METER_RNG_STATE.AUTO;
-                        // This AC kVAr case records under the "DC kW" name and channel label
-                        // rather than a kVAr one.
-                        Record.NEW_RECORD("DC kW", new string[] { "DC kW", "PF" });
+                        Record.NEW_RECORD("AC kVAr", new string[] { "AC kVAr", "PF" });
 
                         Record.Start(true);
 

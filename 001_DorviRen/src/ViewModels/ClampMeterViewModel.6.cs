@@ -706,18 +706,19 @@ namespace DorviRen.ViewModels
 
             try
             {
-                // A false result or an exception alerts and navigates back, but execution still
-                // falls through and marks the page ready and starts the timers below.
+                // A false result or an exception alerts and navigates back, and stops there.
                 if (!await Initialise_GetDeviceStates())
                 {
                     await _userDialogs.AlertAsync($"Unable to start Updates please check you device is turned on and try again.", "Info");
                     DisconnectAndGoBackXPages(1);       // go back to scan screen
+                    return;
                 }
             }
             catch (Exception ex)
             {
                 await _userDialogs.AlertAsync($"Unable to start Updates please check you device is turned on and try again.", "Info");
                 DisconnectAndGoBackXPages(1);       // go back to scan screen
+                return;
             }
 
             bConnectedAndReady = true;
@@ -778,6 +779,11 @@ namespace DorviRen.ViewModels
             Xamarin.Forms.MessagingCenter.Instance.Subscribe<ClampMeterViewModel, string>(this, readingKey, async (sender, args) =>
             {
                 await ReadingCallBack(args);
+                // A notification may carry more than one line: each further full line is handled.
+                while (CheckValues?.Contains("\r\n") ?? false)
+                {
+                    await ReadingCallBack("");
+                }
             });
         }
 

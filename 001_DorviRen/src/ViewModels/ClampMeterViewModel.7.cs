@@ -422,7 +422,8 @@ namespace DorviRen.ViewModels
 
             var fun_state = value == default ? CLAMP_METER_FUN_STATE.NONE : (CLAMP_METER_FUN_STATE)value;
             // The function picker and the long-press handling apply only to the OBDELIA287 model;
-            // on other models OPEN and LONG are sent as plain function values.
+            // on other models OPEN asks for the next function, as no value does, and LONG is sent
+            // as a plain function value.
             if (fun_state == CLAMP_METER_FUN_STATE.OPEN && Device_Type == CLAMPMETER_DEVICE_TYPE.OBDELIA287)
             {
                 CurrentListTitle = "Function";
@@ -438,14 +439,17 @@ namespace DorviRen.ViewModels
                 {
                     CurrentList = List_VOLT;
                 }
-                else if (RotaryState == CLAMPMETER_ROTARY_STATE.ACA || RotaryState == CLAMPMETER_ROTARY_STATE.NONE)
+                else if (RotaryState == CLAMPMETER_ROTARY_STATE.ACA || RotaryState == CLAMPMETER_ROTARY_STATE.DCA || RotaryState == CLAMPMETER_ROTARY_STATE.NONE)
                 {
                     CurrentList = List_AMP;
                 }
-                // Unlike the range picker, this opens even when no list matched the rotary
-                // position, so the popup may show the previous list.
+                // Every position the FUNC key asks for the list on has one above.
                 PopupPageOpenCommand.Execute(null);
                 return;
+            }
+            if (fun_state == CLAMP_METER_FUN_STATE.OPEN)
+            {
+                fun_state = CLAMP_METER_FUN_STATE.NONE;
             }
 
             // A long press cycles within the current rotary position, such as ACV to ACV_ROT and

@@ -833,9 +833,8 @@ namespace DorviRen.ViewModels
             // The terminator is swapped for '^' so that a single-character Split can be used. Any
             // '^' already in the payload would also split the line.
             var result = CheckValues.Replace("\r\n", "^").Split('^');
-            // Only the piece after the first terminator is kept as the remainder. With two or more
-            // full lines in one buffer, pieces beyond index 1 are not kept.
-            CheckValues = result.Length > 1 ? result[1] : "";
+            // Everything after the first terminator stays buffered, further full lines included.
+            CheckValues = CheckValues.Substring(CheckValues.IndexOf("\r\n") + 2);
             // The ref argument is overwritten with the trimmed line, so the caller's variable
             // holds the parsed line, not the raw fragment.
             value = result[0].Trim();

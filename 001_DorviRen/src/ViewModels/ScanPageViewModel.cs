@@ -463,12 +463,13 @@ namespace DorviRen.ViewModels
                         sName = Split1[0];
                         sSerial = Split1[1];
                     }
-                    // Only these exact model names are listed. Any other advertiser is dropped,
-                    // even if HandleSelectedDevice has a branch for it.
+                    // Only these model names are listed (EEDM5 clamp meters by their prefix, as
+                    // HandleSelectedDevice routes them). Any other advertiser is dropped.
                     if (sName.Equals("608BT") || sName.Equals("605BT") || sName.Equals("SP620") || sName.Equals("smartFGA")
                         || sName.Equals("DC710") || sName.Equals("DC711") || sName.Equals("SP1000") || sName.Equals("SP341") ||
                         sName.Equals("SP565") || sName.Equals("SP555") || sName.Equals("SP700") ||
-                        sName.Equals("SP9080") || sName.Equals("SP323") || sName.Equals("SP670") || sName.Equals("SP597") || sName.Equals("OBDELIA285") || sName.Equals("OBDELIA287"))
+                        sName.Equals("SP9080") || sName.Equals("SP323") || sName.Equals("SP670") || sName.Equals("SP597") || sName.Equals("OBDELIA285") || sName.Equals("OBDELIA287")
+                        || sName.StartsWith("EEDM5"))
                     {
 
                         // Devices are matched by Device.Id, not by name, so the same model and
