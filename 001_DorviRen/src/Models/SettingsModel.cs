@@ -946,7 +946,7 @@ namespace DorviRen.Models
         }
         /// <summary>
         /// Stores the inverse of the to-mBar factor, so mBar times this factor gives the chosen
-        /// unit. HPA has no branch here and falls through to mmHg.
+        /// unit.
         /// </summary>
         public void UpdatePressureUnits()
         {
@@ -974,6 +974,11 @@ namespace DorviRen.Models
             {
                 sPressureUnits = EnumExtensions.Description(PRESSUREUNITS.KPA);
                 fPressureUnitsMultiplierFromMBar = (1 / fPressureUnitsMultiplierFromKPAtoMBar);
+            }
+            else if (iPressureUnits == PRESSUREUNITS.HPA)
+            {
+                sPressureUnits = EnumExtensions.Description(PRESSUREUNITS.HPA);
+                fPressureUnitsMultiplierFromMBar = (1 / fPressureUnitsMultiplierFromHPAtoMBar);
             }
             else if (iPressureUnits == PRESSUREUNITS.PSI)
             {
