@@ -1564,9 +1564,7 @@ namespace DorviRen.Helpers
 		{
 			if (double.IsInfinity(reading.dHighPressureReadingPSI))
 				return "----";
-			// High pressure is formatted only while the selected reading type is live pressure.
-			// Otherwise a valid reading still shows "----".
-			if (App.SelectedReadingType == READINGTYPE.LIVEPRESSURE)
+			if (reading.readingType == READINGTYPE.LIVEPRESSURE)
 			{
 				string sReading = "";
 				double dCalcReading = reading.dHighPressureReadingPSI * App.SettingsData.fHighPressureUnitsMultiplierFromPSI;
@@ -1594,6 +1592,20 @@ namespace DorviRen.Helpers
     					sReading = string.Format("{0:F3}", dCalcReading);
 					else
     					sReading = string.Format("{0:F2}", dCalcReading);
+				}
+				else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.INHG)
+				{
+					if (Math.Abs(dCalcReading) < 1)
+    					sReading = string.Format("{0:F3}", dCalcReading);
+					else
+    					sReading = string.Format("{0:F2}", dCalcReading);
+				}
+				else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.MMHG)
+				{
+					if (Math.Abs(dCalcReading) < 30)
+    					sReading = string.Format("{0:F2}", dCalcReading);
+					else
+    					sReading = string.Format("{0:F1}", dCalcReading);
 				}
 				return sReading + " " + App.SettingsData.sHighPressureUnits;
 			}

@@ -565,10 +565,11 @@ namespace DorviRen.ViewModels
             get
             {
                 double result = 0;
-                // Any reply that is not a number shows "----" and leaves the stored PSI value
-                // unchanged.
+                // Any reply that is not a number shows "----" and stores no PSI value, so the
+                // report shows "----" too.
                 if (double.TryParse(sHighPressureReadingCharacteristicReading, NumberStyles.Float, CultureInfo.InvariantCulture, out result) == false) //if tryparse fails we get a different response from the device.
                 {
+                    _dHighPressureReadingPSI = double.NegativeInfinity;
                     _sHighPressureReadingCurrentUnits = "----";
                     return _sHighPressureReadingCurrentUnits;
                 }
@@ -607,6 +608,20 @@ namespace DorviRen.ViewModels
                             _sHighPressureReadingCurrentUnits = string.Format("{0:F3}", dCurrentReading); //KPA
                         else
                             _sHighPressureReadingCurrentUnits = string.Format("{0:F2}", dCurrentReading); //KPA
+                    }
+                    else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.INHG)
+                    {
+                        if (Math.Abs(dCurrentReading) < 1)
+                            _sHighPressureReadingCurrentUnits = string.Format("{0:F3}", dCurrentReading); //inHg
+                        else
+                            _sHighPressureReadingCurrentUnits = string.Format("{0:F2}", dCurrentReading); //inHg
+                    }
+                    else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.MMHG)
+                    {
+                        if (Math.Abs(dCurrentReading) < 30)
+                            _sHighPressureReadingCurrentUnits = string.Format("{0:F2}", dCurrentReading); //mmHg
+                        else
+                            _sHighPressureReadingCurrentUnits = string.Format("{0:F1}", dCurrentReading); //mmHg
                     }
                 }
                 // The getter also resets the background colour on every successful refresh.
@@ -714,7 +729,7 @@ namespace DorviRen.ViewModels
 
             sHighPressureReadingCharacteristicReading = "";
             sHighPressureUnitsCharacteristicReading = "";
-            _dHighPressureReadingPSI = 0;
+            _dHighPressureReadingPSI = double.NegativeInfinity;
             _dZeroingValuePSI = 0;
 
 

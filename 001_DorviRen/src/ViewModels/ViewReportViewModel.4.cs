@@ -174,9 +174,29 @@ namespace DorviRen.ViewModels
                                 sPressureString = String.Format("{0:F2}", pressure);
                             }
                         }
+                        else if (App.SettingsData.iHighPressureUnits == DorviRen.Resources.Enums.HIGHPRESSUREUNITS.INHG)
+                        {
+                            if (Math.Abs(pressure) < 1.0)
+                            {
+                                sPressureString = String.Format("{0:F3}", pressure);
+                            }
+                            else
+                            {
+                                sPressureString = String.Format("{0:F2}", pressure);
+                            }
+                        }
+                        else if (App.SettingsData.iHighPressureUnits == DorviRen.Resources.Enums.HIGHPRESSUREUNITS.MMHG)
+                        {
+                            if (Math.Abs(pressure) < 30.0)
+                            {
+                                sPressureString = String.Format("{0:F2}", pressure);
+                            }
+                            else
+                            {
+                                sPressureString = String.Format("{0:F1}", pressure);
+                            }
+                        }
 
-                        // If the units setting matches none of the four branches, the number stays
-                        // empty and only a space and the units label are returned.
                         return sPressureString + " " + App.SettingsData.sHighPressureUnits;
                     }
                     else
