@@ -302,8 +302,8 @@ namespace DorviRen.ViewModels
                 }
             }
             else pumpFlowReading = 0;
-            // Any other flow value leaves iFlowErrorCount as it is, so the three readings counted
-            // need not be consecutive.
+            // Any other flow value sets iFlowErrorCount back to zero, so only three bad readings
+            // in a row count.
             if (pumpFlowReading == (int)DC710DC711_PUMP_FLOW_RB_VALUE.LOW_FLOW || pumpFlowReading == (int)DC710DC711_PUMP_FLOW_RB_VALUE.LEAK)
             {
                 iFlowErrorCount++;
@@ -338,6 +338,10 @@ namespace DorviRen.ViewModels
                         Device.BeginInvokeOnMainThread(async () => { await PopupNavigation.Instance.PushAsync(alertPage, true); });
                     }
                 }
+            }
+            else
+            {
+                iFlowErrorCount = 0;
             }
         }
 
