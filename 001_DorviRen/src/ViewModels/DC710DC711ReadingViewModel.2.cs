@@ -829,10 +829,8 @@ namespace DorviRen.ViewModels
             {
                 if (!string.IsNullOrEmpty(sNOCharacteristicReading))
                 {
-                    // This parse uses the current culture, unlike the O2, CO and pressure parses,
-                    // which use the invariant culture. Decimal separators in
-                    // sNOCharacteristicReading are read by the device locale.
-                    if (double.TryParse(sNOCharacteristicReading, out _dNOReadingPPM))
+                    // Parsed with the invariant culture, as the O2, CO and pressure readings are.
+                    if (double.TryParse(sNOCharacteristicReading, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _dNOReadingPPM))
                     {
                         _sNOReadingPPM = string.Format("{0:F0} PPM", _dNOReadingPPM);
                         iNOReadingFontSize = DC710DC711ReadingViewModel.iFGAReadingFontSize;
