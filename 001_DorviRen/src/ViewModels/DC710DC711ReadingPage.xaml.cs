@@ -312,24 +312,20 @@ namespace DorviRen.ViewModels
                     sSerialNumberManometer = "";
 
                 // All three update loops are stopped here. They are started again together at the
-                // end of GetServicesAndCharacteristicsManometer.
+                // end of GetServicesAndCharacteristicsManometer, or here when the connect fails or
+                // is cancelled.
                 await StopUpdatesAndTimersAsync();
                 await StopUpdatesAndTimersManometerAsync();
                 await StopUpdatesAndTimersManometer2Async();
 
                 // showPrompt is false, so no confirmation is asked before connecting.
-                if (await ConnectManometerAsync(_selectedManometer, false))
+                if (!await ConnectManometerAsync(_selectedManometer, false) || !await GetServicesAndCharacteristicsManometer(_selectedManometer))
                 {
-                    if (!await GetServicesAndCharacteristicsManometer(_selectedManometer))
-                    {
-                        await _userDialogs.AlertAsync("Cannot Connect to the Selected Device\r\n\r\nPlease try again.");
-                    }
-                }
-                else
-                {
-                    
+                    progressManometerDialog?.Hide();
+                    await StartUpdatesAndTimersAsync();
+                    await StartUpdatesAndTimersManometer2Async();
+                    StartCheckForDisconnectTimer();
                     await _userDialogs.AlertAsync("Cannot Connect to the Selected Device\r\n\r\nPlease try again.");
-                   
                 }
 
             }
@@ -574,24 +570,20 @@ namespace DorviRen.ViewModels
                 else
                     sSerialNumberManometer2 = "";
 
-                // All three update loops are stopped. They restart only at the end of
-                // GetServicesAndCharacteristicsManometer2.
+                // All three update loops are stopped. They restart at the end of
+                // GetServicesAndCharacteristicsManometer2, or here when the connect fails or is
+                // cancelled.
                 await StopUpdatesAndTimersAsync();
                 await StopUpdatesAndTimersManometerAsync();
                 await StopUpdatesAndTimersManometer2Async();
 
-                if (await ConnectManometer2Async(_selectedManometer2, false))
+                if (!await ConnectManometer2Async(_selectedManometer2, false) || !await GetServicesAndCharacteristicsManometer2(_selectedManometer2))
                 {
-                    if (!await GetServicesAndCharacteristicsManometer2(_selectedManometer2))
-                    {
-                        await _userDialogs.AlertAsync("Cannot Connect to the Selected Device\r\n\r\nPlease try again.");
-                    }
-                }
-                else
-                {
-
+                    progressManometer2Dialog?.Hide();
+                    await StartUpdatesAndTimersAsync();
+                    await StartUpdatesAndTimersManometerAsync();
+                    StartCheckForDisconnectTimer();
                     await _userDialogs.AlertAsync("Cannot Connect to the Selected Device\r\n\r\nPlease try again.");
-
                 }
 
             }
