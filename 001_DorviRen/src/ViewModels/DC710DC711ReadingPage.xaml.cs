@@ -857,6 +857,10 @@ namespace DorviRen.ViewModels
         /// </summary>
         async void OnDeviceConnectionLost(object sender, DeviceErrorEventArgs e)
         {
+            // A lost manometer is left to its own handler.
+            if (e.Device.Id != _selectedDevice?.Id)
+                return;
+
             if (_navigationService.CurrentPageKey == "ManometerParentTabbedPage")
             {
                 GalaSoft.MvvmLight.Messaging.Messenger.Default.Send<string>("DC711DeviceConnectionLost");
@@ -890,6 +894,8 @@ namespace DorviRen.ViewModels
         /// </summary>
         async void OnDeviceConnectionLostManometer(object sender, DeviceErrorEventArgs e)
         {
+            if (e.Device.Id != _selectedManometer?.Id)
+                return;
 
             if (_navigationService.CurrentPageKey == "ManometerParentTabbedPage")
             {
@@ -919,6 +925,8 @@ namespace DorviRen.ViewModels
 
         async void OnDeviceConnectionLostManometer2(object sender, DeviceErrorEventArgs e)
         {
+            if (e.Device.Id != _selectedManometer2?.Id)
+                return;
 
             if (_navigationService.CurrentPageKey == "ManometerParentTabbedPage")
             {

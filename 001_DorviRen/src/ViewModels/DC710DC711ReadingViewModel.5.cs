@@ -222,9 +222,11 @@ namespace DorviRen.ViewModels
 
 
             // Both events use the shared adapter, so this view model is also told about manometer
-            // disconnects.
+            // disconnects. Each connection-lost handler acts only on its own device.
             Adapter.DeviceDisconnected += OnDeviceDisconnected;
             Adapter.DeviceConnectionLost += OnDeviceConnectionLost;
+            Adapter.DeviceConnectionLost += OnDeviceConnectionLostManometer;
+            Adapter.DeviceConnectionLost += OnDeviceConnectionLostManometer2;
 
             // Selecting a device from the list starts a fresh analyser session.
             // InitialiseForFirstRunAndConnectToDevice ignores the message while a device is

@@ -536,18 +536,26 @@ namespace DorviRen.ViewModels
         private async void DisconnectAndSendConnectionLostManometer()
         {
             _userDialogs.ToastError(String.Format(Resources.UITextStrings.ConnectionLostPSText, App.SelectedSecondDeviceType.Description()), null, 3000);
-            // The manometer is stopped before the main analyser, and both are stopped before
-            // leaving the page.
+            // Only the manometer is stopped and let go. The analyser stays connected and on
+            // screen.
             await StopUpdatesAndTimersManometerAsync();
-            await StopUpdatesAndTimersAsync();
-            DisconnectAndGoBackXPages(); // go back past readings page
+            await DisconnectDevice(_selectedManometer);
+            _selectedManometer = null;
+            readingCharacteristicManometer = null;
+            sPressureCharacteristicReading = "";
+            sManometerTypeAndSerialNumber = "";
+            bManometerConnected = false;
         }
         private async void DisconnectAndSendConnectionLostManometer2()
         {
             _userDialogs.ToastError(String.Format(Resources.UITextStrings.ConnectionLostPSText, App.SelectedThirdDeviceType.Description()), null, 3000);
             await StopUpdatesAndTimersManometer2Async();
-            await StopUpdatesAndTimersAsync();
-            DisconnectAndGoBackXPages(); // go back past readings page
+            await DisconnectDevice(_selectedManometer2);
+            _selectedManometer2 = null;
+            readingCharacteristicManometer2 = null;
+            sPressure2CharacteristicReading = "";
+            sManometer2TypeAndSerialNumber = "";
+            bManometer2Connected = false;
         }
 
         private void o2readingCharacteristicOnValueUpdated(object sender, CharacteristicUpdatedEventArgs characteristicUpdatedEventArgs)
