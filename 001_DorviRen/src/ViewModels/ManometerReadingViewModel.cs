@@ -137,9 +137,11 @@ namespace DorviRen.ViewModels
                 if (IsManometerSelected() && message == "ClearCurrentReadingAndRestartUpdatesAndTimers")
                 {
                     currentReading.ClearDetails();
+                    // The let-by tightness test is made ready for a new one.
+                    enumLBTState = TIGHTNESS_TEST_STATES.NONE;
                     // The reading type follows the tab on show (the DC711's FGA screen underneath
                     // hears this message too and sets its own).
-                    App.SelectedReadingType = tabbedPages?.CurrentPage is ManometerWorkingPressureContentPage ? READINGTYPE.WORKINGPRESSURE : READINGTYPE.LIVEPRESSURE;
+                    App.SelectedReadingType = tabbedPages?.CurrentPage is ManometerWorkingPressureContentPage ? READINGTYPE.WORKINGPRESSURE : tabbedPages?.CurrentPage is ManometerLetByTightnessContentPage ? READINGTYPE.LETBYTIGHTNESS : READINGTYPE.LIVEPRESSURE;
                     Task.Run(async () =>
                     {
                         await StartUpdatesAndTimersAsync();
