@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using PhoneHost;
 using Plugin.BLE;
@@ -196,6 +197,31 @@ namespace DorviRen.Tests
         }
 
         [Fact]
+        public void DC711NitricOxideIsReadTheSameOnACommaDecimalPhone()
+        {
+            Analyser analyser = Connect("DC711-7777", device => device.WriteReceived += (sender, write) =>
+            {
+                if (write.CharacteristicId == guidFactory && write.Text == "CMD*GETMODEL")
+                {
+                    device.PushText(guidFactoryService, guidFactory, "1");
+                }
+            });
+            CultureInfo cultureBefore = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                analyser.device.PushText(guidService, guidNO, "12.4");
+                // NO 12.4 ppm and NOx 5 % more, as the O2 and CO readings are read on any phone.
+                Assert.True(analyser.RunUntil(() => Shows("12 PPM") && Shows("13 PPM")), Screen.Show());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = cultureBefore;
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
+        }
+
+        [Fact]
         public void TwoManometersOnTheFlueGasScreenAndInItsReport()
         {
             Analyser analyser = Connect();
@@ -226,6 +252,60 @@ namespace DorviRen.Tests
             Assert.True(ManometerTests.RunWhileSending(() => Report.Contains("Flue Gas"), actionSend));
             Assert.Contains("19.00 mBar", Report);
             Assert.Contains("5.00 mBar", Report);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void LostOrSilentManometerIsLetGoAloneAndTheAnalyserStays(bool bDropped)
+        {
+            Analyser analyser = Connect();
+            SimulatedDevice deviceSP620 = SimulatedRadio.AddDevice("SP620-40123", Guid.NewGuid());
+            bool bManometerSends = true;
+            Action actionSend = () =>
+            {
+                analyser.Send();
+                if (bManometerSends)
+                {
+                    deviceSP620.PushText(ManometerTests.guidSP620Service, ManometerTests.guidSP620Reading, "19.25");
+                }
+            };
+            TestPhone.Run("tap Tap to connect Manometer");
+            Assert.True(ManometerTests.RunWhileSending(() => Shows("SP620 | Device ID: 40123"), actionSend));
+            TestPhone.Run("tap SP620 | Device ID: 40123");
+            Assert.True(ManometerTests.RunWhileSending(() => Shows("19.25 mBar"), actionSend));
+            int iDialogsBefore = Acr.UserDialogs.UserDialogs.ShownDialogs.Count;
+
+            // The manometer's link is lost, or it falls silent (2 s without a reading).
+            bManometerSends = false;
+            if (bDropped)
+            {
+                TestPhone.Run("ble drop SP620-40123");
+            }
+            analyser.sT1 = "150.0";
+            Assert.True(ManometerTests.RunWhileSending(() => !Shows("19.25 mBar") && Shows("150.0 °C"), actionSend, 8000), Screen.Show());
+            Assert.Equal(Plugin.BLE.Abstractions.DeviceState.Connected, analyser.device.State);
+            Assert.Equal(Plugin.BLE.Abstractions.DeviceState.Disconnected, deviceSP620.State);
+            string[] asDialogs = Acr.UserDialogs.UserDialogs.ShownDialogs.Skip(iDialogsBefore).Select(dialog => dialog.ToString()).ToArray();
+            Assert.Contains(asDialogs, sDialog => sDialog.Contains("Manometer") || sDialog.Contains("SP620"));
+            Assert.DoesNotContain(asDialogs, sDialog => sDialog.Contains("DC710"));
+        }
+
+        [Fact]
+        public void FailedManometerConnectLeavesTheAnalyserLive()
+        {
+            Analyser analyser = Connect();
+            SimulatedRadio.AddDevice("SP620-40123", Guid.NewGuid());
+            TestPhone.Run("tap Tap to connect Manometer");
+            Assert.True(analyser.RunUntil(() => Shows("SP620 | Device ID: 40123")));
+            // Out of range by the time it is chosen: "Cannot Connect".
+            TestPhone.Run("ble remove SP620-40123");
+            TestPhone.Run("tap SP620 | Device ID: 40123");
+
+            analyser.sT1 = "150.0";
+            Assert.True(analyser.RunUntil(() => Shows("150.0 °C") && !Acr.UserDialogs.UserDialogs.OpenDialogs.Any()), Screen.Show());
+            TestPhone.Run("tap Create Report");
+            Assert.True(analyser.RunUntil(() => Report.Contains("Flue Gas Analysis Report")));
         }
 
         [Theory]
@@ -276,6 +356,22 @@ namespace DorviRen.Tests
                     Assert.True(analyser.RunUntil(() => pumpCommands().SequenceEqual(new[] { "CMD*PUMP=ON" })));
                     break;
             }
+        }
+
+        [Fact]
+        public void ShortLowFlowBlipsRaiseNoFlowWarning()
+        {
+            Analyser analyser = Connect();
+            // Three low-flow blips, each seen by one or two refreshes (a second apart), with good flow between them.
+            for (int i = 0; i < 3; i++)
+            {
+                analyser.device.PushValue(guidService, guidPumpFlow, new byte[] { 1 });
+                analyser.RunUntil(() => false, 1000);
+                analyser.device.PushValue(guidService, guidPumpFlow, new byte[] { 0 });
+                analyser.RunUntil(() => false, 1500);
+            }
+            Assert.False(Shows("WARNING - Flow Error"));
+            Assert.DoesNotContain(analyser.device.Written, write => write.CharacteristicId == guidPumpControl);
         }
 
         [Fact]

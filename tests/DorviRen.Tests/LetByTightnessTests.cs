@@ -46,6 +46,12 @@ namespace DorviRen.Tests
             Assert.Contains("(Auto - Permissible Drop: +/- 0.25 mBar)", sReport);
             Assert.Contains("color:red\">-0.50 mBar<", sReport);
             Assert.Contains(">19.50 mBar<", sReport);
+
+            // Back from the report the tab is ready for a new test, and its reading stays a let-by tightness one.
+            TestPhone.Run("tap < Back");
+            Assert.True(ManometerTests.RunWhileSending(() => Shows("Start Test") && !Shows("Test Complete") && !Shows("Result: Fail"), actionSend));
+            Assert.Equal(DorviRen.Resources.Enums.READINGTYPE.LETBYTIGHTNESS, DorviRen.App.SelectedReadingType);
+            Assert.Contains("disabled", TestPhone.Run("tap Create Report"));
         }
     }
 }

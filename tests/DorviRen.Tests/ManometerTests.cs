@@ -110,6 +110,25 @@ namespace DorviRen.Tests
         }
 
         [Fact]
+        public void UnitTapAfterMH2OGoesOnToHPa()
+        {
+            TestPhone.CreateApp();
+            AppStartTests.TapImage("gear.png");
+            AppStartTests.TapImage("units.png");
+            TestPhone.Run("pick pickerPressureUnits mH2O");
+            TestPhone.Run("back");
+            TestPhone.Run("back");
+            SimulatedDevice device = ChooseOnScanPage("SP620-40123");
+            device.PushText(guidSP620Service, guidSP620Units, "mBar");
+            Action actionSend = () => device.PushText(guidSP620Service, guidSP620Reading, "21.15");
+            Assert.True(RunWhileSending(() => Shows("0.2") && Shows("mH2O"), actionSend));
+
+            // The last unit of the cycle: hPa, the same number as mBar.
+            TestPhone.Run("tap 0.2");
+            Assert.True(RunWhileSending(() => Shows("21.15") && Shows("hPa"), actionSend));
+        }
+
+        [Fact]
         public void WorkingPressureAgainstTheChosenStandardAndReport()
         {
             SimulatedDevice device = ScanAndChoose("SP620-40123");

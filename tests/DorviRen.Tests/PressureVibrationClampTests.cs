@@ -182,6 +182,64 @@ namespace DorviRen.Tests
         }
 
         [Fact]
+        public void HighPressureInInHgAndMmHgIsConvertedOnScreenAndReported()
+        {
+            Instrument.Connect("SP670-6003", Instrument.guidReadingService, Instrument.guidReading, "150.0");
+            foreach (string sUnit in new[] { "PSI", "Bar", "MPa", "kPa" })
+            {
+                Instrument.WaitFor(sUnit);
+                TestPhone.Run("tap " + sUnit);
+            }
+            Instrument.WaitFor("inHg");
+            Instrument.WaitFor("305.40");
+            TestPhone.Run("tap inHg");
+            Instrument.WaitFor("mmHg");
+            Instrument.WaitFor("7757.2");
+
+            TestPhone.Run("tap Create Report");
+            Assert.Contains("High Pressure,7757.2 mmHg", Instrument.EmailedCsv());
+        }
+
+        [Fact]
+        public void ASavedHighPressureIsEmailedFromItsJobAfterAnotherScreen()
+        {
+            TestPhone.CreateApp();
+            JobTests.EnterCompanyAndEngineer();
+            Models.JobModel job = JobTests.SaveJob("J-100", "Alice Smith", bClosed: true);
+            ReadingModel reading = new ReadingModel
+            {
+                deviceType = Resources.Enums.DEVICETYPE.SP670,
+                readingType = Resources.Enums.READINGTYPE.LIVEPRESSURE,
+                dHighPressureReadingPSI = 150,
+                sReferenceID = "Live Pressure",
+                dtDateTimeReadingTaken = DateTime.Now,
+                guidParentID = job.guidItemID,
+                sJobID = job.sJobID,
+                bReadingClosed = true
+            };
+            App.ReadingsDB.SaveUpdateItem(reading, saved => reading = saved);
+            // Pressure in mmHg; the refrigeration screen sets a reading type of its own.
+            AppStartTests.TapImage("gear.png");
+            AppStartTests.TapImage("units.png");
+            TestPhone.Run("pick pickerHighPressureUnits mmHg");
+            TestPhone.Run("back");
+            TestPhone.Run("back");
+            AppStartTests.TapImage("refrigeration.png");
+            TestPhone.Run("back");
+            TestPhone.Run("tap OK");
+
+            TestPhone.Run("tap jobmanagement.png");
+            TestPhone.Run("tap View Closed Jobs");
+            TestPhone.Run("tap J-100 | Alice Smith");
+            TestPhone.Run("tap Send eMail");
+            string sBefore = Xamarin.Essentials.Email.LastMessageDirectory;
+            TestPhone.Run("tap eMail Selected Reports");
+            Assert.True(Phone.RunUntil(() => Xamarin.Essentials.Email.LastMessageDirectory != sBefore), Screen.Show());
+            string sCsv = File.ReadAllText(Directory.GetFiles(Xamarin.Essentials.Email.LastMessageDirectory).Single(sFile => sFile.EndsWith(".csv", StringComparison.OrdinalIgnoreCase)));
+            Assert.Contains("High Pressure,7757.2 mmHg", sCsv);
+        }
+
+        [Fact]
         public void ANonNumericPressureShowsDashesAndZeroesNothing()
         {
             Instrument probe = Instrument.Connect("SP670-6002", Instrument.guidReadingService, Instrument.guidReading, "12.5");
@@ -192,6 +250,12 @@ namespace DorviRen.Tests
             TestPhone.Run("tap Zero Reading");
             probe.Send("150.0");
             Instrument.WaitFor("150.000");
+
+            // The report, as the screen, has no number for a reading that is not one.
+            probe.Send("OVER");
+            Assert.True(Phone.RunUntil(() => !Instrument.Shows("150.000")));
+            TestPhone.Run("tap Create Report");
+            Assert.Contains("High Pressure,----", Instrument.EmailedCsv());
         }
         #endregion
 
