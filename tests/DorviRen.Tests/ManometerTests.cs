@@ -115,6 +115,7 @@ namespace DorviRen.Tests
             TestPhone.CreateApp();
             AppStartTests.TapImage("gear.png");
             AppStartTests.TapImage("units.png");
+            Assert.True(Phone.RunUntil(() => Screen.TopPage() is DorviRen.Pages.SettingsUnitsContentPage));
             TestPhone.Run("pick pickerPressureUnits mH2O");
             TestPhone.Run("back");
             TestPhone.Run("back");
