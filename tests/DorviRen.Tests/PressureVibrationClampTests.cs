@@ -218,6 +218,19 @@ namespace DorviRen.Tests
                 bReadingClosed = true
             };
             App.ReadingsDB.SaveUpdateItem(reading, saved => reading = saved);
+            ReadingModel refrigeration = new ReadingModel
+            {
+                deviceType = Resources.Enums.DEVICETYPE.REPORT,
+                readingType = Resources.Enums.READINGTYPE.SUPERHEATANDSUBCOOLING,
+                dSuctionLinePressurePSI = 60,
+                dLiquidLinePressurePSI = 250,
+                sReferenceID = "Refrigeration",
+                dtDateTimeReadingTaken = DateTime.Now,
+                guidParentID = job.guidItemID,
+                sJobID = job.sJobID,
+                bReadingClosed = true
+            };
+            App.ReadingsDB.SaveUpdateItem(refrigeration, saved => refrigeration = saved);
             // Pressure in mmHg; the refrigeration screen sets a reading type of its own.
             JobTests.Do("tap gear.png");
             JobTests.Do("tap units.png");
@@ -243,8 +256,10 @@ namespace DorviRen.Tests
             string sBefore = Xamarin.Essentials.Email.LastMessageDirectory;
             JobTests.Do("tap eMail Selected Reports");
             Assert.True(Phone.RunUntil(() => Xamarin.Essentials.Email.LastMessageDirectory != sBefore), Screen.Show());
-            string sCsv = File.ReadAllText(Directory.GetFiles(Xamarin.Essentials.Email.LastMessageDirectory).Single(sFile => sFile.EndsWith(".csv", StringComparison.OrdinalIgnoreCase)));
+            string sCsv = string.Concat(Directory.GetFiles(Xamarin.Essentials.Email.LastMessageDirectory).Where(sFile => sFile.EndsWith(".csv", StringComparison.OrdinalIgnoreCase)).Select(File.ReadAllText));
             Assert.Contains("High Pressure,7757.2 mmHg", sCsv);
+            Assert.Contains(",3102.9 mmHg", sCsv);
+            Assert.Contains(",12928.7 mmHg", sCsv);
         }
 
         [Fact]

@@ -1813,6 +1813,20 @@ namespace DorviRen.Helpers
 				else
 					sReading = string.Format("{0:F2}", dCalcReading);
             }
+			else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.INHG)
+			{
+				if (Math.Abs(dCalcReading) < 1)
+					sReading = string.Format("{0:F3}", dCalcReading);
+				else
+					sReading = string.Format("{0:F2}", dCalcReading);
+            }
+			else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.MMHG)
+			{
+				if (Math.Abs(dCalcReading) < 30)
+					sReading = string.Format("{0:F2}", dCalcReading);
+				else
+					sReading = string.Format("{0:F1}", dCalcReading);
+            }
 			return sReading + " " + App.SettingsData.sHighPressureUnits;
 		}
 
@@ -1925,6 +1939,20 @@ namespace DorviRen.Helpers
 					sReading = string.Format("{0:F3}", dCalcReading);
 				else
 					sReading = string.Format("{0:F2}", dCalcReading);
+            }
+			else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.INHG)
+			{
+				if (Math.Abs(dCalcReading) < 1)
+					sReading = string.Format("{0:F3}", dCalcReading);
+				else
+					sReading = string.Format("{0:F2}", dCalcReading);
+            }
+			else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.MMHG)
+			{
+				if (Math.Abs(dCalcReading) < 30)
+					sReading = string.Format("{0:F2}", dCalcReading);
+				else
+					sReading = string.Format("{0:F1}", dCalcReading);
             }
 			return sReading + " " + App.SettingsData.sHighPressureUnits;
 		}
