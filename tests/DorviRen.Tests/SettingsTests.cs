@@ -272,6 +272,9 @@ namespace DorviRen.Tests
             TestPhone.Run("drag \"Carbon Monoxide (CO)\" Pressure");
             TestPhone.Run("back");
             WaitForPage<SettingsPage>();
+            // Settings' own back saves the FGA order again, from the view model the pages share.
+            TestPhone.Run("back");
+            WaitForPage<LandingPage>();
 
             Restart();
             SettingsModel settings = Stored();

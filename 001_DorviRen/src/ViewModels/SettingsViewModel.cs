@@ -678,10 +678,15 @@ namespace DorviRen.ViewModels
 
         /// <summary>
         /// Re-registering gives the locator a fresh instance next time the page opens, so cached
-        /// lists and the FGA list are not carried over.
+        /// lists and the FGA list are not carried over. Only the Settings page's own close does it:
+        /// the pages it opens share this instance, and the Settings page stays open on it.
         /// </summary>
         public override void OnPopAsync(Page page)
 		{
+            if (!(page is SettingsPage))
+            {
+                return;
+            }
             SimpleIoc.Default.Unregister<SettingsViewModel>();
             SimpleIoc.Default.Register<SettingsViewModel>();
             Cleanup();
