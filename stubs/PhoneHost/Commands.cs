@@ -16,7 +16,7 @@ namespace PhoneHost
         public static int iSettleMs = 200;
 
         public const string sHelp = "show | tap TEXT|NAME | hold TEXT|NAME MS | type NAME TEXT | pick NAME INDEX|TEXT | toggle NAME | draw [NAME] X,Y X,Y ..."
-            + " | drag [NAME] TEXT TEXT | tab N|TITLE | back | wait MS | answer TEXT|ok|cancel | photo FILE|cancel | contact NAME;PHONE;EMAIL"
+            + " | drag [NAME] TEXT TEXT | tab N|TITLE | back | resume | wait MS | answer TEXT|ok|cancel | photo FILE|cancel | contact NAME;PHONE;EMAIL"
             + " | location LAT,LON[,METRES]|off | ble add NAME [ID] | ble push ID [SERVICE/]CHARACTERISTIC HEX|text:... | ble writes ID | ble drop ID"
             + " | ble remove ID | ble list | quit";
 
@@ -63,6 +63,10 @@ namespace PhoneHost
                         break;
                     case "back":
                         Phone.Log.WriteLine(Screen.Back());
+                        break;
+                    case "resume":
+                        Phone.Resume();
+                        Phone.Log.WriteLine("resume: the app comes back from the background (OnResume sent)");
                         break;
                     case "wait":
                         Phone.Pump(int.Parse(sRest));

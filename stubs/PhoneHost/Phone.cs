@@ -238,6 +238,7 @@ namespace PhoneHost
             {
                 Refresh();
                 StandIns.WatchDialogs();
+                StandIns.WatchScreen();
                 if (bDone())
                 {
                     return true;
@@ -247,6 +248,7 @@ namespace PhoneHost
                 {
                     Refresh();
                     StandIns.WatchDialogs();
+                    StandIns.WatchScreen();
                     return bDone();
                 }
                 SynchronizationContext.SetSynchronizationContext(context);
@@ -268,6 +270,7 @@ namespace PhoneHost
         private static List<Page> listShown = new List<Page>();
         private static bool bRefreshing;
         private static bool bRefreshAgain;
+        private static bool bAsleep;
 
         public static Application App
         {
@@ -293,6 +296,7 @@ namespace PhoneHost
         {
             Start();
             app = application;
+            bAsleep = false;
             listShown.Clear();
             application.PropertyChanged += OnPropertyChanged;
             application.ModalPushed += (sender, e) => Refresh();
@@ -429,11 +433,39 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// The app goes to the background (home or back on the first page): OnSleep.
+        /// The app goes to the background (home or back on the first page): the Disappearing of what is on the
+        /// screen (as Android's renderers send on pause), then OnSleep.
         /// </summary>
         public static void Sleep()
         {
-            app?.SendSleep();
+            if (app == null || bAsleep)
+            {
+                return;
+            }
+            bAsleep = true;
+            for (int i = listShown.Count - 1; i >= 0; i--)
+            {
+                listShown[i].SendDisappearing();
+            }
+            app.SendSleep();
+        }
+
+        /// <summary>
+        /// The app comes back from the background (its icon tapped): OnResume, then the Appearing of what is on the
+        /// screen, as the renderers send on resume.
+        /// </summary>
+        public static void Resume()
+        {
+            if (app == null || !bAsleep)
+            {
+                throw new InvalidOperationException("the app is not in the background");
+            }
+            bAsleep = false;
+            app.SendResume();
+            foreach (Page page in listShown)
+            {
+                page.SendAppearing();
+            }
         }
         #endregion
     }

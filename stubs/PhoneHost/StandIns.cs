@@ -181,6 +181,20 @@ namespace PhoneHost
             return location == null ? "location services off" : "location services on at " + sFix;
         }
 
+        private static bool bScreenKeptOnPrinted;
+
+        /// <summary>
+        /// Prints DeviceDisplay.KeepScreenOn once the app has turned it on or off, as the screen stays lit or may sleep.
+        /// </summary>
+        public static void WatchScreen()
+        {
+            if (Xamarin.Essentials.DeviceDisplay.KeepScreenOn != bScreenKeptOnPrinted)
+            {
+                bScreenKeptOnPrinted = Xamarin.Essentials.DeviceDisplay.KeepScreenOn;
+                Phone.Log.WriteLine("screen kept on: " + bScreenKeptOnPrinted);
+            }
+        }
+
         /// <summary>
         /// The GPS provider of the Android part's location manager on while the phone has a fix.
         /// </summary>

@@ -234,13 +234,27 @@ namespace DorviRen.Tests
             WaitForPage<SettingsOtherContentPage>();
             TestPhone.Run("pick pickerSleepMode Enabled");
             Assert.False(Xamarin.Essentials.DeviceDisplay.KeepScreenOn);
-            TestPhone.Run("pick pickerSleepMode Disabled");
+            Assert.Contains("screen kept on: True", TestPhone.Run("pick pickerSleepMode Disabled"));
             Assert.True(Xamarin.Essentials.DeviceDisplay.KeepScreenOn);
             // In the background the screen may always sleep; back in the foreground the setting applies again.
-            Phone.Sleep();
+            TestPhone.Run("back");
+            TestPhone.Run("back");
+            WaitForPage<LandingPage>();
+            Assert.Contains("screen kept on: False", TestPhone.Run("back"));
             Assert.False(Xamarin.Essentials.DeviceDisplay.KeepScreenOn);
-            Phone.App.SendResume();
+            Assert.Contains("screen kept on: True", TestPhone.Run("resume"));
             Assert.True(Xamarin.Essentials.DeviceDisplay.KeepScreenOn);
+            Assert.Equal("resume: the app is not in the background", TestPhone.Run("resume").Trim());
+            // With sleep mode enabled the screen stays free to sleep after the resume.
+            OpenSettings("other.png");
+            WaitForPage<SettingsOtherContentPage>();
+            Assert.Contains("screen kept on: False", TestPhone.Run("pick pickerSleepMode Enabled"));
+            TestPhone.Run("back");
+            TestPhone.Run("back");
+            WaitForPage<LandingPage>();
+            TestPhone.Run("back");
+            Assert.DoesNotContain("screen kept on", TestPhone.Run("resume"));
+            Assert.False(Xamarin.Essentials.DeviceDisplay.KeepScreenOn);
         }
 
         [Fact]
