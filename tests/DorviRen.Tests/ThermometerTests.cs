@@ -217,6 +217,35 @@ namespace DorviRen.Tests
             }
         }
 
+        /// <summary>
+        /// Logged samples come in the probe's own format ("-4.5"), as the live readings do, whatever the phone's language.
+        /// </summary>
+        [Theory]
+        [InlineData("SP323-100")]
+        [InlineData("SP341-500")]
+        public void LoggerSamplesAreReadAsTheReadingsOnAGermanPhone(string sName)
+        {
+            System.Globalization.CultureInfo cultureBefore = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");
+                new FakeFieldZero(device, "0.0");
+                FakeLogger logger = new FakeLogger(device, "L:3 D:2026/12/13 T:10/00/00 I:00/01/00 B:5000 x");
+                logger.asData = new[] { "0:-4.5 1:2.25 2:7.0" };
+                Instruments.Live(device, "20.0");
+                Instruments.Connect(0);
+                Instruments.Tab("Logger");
+                Instruments.Tap("Download Log & Create Report");
+
+                Assert.Equal(new[] { -4.5, 2.25, 7.0 }, Instruments.Report().subReadings.Select(sub => sub.dTemperatureReadingDegsC));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = cultureBefore;
+            }
+        }
+
         [Fact]
         public void Sp341DiffTempTwoDevicesAnSp323FoundThroughTheSp341ScanPage()
         {
@@ -395,6 +424,31 @@ namespace DorviRen.Tests
             Assert.Equal(new[] { 40.0, 45.0 }, reading.subReadings.Select(sub => sub.dHumidityReadingPercentRH));
             Assert.Equal(42.5, reading.dLoggerAverageHumidityReadingPercentRH);
             Assert.Equal(21.0, reading.dLoggerMaxTemperatureReadingDegsC);
+        }
+
+        /// <summary>
+        /// A second download in the same connection with no valid sample has no max time, not the first download's.
+        /// </summary>
+        [Theory]
+        [InlineData("SP323-100", "20.0", "0:20.5 1:21.0", "0:-Infinity 1:-Infinity")]
+        [InlineData("SP597-900", "25.0,50.0", "0:20.0,40.0 1:21.0,45.0", "0:-Infinity,40.0 1:-Infinity,45.0")]
+        public void LoggerSecondDownloadOfNoValidSampleHasNoMaxTimeOfTheFirst(string sName, string sReading, string sFirst, string sSecond)
+        {
+            SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");
+            FakeLogger logger = new FakeLogger(device, "L:2 D:2026/12/13 T:10/00/00 I:00/01/00 B:5000 x");
+            logger.asData = new[] { sFirst };
+            Instruments.Live(device, sReading);
+            Instruments.Connect(0);
+            Instruments.Tab("Logger");
+            Instruments.Tap("Download Log & Create Report");
+            Assert.Equal(new DateTime(2026, 12, 13, 10, 2, 0), Instruments.Report().dtLoggerMaxReadingDateTime);
+
+            TestPhone.Run("tap < Back");
+            logger.asData = new[] { sSecond };
+            Instruments.Tap("Download Log & Create Report");
+            ReadingModel reading = Instruments.Report();
+            Assert.Equal(DateTime.MinValue, reading.dtLoggerMaxReadingDateTime);
+            Assert.Equal(DateTime.MinValue, reading.dtLoggerMaxReading2DateTime);
         }
         #endregion
     }

@@ -853,8 +853,7 @@ namespace DorviRen.Helpers
                                    new XPoint(dLeftMargin, dCurrentYCursorPosition)}; //back where we started
             gfx.DrawLines(XPens.Black, all);
 
-            // The customer signature is stored on the record as JSON. The engineer signature comes
-            // from app settings, so the same engineer signature appears on every record.
+            // The customer and engineer signatures are each stored on the record as JSON.
             if (!String.IsNullOrEmpty(currentGasSafetyRecord.sReceivedBySignatureData))
             {
                 // DeserializeObject returns null for the JSON text "null". The ?? fallback gives

@@ -699,7 +699,7 @@ namespace DorviRen.ViewModels
                 DateTime dtReadingTaken = DateTime.MinValue;
                 bool bFirstValidReading = true;
 
-                _dtLoggerMinReadingDateTime = DateTime.MinValue;
+                _dtLoggerMinReadingDateTime = _dtLoggerMaxReadingDateTime = DateTime.MinValue;
                 _dLoggerMinTemperatureReadingDegsC = _dLoggerMaxTemperatureReadingDegsC = _dLoggerAverageTemperatureReadingDegsC = 0.0;
 
                 // Readings marked -Infinity are skipped. The first valid reading seeds both the
@@ -2637,7 +2637,7 @@ namespace DorviRen.ViewModels
                                             {
 
                                                 iCurrentLogIndex = System.Convert.ToInt32(sIndexTemperature[0]);
-                                                dCurrentTemperatureC = System.Convert.ToDouble(sIndexTemperature[1]);
+                                                dCurrentTemperatureC = System.Convert.ToDouble(sIndexTemperature[1], CultureInfo.InvariantCulture);
 
                                                 // Check LogIndex is in order, it should be
                                                 if (iCurrentReadLogCount == iCurrentLogIndex)

@@ -1848,7 +1848,7 @@ namespace DorviRen.ViewModels
                                                     // notification ends the download with EXTRACT_ERROR
                                                     // instead of shifting the timestamps of every later
                                                     // sample.
-                                                    dLogTemperatureDegsC = Convert.ToDouble(sReadingSplit[1]);
+                                                    dLogTemperatureDegsC = Convert.ToDouble(sReadingSplit[1], CultureInfo.InvariantCulture);
 
                                                     //make sure we've got the correct log number
                                                     if (iCurrentReadLogCount != iLogNumber)

@@ -1036,10 +1036,8 @@ namespace DorviRen.ViewModels
                 DateTime dtTemp = DateTime.MinValue;
                 bool bFirstReading = true;
 
-                // Both sides of each assignment are the same field, so only the Min dates are
-                // reset here; the Max dates are set by the first valid sample.
-                _dtLoggerMinReadingDateTime = _dtLoggerMinReadingDateTime = DateTime.MinValue;
-                _dtLoggerMinReading2DateTime = _dtLoggerMinReading2DateTime = DateTime.MinValue;
+                _dtLoggerMinReadingDateTime = _dtLoggerMaxReadingDateTime = DateTime.MinValue;
+                _dtLoggerMinReading2DateTime = _dtLoggerMaxReading2DateTime = DateTime.MinValue;
                 _dLoggerMinTemperatureReadingDegsC = _dLoggerMaxTemperatureReadingDegsC = _dLoggerAverageTemperatureReadingDegsC = 0;
                 _dLoggerMinHumidityReadingPercentRH = _dLoggerMaxHumidityReadingPercentRH = _dLoggerAverageHumidityReadingPercentRH = 0;
 
