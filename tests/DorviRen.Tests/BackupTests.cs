@@ -161,9 +161,11 @@ namespace DorviRen.Tests
         }
 
         [Theory]
-        [InlineData("dropbox", "")]
-        [InlineData("googledrive", "OBDELIA View")]
-        public void RestoreWhoseDownloadFailsLeavesTheDatabaseOpen(string sService, string sBackupFolder)
+        [InlineData("dropbox", "", false)]
+        [InlineData("googledrive", "OBDELIA View", false)]
+        [InlineData("googledrive", "OBDELIA View", true)]
+        [InlineData("onedrive", "OBDELIA View", false)]
+        public void RestoreWhoseDownloadFailsLeavesTheDatabaseOpen(string sService, string sBackupFolder, bool bFolderInItsPlace)
         {
             StartApp();
             SignInOnThePageOf(sService);
@@ -175,11 +177,17 @@ namespace DorviRen.Tests
             TestPhone.Run("tap restore.png");
             Assert.True(Phone.RunUntil(() => Screen.Items().Any(item => item.sKind == "Row")));
 
-            // The backup goes from the drive before it is chosen.
+            // The backup goes from the drive before it is chosen, or a folder of its name takes its place.
             File.Delete(sBackup);
+            if (bFolderInItsPlace)
+            {
+                Directory.CreateDirectory(sBackup);
+            }
+            SaveCompanyName("Before the restore Ltd");
             TestPhone.Run("tap listView[0]");
             Assert.True(Phone.RunUntil(() => UserDialogs.ShownDialogs.Skip(iDialogsBefore).Any(d => d.Message == "Error restoring Database")));
             Assert.DoesNotContain(UserDialogs.ShownDialogs.Skip(iDialogsBefore), d => d.Title == "Restore Completed Successfully");
+            Assert.Equal("Before the restore Ltd", App.SettingsDB.LoadSettings().sCompanyName);
             SaveCompanyName("After the restore Ltd");
             Assert.Equal("After the restore Ltd", App.SettingsDB.LoadSettings().sCompanyName);
         }

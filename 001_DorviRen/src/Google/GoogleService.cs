@@ -349,7 +349,10 @@ namespace DorviRen.Google
               data.Name = (await Service.Files.Get(fileId).ExecuteAsync()).Name;
 
               MemoryStream ms = new MemoryStream();
-              await Service.Files.Get(fileId).DownloadAsync(ms);
+              if ((await Service.Files.Get(fileId).DownloadAsync(ms)).Status != DownloadStatus.Completed)
+              {
+                  throw new IOException("Download failed: " + fileId);
+              }
               return ms.ToArray();
               
           }

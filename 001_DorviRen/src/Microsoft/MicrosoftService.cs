@@ -324,11 +324,11 @@ namespace DorviRen.Microsoft
             // fileId refers to OneDrive file identifier of the file or document in OneDrive services.
             byte[] mainDBArray = await ReadFile(fileName);
 
-            // A failed download returns before the database is closed, so the local file stays
-            // untouched.
+            // A failed download throws before the database is closed, so the local file stays
+            // untouched and the caller shows the error.
             if (mainDBArray == null)
             {
-                return;
+                throw new IOException("Download failed: " + fileName);
             }
 
             // The connection is closed before the file is overwritten. Reconnecting afterwards
