@@ -81,6 +81,28 @@ namespace DorviRen.Tests
             Assert.Contains("4.80", sHtml);
             Assert.Contains("51.65", sHtml);
             Assert.Contains("1234.62", sHtml);
+
+            // A comma phone (de-DE) reads the readings with their decimal point too, and shows the rate its own way.
+            CultureInfo cultureBefore = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                TestPhone.Run("back");
+                TestPhone.Run("tap Restart");
+                TestPhone.Run("tap Start Test");
+                EnterReading("1234.500");
+                Assert.True(Phone.RunUntil(() => App.VMLocator.GasRatePageVM.dInitialReading == 1234.5, 2000));
+                TimerRanFor(90.2);
+                Assert.True(Phone.RunUntil(() => App.VMLocator.GasRatePageVM.bStartStopButtonEnabled, 2000));
+                TestPhone.Run("tap Stop Test");
+                EnterReading("1234.620");
+                Assert.True(Phone.RunUntil(() => App.VMLocator.GasRatePageVM.iElapsedTimeSecs > 0 && PopupNavigation.Instance.PopupStack.Count == 0, 2000));
+                Assert.Equal("4,80 m3/h", MultiDeviceTests.ValueAfter("Gas Rate:"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = cultureBefore;
+            }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using DorviRen.Models;
 using DorviRen.Resources.Enums;
@@ -71,6 +72,18 @@ namespace DorviRen.Tests
             Assert.Equal(Math.Round(dPSIG, 1), info.dPSIG, 3);
             Assert.InRange(info.dLiquidSatuationDegF, 38.0, 42.0);
             Assert.InRange(info.dVaporSatuationDegF, info.dLiquidSatuationDegF, 42.0);
+
+            // A comma-decimal phone finds the same row.
+            CultureInfo cultureBefore = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(info.dLiquidSatuationDegF, App.refrigerantDatabase.GetRefrigerantInfo(sRefrigerant, dPSIG)?.dLiquidSatuationDegF);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = cultureBefore;
+            }
         }
 
         [Theory]

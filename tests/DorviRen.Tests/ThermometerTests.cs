@@ -178,7 +178,8 @@ namespace DorviRen.Tests
         }
 
         /// <summary>
-        /// The offsets come from the probe in its own format ("0.9"), as the readings do, whatever the phone's language.
+        /// The offsets come from the probe in its own format ("0.9"), as the readings do, whatever the phone's language;
+        /// so does the firmware version ("FW:1.02" is below 1.06, so the calibration page has no date).
         /// </summary>
         [Fact]
         public void Sp341FieldZeroOffsetsAreReadAsTheReadingsOnAGermanPhone()
@@ -187,7 +188,7 @@ namespace DorviRen.Tests
             System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             try
             {
-                SimulatedDevice device = Instruments.Start("SP341-500", "FW:1.06");
+                SimulatedDevice device = Instruments.Start("SP341-500", "FW:1.02");
                 SimulatedDevice deviceSecond = Instruments.Add("SP341-501", "FW:1.06");
                 new FakeFieldZero(device, "0.9");
                 new FakeFieldZero(deviceSecond, "0.4");
@@ -210,6 +211,7 @@ namespace DorviRen.Tests
                 Instruments.Tap("sp341.png");
                 Instruments.Tap("ListName[0]");
                 Instruments.WaitFor("20,6");
+                Assert.False(Instruments.Shows("Last Cal. Date:"));
             }
             finally
             {

@@ -78,9 +78,9 @@ namespace DorviRen.Database
                 int iType = 0;
                 string sTableToQuery = "All";
                 string sPSIG = "--";
-                // The pressure is matched as text with one decimal, so 52.25 becomes "52.2" or
-                // "52.3" depending on rounding, and the stored values must use the same format.
-                sPSIG = string.Format("{0:F1}", dPressurevalue);
+                // The pressure is matched as text with one decimal and a point, whatever the phone's
+                // culture, so 52.25 becomes "52.2" or "52.3" depending on rounding.
+                sPSIG = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F1}", dPressurevalue);
 
                 // **************************************
                 // **** Decides where to search from based on the Refrigerant Name 

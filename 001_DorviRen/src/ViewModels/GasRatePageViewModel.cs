@@ -13,6 +13,7 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Command;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace DorviRen.ViewModels
 {
@@ -894,7 +895,7 @@ namespace DorviRen.ViewModels
                         string result = await InputReadingDialog(sInitialReadingLabel, sReadingInfoLabel, sSetLabel, sCancelLabel, sInputErrorLabel);
                         if (result != null)
                         {
-                            try { dInitialReading = Double.Parse(result); }
+                            try { dInitialReading = Double.Parse(result, NumberStyles.Float, CultureInfo.InvariantCulture); }
                             catch { };
 
                             // start the countdown
@@ -929,7 +930,7 @@ namespace DorviRen.ViewModels
 
                     if (result != null)
                     {
-                        try { dInitialReading = Double.Parse(result); }
+                        try { dInitialReading = Double.Parse(result, NumberStyles.Float, CultureInfo.InvariantCulture); }
                         catch { };
                     }
                     else
@@ -980,7 +981,7 @@ namespace DorviRen.ViewModels
                 if (!string.IsNullOrEmpty(result))
                 {
                     double value = 0;
-                    if (!(Double.TryParse(result, out value) && result.Contains(".")))  // Needs to contain a DECIMAL POINT
+                    if (!(Double.TryParse(result, NumberStyles.Float, CultureInfo.InvariantCulture, out value) && result.Contains(".")))  // Needs to contain a DECIMAL POINT
                     {
                         ((CodeInputCancellableView)sender).sValidationLabelText = validationText;
                         ((CodeInputCancellableView)sender).IsValidationLabelVisible = true;
@@ -1086,7 +1087,7 @@ namespace DorviRen.ViewModels
                 
                 if (result != null)
                 {
-                    dFinalReading = Double.Parse(result);
+                    dFinalReading = Double.Parse(result, NumberStyles.Float, CultureInfo.InvariantCulture);
                     enumGasRatePage = GASRATEPAGE.COMPLETED;
                     UpdateTabbedPages(false);
                     iElapsedTimeSecs = (iMeasurementTimeMins * 60) - iCurrentCountdownTimerSecs;

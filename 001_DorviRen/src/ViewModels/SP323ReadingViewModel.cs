@@ -2143,7 +2143,7 @@ namespace DorviRen.ViewModels
             {
                 dFWVersion = 1.0;
             }
-            else if (!double.TryParse(sFirmwareVersion.Substring(3, 4), out dFWVersion))
+            else if (!double.TryParse(sFirmwareVersion.Substring(3, 4), NumberStyles.Float, NumberFormatInfo.InvariantInfo, out dFWVersion))
             {
                 dFWVersion = 1.0;
             }
@@ -2226,7 +2226,7 @@ namespace DorviRen.ViewModels
             {
                 dFWVersionSecondDevice = 1.0;
             }
-            else if (!double.TryParse(sFirmwareVersionSecondDevice.Substring(3, 4), out dFWVersionSecondDevice))
+            else if (!double.TryParse(sFirmwareVersionSecondDevice.Substring(3, 4), NumberStyles.Float, NumberFormatInfo.InvariantInfo, out dFWVersionSecondDevice))
             {
                 dFWVersionSecondDevice = 1.0;
             }

@@ -774,8 +774,8 @@ namespace DorviRen.ViewModels
             }
             else
             {
-                // Four characters from index 3 are parsed with the current culture.
-                if (!double.TryParse(sFWVersion.Substring(3,4), out dFWVersion))
+                // Four characters from index 3 are parsed in the invariant culture, as the probe writes them.
+                if (!double.TryParse(sFWVersion.Substring(3,4), NumberStyles.Float, CultureInfo.InvariantCulture, out dFWVersion))
                 {
                     dFWVersion = 1.0;
                 }

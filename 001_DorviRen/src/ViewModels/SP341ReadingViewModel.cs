@@ -1285,9 +1285,9 @@ namespace DorviRen.ViewModels
             else
             {
                 // The version number is read from a fixed slice of the firmware string: four
-                // characters starting at index 3, parsed with the current culture. Anything
+                // characters starting at index 3, parsed in the invariant culture. Anything
                 // unparsable falls back to 1.00.
-                if (!Double.TryParse(sFirmwareVersion.Substring(3, 4), out dFWVersion))
+                if (!Double.TryParse(sFirmwareVersion.Substring(3, 4), NumberStyles.Float, CultureInfo.InvariantCulture, out dFWVersion))
                     dFWVersion = 1.00;
             }
             // The logger tab and all logger commands depend on the firmware string containing
@@ -1402,7 +1402,7 @@ namespace DorviRen.ViewModels
                 dFWVersionSecondDevice = 1.00;
             else
             {
-                if (!Double.TryParse(sFirmwareVersionSecondDevice.Substring(3, 4), out dFWVersionSecondDevice))
+                if (!Double.TryParse(sFirmwareVersionSecondDevice.Substring(3, 4), NumberStyles.Float, CultureInfo.InvariantCulture, out dFWVersionSecondDevice))
                     dFWVersionSecondDevice = 1.00;
             }
         }
