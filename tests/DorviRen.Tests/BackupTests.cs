@@ -140,6 +140,7 @@ namespace DorviRen.Tests
             TestPhone.Run("tap backuprestore.png");
             TestPhone.Run("tap " + sService + ".png");
             TestPhone.Run("tap " + sService + ".png");
+            Assert.True(Phone.RunUntil(() => Instrument.Shows("backup.png")), "not signed in to " + sService);
             ScreenViewModel();
         }
 
