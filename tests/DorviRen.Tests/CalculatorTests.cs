@@ -56,12 +56,18 @@ namespace DorviRen.Tests
         {
             TestPhone.CreateApp();
             TestPhone.Run("tap gasrate.png");
-            TestPhone.Run("tap Start Test");
-            EnterReading("1234.500");
-            Assert.True(Phone.RunUntil(() => App.VMLocator.GasRatePageVM.dInitialReading == 1234.5, 2000));
-            TimerRanFor(90.2);
-            Assert.True(Phone.RunUntil(() => App.VMLocator.GasRatePageVM.bStartStopButtonEnabled, 2000));
-            TestPhone.Run("tap Stop Test");
+            // The meter from 1234.500, timed for 90.2 s and stopped.
+            void TimeTheMeter()
+            {
+                TestPhone.Run("tap Start Test");
+                EnterReading("1234.500");
+                Assert.True(Phone.RunUntil(() => App.VMLocator.GasRatePageVM.dInitialReading == 1234.5, 2000));
+                TimerRanFor(90.2);
+                Assert.True(Phone.RunUntil(() => App.VMLocator.GasRatePageVM.bStartStopButtonEnabled, 2000));
+                TestPhone.Run("tap Stop Test");
+            }
+
+            TimeTheMeter();
 
             // A final reading below the initial one is refused.
             EnterReading("1234.400");
@@ -89,12 +95,7 @@ namespace DorviRen.Tests
             {
                 TestPhone.Run("back");
                 TestPhone.Run("tap Restart");
-                TestPhone.Run("tap Start Test");
-                EnterReading("1234.500");
-                Assert.True(Phone.RunUntil(() => App.VMLocator.GasRatePageVM.dInitialReading == 1234.5, 2000));
-                TimerRanFor(90.2);
-                Assert.True(Phone.RunUntil(() => App.VMLocator.GasRatePageVM.bStartStopButtonEnabled, 2000));
-                TestPhone.Run("tap Stop Test");
+                TimeTheMeter();
                 EnterReading("1234.620");
                 Assert.True(Phone.RunUntil(() => App.VMLocator.GasRatePageVM.iElapsedTimeSecs > 0 && PopupNavigation.Instance.PopupStack.Count == 0, 2000));
                 Assert.Equal("4,80 m3/h", MultiDeviceTests.ValueAfter("Gas Rate:"));
