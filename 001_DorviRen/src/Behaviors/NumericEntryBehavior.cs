@@ -151,7 +151,7 @@ namespace DorviRen.Behaviors
                     }
                 }
 
-                if (MaximumValueEnable && isNumberInRange)
+                if (MaximumValueEnable && (isNumberInRange || !MinimumValueEnable))
                 {
                     if (dNewValue > MaximumValue)
                     {
