@@ -58,9 +58,8 @@ namespace DorviRen.Database
 
             ReadingModel selectedReading = database.Table<ReadingModel>()
                                              .FirstOrDefault(x => x.guidItemID == guidItemID);
-            // FirstOrDefault returns null for an unknown ID, and reading its count then throws a
-            // NullReferenceException.
-            if (selectedReading.iSubReadingCount > 0)
+            // FirstOrDefault returns null for an unknown ID, and that null is returned as is.
+            if (selectedReading != null && selectedReading.iSubReadingCount > 0)
             {
                 var SubReadings = new List<SubReadingModel>();
                     SubReadings = database.Table<SubReadingModel>()
