@@ -68,7 +68,7 @@ namespace DorviRen.Helpers
             PDF_CURRENT_Y_CURSOR_ROW_HEIGHT = labelFont.Height;
             // The title is centred across the whole section width. A null title is drawn as an
             // empty string, so the vertical spacing stays the same either way.
-            gfx.DrawString((ReadingHelper.sVolumeFlowMultiAverageReportTitle ?? "") + "", labelFont, XBrushes.Black, new XRect(PDF_CURRENT_X_CURSOR_START_POSIION, PDF_CURRENT_Y_CURSOUR_END_POSIION, PDF_CURRENT_X_CURSOR_SECTION_WIDTH, PDF_CURRENT_Y_CURSOR_ROW_HEIGHT), XStringFormats.Center);
+            gfx.DrawString((ReadingHelper.sVolumeFlowTimedAverageReportTitle ?? "") + "", labelFont, XBrushes.Black, new XRect(PDF_CURRENT_X_CURSOR_START_POSIION, PDF_CURRENT_Y_CURSOUR_END_POSIION, PDF_CURRENT_X_CURSOR_SECTION_WIDTH, PDF_CURRENT_Y_CURSOR_ROW_HEIGHT), XStringFormats.Center);
             PDF_CURRENT_Y_CURSOUR_END_POSIION += PDF_CURRENT_Y_CURSOR_ROW_HEIGHT;
 
             // Draw the separator line
