@@ -23,12 +23,11 @@ namespace DorviRen.Helpers
         /// <summary>
         /// Draws the shared report header from the page top and returns the Y position where the
         /// next section should start, so callers must chain that value into the next Add...ToPDF
-        /// call. The deviceType argument is not read here; the title is always the fixed SP341
-        /// text, unlike the CSV header which uses the device description.
+        /// call. The title names the device from its description, as the CSV header does.
         /// </summary>
         public static double AddSP341OrSP323MultiPointFullReportHeaderToPDF(ref XGraphics gfx, PdfPage page, DEVICETYPE deviceType, JobModel jobDetails)
         {
-            string sReportTitle = "SP341 Multi Point Report";
+            string sReportTitle = deviceType.Description() + " Multi Point Report";
             string sDefaultSystemFont = DependencyService.Get<ISystemHelper>().GetDefaultSystemFont();
             int iDefaultFontSize = 14;
             int iReportTitleFontSize = 25;
