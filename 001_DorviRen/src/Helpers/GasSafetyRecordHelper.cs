@@ -677,26 +677,29 @@ namespace DorviRen.Helpers
 
                 // Defects (left third) and remedial action (right third) are wrapped text of any
                 // length. The loop repeats until both measured blocks fit below the same cursor Y
-                // on the current page. Each time a block does not fit, a new page is added and
-                // measuring starts again from the top margin.
+                // on the current page. Each time a block does not fit below the top margin, a new
+                // page is added and measuring starts again from the top margin. Blocks that do not
+                // fit on a page of their own are drawn down to the bottom margin, and the rest of
+                // each goes on the next page.
                 XTextFormatterEx2 xtf;
+                XTextFormatterEx2 xtfDefects;
                 while (true)
                 {
-                    xtf = new XTextFormatterEx2(gfx);
+                    xtfDefects = new XTextFormatterEx2(gfx);
                     // The height is double.MaxValue so wrapping is limited by width only. The
                     // returned maxHeight is the real block height that is tested against the
                     // bottom margin.
                     r = new XRect(dLeftMargin, dCurrentYCursorPosition, dAllContentSpace / 3, double.MaxValue);
-                    xtf.Alignment = XParagraphAlignment.Left;
-                    xtf.PrepareDrawString(sDefectsIdentified, fontNormal, r, ref iLargeIterator, ref maxHeight);
-                    if (dCurrentYCursorPosition + maxHeight > dBottomMargin)
+                    xtfDefects.Alignment = XParagraphAlignment.Left;
+                    xtfDefects.PrepareDrawString(sDefectsIdentified, fontNormal, r, ref iLargeIterator, ref maxHeight);
+                    if (dCurrentYCursorPosition + maxHeight > dBottomMargin && dCurrentYCursorPosition > dTopMargin)
                     {
                         gfx = XGraphics.FromPdfPage(document.AddPage());
                         dCurrentYCursorPosition = dTopMargin;
                     }
                     else
                     {
-                        xtf.DrawString(XBrushes.Black, XStringFormats.TopLeft);
+                        xtf = new XTextFormatterEx2(gfx);
 
                         // The defects height is kept because the next PrepareDrawString call
                         // overwrites maxHeight with the remedial-action height.
@@ -708,8 +711,25 @@ namespace DorviRen.Helpers
                         r = new XRect(dRightMargin - dAllContentSpace / 3, dCurrentYCursorPosition, dAllContentSpace / 3, double.MaxValue);
                         xtf.Alignment = XParagraphAlignment.Right;
                         xtf.PrepareDrawString(sRemedialActionTaken, fontNormal, r, ref iLargeIterator, ref maxHeight);
-                        if (dCurrentYCursorPosition + maxHeight > dBottomMargin)
+                        if (dCurrentYCursorPosition + maxHeight > dBottomMargin && dCurrentYCursorPosition > dTopMargin)
                         {
+                            gfx = XGraphics.FromPdfPage(document.AddPage());
+                            dCurrentYCursorPosition = dTopMargin;
+                        }
+                        else if (dCurrentYCursorPosition + Math.Max(maxHeight, maxHeight2) > dBottomMargin)
+                        {
+                            // Measured down to the bottom margin only, each formatter keeps the
+                            // lines that fit and gives the last character they hold.
+                            int iDefectsLastFittingChar = 0;
+                            r = new XRect(dLeftMargin, dCurrentYCursorPosition, dAllContentSpace / 3, dBottomMargin - dCurrentYCursorPosition);
+                            xtfDefects.PrepareDrawString(sDefectsIdentified, fontNormal, r, ref iDefectsLastFittingChar, ref maxHeight);
+                            xtfDefects.DrawString(XBrushes.Black, XStringFormats.TopLeft);
+                            r = new XRect(dRightMargin - dAllContentSpace / 3, dCurrentYCursorPosition, dAllContentSpace / 3, dBottomMargin - dCurrentYCursorPosition);
+                            xtf.PrepareDrawString(sRemedialActionTaken, fontNormal, r, ref iLargeIterator, ref maxHeight);
+                            xtf.DrawString(XBrushes.Black, XStringFormats.TopLeft);
+
+                            sDefectsIdentified = sDefectsIdentified.Substring(iDefectsLastFittingChar + 1);
+                            sRemedialActionTaken = sRemedialActionTaken.Substring(iLargeIterator + 1);
                             gfx = XGraphics.FromPdfPage(document.AddPage());
                             dCurrentYCursorPosition = dTopMargin;
                         }
@@ -720,8 +740,8 @@ namespace DorviRen.Helpers
                     }
                 }
 
-                // Draws the remedial-action block that was last prepared. The defects block was
-                // already drawn inside the loop.
+                // Draws the defects and remedial-action blocks that were last prepared.
+                xtfDefects.DrawString(XBrushes.Black, XStringFormats.TopLeft);
                 xtf.DrawString(XBrushes.Black, XStringFormats.TopLeft);
 
                 // Advance by the taller of the two blocks so that the next row clears both
