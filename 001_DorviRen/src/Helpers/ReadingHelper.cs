@@ -2093,10 +2093,9 @@ namespace DorviRen.Helpers
 				string sTempUnits = App.SettingsData.sTemperatureUnits;
 				if (bFormatTempForPrinter)
 					sTempUnits = sTempUnits.Replace("°", "Deg");
-				// The delta temperature here goes through the absolute conversion, not the
-				// difference conversion used for superheat and subcooling. A Fahrenheit display
-				// therefore adds the offset.
-				sWorkingReading = string.Format("{0:F1}", App.SettingsData.ConvertDegCToCurrentUnits(reading.dReturnAirDeltaTemperatureReadingDegsC));
+				// The delta temperature is a span, so it goes through the difference conversion
+				// (no offset), like superheat and subcooling.
+				sWorkingReading = string.Format("{0:F1}", App.SettingsData.ConvertDegCDifferenceToCurrentUnits(reading.dReturnAirDeltaTemperatureReadingDegsC));
 				sWorkingReading = sWorkingReading + " " + sTempUnits;
 			}
 			return sWorkingReading;
@@ -2197,7 +2196,7 @@ namespace DorviRen.Helpers
 				string sTempUnits = App.SettingsData.sTemperatureUnits;
 				if (bFormatTempForPrinter)
 					sTempUnits = sTempUnits.Replace("°", "Deg");
-				sWorkingReading = string.Format("{0:F1}", App.SettingsData.ConvertDegCToCurrentUnits(reading.dSupplyAirDeltaTemperatureReadingDegsC));
+				sWorkingReading = string.Format("{0:F1}", App.SettingsData.ConvertDegCDifferenceToCurrentUnits(reading.dSupplyAirDeltaTemperatureReadingDegsC));
 				sWorkingReading = sWorkingReading + " " + sTempUnits;
 			}
 			return sWorkingReading;
