@@ -82,7 +82,18 @@ namespace DorviRen.Microsoft
             // Set the Authentication to OneDrive dynamically
             AuthenticationConfiguration.enumBackupServiceType = BACKUPSERVICETYPE.OneDrive;
 
-            if (!await GetAndCheckAccessToken())
+            bool bHasToken;
+            try
+            {
+                bHasToken = await GetAndCheckAccessToken();
+            }
+            catch (Exception)
+            {
+                UserDialogs.Instance.HideLoading();
+                return false;
+            }
+
+            if (!bHasToken)
             {
                 try
                 {
