@@ -260,9 +260,12 @@ namespace DorviRen.Models.RecordModels
                     if (RealTimeCheck)
                     {
                         TotalSecond = 0;
-                        foreach(var item in Lines)
+                        foreach(var item in Lines ?? new List<OxyPlot.Series.LineSeries>())
                         {
-                            item.Points.RemoveAt(0);
+                            if (item.Points.Count > 0)
+                            {
+                                item.Points.RemoveAt(0);
+                            }
                         }
                     }
                     else
@@ -280,14 +283,12 @@ namespace DorviRen.Models.RecordModels
                 Progressing = true;
                 RecordModel record = new RecordModel(main, mainunit, sub, subunit, digit);
                 MainIndex++;
-                // After a clear both Max and Min start at 0. Because of the else, one sample
-                // updates at most one of them, so Max only moves above zero and Min only moves
-                // below it.
-                if (record.MainValue > Max)
+                // After a clear the first sample sets both Max and Min.
+                if (MainIndex == 1 || record.MainValue > Max)
                 {
                     Max = record.MainValue;
                 }
-                else if (record.MainValue < Min)
+                if (MainIndex == 1 || record.MainValue < Min)
                 {
                     Min = record.MainValue;
                 }
@@ -307,11 +308,11 @@ namespace DorviRen.Models.RecordModels
                 {
                     SubIndex++;
                     SubTotalValue = SubTotalValue + record.SubValue;
-                    if (record.SubValue > SubMax)
+                    if (SubIndex == 1 || record.SubValue > SubMax)
                     {
                         SubMax = record.SubValue;
                     }
-                    if (record.SubValue < SubMin)
+                    if (SubIndex == 1 || record.SubValue < SubMin)
                     {
                         SubMin = record.SubValue;
                     }
@@ -396,6 +397,7 @@ namespace DorviRen.Models.RecordModels
             }
             catch (Exception)
             {
+                Progressing = false;
             }
         }
         /// <summary>
@@ -670,12 +672,11 @@ namespace DorviRen.Models.RecordModels
             }
             Title = title;
             Records = NewRecords;
-            // The group's records are keyed by title. On a duplicate key Add throws and is
-            // ignored, so the dictionary keeps the old collection while Records points at the new
-            // one.
+            // The group's records are keyed by title. An existing entry for the title is
+            // replaced by the new collection that Records points at.
             try
             {
-                ArrayList.Add(title, NewRecords);
+                ArrayList[title] = NewRecords;
             }
             catch { }
             ViewUpdate();
@@ -783,6 +784,10 @@ namespace DorviRen.Models.RecordModels
         {
             // A line is added only if no existing line title contains its title. It is added to
             // the plot only if not already present there.
+            if (Lines == null)
+            {
+                return;
+            }
             if (Lines.Count == 0)
             {
                 Lines.Add(line);
