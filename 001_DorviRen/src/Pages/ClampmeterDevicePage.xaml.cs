@@ -188,9 +188,15 @@ namespace DorviRen.Pages
             {
                 // Cancels any vibration still running, then waits briefly before starting the
                 // short 250 ms pulse.
-                Vibration.Cancel();
-                await Task.Delay(10);
-                Vibration.Vibrate(250);
+                try
+                {
+                    Vibration.Cancel();
+                    await Task.Delay(10);
+                    Vibration.Vibrate(250);
+                }catch(Exception)
+                {
+
+                }
 
 
 
