@@ -97,6 +97,10 @@ namespace DorviRen.Pages
         public Color clrBkGround { get { return _clrBkGround; } set { if (_clrBkGround != value) { _clrBkGround = value; } } }
         Color _clrText = Color.Black;
         public Color clrText { get { return _clrText; } set { if (_clrText != value) { _clrText = value; } } }
+        /// <summary>
+        /// The unrounded length in centimetres behind the entry text, while that text is not edited.
+        /// </summary>
+        double dLengthCM;
 
         #endregion
 
@@ -125,6 +129,7 @@ namespace DorviRen.Pages
             // current unit. For example, 120 cm with a multiplier of 0.01 becomes 1.2, shown as
             // "1.20". F2 formats with the current culture, so the decimal separator can be a
             // comma.
+            dLengthCM = adLengthCM;
             double ldLengthInUnits = adLengthCM * App.SettingsData.fLengthUnitsMultiplierFromCM;
             InputEntry.Text = ldLengthInUnits.ToString("F2");
             // Seeded from the entry so that Save without any edit returns the displayed text. That
@@ -208,6 +213,7 @@ namespace DorviRen.Pages
             // example, with three names, value 2 steps to 3, which is out of range and resets to
             // CM.
             int iNUnits = Enum.GetNames(typeof(DorviRen.Resources.Enums.LENGTHUNITS)).Length;
+            double ldOldMultiplier = App.SettingsData.fLengthUnitsMultiplierFromCM;
             // This writes the shared settings, so the unit change outlives this popup and affects
             // every other length display.
             App.SettingsData.iLengthUnits = App.SettingsData.iLengthUnits + 1;
@@ -217,6 +223,16 @@ namespace DorviRen.Pages
             // new index.
             App.SettingsData.UpdateLengthUnits();
             UnitsButton.Text = App.SettingsData.sLengthUnits;
+            // Edited text is converted from what it shows, unedited text from the unrounded
+            // length, so stepping round the units does not round the length away.
+            double ldLength;
+            if (InputEntry.Text != (dLengthCM * ldOldMultiplier).ToString("F2"))
+            {
+                if (!double.TryParse(InputEntry.Text, out ldLength))
+                    return;
+                dLengthCM = ldLength / ldOldMultiplier;
+            }
+            InputEntry.Text = (dLengthCM * App.SettingsData.fLengthUnitsMultiplierFromCM).ToString("F2");
         }
 
         #endregion
