@@ -33,6 +33,7 @@ namespace DorviRen.ViewModels
         private DorviRen.Resources.Enums.ALERTPAGETYPE _enumAlertType;
         private bool _bEnableHyperLinkTest;
         private bool _bVisible;
+        private int _iTimerGeneration;
         /// <summary>
         /// When set, closing the alert sends "RestartPump". It is reset whenever the alert
         /// disappears, so it must be set again for each alert.
@@ -255,18 +256,22 @@ namespace DorviRen.ViewModels
 
         /// <summary>
         /// Marks the alert visible and, if a duration is set, arms a one-shot timer to close it. A
-        /// manual close before then leaves the timer running, so it still calls close later.
+        /// manual close before then leaves the timer running, but it then closes nothing.
         /// </summary>
         public void OnAppearingAnimationBegin()
         {
             bVisible = true;
+            int iGeneration = ++_iTimerGeneration;
 
             // iDurationMs of 0 means no auto-close.
             if (iDurationMs != 0)
             {
                 Device.StartTimer(TimeSpan.FromMilliseconds(iDurationMs), () =>
                 {
-                    OnBackButtonClicked();
+                    if (iGeneration == _iTimerGeneration && bVisible)
+                    {
+                        OnBackButtonClicked();
+                    }
                     return false;
                 });
             }
