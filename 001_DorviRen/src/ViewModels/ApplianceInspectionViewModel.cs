@@ -1316,7 +1316,6 @@ namespace DorviRen.ViewModels
                         currentApplianceInspection.dO2MinReadingPercent = val;
                     }
 
-                    RaisePropertyChanged("sO2MinReadingPercent");
                     bNextButtonEnabled = CheckCombustionAnalysisReadingsAreValid();
                 }
             }
@@ -1539,7 +1538,6 @@ namespace DorviRen.ViewModels
                         currentApplianceInspection.dO2MaxReadingPercent = val;
                     }
 
-                    RaisePropertyChanged("sO2MaxReadingPercent");
                     bNextButtonEnabled = CheckCombustionAnalysisReadingsAreValid();
                 }
             }
@@ -1634,7 +1632,6 @@ namespace DorviRen.ViewModels
                         currentApplianceInspection.dCONormalReadingPPM = val;
                     }
 
-                    RaisePropertyChanged("sCONormalReadingPPM");
                     bNextButtonEnabled = CheckCombustionAnalysisReadingsAreValid();
                 }
             }
@@ -1674,7 +1671,6 @@ namespace DorviRen.ViewModels
                         currentApplianceInspection.dCO2NormalReadingPercent = val;
                     }
 
-                    RaisePropertyChanged("sCO2NormalReadingPercent");
                     bNextButtonEnabled = CheckCombustionAnalysisReadingsAreValid();
                 }
             }
@@ -1754,7 +1750,6 @@ namespace DorviRen.ViewModels
                         currentApplianceInspection.dO2NormalReadingPercent = val;
                     }
 
-                    RaisePropertyChanged("sO2NormalReadingPercent");
                     bNextButtonEnabled = CheckCombustionAnalysisReadingsAreValid();
                 }
             }
@@ -2242,6 +2237,22 @@ namespace DorviRen.ViewModels
             RaisePropertyChanged("sCO2MaxReadingPercent");
             RaisePropertyChanged("sRatioCOAirFreeMaxTitle");
             RaisePropertyChanged("sRatioMaxReading");
+            RaisePropertyChanged("sO2MinReadingPercent");
+            RaisePropertyChanged("iEfficiencyMinReading");
+            RaisePropertyChanged("sEfficiencyMinReadingTitle");
+            RaisePropertyChanged("sEfficiencyMinReadingValue");
+            RaisePropertyChanged("sO2MaxReadingPercent");
+            RaisePropertyChanged("iEfficiencyMaxReading");
+            RaisePropertyChanged("sEfficiencyMaxReadingTitle");
+            RaisePropertyChanged("sEfficiencyMaxReadingValue");
+            RaisePropertyChanged("sCONormalReadingPPM");
+            RaisePropertyChanged("sCO2NormalReadingPercent");
+            RaisePropertyChanged("sRatioCOAirFreeNormalTitle");
+            RaisePropertyChanged("sRatioNormalReading");
+            RaisePropertyChanged("sO2NormalReadingPercent");
+            RaisePropertyChanged("iEfficiencyNormalReading");
+            RaisePropertyChanged("sEfficiencyNormalReadingTitle");
+            RaisePropertyChanged("sEfficiencyNormalReadingValue");
 
 
             RaisePropertyChanged("sDefectsIdentified");
