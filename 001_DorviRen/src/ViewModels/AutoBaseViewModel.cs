@@ -29,6 +29,7 @@ namespace DorviRen.ViewModels
 		protected readonly IUserDialogs _dialog;
 
 		protected bool IsRunningTimer { get; set;}
+		private int _timerGeneration;
 
 
 		public AutoBaseViewModel(INavigationServiceOBDELIA navigationService, IAdapter adapter) : base(adapter)
@@ -68,8 +69,8 @@ namespace DorviRen.ViewModels
 		{
 			// Pads the top of a chart range by a tenth of the value, e.g. 50 gives 55. Zero gives
 			// 1 so the axis never collapses to an empty span; a negative input moves toward zero,
-			// e.g. -50 gives -55.
-			return y == 0? 1 : y + y / 10;
+			// e.g. -50 gives -45.
+			return y == 0? 1 : y < 0 ? y - y / 10 : y + y / 10;
 		}
 
 		/// <summary>
@@ -167,11 +168,12 @@ namespace DorviRen.ViewModels
 		public virtual void Mode(bool isRunningTimer = false)
 		{
 			// The Device timer keeps running while TimerOneTick returns true, so setting
-			// IsRunningTimer to false stops it at the next tick. Calling this twice with true
-			// starts a second timer that ticks alongside the first.
+			// IsRunningTimer to false stops it at the next tick. Calling this again replaces any
+			// earlier timer, which stops at its next tick.
 			IsRunningTimer = isRunningTimer;
+			var generation = ++_timerGeneration;
 			if (isRunningTimer)
-				Device.StartTimer(TimeSpan.FromSeconds(1), TimerOneTick);
+				Device.StartTimer(TimeSpan.FromSeconds(1), () => generation == _timerGeneration && TimerOneTick());
 		}
 		public virtual void DataClear()
 		{
