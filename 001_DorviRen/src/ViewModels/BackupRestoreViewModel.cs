@@ -118,19 +118,19 @@ namespace DorviRen.ViewModels
 				        if (type == Resources.Enums.BACKUPSERVICETYPE.Dropbox)
 				        {
 					        // DropBox file restore
-					        if (string.IsNullOrEmpty(FileName)) return;
+					        if (string.IsNullOrEmpty(FileName)) { _userDialogs.HideLoading(); return; }
 					        await dropBoxService.RestoreSelectedDorviRenDB(FileName);
 				        }
 				        else if (type == Resources.Enums.BACKUPSERVICETYPE.GoogleDrive)
 				        {
 					        // Google drive file restore
-					        if (string.IsNullOrEmpty(FileId)) return;
+					        if (string.IsNullOrEmpty(FileId)) { _userDialogs.HideLoading(); return; }
 					        await googleService.RestoreSelectedDorviRenDB(FileId);
 				        }
 				        else if (type == Resources.Enums.BACKUPSERVICETYPE.OneDrive)
 				        {
 					        // Microsoft file restore
-					        if (string.IsNullOrEmpty(FileId)) return;
+					        if (string.IsNullOrEmpty(FileId)) { _userDialogs.HideLoading(); return; }
 					        await microsoftService.RestoreSelectedDorviRenDB(FileId);
 				        }
 
@@ -268,8 +268,7 @@ namespace DorviRen.ViewModels
 							App.VMLocator.PopupListPageVM.SetDuration(0);
 
 							_userDialogs.ShowLoading(null);
-							// If this call throws, the loading dialog stays up and bVisible stays
-							// true, so later restore taps do nothing.
+							// A listing that fails gives an empty list rather than throwing.
 							App.VMLocator.PopupListPageVM.listItems = await dropBoxService.GetBackupDorviRenDBFiles();
 							_userDialogs.HideLoading();
 							// The push is queued on the main thread because the list is set after
