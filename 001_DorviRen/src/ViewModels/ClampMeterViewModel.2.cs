@@ -60,6 +60,10 @@ namespace DorviRen.ViewModels
                     result = "k";
                     ImageSource_Unit_Main2 = IMAGE_MAIN_UNIT_K;
                 }
+                else
+                {
+                    ImageSource_Unit_Main2 = "";
+                }
             }
             else if (unit.StartsWith("n"))
             {
@@ -113,6 +117,7 @@ namespace DorviRen.ViewModels
                 else
                 {
                     result = "W";
+                    ImageSource_Unit_Main = "";
                 }
             }
             else if (check.Contains("%"))
@@ -205,6 +210,7 @@ namespace DorviRen.ViewModels
                 ImageSource_Unit_Sub2 = "";
             }
 
+            string sSubImage = "";
             if (check.Contains("V"))
             {
                 result = "V";
@@ -216,7 +222,7 @@ namespace DorviRen.ViewModels
             else if (check.Contains("HZ"))
             {
                 result = "Hz";
-                ImageSource_Unit_Sub = IMAGE_SUB_UNIT_HZ;
+                sSubImage = IMAGE_SUB_UNIT_HZ;
             }
             else if (check.Contains("OHM"))
             {
@@ -242,10 +248,7 @@ namespace DorviRen.ViewModels
             {
                 result = "ºF";
             }
-            else
-            {
-                ImageSource_Unit_Sub = "";
-            }
+            ImageSource_Unit_Sub = sSubImage;
 
             if (check.Contains("A"))
             {
