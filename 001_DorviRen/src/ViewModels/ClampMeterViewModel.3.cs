@@ -978,7 +978,7 @@ namespace DorviRen.ViewModels
                 {
                     state = CLAMP_METER_RNG_STATE.AUTO;
                 }
-                else if (title.Contains("A") || title.Contains("TEMP")) //전류  또는 온도
+                else if ((title.Contains("A") && !title.Contains("CAP")) || title.Contains("TEMP")) //전류  또는 온도
                 {
                     // Current and temperature share one table: the first option maps to N_0 and
                     // the second to N_1.
