@@ -107,11 +107,12 @@ namespace DorviRen.ViewModels
                 }
 
                 
-                // Only a strictly negative difference turns red, and it sets both text and
-                // background to red. Zero keeps the normal colours.
+                // Only a strictly negative difference turns red: white text on a red background,
+                // as on the difference tab, whose text is always white. Zero keeps the normal
+                // colours.
                 if (_dTemperatureDifferenceReadingDegsC < 0.0)
                 {
-                    TextColorDiffReading = Color.Red;
+                    TextColorDiffReading = Color.White;
                     BackGroundColorDiffReading = Color.Red;
                 }
                 else
