@@ -308,12 +308,16 @@ namespace DorviRen.ViewModels
                 currentReading.sReferenceID = "";
                 RefreshPage();
                 App.SelectedReadingType = DorviRen.Resources.Enums.READINGTYPE.FGA;
-                // If the device is already connected, no connection is made here. Services are
-                // then not fetched on this path.
+                // If the device is already connected, no connection is made here; only its
+                // services are fetched.
                 if (!(selectedDevice.IsConnected))
                 {
                     // not connected so connect and get services & characteristics and update readings
                     ConnectToDevice(selectedDevice);
+                }
+                else
+                {
+                    _ = GetServicesAndCharacteristics(selectedDevice);
                 }
             }
         }
@@ -336,12 +340,8 @@ namespace DorviRen.ViewModels
             {
                 await GetServicesAndCharacteristics(_selectedDevice);
             }
-            else
-            {
-                // The caller only handles a false result here. ConnectDeviceAsync has already
-                // shown any alert.
-                DisconnectAndGoBackXPages(1);
-            }
+            // On a false result ConnectDeviceAsync has already shown any alert and navigated
+            // back one page.
         }
 
         /// <summary>
