@@ -330,11 +330,11 @@ namespace DorviRen.ViewModels
 
 		bool CheckEngineerDetailsAreValidLocal()
 		{
-			// The point list comes from the page; if no page is attached the list is null and the
-			// Count check below throws.
+			// The point list comes from the page; if no page is attached the list is null and is
+			// treated as having no points.
 			var pointsArray = this.viewModelPage?.GetSignaturePoints().ToList();
 			//If no name entered
-			if (string.IsNullOrEmpty(sEngineerName) || pointsArray.Count == 0)
+			if (string.IsNullOrEmpty(sEngineerName) || (pointsArray?.Count ?? 0) == 0)
 			{
 				return false;
 			}
