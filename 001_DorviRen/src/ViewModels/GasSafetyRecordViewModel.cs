@@ -1567,7 +1567,8 @@ namespace DorviRen.ViewModels
             }
             else if (currentPage == carouselPages.Children[3])
             {
-                // No Next Button
+                // No Next Button rule; Next is always allowed
+                bNextButtonEnabled = true;
             }
             else if (currentPage == carouselPages.Children[4])
             {
