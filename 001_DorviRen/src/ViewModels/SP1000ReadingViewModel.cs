@@ -1068,7 +1068,10 @@ namespace DorviRen.ViewModels
                 currentReading.subReadings.Clear();
                 enumReturnCode = await GetLoggerDataAndUpdate();
                 if (enumReturnCode == GETLOGRETURNCODE.CANCELLED)
+                {
+                    currentReading.subReadings.Clear();
                     break;
+                }
 
                 if (enumReturnCode != GETLOGRETURNCODE.COMPLETED)
                 {
@@ -1244,6 +1247,11 @@ namespace DorviRen.ViewModels
 
 
             }
+            catch
+            {
+                ColorBatteryPercentage = Color.Black;
+                _sBatteryPercentage = "----";
+            }
             finally
             {
                 semaphoreSlimBLE.Release();
@@ -1387,12 +1395,12 @@ namespace DorviRen.ViewModels
                         _iAvailableLogNumberofLogsWanted = 0;
 
 
-                    _timeSpanAvailableLogLogInterval = TimeSpan.Parse(sInterval);
+                    _timeSpanAvailableLogLogInterval = TimeSpan.Parse(sInterval, CultureInfo.InvariantCulture);
 
                     string sDateTime = sDate + " " + sTime;
                     // The date and time must end up as "yyyy/MM/dd HH:mm:ss". Any other shape
                     // throws here, and the exception propagates to the caller.
-                    _dtAvailableLogStartDateTime = DateTime.ParseExact(sDateTime, "yyyy/MM/dd HH:mm:ss", null);
+                    _dtAvailableLogStartDateTime = DateTime.ParseExact(sDateTime, "yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture);
 
                     // Download is offered only when at least one log has been stored.
                     if (_iAvailableLogCurrentLogCount > 0)
@@ -1531,7 +1539,7 @@ namespace DorviRen.ViewModels
                                     }
 
                                     iLogIndex = Convert.ToInt32(sIndividualItems[0]);
-                                    dCO2ReadingPPM = Convert.ToDouble(sIndividualItems[1]);
+                                    dCO2ReadingPPM = Convert.ToDouble(sIndividualItems[1], CultureInfo.InvariantCulture);
                                     // Any gap or repeat in the index sequence is treated as
                                     // corrupt data, and the whole download is abandoned.
                                     if (iCurrentReadLogCount != iLogIndex)
@@ -1986,6 +1994,8 @@ namespace DorviRen.ViewModels
             catch (Exception ex)
             {
                 _ = ex;
+                if ((progressDialog != null) && progressDialog.IsShowing)
+                    progressDialog.Hide();
                 // ... could not connect to device
                 await _userDialogs.AlertAsync("Cannot Connect to the Selected Device\r\n\r\nReturning to Scan Screen");
                 DisconnectAndGoBackXPages(1);
@@ -2150,6 +2160,8 @@ namespace DorviRen.ViewModels
                 await DisconnectDevice(_selectedDevice);
 
             _userDialogs.HideLoading();
+            if ((progressDialog != null) && progressDialog.IsShowing)
+                progressDialog.Hide();
 
             // The reminder is shown only when enabled in settings and no alert is already open.
             if ((App.SettingsData.iReminderMessages == SHOWHIDE.SHOW) && (!App.VMLocator.AlertPageVM.bVisible))
