@@ -713,10 +713,12 @@ namespace DorviRen.ViewModels
 
             ColorPressureReading = AppResources.OBDELIAReadingBackgroundColor();
 
-            // An already-connected device skips ConnectToDevice, so services are not fetched and
-            // updates are not started here.
+            // An already-connected device skips ConnectToDevice, so only its services are fetched
+            // and updates started here.
             if (!selectedDevice.IsConnected)
                 ConnectToDevice(selectedDevice);
+            else
+                _ = GetServicesAndCharacteristics(selectedDevice);
 
         }
 
@@ -817,7 +819,7 @@ namespace DorviRen.ViewModels
             }
             else
             {
-                DisconnectAndGoBackXPages(1);
+                // ConnectDeviceAsync has already gone back on failure.
             }
         }
 
@@ -857,6 +859,7 @@ namespace DorviRen.ViewModels
             }
             catch (Exception ex)
             {
+                progressDialog?.Hide();
 
                 await _userDialogs.AlertAsync("Cannot Connect to the Selected Device\r\n\r\nReturning to Scan Screen");
                 DisconnectAndGoBackXPages(1);
@@ -982,6 +985,7 @@ namespace DorviRen.ViewModels
         /// </summary>
         private async void DisconnectAndGoBackXPages(int iNumberofPages)
         {
+            progressDialog?.Hide();
             _userDialogs.ShowLoading("Please wait");
 
             await StopUpdatesAndTimersAsync();
@@ -1406,7 +1410,15 @@ namespace DorviRen.ViewModels
             {
                 if (_selectedDevice.IsConnected)
                 {
-                    await ReadBattery();
+                    try
+                    {
+                        await ReadBattery();
+                    }
+                    catch
+                    {
+                        _sBatteryPercentage = "----";
+                        ColorBatteryPercentage = Color.Black;
+                    }
                 }
                 else
                 {
