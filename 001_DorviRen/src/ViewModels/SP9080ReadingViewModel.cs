@@ -675,7 +675,7 @@ namespace DorviRen.ViewModels
             }
             else
             {
-                DisconnectAndGoBackXPages(1);
+                // ConnectDeviceAsync has already gone back on every path that returns false.
             }
         }
         private async Task<bool> ConnectDeviceAsync(DeviceListItemModel device, bool showPrompt = true)
@@ -718,6 +718,10 @@ namespace DorviRen.ViewModels
             catch (Exception e)
             {
                 _ = e;
+                if ((progressDialog != null) && (progressDialog.IsShowing))
+                {
+                    progressDialog.Hide();
+                }
                 await _userDialogs.AlertAsync("Cannot Connect to the Selected Device\r\n\r\nReturning to Scan Screen");
                 DisconnectAndGoBackXPages(1);
                 return false;
@@ -836,6 +840,10 @@ namespace DorviRen.ViewModels
         }
         private async void DisconnectAndGoBackXPages(int iNumberofPages)
         {
+            if ((progressDialog != null) && (progressDialog.IsShowing))
+            {
+                progressDialog.Hide();
+            }
             _userDialogs.ShowLoading("Please wait");
             await StopUpdatesAndTimersAsync();
             bConnectedAndReady = false;
