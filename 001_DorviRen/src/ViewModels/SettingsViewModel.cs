@@ -2059,10 +2059,9 @@ namespace DorviRen.ViewModels
                 if (!string.IsNullOrEmpty(enteredString))
                 {
                     (sender as CodeInputCancellableView).IsValidationLabelVisible = false;
-                    // SetResult may only be called once; a second Set or Cancel tap after
-                    // completion would throw, since the popup is only popped after the await below
-                    // resumes.
-                    popup.PageClosedTaskCompletionSource.SetResult(enteredString);
+                    // Only the first result is kept; a second Set or Cancel tap before the popup
+                    // is popped, after the await below resumes, is ignored.
+                    popup.PageClosedTaskCompletionSource.TrySetResult(enteredString);
                 }
                 else
                 {
@@ -2072,7 +2071,7 @@ namespace DorviRen.ViewModels
             };
             innerPage.CancelButtonEventHandler += (sender, obj) =>
             {
-                popup.PageClosedTaskCompletionSource.SetResult(null);
+                popup.PageClosedTaskCompletionSource.TrySetResult(null);
             };
 
             // Show the popup
