@@ -157,7 +157,7 @@ namespace DorviRen.ViewModels
         {
             // Only strings holding both separators are parsed: '-' splits runs and ',' splits
             // columns. Anything else returns null, so callers that cast the result get an empty
-            // string in HTML and text, while the PDF path reads .Length on it directly.
+            // string in HTML and text, while the PDF path treats it as no rows.
             if (string.IsNullOrEmpty(model.dPipeSizeCombinations) || !(model.dPipeSizeCombinations.Contains("-") && model.dPipeSizeCombinations.Contains(",")))
             {
                 return null;
@@ -217,12 +217,12 @@ namespace DorviRen.ViewModels
                         colWidth = 7 == i ? 16 : 12;
                         tableStr += string.Format("<td width = {0}%><font size =\"{1}\">", colWidth, fontSize);
                     }
-                    // With seven or more fields, pipe[i] is read for i up to 7, so exactly seven
-                    // fields would index past the end; this branch assumes eight.
-                    if (iLength >= 7)
+                    // With eight or more fields, pipe[i] is read for i up to 7; shorter runs
+                    // take the branches below.
+                    if (iLength >= 8)
                     {
                         // all columns are there
-                        tableStr += (Mode == 3 && !string.IsNullOrEmpty(pipe[i])) ? (", ") : pipe[i] + (Mode == 1 ? "," : "");
+                        tableStr += (Mode == 3 && !string.IsNullOrEmpty(pipe[i])) ? (pipe[i] + ", ") : pipe[i] + (Mode == 1 ? "," : "");
                         sTableLine[i] = pipe[i];
                     }
                     else if (iLength - 1 == i)
@@ -250,7 +250,7 @@ namespace DorviRen.ViewModels
                         }
                         else
                         {
-                            tableStr += (Mode == 3 && !string.IsNullOrEmpty(pipe[i])) ? (", ") : pipe[i] + (Mode == 1 ? "," : "");
+                            tableStr += (Mode == 3 && !string.IsNullOrEmpty(pipe[i])) ? (pipe[i] + ", ") : pipe[i] + (Mode == 1 ? "," : "");
                             sTableLine[i] = pipe[i];
                         }
                     }
@@ -502,11 +502,11 @@ namespace DorviRen.ViewModels
             double dNextLine = 0.0;
             double dCenter = 0.0;
             // Mode 2 returns string[][], but it returns null when the reading has no valid pipe
-            // data, so these casts and the .Length reads below need parseable strings.
+            // data, so the counts below fall back to zero in that case.
             string[][] csvCombination = (string[][])GetPipeSizeCombinations(currentReading, 2);
             string[][] csvInfo = (string[][])GetPipesInfomation(currentReading, 2);
-            int iCombinationCount = csvCombination.Length;
-            int iPipesCount = csvInfo.Length;
+            int iCombinationCount = csvCombination?.Length ?? 0;
+            int iPipesCount = csvInfo?.Length ?? 0;
 
             dNextLine = xHeader.Height;
             gfx.DrawString(sPipeSizeReportTitle ?? "", xHeader, XBrushes.Black, new XRect(dLeft, dCurrentPosition, dRight, dNextLine), XStringFormats.Center);
