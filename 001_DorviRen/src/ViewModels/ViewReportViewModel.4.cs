@@ -1246,10 +1246,10 @@ namespace DorviRen.ViewModels
                     if (bFormatTempForPrinter == true)
                         sTempUnits = sTempUnits.Replace("°", "Deg");
 
-                    // This value goes through the absolute temperature conversion,
-                    // ConvertDegCToCurrentUnits. It does not use the difference conversion that
-                    // superheat and subcooling use.
-                    temp = string.Format("{0:F1}", (App.SettingsData.ConvertDegCToCurrentUnits(currentReading.dReturnAirDeltaTemperatureReadingDegsC)));
+                    // This value is a temperature difference, so it goes through the difference
+                    // conversion, ConvertDegCDifferenceToCurrentUnits, in the same way as
+                    // superheat and subcooling.
+                    temp = string.Format("{0:F1}", (App.SettingsData.ConvertDegCDifferenceToCurrentUnits(currentReading.dReturnAirDeltaTemperatureReadingDegsC)));
                     temp = temp + " " + sTempUnits;
                 }
                 return temp;
