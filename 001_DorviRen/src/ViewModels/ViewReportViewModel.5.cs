@@ -86,9 +86,10 @@ namespace DorviRen.ViewModels
                     {
                         currentUnits = currentUnits.Replace("°", "Deg");
                     }
-                    // The delta goes through the same ConvertDegCToCurrentUnits call as the
-                    // absolute temperatures.
-                    sValue = String.Format("{0:F1}", App.SettingsData.ConvertDegCToCurrentUnits(currentReading.dSupplyAirDeltaTemperatureReadingDegsC));
+                    // The delta is a temperature difference, so it goes through the difference
+                    // conversion, ConvertDegCDifferenceToCurrentUnits: the scale applies but not
+                    // the offset.
+                    sValue = String.Format("{0:F1}", App.SettingsData.ConvertDegCDifferenceToCurrentUnits(currentReading.dSupplyAirDeltaTemperatureReadingDegsC));
                     sValue += " " + currentUnits;
                 }
                 return sValue;
@@ -240,8 +241,8 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                // Infinity shows "----" here. The colour getters test only for zero, so a missing
-                // CO value and a true zero are told apart by the text alone.
+                // Infinity shows "----" here. The colour getters keep both a missing CO value and
+                // a true zero black, so the two are told apart by the text alone.
                 if (Double.IsInfinity(currentReading.dRoom1SP700COReadingPPM))
                 {
                     return "----";
@@ -264,7 +265,7 @@ namespace DorviRen.ViewModels
                 // A zero CO reading stays black, as do readings from the HCO and NO_HCO dc711
                 // models, whatever the thresholds. This check runs before the high-alert test, so
                 // on those models even a value above the alert level is never coloured.
-                if (currentReading.dRoom1SP700COReadingPPM == 0 ||
+                if (currentReading.dRoom1SP700COReadingPPM == 0 || double.IsInfinity(currentReading.dRoom1SP700COReadingPPM) ||
                     currentReading.dc711Model == DC711MODEL.HCO ||
                     currentReading.dc711Model == DC711MODEL.NO_HCO)
                     return "Black";
@@ -300,7 +301,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (currentReading.dRoom1SP700COReadingPPM == 0 ||
+                if (currentReading.dRoom1SP700COReadingPPM == 0 || double.IsInfinity(currentReading.dRoom1SP700COReadingPPM) ||
                     currentReading.dc711Model == DC711MODEL.HCO ||
                     currentReading.dc711Model == DC711MODEL.NO_HCO)
                     return XBrushes.Black;
@@ -444,7 +445,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (currentReading.dRoom2SP700COReadingPPM == 0 ||
+                if (currentReading.dRoom2SP700COReadingPPM == 0 || double.IsInfinity(currentReading.dRoom2SP700COReadingPPM) ||
                     currentReading.dc711Model == DC711MODEL.HCO ||
                     currentReading.dc711Model == DC711MODEL.NO_HCO)
                     return "Black";
@@ -471,7 +472,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (currentReading.dRoom2SP700COReadingPPM == 0 ||
+                if (currentReading.dRoom2SP700COReadingPPM == 0 || double.IsInfinity(currentReading.dRoom2SP700COReadingPPM) ||
                     currentReading.dc711Model == DC711MODEL.HCO ||
                     currentReading.dc711Model == DC711MODEL.NO_HCO)
                     return XBrushes.Black;
@@ -613,7 +614,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (currentReading.dRoom3SP700COReadingPPM == 0
+                if (currentReading.dRoom3SP700COReadingPPM == 0 || double.IsInfinity(currentReading.dRoom3SP700COReadingPPM)
                     || currentReading.dc711Model == DC711MODEL.HCO || currentReading.dc711Model == DC711MODEL.NO_HCO)
                     return "Black";
 
@@ -638,7 +639,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (currentReading.dRoom3SP700COReadingPPM == 0
+                if (currentReading.dRoom3SP700COReadingPPM == 0 || double.IsInfinity(currentReading.dRoom3SP700COReadingPPM)
                     || currentReading.dc711Model == DC711MODEL.HCO || currentReading.dc711Model == DC711MODEL.NO_HCO)
                     return XBrushes.Black;
 
@@ -779,7 +780,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (currentReading.dRoom4SP700COReadingPPM == 0 ||
+                if (currentReading.dRoom4SP700COReadingPPM == 0 || double.IsInfinity(currentReading.dRoom4SP700COReadingPPM) ||
                     currentReading.dc711Model == DC711MODEL.HCO ||
                     currentReading.dc711Model == DC711MODEL.NO_HCO)
                     return "Black";
@@ -805,7 +806,7 @@ namespace DorviRen.ViewModels
         {
             get
             {
-                if (currentReading.dRoom4SP700COReadingPPM == 0 ||
+                if (currentReading.dRoom4SP700COReadingPPM == 0 || double.IsInfinity(currentReading.dRoom4SP700COReadingPPM) ||
                     currentReading.dc711Model == DC711MODEL.HCO ||
                     currentReading.dc711Model == DC711MODEL.NO_HCO)
                     return XBrushes.Black;
