@@ -27,7 +27,8 @@ namespace DorviRen.Droid.CustomRenderers
                 Control.SetBackground(_gradientBackground);
                 // Reapplied because replacing the background does not carry the Forms TextColor
                 // across.
-                Control.SetTextColor(Element.TextColor.ToAndroid());
+                if (!Element.TextColor.IsDefault)
+                    Control.SetTextColor(Element.TextColor.ToAndroid());
             }
         }
 
