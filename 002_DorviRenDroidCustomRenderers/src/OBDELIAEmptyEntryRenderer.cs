@@ -26,7 +26,8 @@ namespace DorviRen.Droid.CustomRenderers
                 GradientDrawable _gradientBackground = new GradientDrawable();
                 _gradientBackground.SetColor((int)Android.Graphics.Color.Transparent);
                 Control.SetBackground(_gradientBackground);
-                Control.SetTextColor(Element.TextColor.ToAndroid());
+                if (!Element.TextColor.IsDefault)
+                    Control.SetTextColor(Element.TextColor.ToAndroid());
             }
         }
 
