@@ -143,6 +143,12 @@ namespace DorviRen.Droid.CustomRenderers
                         maxSize = midSize;
                     }
                 }
+                else
+                {
+                    // Fits within half a pixel of the width: keep the size just tried.
+                    maxSize = textViewPaint.TextSize;
+                    break;
+                }
             }
 
             // maxSize ends as the largest size that fitted, in pixels.
