@@ -167,7 +167,7 @@ namespace DorviRen.Tests
         /// <summary>
         /// The four pages of a new inspection, then SAVE; back on the record's inspection list.
         /// </summary>
-        private static void AddInspection(string sLocation, string sType, string sDefects = "Loose flue collar")
+        private static void AddInspection(string sLocation, string sType, string sDefects = "Loose flue collar", string sRemedial = "Collar refitted")
         {
             Tap("Add New Appliance Inspection");
             WaitFor("ApplianceInspectionApplianceDetailsContentPage");
@@ -194,7 +194,7 @@ namespace DorviRen.Tests
             Fill("Carbon Dioxide (CO2)(%)", "9.4");
             Tap("NEXT >");
             Fill("Defects Identified?", sDefects);
-            Fill("Remedial Action Taken?", "Collar refitted");
+            Fill("Remedial Action Taken?", sRemedial);
             Choose("Has Warning Advice Notice Been Issued?", "Yes");
             Tap("SAVE");
             WaitFor("GasSafetyRecordApplianceInspectionsContentPage");
@@ -203,12 +203,12 @@ namespace DorviRen.Tests
         /// <summary>
         /// From the job's page: a new record through its six pages with one inspection, signed and saved.
         /// </summary>
-        private static void CreateRecord(string sDefects = "Loose flue collar")
+        private static void CreateRecord(string sDefects = "Loose flue collar", string sRemedial = "Collar refitted")
         {
             Tap("Add New Gas Safety Record");
             WaitFor("GasSafetyRecordAddressesContentPage");
             Tap("NEXT >");
-            AddInspection("Kitchen", "Boiler", sDefects);
+            AddInspection("Kitchen", "Boiler", sDefects, sRemedial);
             Tap("NEXT >");
             Choose("Outcome of gas installation pipework visual inspection?", "Pass");
             Choose("Outcome of gas supply pipework visual inspection?", "Fail");
@@ -524,6 +524,38 @@ namespace DorviRen.Tests
             Assert.Contains(string.Join(" ", Enumerable.Range(1, 150).Select(i => "defect" + i)) + " Flueterminal", sPdf);
             Assert.Contains("Flueterminalobstructedbyclimbingplantsandneedsclearing", sPdf.Replace(" ", ""));
             Assert.True(PdfSharp.Pdf.IO.PdfReader.Open(Directory.GetFiles(Email.LastMessageDirectory, "*.pdf").Single(), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).PageCount > 1);
+        }
+
+        /// <summary>
+        /// Defects taller than a whole page go on over the next page; remedial action that does not fit at the foot
+        /// of a page moves both blocks to the next page. Each word is in the PDF once, in its order.
+        /// </summary>
+        [Theory]
+        [InlineData(700, 0)]
+        [InlineData(0, 150)]
+        public void DefectsAndRemedialActionAreEachDrawnOnceWhateverTheirLength(int iDefectWords, int iActionWords)
+        {
+            string sDefects = iDefectWords == 0 ? "Loose flue collar" : string.Join(" ", Enumerable.Range(1, iDefectWords).Select(i => "defect" + i));
+            string sRemedial = iActionWords == 0 ? "Collar refitted" : string.Join(" ", Enumerable.Range(1, iActionWords).Select(i => "action" + i));
+            StartWithJob();
+            CreateRecord(sDefects, sRemedial);
+            ViewRecord();
+            string sLastEmail = Email.LastMessageDirectory;
+
+            Tap("Email");
+            Assert.True(Phone.RunUntil(() => Email.LastMessageDirectory != sLastEmail, 10000));
+            string sPdf = PdfText(Email.LastMessageDirectory);
+            foreach ((string sText, string sPrefix) in new[] { (sDefects, "defect"), (sRemedial, "action") })
+            {
+                if (sText.StartsWith(sPrefix))
+                {
+                    Assert.Equal(sText.Split(' '), sPdf.Split(' ').Where(sWord => Regex.IsMatch(sWord, "^" + sPrefix + @"\d+$")));
+                }
+                else
+                {
+                    Assert.Single(Regex.Matches(sPdf, sText));
+                }
+            }
         }
 
         [Theory]
