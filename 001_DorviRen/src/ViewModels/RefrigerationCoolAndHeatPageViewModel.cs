@@ -1106,7 +1106,7 @@ namespace DorviRen.ViewModels
                 }
                 else
                 {
-                    _sReturnAirDeltaTemperatureValueCurrentUnits = string.Format("{0:F1}", SettingsData.ConvertDegCToCurrentUnits(_dReturnAirDeltaTemperatureReadingDegsC));
+                    _sReturnAirDeltaTemperatureValueCurrentUnits = string.Format("{0:F1}", SettingsData.ConvertDegCDifferenceToCurrentUnits(_dReturnAirDeltaTemperatureReadingDegsC));
                     _sReturnAirDeltaTemperatureValueCurrentUnits = _sReturnAirDeltaTemperatureValueCurrentUnits + " " + sTemperatureUnits;
                 }
 
@@ -1234,7 +1234,7 @@ namespace DorviRen.ViewModels
                 }
                 else
                 {
-                    _sSupplyAirDeltaTemperatureValueCurrentUnits = string.Format("{0:F1}", SettingsData.ConvertDegCToCurrentUnits(_dSupplyAirDeltaTemperatureReadingDegsC));
+                    _sSupplyAirDeltaTemperatureValueCurrentUnits = string.Format("{0:F1}", SettingsData.ConvertDegCDifferenceToCurrentUnits(_dSupplyAirDeltaTemperatureReadingDegsC));
                     _sSupplyAirDeltaTemperatureValueCurrentUnits = _sSupplyAirDeltaTemperatureValueCurrentUnits + " " + sTemperatureUnits;
                 }
 
