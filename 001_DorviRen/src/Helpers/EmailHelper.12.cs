@@ -197,8 +197,8 @@ namespace DorviRen.Helpers
             string[][] asbComboData = (string[][])App.VMLocator.ViewReportVM.GetPipeSizeCombinations(reading, 2, null);
             string[][] asbPipeData = (string[][])App.VMLocator.ViewReportVM.GetPipesInfomation(reading, 2, null);
 
-            int iComboRows = asbComboData.Length;
-            int iPipeRows = asbPipeData.Length;
+            int iComboRows = asbComboData?.Length ?? 0;
+            int iPipeRows = asbPipeData?.Length ?? 0;
 
             double dTableWidth = dMaxMargin - dPadding;
 
