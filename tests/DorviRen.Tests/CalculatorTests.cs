@@ -43,6 +43,30 @@ namespace DorviRen.Tests
         }
 
         /// <summary>
+        /// On the Multi Pipe tab, the iRun-th pipe run from, to, kW and metres (asRun[0] to [3]), set to the size
+        /// asRun[4].
+        /// </summary>
+        private static void AddPipeRun(int iRun, string[] asRun)
+        {
+            TestPhone.Run("tap +");
+            TestPhone.Run("tap #" + (iRun + 1));
+            Assert.True(Phone.RunUntil(() => Screen.TopPage() is Pages.PipeSizingMultiPipeModelSettingPopupPage, 2000));
+            for (int i = 0; i < 4; i++)
+            {
+                TestPhone.Run("type []#1 " + asRun[i]);
+            }
+            int iShown = UserDialogs.ShownDialogs.Count;
+            TestPhone.Run("tap Result & Set");
+            Assert.True(Phone.RunUntil(() => UserDialogs.ShownDialogs.Skip(iShown).Any(dialog => dialog.Kind == DialogKind.Confirm), 2000));
+            TestPhone.Run("answer ok");
+            Assert.True(Phone.RunUntil(() => Screen.TopPage() is Pages.PipeSizingMultiPipeSettingSelectPage, 2000));
+            TestPhone.Run("tap " + asRun[4]);
+            Assert.True(Phone.RunUntil(() => App.VMLocator.PipeSizingPageVM.SelectSettingModel.SelectPipe == asRun[4], 2000));
+            TestPhone.Run("tap Select");
+            Assert.True(Phone.RunUntil(() => Screen.TopPage() is not Pages.PipeSizingMultiPipeSettingSelectPage, 2000));
+        }
+
+        /// <summary>
         /// Pole's formula solved for the drop: h = s·L·(Q/0.0071)²/d⁵ (mbar, m, m³/h, mm).
         /// </summary>
         private static string PoleDrop(double dRelativeDensity, double dLengthM, double dGasRateM3H, double dBoreMM)
@@ -190,22 +214,7 @@ namespace DorviRen.Tests
             string[][] aasRuns = { new[] { "Meter", "Boiler", "24", "10", "15 mm = 1.5948 mbar" }, new[] { "Boiler", "Hob", "8", "4", "8 mm = 3.3845 mbar" } };
             for (int iRun = 0; iRun < aasRuns.Length; iRun++)
             {
-                TestPhone.Run("tap +");
-                TestPhone.Run("tap #" + (iRun + 1));
-                Assert.True(Phone.RunUntil(() => Screen.TopPage() is Pages.PipeSizingMultiPipeModelSettingPopupPage, 2000));
-                for (int i = 0; i < 4; i++)
-                {
-                    TestPhone.Run("type []#1 " + aasRuns[iRun][i]);
-                }
-                int iShown = UserDialogs.ShownDialogs.Count;
-                TestPhone.Run("tap Result & Set");
-                Assert.True(Phone.RunUntil(() => UserDialogs.ShownDialogs.Skip(iShown).Any(dialog => dialog.Kind == DialogKind.Confirm), 2000));
-                TestPhone.Run("answer ok");
-                Assert.True(Phone.RunUntil(() => Screen.TopPage() is Pages.PipeSizingMultiPipeSettingSelectPage, 2000));
-                TestPhone.Run("tap " + aasRuns[iRun][4]);
-                Assert.True(Phone.RunUntil(() => App.VMLocator.PipeSizingPageVM.SelectSettingModel.SelectPipe == aasRuns[iRun][4], 2000));
-                TestPhone.Run("tap Select");
-                Assert.True(Phone.RunUntil(() => Screen.TopPage() is not Pages.PipeSizingMultiPipeSettingSelectPage, 2000));
+                AddPipeRun(iRun, aasRuns[iRun]);
             }
 
             // Two combinations; the first one's X takes that one away and leaves the second with its picks.
@@ -226,6 +235,38 @@ namespace DorviRen.Tests
             string sHtml = Report();
             Assert.Contains("Meter TO Boiler", sHtml);
             Assert.Contains("3.3845", sHtml);
+        }
+
+        /// <summary>
+        /// A combination of six runs is six pipe columns and its drop in the mbar column.
+        /// </summary>
+        [Fact]
+        public void PipeReportTakesACombinationOfSixRuns()
+        {
+            TestPhone.CreateApp();
+            TestPhone.Run("tap pipesizing.png");
+            TestPhone.Run("tab 1");
+            for (int iRun = 0; iRun < 6; iRun++)
+            {
+                AddPipeRun(iRun, new[] { "P" + iRun, "Q" + iRun, "24", "10", "15 mm = 1.5948 mbar" });
+            }
+            TestPhone.Run("tap Pipe Run Combinations & Calculations  +");
+            for (int i = 0; i < 4; i++)
+            {
+                TestPhone.Run("tap +#2");
+            }
+            for (int i = 0; i < 6; i++)
+            {
+                TestPhone.Run("pick -#" + (6 + i) + " " + i);
+            }
+            Assert.Equal(6 * 1.5948, App.VMLocator.PipeSizingPageVM.PipeResults.Single().dPipePressure, 4);
+
+            TestPhone.Run("tap Complete");
+            Assert.True(Phone.RunUntil(() => Screen.TopPage() is Pages.PipeSizingReportPage, 2000));
+            TestPhone.Run("tap Create Report");
+            string sHtml = Report();
+            Assert.Contains(">P5 TO Q5<", sHtml);
+            Assert.Contains(">9.5688<", sHtml);
         }
 
         [Theory]
