@@ -504,10 +504,10 @@ namespace DorviRen.ViewModels
             {
                 String sRetVal = "Black";
                 
-                // A zero CO reading, or the HCO and NO_HCO models, always stay black. Red takes
-                // priority over orange. The fixed 350 ppm orange band applies only in the UK and
-                // only below the configured high alert level.
-                if (currentReading.dCOReadingPPM != 0 && currentReading.dc711Model != DC711MODEL.HCO && currentReading.dc711Model != DC711MODEL.NO_HCO)
+                // A zero or missing CO reading, or the HCO and NO_HCO models, always stay black.
+                // Red takes priority over orange. The fixed 350 ppm orange band applies only in
+                // the UK and only below the configured high alert level.
+                if (currentReading.dCOReadingPPM != 0 && !double.IsInfinity(currentReading.dCOReadingPPM) && currentReading.dc711Model != DC711MODEL.HCO && currentReading.dc711Model != DC711MODEL.NO_HCO)
                 {
                     // Red is triggered when the reading is at or above the alert level, not only
                     // above it.
@@ -531,7 +531,7 @@ namespace DorviRen.ViewModels
             {
                 PdfSharp.Drawing.XSolidBrush xsbRetVal = PdfSharp.Drawing.XBrushes.Black;
                 
-                if (currentReading.dCOReadingPPM != 0 && currentReading.dc711Model != DC711MODEL.HCO && currentReading.dc711Model != DC711MODEL.NO_HCO)
+                if (currentReading.dCOReadingPPM != 0 && !double.IsInfinity(currentReading.dCOReadingPPM) && currentReading.dc711Model != DC711MODEL.HCO && currentReading.dc711Model != DC711MODEL.NO_HCO)
                 {
                     // Keep these rules the same as GetHtmlCOReadingTextColor so the PDF and HTML
                     // reports colour CO alike.
