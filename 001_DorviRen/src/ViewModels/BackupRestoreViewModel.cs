@@ -169,7 +169,16 @@ namespace DorviRen.ViewModels
 	        // the ones after it.
 	        bDropboxSignedIn = await dropBoxService.GetAndCheckAccessToken();
 	        bGoogleSignedIn = await googleService.GetAndCheckAccessToken();
-	        bMicrosoftSignedIn = await microsoftService.GetAndCheckAccessToken();
+	        // Unlike the other two, the OneDrive check lets a non-UI error such as no network
+	        // through; it then counts as signed out.
+	        try
+	        {
+		        bMicrosoftSignedIn = await microsoftService.GetAndCheckAccessToken();
+	        }
+	        catch (Exception)
+	        {
+		        bMicrosoftSignedIn = false;
+	        }
         }
 	    #endregion
 
