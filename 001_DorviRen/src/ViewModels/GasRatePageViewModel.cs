@@ -993,7 +993,7 @@ namespace DorviRen.ViewModels
                             if (value >= adMustBeGreaterThanValue)
                             {
                                 ((CodeInputCancellableView)sender).IsValidationLabelVisible = false;
-                                popup.PageClosedTaskCompletionSource.SetResult(result);
+                                popup.PageClosedTaskCompletionSource.TrySetResult(result);
                             }
                             else
                             {
@@ -1004,7 +1004,7 @@ namespace DorviRen.ViewModels
                         else
                         {
                             ((CodeInputCancellableView)sender).IsValidationLabelVisible = false;
-                            popup.PageClosedTaskCompletionSource.SetResult(result);
+                            popup.PageClosedTaskCompletionSource.TrySetResult(result);
                         }
                     }
                 }
@@ -1018,7 +1018,7 @@ namespace DorviRen.ViewModels
             view.CancelButtonEventHandler += (sender, obj) =>
             {
                 // Cancel so no result
-                popup.PageClosedTaskCompletionSource.SetResult(null);
+                popup.PageClosedTaskCompletionSource.TrySetResult(null);
             };
 
             await PopupNavigation.Instance.PushAsync(popup);
