@@ -1387,7 +1387,7 @@ namespace DorviRen.ViewModels
                     ((LengthInputCancellableView)sender).IsValidationLabelVisible = false;
 
                     // Validation passed set result
-                    popup.PageClosedTaskCompletionSource.SetResult(sResult);
+                    popup.PageClosedTaskCompletionSource.TrySetResult(sResult);
                     return;
                 }
 
@@ -1397,13 +1397,13 @@ namespace DorviRen.ViewModels
 
             contentPage.CancelButtonEventHandler += (sender, obj) =>
             {
-                popup.PageClosedTaskCompletionSource.SetResult(null);
+                popup.PageClosedTaskCompletionSource.TrySetResult(null);
             };
 
             await PopupNavigation.Instance.PushAsync(popup);
 
-            // Awaits the button handlers. Each handler completes the source at most once, because
-            // the popup is popped straight after.
+            // Awaits the button handlers. Only the first Set or Cancel tap completes the source; a
+            // second one can come before the popup is popped and is ignored.
             var result = await popup.PageClosedTask;
 
             await PopupNavigation.Instance.PopAsync();
