@@ -525,7 +525,7 @@ namespace DorviRen.ViewModels
 					else
 					{
 						((LengthInputCancellableView)sender).IsValidationLabelVisible = false;
-						popup.PageClosedTaskCompletionSource.SetResult(tempResult);
+						popup.PageClosedTaskCompletionSource.TrySetResult(tempResult);
 					}
 				}
 				else
@@ -537,7 +537,7 @@ namespace DorviRen.ViewModels
 
 			VMInput.CancelButtonEventHandler += (object sender, EventArgs obj) =>
 			{
-				popup.PageClosedTaskCompletionSource.SetResult(null);
+				popup.PageClosedTaskCompletionSource.TrySetResult(null);
 			};
 
 			await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(popup, true);
