@@ -234,7 +234,7 @@ namespace DorviRen.Tests
             TestPhone.CreateApp();
             JobModel job = SaveJob("J-100", "Alice Smith");
             JobModel jobOther = SaveJob("K-200", "Bob Smith");
-            SaveLiveCO2Reading(job, 850);
+            ReadingModel reading = SaveLiveCO2Reading(job, 850);
             ReadingModel readingOther = SaveLiveCO2Reading(jobOther, 400);
             GasSafetyRecordModel record = new GasSafetyRecordModel { guidParentID = job.guidItemID, sRecordID = "GSR-1" };
             record.applianceInspections.Add(new ApplianceInspectionModel());
@@ -253,6 +253,7 @@ namespace DorviRen.Tests
             Assert.Empty(App.GasSafetyRecordsDB.GetGasSafetyRecordsListForJobID(job.guidItemID));
             Assert.Empty(App.ApplianceInspectionsDB.GetAllItems());
             Assert.NotNull(App.ReadingsDB.GetItem(readingOther.guidItemID));
+            Assert.Null(App.ReadingsDB.GetItem(reading.guidItemID));
         }
 
         [Fact]
