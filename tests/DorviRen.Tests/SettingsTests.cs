@@ -351,7 +351,10 @@ namespace DorviRen.Tests
             TapImage("passcode.png");
             WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 1, "company code");
             TestPhone.Run("type InputEntry " + sCode);
-            TestPhone.Run("tap Set");
+            // A double tap: the second comes before the popup is gone.
+            Button buttonSet = ButtonNamed("Set");
+            buttonSet.SendClicked();
+            buttonSet.SendClicked();
             WaitFor(() => App.VMLocator.CompanyDetailsVM.sCompanyName == sCompanyName, "company details from the code");
             TestPhone.Run("back");
             WaitForPage<SettingsPage>();
