@@ -247,7 +247,16 @@ namespace DorviRen.Tests
             Assert.True(Phone.RunUntil(() => Instrument.ValueBefore("CFM") == "----"));
             TestPhone.Run("tap Add To Log (1)");
             TestPhone.Run("tab 1");
-            EnterLength("Width 30.00 cm", "40");
+            // The units button converts the typed length: 40 cm is 0.40 m, and round all four units 40 cm again.
+            TestPhone.Run("tap Width 30.00 cm");
+            Instrument.WaitFor("InputEntry");
+            TestPhone.Run("type InputEntry 40");
+            TestPhone.Run("tap UnitsButton");
+            Assert.Contains("Entry InputEntry: 0.40", TestPhone.Run("show"));
+            TestPhone.Run("tap UnitsButton");
+            TestPhone.Run("tap UnitsButton");
+            TestPhone.Run("tap UnitsButton");
+            TestPhone.Run("tap Set");
             Instrument.WaitFor("Width 40.00 cm");
             TestPhone.Run("tab 0");
             TestPhone.Run("tap Add To Log (2)");
