@@ -109,6 +109,17 @@ namespace DorviRen.Tests
             // The timer closes the popup, and OnDisappearingAnimationBegin of the page lets the view model know.
             Assert.True(Phone.RunUntil(() => !App.VMLocator.AlertPageVM.bVisible, 3000));
             Assert.Empty(PopupNavigation.Instance.PopupStack);
+
+            // Closed by hand before its time, the alert's timer leaves the alert shown after it open.
+            App.VMLocator.AlertPageVM.SetDuration(500);
+            PopupNavigation.Instance.PushAsync(new AlertPage());
+            Assert.True(Phone.RunUntil(() => App.VMLocator.AlertPageVM.bVisible));
+            TestPhone.Run("tap OK");
+            Assert.True(Phone.RunUntil(() => !App.VMLocator.AlertPageVM.bVisible));
+            App.VMLocator.AlertPageVM.SetDuration(0);
+            PopupNavigation.Instance.PushAsync(new AlertPage());
+            Phone.Pump(1000);
+            Assert.Single(PopupNavigation.Instance.PopupStack);
         }
     }
 }
