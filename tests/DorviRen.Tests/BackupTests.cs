@@ -276,6 +276,15 @@ namespace DorviRen.Tests
             StartApp();
             OpenOneDrive();
             Assert.Contains("Label -: Sign in to Microsoft", TestPhone.Run("show"));
+
+            // A token cache that can't be read fails the silent check with an error that asks for no sign-in page.
+            Finish(Xamarin.Essentials.SecureStorage.SetAsync("msal.tokencache.YOUR_CLIENT_ID|", "root"));
+            TestPhone.Run("back");
+            TestPhone.Run("back");
+            Assert.DoesNotContain("the app threw", TestPhone.Run("tap backuprestore.png"));
+            Assert.DoesNotContain("the app threw", TestPhone.Run("tap onedrive.png") + TestPhone.Run("tap onedrive.png"));
+            Assert.True(Phone.RunUntil(() => UserDialogs.OpenDialogs.All(d => d.Kind != DialogKind.Loading)));
+            Assert.Contains("Label -: Sign in to Microsoft", TestPhone.Run("show"));
         }
 
         private static void OpenOneDrive()
