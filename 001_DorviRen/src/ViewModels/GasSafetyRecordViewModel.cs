@@ -1232,11 +1232,11 @@ namespace DorviRen.ViewModels
         {
             // The points list comes from the live page view, not from sReceivedBySignatureData, so
             // validity reflects what is drawn now. If viewModelPage is null, pointsList is null
-            // and the Count check below throws.
+            // and is treated as having no points.
             var pointsList = viewModelPage?.GetSignaturePoints().ToList();
 
             if (string.IsNullOrEmpty(sReceivedByName) ||
-                (pointsList.Count == 0))
+                ((pointsList?.Count ?? 0) == 0))
             {
                 return false;
             }
