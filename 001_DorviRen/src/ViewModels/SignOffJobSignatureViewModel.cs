@@ -173,7 +173,7 @@ namespace DorviRen.ViewModels
             // Check Signature Exists
             var points = viewModelPage?.GetSignaturePoints().ToList();
 
-            if (string.IsNullOrEmpty(sSignedOffName) || points.Count == 0)
+            if (string.IsNullOrEmpty(sSignedOffName) || (points?.Count ?? 0) == 0)
             {
                 return false;
             }
