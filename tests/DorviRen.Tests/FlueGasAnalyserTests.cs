@@ -102,6 +102,12 @@ namespace DorviRen.Tests
             Assert.True(analyser.RunUntil(() => Shows("93.66 %")));
             Assert.True(Shows("45 PPM") && Shows("9.9 %") && Shows("0.0005") && Shows("20%") && Shows("160.5 °C"));
 
+            // LPG (propane) takes its own K1 (net 0.45) and K2 (13.79), then natural gas again.
+            TestPhone.Run("pick -#1 LPG");
+            Assert.True(analyser.RunUntil(() => Shows("93.70 %") && Shows("11.5 %")), Screen.Show());
+            TestPhone.Run("pick -#1 0");
+            Assert.True(analyser.RunUntil(() => Shows("93.66 %")));
+
             // Taps: gross efficiency, temperatures in °F.
             TestPhone.Run("tap 93.66 %");
             TestPhone.Run("tap 180.5 °C");
