@@ -585,6 +585,30 @@ namespace DorviRen.Tests
             using System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext") { ArgumentList = { sPdf, "-" }, RedirectStandardOutput = true });
             Assert.Contains("060.0 Hz", process.StandardOutput.ReadToEnd());
         }
+
+        /// <summary>
+        /// The clamp meter's live recording once its window is full: a line of the earlier dial position has no
+        /// points left to drop, and every sample is still recorded and graphed.
+        /// </summary>
+        [Fact]
+        public void ALiveRecordingPastItsWindowKeepsEverySample()
+        {
+            TestPhone.CreateApp();
+            DorviRen.App.SelectedReadingType = Resources.Enums.READINGTYPE.LIVECLAMPMETER;
+            Models.RecordModels.RecordGroup record = new Models.RecordModels.RecordGroup(true, false, 9999, true);
+            record.NEW_RECORD("DCV", "DCV");
+            record.NEW_RECORD("ACV", "ACV");
+            record.TimeChange(1);
+            record.Start(true);
+            for (int i = 0; i < 6; i++)
+            {
+                // One sample a second, as the meter sends them.
+                record.Time = DateTime.Now.AddSeconds(-1);
+                record.Record("230." + i, "V");
+            }
+            Assert.Equal(6, record.MainIndex);
+            Assert.Equal("230.5", record.Records[0].MAIN);
+        }
         #endregion
     }
 }
