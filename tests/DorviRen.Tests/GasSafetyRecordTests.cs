@@ -578,6 +578,21 @@ namespace DorviRen.Tests
             Assert.Equal(bNextEnabled, ((Button)Screen.Find("NEXT >", item => item.element is Button).element).IsEnabled);
         }
 
+        [Fact]
+        public void NextSafetyCheckPageLetsNextOnAfterBackFromAnEmptyTitle()
+        {
+            StartWithJob();
+            Tap("Add New Gas Safety Record");
+            WaitFor("GasSafetyRecordAddressesContentPage");
+            TestPhone.Run("tab 4");
+            Fill("Title", "");
+            Assert.False(((Button)Screen.Find("NEXT >", item => item.element is Button).element).IsEnabled);
+
+            TestPhone.Run("tab 3");
+            WaitFor("GasSafetyRecordNextSafetyCheckContentPage");
+            Assert.True(((Button)Screen.Find("NEXT >", item => item.element is Button).element).IsEnabled);
+        }
+
         [Theory]
         [InlineData("Yes", 1)]
         [InlineData("No", 0)]
