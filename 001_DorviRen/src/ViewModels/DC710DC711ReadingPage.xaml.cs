@@ -783,6 +783,7 @@ namespace DorviRen.ViewModels
         /// </summary>
         async void DisconnectAndGoBackXPages(int iNumberofPages = 1)
         {
+            progressDialog?.Hide();
             _userDialogs.ShowLoading("Please Wait");
 
             // Updates stop first so that no reads are in flight while devices are disconnected.
