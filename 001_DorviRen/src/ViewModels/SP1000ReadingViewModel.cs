@@ -1812,6 +1812,8 @@ namespace DorviRen.ViewModels
 
                 if (!selectedDevice.IsConnected)
                     ConnectToDevice(selectedDevice);
+                else
+                    _ = GetServicesAndCharacteristics(selectedDevice);
 
             }
         }
@@ -1951,10 +1953,9 @@ namespace DorviRen.ViewModels
                 await Adapter.DisconnectDeviceAsync(connectedDevice);
             }
 
+            // On a false result ConnectDeviceAsync has already gone back.
             if (await ConnectDeviceAsync(_selectedDevice, false))
                 await GetServicesAndCharacteristics(_selectedDevice);
-            else
-                DisconnectAndGoBackXPages(1);     // Cancelled...
         }
 
         /// <summary>
