@@ -609,6 +609,10 @@ namespace DorviRen.ViewModels
                 {
                     ConnectToDevice(selectedDevice);
                 }
+                else
+                {
+                    _ = GetServicesAndCharacteristics(selectedDevice);
+                }
             }
         }
         private void ClearDataReadyForNextDevice()
