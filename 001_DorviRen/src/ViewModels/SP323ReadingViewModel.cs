@@ -2316,6 +2316,11 @@ namespace DorviRen.ViewModels
                     _sBatteryPercentage = "----";
                 }
             }
+            catch
+            {
+                ColorBatteryPercentage = Color.Black;
+                _sBatteryPercentage = "----";
+            }
             finally
             {
                 semaphoreSlimBLE.Release();
@@ -2487,7 +2492,7 @@ namespace DorviRen.ViewModels
                         _timeSpanAvailableLogLogInterval = TimeSpan.Parse(sLoginInterval);
 
                         string sLoggingDateTimeString = sLoggingStartDate + " " + sLoggingStartTime;
-                        _dtAvailableLogStartDateTime = DateTime.ParseExact(sLoggingDateTimeString, "yyyy/MM/dd HH:mm:ss", null);
+                        _dtAvailableLogStartDateTime = DateTime.ParseExact(sLoggingDateTimeString, "yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture);
 
                         // ******************************************
                         // ****** SETUP TO FIND LAST LOG READING ******
@@ -2918,6 +2923,10 @@ namespace DorviRen.ViewModels
                 {
                     ConnectToDevice(selectedDevice);
                 }
+                else
+                {
+                    _ = GetServicesAndCharacteristics(selectedDevice);
+                }
             }
         }
 
@@ -3071,7 +3080,7 @@ namespace DorviRen.ViewModels
             }
             else
             {
-                DisconnectAndGoBackXPages(1);
+                // ConnectDeviceAsync has already gone back.
             }
         }
 
@@ -3437,6 +3446,7 @@ namespace DorviRen.ViewModels
 
         private async void DisconnectAndGoBackXPages(int iNumberofPages)
         {
+            progressDialog?.Hide();
             _userDialogs.ShowLoading("Please wait");
             await StopUpdatesAndTimersAsync();
             await StopUpdatesAndTimersSecondDeviceAsync();
