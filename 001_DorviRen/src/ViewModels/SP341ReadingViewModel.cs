@@ -1515,6 +1515,11 @@ namespace DorviRen.ViewModels
                     _sBatteryPercentage = "----";
                 }
             }
+            catch
+            {
+                ColorBatteryPercentage = Color.Black;
+                _sBatteryPercentage = "----";
+            }
             finally
             {
                 semaphoreSlimBLE?.Release();
@@ -1693,7 +1698,7 @@ namespace DorviRen.ViewModels
                         _timeSpanAvailableLogLogInterval = TimeSpan.Parse(sInt);
 
                         string sDateTime = sDate + " " + sTime;
-                        _dtAvailableLogStartDateTime = DateTime.ParseExact(sDateTime, "yyyy/MM/dd HH:mm:ss", null);
+                        _dtAvailableLogStartDateTime = DateTime.ParseExact(sDateTime, "yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture);
                         // Download is offered only while the device reports at least one stored
                         // log.
                         if (_iAvailableLogCurrentLogCount > 0)
@@ -2066,6 +2071,8 @@ namespace DorviRen.ViewModels
 
                 if (!selectedDevice.IsConnected)
                     ConnectToDevice(selectedDevice);
+                else
+                    _ = GetServicesAndCharacteristics(selectedDevice);
             }
         }
         private void ClearDataReadyForNextDevice()
@@ -2675,6 +2682,7 @@ namespace DorviRen.ViewModels
         #region DeviceConnectionManagement
         private async void DisconnectAndGoBackXPages(int iNumberofPages)
         {
+            progressDialog?.Hide();
             _userDialogs.ShowLoading("Please wait");
 
             await StopUpdatesAndTimersAsync();
@@ -2794,7 +2802,7 @@ namespace DorviRen.ViewModels
             }
             else
             {
-                DisconnectAndGoBackXPages(1);
+                // ConnectDeviceAsync has already gone back.
             }
         }
 
