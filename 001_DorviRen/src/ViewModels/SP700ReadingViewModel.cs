@@ -1629,6 +1629,11 @@ namespace DorviRen.ViewModels
                     _sBatteryPercentage = "----";   
                 }
             }
+            catch
+            {
+                ColorBatteryPercentage = Color.Black;
+                _sBatteryPercentage = "----";
+            }
             finally
             {
                 semaphoreSlimBLE.Release();
@@ -1793,7 +1798,7 @@ namespace DorviRen.ViewModels
 
                         _timeSpanAvailableLogLogInterval = TimeSpan.Parse(strInterval);
                         string strDateTime = strDate + " " + strTime;
-                        _dtAvailableLogStartDateTime = DateTime.ParseExact(strDateTime, "yyyy/MM/dd HH:mm:ss", null);
+                        _dtAvailableLogStartDateTime = DateTime.ParseExact(strDateTime, "yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
                         if (_iAvailableLogCurrentLogCount > 0)
                         {
@@ -1942,7 +1947,7 @@ namespace DorviRen.ViewModels
                                             }
 
                                             iLogNumberReceived = Convert.ToInt32(sReadingConstituents[0]);
-                                            dReceivedCO = Convert.ToDouble(sReadingConstituents[1]);
+                                            dReceivedCO = Convert.ToDouble(sReadingConstituents[1], System.Globalization.CultureInfo.InvariantCulture);
 
                                             // Log indexes must arrive in order starting at 0. A
                                             // gap or a repeat stops the download with
@@ -2208,6 +2213,10 @@ namespace DorviRen.ViewModels
                 {
                     ConnectToDevice(selectedDevice);
                 }
+                else
+                {
+                    _ = GetServicesAndCharacteristics(selectedDevice);
+                }
             }
         }
 
@@ -2337,7 +2346,7 @@ namespace DorviRen.ViewModels
             }
             else
             {
-                DisconnectAndGoBackXPages(1);
+                // ConnectDeviceAsync has already gone back.
             }
         }
 
@@ -2500,6 +2509,7 @@ namespace DorviRen.ViewModels
         /// </summary>
         async void DisconnectAndGoBackXPages(int iNumberofPages)
         {
+            progressDialog?.Hide();
             _userDialogs.ShowLoading("Please wait");
 
             await StopUpdatesAndTimersAsync();
