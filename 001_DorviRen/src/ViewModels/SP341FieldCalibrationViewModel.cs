@@ -731,6 +731,11 @@ namespace DorviRen.ViewModels
                     _sBatteryPercentage = "----";
                 }
             }
+            catch
+            {
+                ColorBatteryPercentage = Xamarin.Forms.Color.Black;
+                _sBatteryPercentage = "----";
+            }
             finally
             {
                 semaphoreSlimBLE.Release();
@@ -920,10 +925,14 @@ namespace DorviRen.ViewModels
 
                 RefreshPage();
 
-                // When the device is already connected, this path starts no service lookup.
+                // When the device is already connected, only its services are looked up.
                 if (!selectedDevice.IsConnected)
                 {
                     ConnectToDevice(selectedDevice);
+                }
+                else
+                {
+                    _ = GetServicesAndCharacteristics(selectedDevice);
                 }
             }
         }
@@ -994,7 +1003,7 @@ namespace DorviRen.ViewModels
             }
             else
             {
-                DisconnectAndGoBackXPages(1);
+                // ConnectDeviceAsync has already gone back.
             }
         }
 
@@ -1231,6 +1240,7 @@ namespace DorviRen.ViewModels
 
         private async void DisconnectAndGoBackXPages(int iNumberofPages)
         {
+            progressDialog?.Hide();
             // This shows a loading overlay. HideLoading below, and also in DisconnectDevice and
             // OnDeviceDisconnected, removes it.
             _userDialogs.ShowLoading("Please wait");
