@@ -283,11 +283,14 @@ namespace DorviRen.ViewModels
 
                 InitialiseAverageScreenForNewTest();
 
-                // A device already connected is not reconnected, and in that case services are not
-                // fetched on this path either.
+                // A device already connected is not reconnected; only its services are fetched.
                 if (!selectedDevice.IsConnected)
                 {
                     ConnectToDevice(selectedDevice);
+                }
+                else
+                {
+                    _ = GetServicesAndCharacteristics(selectedDevice);
                 }
             }
         }
@@ -473,8 +476,7 @@ namespace DorviRen.ViewModels
             }
             else
             {
-                // Go back to the scan Page
-                DisconnectAndGoBackXPages(1);
+                // ConnectDeviceAsync has already gone back.
             }
         }
 
@@ -685,6 +687,7 @@ namespace DorviRen.ViewModels
         /// </summary>
         private async void DisconnectAndGoBackXPages(int iNumberofPages)
         {
+            progressDialog?.Hide();
             _userDialogs.ShowLoading("Please wait");
 
             await StopUpdatesAndTimersAsync();
@@ -853,6 +856,11 @@ namespace DorviRen.ViewModels
                     ColorBatteryPercentage = Color.Black;
                     _sBatteryPercentage = "----";
                 }
+            }
+            catch
+            {
+                ColorBatteryPercentage = Color.Black;
+                _sBatteryPercentage = "----";
             }
             finally
             {
