@@ -1067,6 +1067,10 @@ namespace DorviRen.ViewModels
                 {
                     ConnectToDevice(selectedDevice);
                 }
+                else
+                {
+                    _ = GetServicesAndCharacteristics(selectedDevice);
+                }
             }
         }
 
@@ -1238,7 +1242,7 @@ namespace DorviRen.ViewModels
 			}
 			else
 			{
-				DisconnectAndGoBackXPages(1);
+				// ConnectDeviceAsync has already gone back.
 			}
 		}
 		/// <summary>
@@ -1401,6 +1405,7 @@ namespace DorviRen.ViewModels
 		/// </summary>
 		private async void DisconnectAndGoBackXPages(int iNumberofPages)
 		{
+			progressDialog?.Hide();
 			_userDialogs.ShowLoading("Please wait");
 			await StopUpdatesAndTimersAsync();
 
@@ -1856,6 +1861,11 @@ namespace DorviRen.ViewModels
                     ColorBatteryPercentage = Color.Black;
                     _sBatteryPercentage = "----";
                 }
+            }
+            catch
+            {
+                ColorBatteryPercentage = Color.Black;
+                _sBatteryPercentage = "----";
             }
             finally
             {
