@@ -183,6 +183,10 @@ namespace DorviRen.ViewModels
                 {
                     ConnectToDevice(selectedDevice);
                 }
+                else
+                {
+                    _ = GetServicesAndCharacteristics(selectedDevice);
+                }
             }
         }
 
@@ -293,7 +297,7 @@ namespace DorviRen.ViewModels
             }
             else
             {
-                DisconnectAndGoBackXPages(1);
+                // ConnectDeviceAsync has already gone back.
             }
         }
 
@@ -470,6 +474,7 @@ namespace DorviRen.ViewModels
         /// </summary>
         private async void DisconnectAndGoBackXPages(int iNumberofPages)
         {
+            progressDialog?.Hide();
             _userDialogs.ShowLoading("Please wait");
 
             await StopUpdatesAndTimersAsync();
@@ -2257,6 +2262,11 @@ namespace DorviRen.ViewModels
                     ColorBatteryPercentage = Color.Black;
                     _sBatteryPercentage = "----";
                 }
+            }
+            catch
+            {
+                ColorBatteryPercentage = Color.Black;
+                _sBatteryPercentage = "----";
             }
             finally
             {
