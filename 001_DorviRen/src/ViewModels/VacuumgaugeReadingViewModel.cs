@@ -664,6 +664,7 @@ namespace DorviRen.ViewModels
 				App.SelectedReadingType = READINGTYPE.LIVEVACUUMGAUGE;
 
 				if (!selectedDevice.IsConnected) { ConnectToDevice(selectedDevice); }
+				else { _selectedDevice = selectedDevice; _ = GetServicesAndCharacteristics(selectedDevice); }
 			}
 		}
 
@@ -991,7 +992,7 @@ namespace DorviRen.ViewModels
 			}
 			else
 			{
-				DisconnectAndGoBackXPages(1);
+				// ConnectDeviceAsync has already gone back.
 			}
 		}
 
@@ -1134,6 +1135,7 @@ namespace DorviRen.ViewModels
 		/// </summary>
 		private async void DisconnectAndGoBackXPages(int iNumberofPages)
 		{
+			progressDialog?.Hide();
 			_userDialogs.ShowLoading("Please wait");
 
 			await StopUpdatesAndTimersAsync();
