@@ -278,11 +278,16 @@ namespace DorviRen.ViewModels
 
                 App.SelectedReadingType = READINGTYPE.LIVECLAMPMETER;
 
-                // An already connected device skips the connect step, so services are not looked
-                // up again on this path.
+                // An already connected device skips the connect step; only its services are
+                // looked up.
                 if (!selectedDevice.IsConnected)
                 {
                     ConnectToDevice(selectedDevice);
+                }
+                else
+                {
+                    Device_Type = (App.SelectedDeviceType == DEVICETYPE.OBDELIA285)? CLAMPMETER_DEVICE_TYPE.OBDELIA285_BT: CLAMPMETER_DEVICE_TYPE.OBDELIA287;
+                    _ = GetServicesAndCharacteristics(selectedDevice);
                 }
             }
         }
@@ -383,7 +388,7 @@ namespace DorviRen.ViewModels
             }
             else
             {
-                DisconnectAndGoBackXPages(1);           // go back to scan screen
+                // ConnectDeviceAsync has already gone back.
             }
         }
 
