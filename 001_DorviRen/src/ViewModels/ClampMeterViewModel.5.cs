@@ -634,6 +634,7 @@ namespace DorviRen.ViewModels
         /// </summary>
         private async void DisconnectAndGoBackXPages(int iNumberofPages)
         {
+            progressDialog?.Hide();
             _userDialogs.ShowLoading("Please wait");
             await StopUpdatesAndTimersAsync();
             ClearMessage();
