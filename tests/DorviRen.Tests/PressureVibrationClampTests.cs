@@ -280,6 +280,51 @@ namespace DorviRen.Tests
             TestPhone.Run("tap Create Report");
             Assert.Contains("High Pressure,----", Instrument.EmailedCsv());
         }
+
+        [Fact]
+        public void AProbeStillConnectedWhenChosenIsRead()
+        {
+            TestPhone.CreateApp();
+            SimulatedDevice device = SimulatedRadio.AddDevice("SP670-6003", Guid.NewGuid());
+            TestPhone.Run("tap Tap to start Scanning for OBDELIA Smart Instruments");
+            Assert.True(Phone.RunUntil(() => Instrument.Shows("ListName[0]")));
+            // The scan could not let the probe go: it is still connected when its row is tapped.
+            SimulatedRadio.Adapter.ConnectToDeviceAsync(device);
+            TestPhone.Run("tap ListName[0]");
+            Assert.True(ManometerTests.RunWhileSending(() => Instrument.Shows("12.500"),
+                () => device.PushText(Instrument.guidReadingService, Instrument.guidReading, "12.5")), Screen.Show());
+        }
+        #endregion
+
+        #region Any instrument
+        [Theory]
+        [InlineData("SP670-6004")]
+        [InlineData("SP9080-3002")]
+        [InlineData("DC710-5556")]
+        [InlineData("SP1000-12346")]
+        [InlineData("SP323-101")]
+        [InlineData("SP341-501")]
+        [InlineData("SP555-101")]
+        [InlineData("SP565-101")]
+        [InlineData("SP597-901")]
+        [InlineData("SP700-778")]
+        [InlineData("605BT-4002")]
+        [InlineData("OBDELIA285-5002")]
+        public void AnInstrumentOutOfRangeWhenChosenGoesBackToTheScanList(string sName)
+        {
+            TestPhone.CreateApp();
+            SimulatedDevice device = SimulatedRadio.AddDevice(sName, Guid.NewGuid());
+            TestPhone.Run("tap Tap to start Scanning for OBDELIA Smart Instruments");
+            Assert.True(Phone.RunUntil(() => Instrument.Shows("ListName[0]")));
+            SimulatedRadio.RemoveDevice(device.Id);
+            TestPhone.Run("tap ListName[0]");
+
+            // "Cannot Connect", then back one page, to the scan list, with the Connecting box closed.
+            Assert.True(Phone.RunUntil(() => Acr.UserDialogs.UserDialogs.ShownDialogs.Any(dialog => dialog.ToString().Contains("Cannot Connect to the Selected Device"))));
+            Phone.Pump(2000);
+            Assert.True(AppStartTests.TopPage() is Pages.ScanPage, Screen.Show());
+            Assert.DoesNotContain(Acr.UserDialogs.UserDialogs.OpenDialogs, dialog => dialog.ToString().Contains("Connecting to"));
+        }
         #endregion
 
         #region Vacuum gauge
