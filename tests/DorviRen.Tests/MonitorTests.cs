@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using DorviRen.Resources.Enums;
 using PhoneHost;
@@ -436,6 +437,34 @@ namespace DorviRen.Tests
             logger.asData = new[] { "0:800 1:820 2:790" };
             Instruments.Tap("Download Log & Create Report");
             Assert.Equal(3, Instruments.Report().subReadings.Count);
+        }
+
+        [Theory]
+        [InlineData("SP1000-12345")]
+        [InlineData("SP700-777")]
+        public void LogDownloadOnACommaDecimalPhoneKeepsTheSamplesAndTheirTimes(string sName)
+        {
+            CultureInfo cultureBefore = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                SimulatedDevice device = Instruments.Start(sName, "FW:1.00-LOG");
+                FakeLogger logger = new FakeLogger(device, "L:2 D:2026/03/05 T:09/30/00 I:00/00/05 B:720 x");
+                logger.asData = new[] { "0:800.5 1:820.25" };
+                Instruments.Live(device, "5");
+                Instruments.Connect(0);
+                Instruments.Tab("Logger");
+                Instruments.Tap("Download Log & Create Report");
+
+                ReadingModel reading = Instruments.Report();
+                Assert.Equal(new double[] { 800.5, 820.25 }, reading.subReadings.Select(sub => sName.StartsWith("SP1000") ? sub.dCO2ReadingPPM : sub.dCOReadingPPM));
+                Assert.Equal(new DateTime(2026, 3, 5, 9, 30, 10), reading.subReadings[1].dtDateTimeReadingTaken);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = cultureBefore;
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
         }
 
         [Fact]
