@@ -28,7 +28,7 @@ namespace DorviRen.ViewModels
             var displayFontB = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 18, PdfSharp.Drawing.XFontStyleEx.Bold);
             var displayFontI = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 18, PdfSharp.Drawing.XFontStyleEx.Italic);
 
-            var odvFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 48, PdfSharp.Drawing.XFontStyleEx.Bold);
+            var deviceTypeFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 48, PdfSharp.Drawing.XFontStyleEx.Bold);
 
             var yValue = 0.0;
             var xValue = 0.0;
@@ -44,10 +44,10 @@ namespace DorviRen.ViewModels
             var sTextHeight = 0.0;
             var nColumnWidth = 0.0;
 
-            sTextHeight = odvFont.Height;
+            sTextHeight = deviceTypeFont.Height;
             // The device type is centred as a large heading across the usable width, with a rect
             // as tall as the font.
-            gfx.DrawString(sDeviceType, odvFont, PdfSharp.Drawing.XBrushes.Black, 
+            gfx.DrawString(sDeviceType, deviceTypeFont, PdfSharp.Drawing.XBrushes.Black, 
                         new PdfSharp.Drawing.XRect(xMargin, yValue, usableWidth, sTextHeight), PdfSharp.Drawing.XStringFormats.Center);
             yValue += sTextHeight;
 
@@ -394,7 +394,7 @@ namespace DorviRen.ViewModels
             var displayFontB = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 20, PdfSharp.Drawing.XFontStyleEx.Bold);
             var displayFontI = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 20, PdfSharp.Drawing.XFontStyleEx.Italic);
 
-            var odvFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 50, PdfSharp.Drawing.XFontStyleEx.Bold);
+            var deviceTypeFont = new PdfSharp.Drawing.XFont(sDefaultSystemFont, 50, PdfSharp.Drawing.XFontStyleEx.Bold);
 
             // yValue is the top of the next row. Each row adds its own height, and there is no
             // page-height check.
@@ -407,8 +407,8 @@ namespace DorviRen.ViewModels
 
             var sTextHeight = 0.0;
 
-            sTextHeight = odvFont.Height;
-            gfx.DrawString(sDeviceType, odvFont, PdfSharp.Drawing.XBrushes.Black,
+            sTextHeight = deviceTypeFont.Height;
+            gfx.DrawString(sDeviceType, deviceTypeFont, PdfSharp.Drawing.XBrushes.Black,
                         new PdfSharp.Drawing.XRect(xMargin, yValue, usableWidth, sTextHeight), PdfSharp.Drawing.XStringFormats.Center);
             yValue += sTextHeight;
 
