@@ -16,138 +16,138 @@ namespace DorviRen.ViewModels
         public void CreateAmbientAirReadingReportPDF(ref XGraphics gfx, PdfPage page)
         {
             string defaultSystemFont = DependencyService.Get<ISystemHelper>().GetDefaultSystemFont();
-            XFont font = new XFont(defaultSystemFont, 20.0);
+            XFont textFont = new XFont(defaultSystemFont, 20.0);
             new XFont(defaultSystemFont, 20.0, XFontStyle.Bold);
             new XFont(defaultSystemFont, 20.0, XFontStyle.Italic);
-            XFont font2 = new XFont(defaultSystemFont, 30.0, XFontStyle.Bold);
-            XFont font3 = new XFont(defaultSystemFont, 25.0, XFontStyle.Bold);
+            XFont titleFont = new XFont(defaultSystemFont, 30.0, XFontStyle.Bold);
+            XFont subtitleFont = new XFont(defaultSystemFont, 25.0, XFontStyle.Bold);
             // This is the vertical cursor. Each row is drawn at the current value, and then the
             // row height is added so the next row starts below it.
-            double num = 0.0;
+            double dCurrentYCursorPosition = 0.0;
             // The left edge sits 10% of the page width in from the left, and the right edge 10% in
             // from the right. For a 595-point-wide page this gives 59.5 and 535.5, so every row is
             // 476 points wide.
-            double num2 = (double)page.Width / 100.0 * 10.0;
-            double num3 = (double)page.Width - (double)page.Width / 100.0 * 10.0;
-            double width = num3 - num2;
+            double dLeftEdge = (double)page.Width / 100.0 * 10.0;
+            double dRightEdge = (double)page.Width - (double)page.Width / 100.0 * 10.0;
+            double width = dRightEdge - dLeftEdge;
             double height = 0.0;
-            num += 15.0;
-            height = font2.Height;
-            gfx.DrawString(sAmbientAirReportTitle ?? "", font2, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.Center);
+            dCurrentYCursorPosition += 15.0;
+            height = titleFont.Height;
+            gfx.DrawString(sAmbientAirReportTitle ?? "", titleFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.Center);
             // The fixed 15- and 5-point steps around each rule set the gap above and below the
             // separator line. Change them in pairs to keep the spacing symmetric.
-            num += height;
-            num += 15.0;
-            gfx.DrawLine(XPens.Black, new XPoint(num2, num), new XPoint(num3, num));
-            num += 5.0;
+            dCurrentYCursorPosition += height;
+            dCurrentYCursorPosition += 15.0;
+            gfx.DrawLine(XPens.Black, new XPoint(dLeftEdge, dCurrentYCursorPosition), new XPoint(dRightEdge, dCurrentYCursorPosition));
+            dCurrentYCursorPosition += 5.0;
             // The comparison is only against the empty string. A null job ID still passes, and the
             // row is drawn with the label and a blank value.
             if (sJobID != "")
             {
-                height = font.Height;
+                height = textFont.Height;
                 // The label and the value share the same rectangle. CenterLeft and CenterRight
                 // place them at opposite ends of one line, so a long label and a long value can
                 // overlap.
-                gfx.DrawString(sJobIDTitle + ":", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterLeft);
-                gfx.DrawString(sJobID ?? "", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterRight);
-                num += height;
+                gfx.DrawString(sJobIDTitle + ":", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterLeft);
+                gfx.DrawString(sJobID ?? "", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterRight);
+                dCurrentYCursorPosition += height;
             }
-            height = font.Height;
-            gfx.DrawString(sReferenceIDTitle + ":", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterLeft);
-            gfx.DrawString(sReferenceID ?? "", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterRight);
-            num += height;
-            height = font.Height;
-            gfx.DrawString(sDateTimeTakenTitle + ":", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterLeft);
-            gfx.DrawString(sDateTimeReadingTaken ?? "", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterRight);
-            num += height;
-            num += 5.0;
-            gfx.DrawLine(XPens.Black, new XPoint(num2, num), new XPoint(num3, num));
-            num += 15.0;
-            height = font3.Height;
-            gfx.DrawString(sAmbientAirTitle ?? "", font3, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.Center);
-            num += height;
-            num += 15.0;
-            gfx.DrawLine(XPens.Black, new XPoint(num2, num), new XPoint(num3, num));
-            num += 5.0;
+            height = textFont.Height;
+            gfx.DrawString(sReferenceIDTitle + ":", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterLeft);
+            gfx.DrawString(sReferenceID ?? "", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterRight);
+            dCurrentYCursorPosition += height;
+            height = textFont.Height;
+            gfx.DrawString(sDateTimeTakenTitle + ":", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterLeft);
+            gfx.DrawString(sDateTimeReadingTaken ?? "", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterRight);
+            dCurrentYCursorPosition += height;
+            dCurrentYCursorPosition += 5.0;
+            gfx.DrawLine(XPens.Black, new XPoint(dLeftEdge, dCurrentYCursorPosition), new XPoint(dRightEdge, dCurrentYCursorPosition));
+            dCurrentYCursorPosition += 15.0;
+            height = subtitleFont.Height;
+            gfx.DrawString(sAmbientAirTitle ?? "", subtitleFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.Center);
+            dCurrentYCursorPosition += height;
+            dCurrentYCursorPosition += 15.0;
+            gfx.DrawLine(XPens.Black, new XPoint(dLeftEdge, dCurrentYCursorPosition), new XPoint(dRightEdge, dCurrentYCursorPosition));
+            dCurrentYCursorPosition += 5.0;
             // Each sensor section appears only when its flag on the current reading is set. Any
             // combination, including none, is valid, and the following sections move up to fill
             // the gap.
             if (currentReading.bAmbientAirSP1000Enabled)
             {
-                height = font.Height;
-                gfx.DrawString(sSP1000BLESerialNumberValue ?? "", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.Center);
-                num += height;
-                height = font.Height;
-                gfx.DrawString(sCarbonDioxideTitle + ":", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterLeft);
+                height = textFont.Height;
+                gfx.DrawString(sSP1000BLESerialNumberValue ?? "", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.Center);
+                dCurrentYCursorPosition += height;
+                height = textFont.Height;
+                gfx.DrawString(sCarbonDioxideTitle + ":", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterLeft);
                 // The value is painted with the brush for its alarm level, while the label stays
                 // black. Only the CO2 and CO readings are coloured; humidity and temperatures are
                 // always black.
-                gfx.DrawString(sCO2ReadingPPM ?? "", font, GetPDFCO2ReadingTextColor, new XRect(num2, num, width, height), XStringFormats.CenterRight);
-                num += height;
-                num += 5.0;
-                gfx.DrawLine(XPens.Black, new XPoint(num2, num), new XPoint(num3, num));
-                num += 5.0;
+                gfx.DrawString(sCO2ReadingPPM ?? "", textFont, GetPDFCO2ReadingTextColor, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterRight);
+                dCurrentYCursorPosition += height;
+                dCurrentYCursorPosition += 5.0;
+                gfx.DrawLine(XPens.Black, new XPoint(dLeftEdge, dCurrentYCursorPosition), new XPoint(dRightEdge, dCurrentYCursorPosition));
+                dCurrentYCursorPosition += 5.0;
             }
             if (currentReading.bAmbientAirSP700Enabled)
             {
-                height = font.Height;
-                gfx.DrawString(sSP700BLESerialNumberValue ?? "", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.Center);
-                num += height;
-                height = font.Height;
-                gfx.DrawString(sCarbonMonoxideTitle + ":", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterLeft);
-                gfx.DrawString(sCOReadingPPM ?? "", font, GetPDFCOReadingTextColor, new XRect(num2, num, width, height), XStringFormats.CenterRight);
-                num += height;
-                num += 5.0;
-                gfx.DrawLine(XPens.Black, new XPoint(num2, num), new XPoint(num3, num));
-                num += 5.0;
+                height = textFont.Height;
+                gfx.DrawString(sSP700BLESerialNumberValue ?? "", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.Center);
+                dCurrentYCursorPosition += height;
+                height = textFont.Height;
+                gfx.DrawString(sCarbonMonoxideTitle + ":", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterLeft);
+                gfx.DrawString(sCOReadingPPM ?? "", textFont, GetPDFCOReadingTextColor, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterRight);
+                dCurrentYCursorPosition += height;
+                dCurrentYCursorPosition += 5.0;
+                gfx.DrawLine(XPens.Black, new XPoint(dLeftEdge, dCurrentYCursorPosition), new XPoint(dRightEdge, dCurrentYCursorPosition));
+                dCurrentYCursorPosition += 5.0;
             }
             // This section has two groups separated by a rule: first measured humidity and
             // dry-bulb temperature, then wet-bulb and dew point.
             if (currentReading.bAmbientAirSP597Enabled)
             {
-                height = font.Height;
-                gfx.DrawString(sSP597BLESerialNumberValue ?? "", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.Center);
-                num += height;
-                height = font.Height;
-                gfx.DrawString(sRelativeHumidityTitle + ":", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterLeft);
-                gfx.DrawString(sHumidityReadingCurrentUnits ?? "", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterRight);
-                num += height;
-                height = font.Height;
-                gfx.DrawString(sDryBulbTemperatureTitle + ":", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterLeft);
-                gfx.DrawString(sTemperatureReadingCurrentUnits ?? "", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterRight);
-                num += height;
-                num += 5.0;
-                gfx.DrawLine(XPens.Black, new XPoint(num2, num), new XPoint(num3, num));
-                num += 5.0;
-                height = font.Height;
-                gfx.DrawString(sWetBulbTemperatureTitle + ":", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterLeft);
-                gfx.DrawString(sWetBulbTemperatureReadingCurrentUnits ?? "", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterRight);
-                num += height;
-                height = font.Height;
-                gfx.DrawString(sDewPointTemperatureTitle + ":", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterLeft);
-                gfx.DrawString(sDewPointTemperatureReadingCurrentUnits ?? "", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.CenterRight);
-                num += height;
-                num += 5.0;
-                gfx.DrawLine(XPens.Black, new XPoint(num2, num), new XPoint(num3, num));
-                num += 5.0;
+                height = textFont.Height;
+                gfx.DrawString(sSP597BLESerialNumberValue ?? "", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.Center);
+                dCurrentYCursorPosition += height;
+                height = textFont.Height;
+                gfx.DrawString(sRelativeHumidityTitle + ":", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterLeft);
+                gfx.DrawString(sHumidityReadingCurrentUnits ?? "", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterRight);
+                dCurrentYCursorPosition += height;
+                height = textFont.Height;
+                gfx.DrawString(sDryBulbTemperatureTitle + ":", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterLeft);
+                gfx.DrawString(sTemperatureReadingCurrentUnits ?? "", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterRight);
+                dCurrentYCursorPosition += height;
+                dCurrentYCursorPosition += 5.0;
+                gfx.DrawLine(XPens.Black, new XPoint(dLeftEdge, dCurrentYCursorPosition), new XPoint(dRightEdge, dCurrentYCursorPosition));
+                dCurrentYCursorPosition += 5.0;
+                height = textFont.Height;
+                gfx.DrawString(sWetBulbTemperatureTitle + ":", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterLeft);
+                gfx.DrawString(sWetBulbTemperatureReadingCurrentUnits ?? "", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterRight);
+                dCurrentYCursorPosition += height;
+                height = textFont.Height;
+                gfx.DrawString(sDewPointTemperatureTitle + ":", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterLeft);
+                gfx.DrawString(sDewPointTemperatureReadingCurrentUnits ?? "", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.CenterRight);
+                dCurrentYCursorPosition += height;
+                dCurrentYCursorPosition += 5.0;
+                gfx.DrawLine(XPens.Black, new XPoint(dLeftEdge, dCurrentYCursorPosition), new XPoint(dRightEdge, dCurrentYCursorPosition));
+                dCurrentYCursorPosition += 5.0;
             }
             // The location row is skipped when it is empty, but the accuracy and app-location rows
             // below are always drawn.
             if (sGPSLocation != "")
             {
-                height = font.Height;
-                gfx.DrawString(sGPSLocation ?? "", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.Center);
-                num += height;
+                height = textFont.Height;
+                gfx.DrawString(sGPSLocation ?? "", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.Center);
+                dCurrentYCursorPosition += height;
             }
-            height = font.Height;
-            gfx.DrawString(sGPSAccuracy ?? "", font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.Center);
-            num += height;
-            height = font.Height;
-            gfx.DrawString(sReportProducedWithAppLocationSetToTitle + ": " + sAppLocation, font, XBrushes.Black, new XRect(num2, num, width, height), XStringFormats.Center);
-            num += height;
-            num += 5.0;
-            gfx.DrawLine(XPens.Black, new XPoint(num2, num), new XPoint(num3, num));
-            num += 5.0;
+            height = textFont.Height;
+            gfx.DrawString(sGPSAccuracy ?? "", textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.Center);
+            dCurrentYCursorPosition += height;
+            height = textFont.Height;
+            gfx.DrawString(sReportProducedWithAppLocationSetToTitle + ": " + sAppLocation, textFont, XBrushes.Black, new XRect(dLeftEdge, dCurrentYCursorPosition, width, height), XStringFormats.Center);
+            dCurrentYCursorPosition += height;
+            dCurrentYCursorPosition += 5.0;
+            gfx.DrawLine(XPens.Black, new XPoint(dLeftEdge, dCurrentYCursorPosition), new XPoint(dRightEdge, dCurrentYCursorPosition));
+            dCurrentYCursorPosition += 5.0;
         }
 
         /// <summary>
