@@ -168,7 +168,7 @@ namespace DorviRen.ViewModels
             int colWidth = 0;
             string startTable = Mode == 0 ? "<tr align =\"center\">\n" : "";
             string endTable = Mode == 0 ? "</tr>\n" : "--------------------------------\n";
-            string ea = Mode == 0 ? "</font ></td >\n" : "\n";
+            string endCell = Mode == 0 ? "</font ></td >\n" : "\n";
             string fuel = "";
             string tableStr = "";
             string[][] tables = null;
@@ -265,7 +265,7 @@ namespace DorviRen.ViewModels
 
                     if (Mode == 0)
                     {
-                        tableStr += ea;
+                        tableStr += endCell;
                     }
                 }
 
