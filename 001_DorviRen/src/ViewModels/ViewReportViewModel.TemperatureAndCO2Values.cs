@@ -722,9 +722,9 @@ namespace DorviRen.ViewModels
                     return ("----");
                 }
 
-                int iMins = (int)(currentReading.iAmbientCO2TestTotalTimeSecs / 60);
+                int iMins = currentReading.iAmbientCO2TestTotalTimeSecs / 60;
                 string sMins = iMins == 1 ? "Min" : "Mins";
-                int iSecs = (int)(currentReading.iAmbientCO2TestTotalTimeSecs % 60);
+                int iSecs = currentReading.iAmbientCO2TestTotalTimeSecs % 60;
                 string sSecs = iSecs == 1 ? "Sec" : "Secs";
 
                 if (iMins > 0)
