@@ -445,16 +445,16 @@ namespace DorviRen.ViewModels
         /// <summary>
         /// The iOS layout, which has no padding below the buttons.
         /// </summary>
-        private bool asw => Device.RuntimePlatform == Device.iOS;
+        private bool bIsIOS => Device.RuntimePlatform == Device.iOS;
 
         /// <summary>
-        /// On the asw layout the padding below the buttons is 0; otherwise it is 10 scaled.
+        /// On iOS the padding below the buttons is 0; otherwise it is 10 scaled.
         /// </summary>
-        public int iBelowButtonPadding { get { return !(asw) ? App.ScaleSize(10) : 0; } }
-        public int iButtonMargin { get { return !(asw) ? App.ScaleSize(4) : App.ScaleSize(4); } }
-        public int iButtonPadding { get { return !(asw) ? App.ScaleSize(15) : App.ScaleSize(15); } }
-        public int iButtonCornerRadius { get { return !(asw) ? App.ScaleSize(15) : App.ScaleSize(15); } }
-        public int iButtonBorderWidth { get { return !(asw) ? App.ScaleSize(1) : App.ScaleSize(1); } }
+        public int iBelowButtonPadding { get { return !(bIsIOS) ? App.ScaleSize(10) : 0; } }
+        public int iButtonMargin { get { return !(bIsIOS) ? App.ScaleSize(4) : App.ScaleSize(4); } }
+        public int iButtonPadding { get { return !(bIsIOS) ? App.ScaleSize(15) : App.ScaleSize(15); } }
+        public int iButtonCornerRadius { get { return !(bIsIOS) ? App.ScaleSize(15) : App.ScaleSize(15); } }
+        public int iButtonBorderWidth { get { return !(bIsIOS) ? App.ScaleSize(1) : App.ScaleSize(1); } }
         public int iCornerRadius { get { return App.ScaleSize(15); } }
 
         public Color i_ButtonColor_Rec { get => buttonColor_Rec; set => AutoSetProperty(ref buttonColor_Rec, value); }
@@ -463,11 +463,11 @@ namespace DorviRen.ViewModels
         public Color i_ButtonColor_Range { get => buttonColor_Range; set => AutoSetProperty(ref buttonColor_Range, value); }
         public Color i_ButtonColor_Function { get => buttonColor_Function; set => AutoSetProperty(ref buttonColor_Function, value); }
         public Color i_ButtonColor_Inrush { get => buttonColor_Inrush; set => AutoSetProperty(ref buttonColor_Inrush, value); }
-        public int iButtonFontSize { get { return !(asw) ? App.ScaleSize(10) : App.ScaleSize(10); } }
-        public int iLiveClampmeterTitleFontSize { get => !(asw) ? App.ScaleSize(15) : App.ScaleSize(15); }
-        public int iClampMeterValueTitleFontSize { get => !(asw) ? App.ScaleSize(17) : App.ScaleSize(17); }
-        public int iClampMeterUnitFontSize { get => !(asw) ? App.ScaleSize(12) : App.ScaleSize(12); }
-        public int iClampMeterValueFontSize { get => !(asw) ? App.ScaleSize(28) : App.ScaleSize(28); }
+        public int iButtonFontSize { get { return !(bIsIOS) ? App.ScaleSize(10) : App.ScaleSize(10); } }
+        public int iLiveClampmeterTitleFontSize { get => !(bIsIOS) ? App.ScaleSize(15) : App.ScaleSize(15); }
+        public int iClampMeterValueTitleFontSize { get => !(bIsIOS) ? App.ScaleSize(17) : App.ScaleSize(17); }
+        public int iClampMeterUnitFontSize { get => !(bIsIOS) ? App.ScaleSize(12) : App.ScaleSize(12); }
+        public int iClampMeterValueFontSize { get => !(bIsIOS) ? App.ScaleSize(28) : App.ScaleSize(28); }
 
         public Rectangle LayoutBounds_Display_LCD { get => layoutBounds_Display_LCD; set => AutoSetProperty(ref layoutBounds_Display_LCD, value); }
         public Rectangle LayoutBounds_Display_Button { get => layoutBounds_Display_Button; set => AutoSetProperty(ref layoutBounds_Display_Button, value); }
