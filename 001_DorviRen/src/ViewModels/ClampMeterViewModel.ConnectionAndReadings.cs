@@ -54,16 +54,16 @@ namespace DorviRen.ViewModels
         string liveRECSource = "bt_rec";
         int mainRow = 1, mainRowSpan = 1;
 
-        String sClampMeter_Main_Reading = "----",
+        String sClampMeter_Main_Reading = valueClear,
                sClampMeter_Sub_Reading = "",
                sClampMeter_Seg_Main_Reading = "",
                sClampMeter_Seg_Sub_Reading = "",
-               sClampMeter_Rel_Reading = "----",
-               sClampMeter_REC_MAX_Reading = "----",
-               sClampMeter_REC_MIN_Reading = "----",
-               sClampMeter_REC_AVG_Reading = "----",
-               sClampMeter_INRUSH_Reading = "----",
-               sClampMeter_HOLD_Reading = "----",
+               sClampMeter_Rel_Reading = valueClear,
+               sClampMeter_REC_MAX_Reading = valueClear,
+               sClampMeter_REC_MIN_Reading = valueClear,
+               sClampMeter_REC_AVG_Reading = valueClear,
+               sClampMeter_INRUSH_Reading = valueClear,
+               sClampMeter_HOLD_Reading = valueClear,
                sClampMeter_Main_Unit = "";
         String sClampMeter_Sub_Unit { get; set; } = "";
         public double ClampMeter_Main_DReading { get; set; } = double.NaN;
