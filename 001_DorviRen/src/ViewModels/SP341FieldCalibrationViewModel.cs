@@ -802,10 +802,10 @@ namespace DorviRen.ViewModels
                 {
                     var valueread = await lastcalibreadCharacteristic.ReadAsync();
 
-                    var calende9s = lastcalibreadCharacteristic?.StringValue;
+                    var sCalibrationDateText = lastcalibreadCharacteristic?.StringValue;
                     // The format must match the one SendCalibrateDate writes, yyyy/MM/dd. Any read
                     // or parse failure leaves MinValue, and the date shows as "-------" in red.
-                    _dtLastCalibrationDate = DateTime.ParseExact(calende9s, "yyyy/MM/dd", null);
+                    _dtLastCalibrationDate = DateTime.ParseExact(sCalibrationDateText, "yyyy/MM/dd", null);
 
                     CalDueDateValueTextColor = Xamarin.Forms.Color.Green;
                 }
