@@ -692,8 +692,7 @@ namespace DorviRen.ViewModels
 
                     if (yy != null)
                     {
-                        var pp1 = yy;
-                        foreach (var jj in pp1)
+                        foreach (var jj in yy)
                         {
                             // Only the first byte is used (Battery Level, 0 to 100). Above 50 is
                             // green, 26 to 50 is orange, and 25 or below is red.
