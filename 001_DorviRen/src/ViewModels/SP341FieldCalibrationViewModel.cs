@@ -664,7 +664,7 @@ namespace DorviRen.ViewModels
                 sSerialNumber = "";
                 if (serialnumberCharacteristic != null)
                 {
-                    var valueread = await serialnumberCharacteristic.ReadAsync();
+                    await serialnumberCharacteristic.ReadAsync();
                     sSerialNumber = serialnumberCharacteristic?.StringValue;
                 }
             }
@@ -757,7 +757,7 @@ namespace DorviRen.ViewModels
                 sFWVersion = "";
                 if (fwversionCharacteristic != null)
                 {
-                    var valueread = await fwversionCharacteristic.ReadAsync();
+                    await fwversionCharacteristic.ReadAsync();
                     sFWVersion = fwversionCharacteristic?.StringValue;
                 }
             }
@@ -799,7 +799,7 @@ namespace DorviRen.ViewModels
 
                 if (lastcalibreadCharacteristic != null)
                 {
-                    var valueread = await lastcalibreadCharacteristic.ReadAsync();
+                    await lastcalibreadCharacteristic.ReadAsync();
 
                     var sCalibrationDateText = lastcalibreadCharacteristic?.StringValue;
                     // The format must match the one SendCalibrateDate writes, yyyy/MM/dd. Any read
