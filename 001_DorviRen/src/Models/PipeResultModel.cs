@@ -354,7 +354,7 @@ namespace DorviRen.Models
         /// Returns the picker captions as a row, the pressure as a second row, and a text header
         /// such as "A,B,0.1234-".
         /// </summary>
-        public (StackLayout graph, StackLayout creen, string header) ViewOut()
+        public (StackLayout graph, StackLayout pressure, string header) ViewOut()
         {
             string header = "";
             var Source_StackLayout = new StackLayout

@@ -390,9 +390,9 @@ namespace DorviRen.ViewModels
         {
             foreach (PipeResultModel result in PipeResults)
             {
-                (StackLayout graph, StackLayout creen, string header) = result.ViewOut();
+                (StackLayout graph, StackLayout pressure, string header) = result.ViewOut();
                 flowchart.Children.Add(graph);
-                flowchartResult.Children.Add(creen);
+                flowchartResult.Children.Add(pressure);
             }
         }
 
