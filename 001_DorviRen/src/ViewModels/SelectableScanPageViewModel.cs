@@ -309,34 +309,34 @@ namespace DorviRen.ViewModels
                     string[] sRemoved = device?.Name?.Split(' ');
                     string[] sPathRemoved = device?.Name?.Split('-');
 
-                    string dee;
-                    string son;
+                    string sModel;
+                    string sSerialNumber;
                     if ((sRemoved!= null) && (sRemoved.Length == 2))
                     {
-                        dee = sRemoved[0];
-                        son = sRemoved[1];
+                        sModel = sRemoved[0];
+                        sSerialNumber = sRemoved[1];
                     }
                     else
                     {
-                        dee = sPathRemoved[0];
-                        son = sPathRemoved[1];
+                        sModel = sPathRemoved[0];
+                        sSerialNumber = sPathRemoved[1];
                     }
 
                     // A device passes only if the flag for its model is set. DC710 also accepts
                     // the advertised model "smartFGA".
-                    if (!((bShow608BT && dee.Equals("608BT")) ||
-                          (bShow605BT && dee.Equals("605BT")) ||
-                          (bShowSP620 && dee.Equals("SP620")) ||
-                          (bShowDC710 && dee.Equals("smartFGA")) ||
-                          (bShowDC710 && dee.Equals("DC710")) ||
-                          (bShowSP1000 && (dee.Equals("SP1000"))) ||
-                          (bShowSP341 && (dee.Equals("SP341"))) ||
-                          (bShowSP565 && (dee.Equals("SP565"))) || 
-                          (bShowSP555 && (dee.Equals("SP555"))) ||
-                          (bShowSP700 && (dee.Equals("SP700"))) ||
-                          (bShowSP323 && (dee.Equals("SP323"))) ||
-                          (bShowSP670 && (dee.Equals("SP670"))) ||
-                          (bShowSP597 && (dee.Equals("SP597"))) 
+                    if (!((bShow608BT && sModel.Equals("608BT")) ||
+                          (bShow605BT && sModel.Equals("605BT")) ||
+                          (bShowSP620 && sModel.Equals("SP620")) ||
+                          (bShowDC710 && sModel.Equals("smartFGA")) ||
+                          (bShowDC710 && sModel.Equals("DC710")) ||
+                          (bShowSP1000 && (sModel.Equals("SP1000"))) ||
+                          (bShowSP341 && (sModel.Equals("SP341"))) ||
+                          (bShowSP565 && (sModel.Equals("SP565"))) || 
+                          (bShowSP555 && (sModel.Equals("SP555"))) ||
+                          (bShowSP700 && (sModel.Equals("SP700"))) ||
+                          (bShowSP323 && (sModel.Equals("SP323"))) ||
+                          (bShowSP670 && (sModel.Equals("SP670"))) ||
+                          (bShowSP597 && (sModel.Equals("SP597"))) 
                           ))
                         return;
 
@@ -346,12 +346,12 @@ namespace DorviRen.ViewModels
                     // device id.
                     if (deviceFound != null)
                     {
-                        deviceFound.Update(null, dee, son);
+                        deviceFound.Update(null, sModel, sSerialNumber);
                         RaisePropertyChanged(nameof(currentDeviceList));
                     }
                     else
                     {
-                        currentDeviceList.Add(new DeviceListItemModel(device, dee, son));
+                        currentDeviceList.Add(new DeviceListItemModel(device, sModel, sSerialNumber));
                         RaisePropertyChanged(nameof(currentDeviceList));
                     }
 
@@ -361,12 +361,12 @@ namespace DorviRen.ViewModels
 
                     if (deviceDisplayFound != null)
                     {
-                        deviceDisplayFound.Update(null, dee, son);
+                        deviceDisplayFound.Update(null, sModel, sSerialNumber);
                         RaisePropertyChanged(nameof(displayDeviceList));
                     }
                     else
                     {
-                        displayDeviceList.Add(new DeviceListItemModel(device, dee, son));
+                        displayDeviceList.Add(new DeviceListItemModel(device, sModel, sSerialNumber));
                         RaisePropertyChanged(nameof(displayDeviceList));
                     }
                 }
