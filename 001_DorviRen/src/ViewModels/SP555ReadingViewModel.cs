@@ -557,14 +557,11 @@ namespace DorviRen.ViewModels
             {
                 try
                 {
-                    IService srvx = await device.Device.GetServiceAsync(serviceUUID);
-                    Service = srvx;
+                    Service = await device.Device.GetServiceAsync(serviceUUID);
 
-                    srvx = await device.Device.GetServiceAsync(batteryserviceUUID);
-                    BatteryService = srvx;
+                    BatteryService = await device.Device.GetServiceAsync(batteryserviceUUID);
 
-                    srvx = await device.Device.GetServiceAsync(deviceserviceUUID);
-                    DeviceService = srvx;
+                    DeviceService = await device.Device.GetServiceAsync(deviceserviceUUID);
                 }
                 catch (Exception ex)
                 {
