@@ -3103,7 +3103,7 @@ namespace DorviRen.ViewModels
                 if (App.VMLocator.AlertPageVM.bVisible == false)
                 {
                     App.VMLocator.AlertPageVM.bVisible = true;
-                    AlertPage im = new AlertPage();
+                    AlertPage alertPage = new AlertPage();
 
                     App.VMLocator.AlertPageVM.enumAlertType = ALERTPAGETYPE.REMINDERMESSAGE;
                     App.VMLocator.AlertPageVM.SetTitleText(TextHelper.sReminderMessage);
@@ -3114,7 +3114,7 @@ namespace DorviRen.ViewModels
 
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(im);
+                        await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(alertPage);
                     });
                 }
             }
