@@ -2562,7 +2562,7 @@ namespace DorviRen.ViewModels
             Int32 iCurrentLogIndex = 0;
             Double dCurrentTemperatureC = 0.0;
 
-            bool brc = false;
+            bool bRecordsFound = false;
             string[] sReadings = null;
 
             DateTime dtSubReadingTakenDateTime = _dtAvailableLogStartDateTime;      // We Are Calculating the Time anyway !
@@ -2611,22 +2611,22 @@ namespace DorviRen.ViewModels
                             // Remove Whitespace
                             sResult = sResult.Trim();
                             // Extract Record, Index and Temperature Info
-                            brc = false;
+                            bRecordsFound = false;
                             // A packet holds either several space-separated "index:temperature"
                             // records or a single record with no space. Anything else is treated
                             // as an extraction error.
                             if (sResult.Contains(" "))
                             {
                                 sReadings = sResult.Split(' ');
-                                brc = true;
+                                bRecordsFound = true;
                             }
                             else if (sResult.Contains(":"))
                             {
                                 sReadings = new string[1];
                                 sReadings[0] = sResult;
-                                brc = true;
+                                bRecordsFound = true;
                             }
-                            if (brc)
+                            if (bRecordsFound)
                             {
                                 bool bStopReading = false;
                                 foreach (string sReading in sReadings)
