@@ -2648,16 +2648,16 @@ namespace DorviRen.ViewModels
                                                 if (iCurrentReadLogCount == iCurrentLogIndex)
                                                 {
                                                     // Create the subReading and Add to list
-                                                    SubReadingModel srm = new SubReadingModel();
-                                                    srm.guidItemID = Guid.NewGuid();
+                                                    SubReadingModel subReading = new SubReadingModel();
+                                                    subReading.guidItemID = Guid.NewGuid();
                                                     // Timestamps are computed rather than read. Record n
                                                     // is stamped start + (n+1) × interval, so with a 5 s
                                                     // interval and a 10:00:00 start, record 0 gets
                                                     // 10:00:05.
                                                     dtSubReadingTakenDateTime = dtSubReadingTakenDateTime + _timeSpanAvailableLogLogInterval;
-                                                    srm.dtDateTimeReadingTaken = dtSubReadingTakenDateTime;
-                                                    srm.dTemperatureReadingDegsC = dCurrentTemperatureC;
-                                                    currentReading.subReadings.Add(srm);
+                                                    subReading.dtDateTimeReadingTaken = dtSubReadingTakenDateTime;
+                                                    subReading.dTemperatureReadingDegsC = dCurrentTemperatureC;
+                                                    currentReading.subReadings.Add(subReading);
 
                                                     // Update Counter
                                                     iCurrentReadLogCount = iCurrentReadLogCount + 1;
