@@ -2336,9 +2336,9 @@ namespace DorviRen.ViewModels
             _selectedDevice = selectedDevice;
 
             // Any device already connected is dropped first, so only the selected meter is linked.
-            foreach (var cod in Adapter.ConnectedDevices)
+            foreach (var connectedDevice in Adapter.ConnectedDevices)
             {
-                await Adapter.DisconnectDeviceAsync(cod);
+                await Adapter.DisconnectDeviceAsync(connectedDevice);
             }
             if (await ConnectDeviceAsync(_selectedDevice, false))
             {
