@@ -2897,7 +2897,7 @@ namespace DorviRen.ViewModels
 
                 int iItemCount = 0;
                 double dTotalCO2 = 0;
-                DateTime dtRentry = DateTime.MinValue;
+                DateTime dtReadingTaken = DateTime.MinValue;
                 bool bLoggerFirstRun = true;
                 _dtLoggerMinReadingDateTime = _dtLoggerMaxReadingDateTime = DateTime.MinValue;
                 _dLoggerMinCO2ReadingPPM = _dLoggerMaxCO2ReadingPPM = _dLoggerAverageCO2ReadingPPM = 0;
@@ -2906,7 +2906,7 @@ namespace DorviRen.ViewModels
                 // earliest time is kept because only strict < and > replace a value.
                 foreach (SubReadingModel subRe in currentReading.subReadings)
                 {
-                    dtRentry = subRe.dtDateTimeReadingTaken;
+                    dtReadingTaken = subRe.dtDateTimeReadingTaken;
                     // Despite its name, this holds the single current sample, not a sum.
                     dTotalCO2 = subRe.dCO2ReadingPPM;
 
@@ -2915,19 +2915,19 @@ namespace DorviRen.ViewModels
                         if (bLoggerFirstRun)
                         {
                             bLoggerFirstRun = false;
-                            _dtLoggerMinReadingDateTime = _dtLoggerMaxReadingDateTime = dtRentry;
+                            _dtLoggerMinReadingDateTime = _dtLoggerMaxReadingDateTime = dtReadingTaken;
                             _dLoggerMinCO2ReadingPPM = _dLoggerMaxCO2ReadingPPM = dTotalCO2;
                         }
 
                         if (dTotalCO2 < _dLoggerMinCO2ReadingPPM)
                         {
-                            _dtLoggerMinReadingDateTime = dtRentry;
+                            _dtLoggerMinReadingDateTime = dtReadingTaken;
                             _dLoggerMinCO2ReadingPPM = dTotalCO2;
                         }
 
                         if (dTotalCO2 > _dLoggerMaxCO2ReadingPPM)
                         {
-                            _dtLoggerMaxReadingDateTime = dtRentry;
+                            _dtLoggerMaxReadingDateTime = dtReadingTaken;
                             _dLoggerMaxCO2ReadingPPM = dTotalCO2;
                         }
 
