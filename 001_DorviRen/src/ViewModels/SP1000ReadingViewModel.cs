@@ -2896,7 +2896,7 @@ namespace DorviRen.ViewModels
 
 
                 int iItemCount = 0;
-                double dTotalCO2 = 0;
+                double dCO2ReadingPPM = 0;
                 DateTime dtReadingTaken = DateTime.MinValue;
                 bool bLoggerFirstRun = true;
                 _dtLoggerMinReadingDateTime = _dtLoggerMaxReadingDateTime = DateTime.MinValue;
@@ -2907,31 +2907,30 @@ namespace DorviRen.ViewModels
                 foreach (SubReadingModel subRe in currentReading.subReadings)
                 {
                     dtReadingTaken = subRe.dtDateTimeReadingTaken;
-                    // Despite its name, this holds the single current sample, not a sum.
-                    dTotalCO2 = subRe.dCO2ReadingPPM;
+                    dCO2ReadingPPM = subRe.dCO2ReadingPPM;
 
-                    if (!(Double.IsInfinity(dTotalCO2)))
+                    if (!(Double.IsInfinity(dCO2ReadingPPM)))
                     {
                         if (bLoggerFirstRun)
                         {
                             bLoggerFirstRun = false;
                             _dtLoggerMinReadingDateTime = _dtLoggerMaxReadingDateTime = dtReadingTaken;
-                            _dLoggerMinCO2ReadingPPM = _dLoggerMaxCO2ReadingPPM = dTotalCO2;
+                            _dLoggerMinCO2ReadingPPM = _dLoggerMaxCO2ReadingPPM = dCO2ReadingPPM;
                         }
 
-                        if (dTotalCO2 < _dLoggerMinCO2ReadingPPM)
+                        if (dCO2ReadingPPM < _dLoggerMinCO2ReadingPPM)
                         {
                             _dtLoggerMinReadingDateTime = dtReadingTaken;
-                            _dLoggerMinCO2ReadingPPM = dTotalCO2;
+                            _dLoggerMinCO2ReadingPPM = dCO2ReadingPPM;
                         }
 
-                        if (dTotalCO2 > _dLoggerMaxCO2ReadingPPM)
+                        if (dCO2ReadingPPM > _dLoggerMaxCO2ReadingPPM)
                         {
                             _dtLoggerMaxReadingDateTime = dtReadingTaken;
-                            _dLoggerMaxCO2ReadingPPM = dTotalCO2;
+                            _dLoggerMaxCO2ReadingPPM = dCO2ReadingPPM;
                         }
 
-                        _dLoggerAverageCO2ReadingPPM += dTotalCO2;
+                        _dLoggerAverageCO2ReadingPPM += dCO2ReadingPPM;
 
                         iItemCount++;
                     }
