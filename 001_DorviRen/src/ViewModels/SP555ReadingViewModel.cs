@@ -1695,7 +1695,7 @@ namespace DorviRen.ViewModels
                 }
 
                 double dReadingFeetMinute = 0;
-                double dAreaSquareFeet = 0;
+                double dAreaSquareCM = 0;
                 double dAreaCubicFeet = 0;
 
                 // velocity ft/minute
@@ -1703,18 +1703,17 @@ namespace DorviRen.ViewModels
 
                 if (App.SettingsData.enumDuctGeometry == DUCTGEOMETRY.RECTANGULAR)
                 {
-                    // Despite the names, the area here is in cm². The next step turns it into ft².
-                    dAreaSquareFeet =
+                    dAreaSquareCM =
                         App.SettingsData.dDuctWidthCM * App.SettingsData.dDuctHeightCM;
                 }
                 else
                 {
-                    dAreaSquareFeet = Math.PI * Math.Pow((App.SettingsData.dDuctDiameterCM / 2), 2);
+                    dAreaSquareCM = Math.PI * Math.Pow((App.SettingsData.dDuctDiameterCM / 2), 2);
                 }
 
                 // Converts cm² to ft² (1 cm² ≈ 0.00107639 ft²). For example, a 30 x 20 cm duct is
                 // 600 cm² ≈ 0.6458 ft², and at 1 m/s that gives 196.85 × 0.6458 ≈ 127.1 CFM.
-                dAreaCubicFeet = dAreaSquareFeet * 0.00107639;
+                dAreaCubicFeet = dAreaSquareCM * 0.00107639;
 
                 // Cubic feet per minute
                 _dVolumeFlowReadingCFM = dReadingFeetMinute * dAreaCubicFeet;
