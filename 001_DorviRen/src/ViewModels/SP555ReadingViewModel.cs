@@ -1696,7 +1696,7 @@ namespace DorviRen.ViewModels
 
                 double dReadingFeetMinute = 0;
                 double dAreaSquareCM = 0;
-                double dAreaCubicFeet = 0;
+                double dAreaSquareFeet = 0;
 
                 // velocity ft/minute
                 dReadingFeetMinute = _dVelocityReadingMS * 196.8503875732422;
@@ -1713,10 +1713,10 @@ namespace DorviRen.ViewModels
 
                 // Converts cm² to ft² (1 cm² ≈ 0.00107639 ft²). For example, a 30 x 20 cm duct is
                 // 600 cm² ≈ 0.6458 ft², and at 1 m/s that gives 196.85 × 0.6458 ≈ 127.1 CFM.
-                dAreaCubicFeet = dAreaSquareCM * 0.00107639;
+                dAreaSquareFeet = dAreaSquareCM * 0.00107639;
 
                 // Cubic feet per minute
-                _dVolumeFlowReadingCFM = dReadingFeetMinute * dAreaCubicFeet;
+                _dVolumeFlowReadingCFM = dReadingFeetMinute * dAreaSquareFeet;
 
                 _sVolumeFlowReadingCurrentUnitsNoUnits = String.Format("{0:F2}", _dVolumeFlowReadingCFM *
                                         App.SettingsData.fVolumeFlowUnitsMultiplierFromCFM);
