@@ -177,12 +177,12 @@ namespace DorviRen.Models.RecordModels
                 // printed values, which drops floating-point noise from the subtraction. For
                 // example, 1.25 and 3.1 give two decimals, a factor of 100 and a result of 1.85. A
                 // value printed without a '.' counts as zero decimals.
-                int num = 0;
+                int iDecimals = 0;
                 for (int i = 0; i < Start_Value.Length; i++)
                 {
                     if (Start_Value[i].Equals('.'))
                     {
-                        num = Start_Value.Length - (i + 1);
+                        iDecimals = Start_Value.Length - (i + 1);
                         break;
                     }
                 }
@@ -190,17 +190,17 @@ namespace DorviRen.Models.RecordModels
                 {
                     if (End_Value[j].Equals('.'))
                     {
-                        int num2 = End_Value.Length - (j + 1);
-                        if (num <= num2)
+                        int iEndDecimals = End_Value.Length - (j + 1);
+                        if (iDecimals <= iEndDecimals)
                         {
-                            num = num2;
+                            iDecimals = iEndDecimals;
                         }
                         break;
                     }
                 }
-                num = (int)Math.Pow(10.0, num);
+                int iFactor = (int)Math.Pow(10.0, iDecimals);
 
-                return (Math.Round(dStart_End_DiffValue * num) / num).ToString();
+                return (Math.Round(dStart_End_DiffValue * iFactor) / iFactor).ToString();
             }
         }
         /// <summary>
