@@ -84,16 +84,14 @@ namespace DorviRen.Droid.CustomRenderers
             // earlier do not build up.
             textView.SetTextSize(ComplexUnitType.Dip, (float)label.FontSize);
 
-            // minSize is the upper end of the range despite its name; maxSize (1 px) is the lower
-            // end.
-            float minSize = ConvertSpToPixels(textView.TextSize, textView.Context);
-            float maxSize = 1f;
+            float highSize = ConvertSpToPixels(textView.TextSize, textView.Context);
+            float lowSize = 1f;
             float midSize = 0f;
 
             Paint textViewPaint = new Paint(textView.Paint);
             Android.Graphics.Rect bounds = new Android.Graphics.Rect();
 
-            textViewPaint.TextSize = minSize;
+            textViewPaint.TextSize = highSize;
             width = textViewPaint.MeasureText(textView.Text);
             // bounds has not been measured yet here, so h is 0 on this first check.
             h = bounds.Height();
@@ -104,12 +102,12 @@ namespace DorviRen.Droid.CustomRenderers
                 return;
             }
 
-            while ((minSize - maxSize) > threshold)
+            while ((highSize - lowSize) > threshold)
             {
                 // Too big: bisect between the two ends.
                 if (width >= textView.Width || h >= textView.Height)
                 {
-                    midSize = (minSize + maxSize) / 2;
+                    midSize = (highSize + lowSize) / 2;
 
                     textViewPaint.TextSize = midSize;
                     textViewPaint.GetTextBounds(textMeasure, 0, textMeasure.Length, bounds);
@@ -117,18 +115,18 @@ namespace DorviRen.Droid.CustomRenderers
                     h = bounds.Height();
                     if (width >= textView.Width || h >= textView.Height)
                     {
-                        minSize = midSize;
+                        highSize = midSize;
                     }
                     else
                     {
-                        maxSize = midSize;
+                        lowSize = midSize;
                     }
                 }
                 else if ((width < textView.Width - threshold) && h < textView.Height)
                 {
                     // Adds the current top to the midpoint, so this step tries a size above the
                     // current range.
-                    midSize = minSize + (minSize + maxSize) / 2;
+                    midSize = highSize + (highSize + lowSize) / 2;
 
                     textViewPaint.TextSize = midSize;
                     textViewPaint.GetTextBounds(textMeasure, 0, textMeasure.Length, bounds);
@@ -136,26 +134,26 @@ namespace DorviRen.Droid.CustomRenderers
                     h = bounds.Height();
                     if (width >= textView.Width || h >= textView.Height)
                     {
-                        minSize = midSize;
+                        highSize = midSize;
                     }
                     else
                     {
-                        maxSize = midSize;
+                        lowSize = midSize;
                     }
                 }
                 else
                 {
                     // Fits within half a pixel of the width: keep the size just tried.
-                    maxSize = textViewPaint.TextSize;
+                    lowSize = textViewPaint.TextSize;
                     break;
                 }
             }
 
-            // maxSize ends as the largest size that fitted, in pixels.
-            textView.SetTextSize(ComplexUnitType.Px, maxSize);
+            // lowSize ends as the largest size that fitted, in pixels.
+            textView.SetTextSize(ComplexUnitType.Px, lowSize);
             // Writing FontSize back fires the Forms property change and can relayout, which
             // re-enters this handler.
-            label.FontSize = ConvertPixelsToDip(maxSize, textView.Context);
+            label.FontSize = ConvertPixelsToDip(lowSize, textView.Context);
         }
     }
 
