@@ -178,56 +178,56 @@ namespace DorviRen.ViewModels
 
 		public Thickness paddingMainGrid { get { return ((Device.RuntimePlatform == Device.iOS) ? AppResources.TPIiOSMainGridPadding() : AppResources.OBDELIAAndroidMainGridPadding()); } }
 
-		public int iBelowButtonPadding { get { return (Device.RuntimePlatform == Device.iOS) ? 0 : App.ScaleSize((int)(10)); } }
+		public int iBelowButtonPadding { get { return (Device.RuntimePlatform == Device.iOS) ? 0 : App.ScaleSize(10); } }
 
-		public int iButtonFontSize { get { return ((Device.RuntimePlatform == Device.iOS) ? App.ScaleSize((int)(10)) : App.ScaleSize((int)(10))); } }
+		public int iButtonFontSize { get { return ((Device.RuntimePlatform == Device.iOS) ? App.ScaleSize(10) : App.ScaleSize(10)); } }
 
-		public int iLargeTitleFontSize { get { return App.ScaleSize((int)(14)); } }
-		public int iLargeReadingFontSize { get { return App.ScaleSize((int)(35)); } }
-		public int iLargeUnitsFontSize { get { return App.ScaleSize((int)(10)); } }
+		public int iLargeTitleFontSize { get { return App.ScaleSize(14); } }
+		public int iLargeReadingFontSize { get { return App.ScaleSize(35); } }
+		public int iLargeUnitsFontSize { get { return App.ScaleSize(10); } }
 
-		public int iSmallTitleFontSize { get { return App.ScaleSize((int)(12)); } }
-		public int iSmallReadingFontSize { get { return App.ScaleSize((int)(25)); } }
-		public int iSmallUnitsFontSize { get { return App.ScaleSize((int)(8)); } }
+		public int iSmallTitleFontSize { get { return App.ScaleSize(12); } }
+		public int iSmallReadingFontSize { get { return App.ScaleSize(25); } }
+		public int iSmallUnitsFontSize { get { return App.ScaleSize(8); } }
 
-		public int iXSmallTitleFontSize { get { return App.ScaleSize((int)(10)); } }
-		public int iXSmallReadingFontSize { get { return App.ScaleSize((int)(16)); } }
-		public int iXSmallUnitsFontSize { get { return App.ScaleSize((int)(8)); } }
+		public int iXSmallTitleFontSize { get { return App.ScaleSize(10); } }
+		public int iXSmallReadingFontSize { get { return App.ScaleSize(16); } }
+		public int iXSmallUnitsFontSize { get { return App.ScaleSize(8); } }
 
-		public Thickness unitsMarginSmall { get { return new Thickness(App.ScaleSize((int)(0)), App.ScaleSize((int)(0)), App.ScaleSize((int)(3)), App.ScaleSize((int)(1))); } }
-		public Thickness unitsMarginLarge { get { return new Thickness(App.ScaleSize((int)(0)), App.ScaleSize((int)(0)), App.ScaleSize((int)(5)), App.ScaleSize((int)(4))); } }
+		public Thickness unitsMarginSmall { get { return new Thickness(App.ScaleSize(0), App.ScaleSize(0), App.ScaleSize(3), App.ScaleSize(1)); } }
+		public Thickness unitsMarginLarge { get { return new Thickness(App.ScaleSize(0), App.ScaleSize(0), App.ScaleSize(5), App.ScaleSize(4)); } }
 
-		public int iDuctTextFontSize { get { return App.ScaleSize((int)(10)); } }
-		public int iDuctText2FontSize { get { return App.ScaleSize((int)(8)); } }
-		public int iDuctText3FontSize { get { return App.ScaleSize((int)(7)); } }
+		public int iDuctTextFontSize { get { return App.ScaleSize(10); } }
+		public int iDuctText2FontSize { get { return App.ScaleSize(8); } }
+		public int iDuctText3FontSize { get { return App.ScaleSize(7); } }
 
-		public Thickness ductButtonMargin { get { return new Thickness(App.ScaleSize((int)(0)), App.ScaleSize((int)(0)), App.ScaleSize((int)(0)), App.ScaleSize((int)(0))); } }
-		public Thickness ductButtonPadding { get { return new Thickness(App.ScaleSize((int)(3)), App.ScaleSize((int)(0)), App.ScaleSize((int)(3)), App.ScaleSize((int)(0))); } }
-		public int iDuctButtonCornerRadius { get { return App.ScaleSize((int)(8)); } }
-		public int iDuctButtonBorderWidth { get { return App.ScaleSize((int)(1)); } }
+		public Thickness ductButtonMargin { get { return new Thickness(App.ScaleSize(0), App.ScaleSize(0), App.ScaleSize(0), App.ScaleSize(0)); } }
+		public Thickness ductButtonPadding { get { return new Thickness(App.ScaleSize(3), App.ScaleSize(0), App.ScaleSize(3), App.ScaleSize(0)); } }
+		public int iDuctButtonCornerRadius { get { return App.ScaleSize(8); } }
+		public int iDuctButtonBorderWidth { get { return App.ScaleSize(1); } }
 
-		public int iHeaderLabelFontSize { get { return App.ScaleSize((int)(10)); } }
+		public int iHeaderLabelFontSize { get { return App.ScaleSize(10); } }
 		public GridLength gridlengthHeaderLabelFontSize { get { return new GridLength(2 * iHeaderLabelFontSize); } }
 
-		public int iLabelFontSize { get { return App.ScaleSize((int)(10)); } }
-		public int iPickerLabelFontSize { get { return App.ScaleSize((int)(10)); } }
+		public int iLabelFontSize { get { return App.ScaleSize(10); } }
+		public int iPickerLabelFontSize { get { return App.ScaleSize(10); } }
 
-		public int iCountDownLabelFontSize { get { return App.ScaleSize((int)(16)); } }
+		public int iCountDownLabelFontSize { get { return App.ScaleSize(16); } }
 
-		public int iRowSpacing { get { return App.ScaleSize((int)(3)); } }
+		public int iRowSpacing { get { return App.ScaleSize(3); } }
 
-		public int iMargin { get { return App.ScaleSize((int)(4)); } }
+		public int iMargin { get { return App.ScaleSize(4); } }
 
-		public int iPadding { get { return App.ScaleSize((int)(15)); } }
+		public int iPadding { get { return App.ScaleSize(15); } }
 
-		public int iCornerRadius { get { return App.ScaleSize((int)(15)); } }
+		public int iCornerRadius { get { return App.ScaleSize(15); } }
 
-		public int iBorderWidth { get { return App.ScaleSize((int)(1)); } }
+		public int iBorderWidth { get { return App.ScaleSize(1); } }
 
-		public Thickness topButtonMargin { get { return new Thickness(App.ScaleSize((int)(4)), App.ScaleSize((int)(4)), App.ScaleSize((int)(4)), App.ScaleSize((int)(0))); } }
-		public Thickness bottomButtonMargin { get { return new Thickness(App.ScaleSize((int)(4)), App.ScaleSize((int)(0)), App.ScaleSize((int)(4)), App.ScaleSize((int)(4))); } }
+		public Thickness topButtonMargin { get { return new Thickness(App.ScaleSize(4), App.ScaleSize(4), App.ScaleSize(4), App.ScaleSize(0)); } }
+		public Thickness bottomButtonMargin { get { return new Thickness(App.ScaleSize(4), App.ScaleSize(0), App.ScaleSize(4), App.ScaleSize(4)); } }
 
-		public Thickness twoLineButtonsPadding { get { return new Thickness(App.ScaleSize((int)(15)), App.ScaleSize((int)(5))); } }
+		public Thickness twoLineButtonsPadding { get { return new Thickness(App.ScaleSize(15), App.ScaleSize(5)); } }
 		#endregion
 
 		#region Title
@@ -285,7 +285,7 @@ namespace DorviRen.ViewModels
 		public string sInputErrorLabel { get { return "Please input a valid number!"; } }
 
 		public string sTapReadingToChangeUnitsLabel { get { return "Tap Reading to change Units"; } }
-		public int iTapReadingToChangeUnitsLabelFontSize { get { return App.ScaleSize((int)(10)); } }
+		public int iTapReadingToChangeUnitsLabelFontSize { get { return App.ScaleSize(10); } }
 
         public RelayCommand VolumeFlowReadingGridTapCommand
         {
