@@ -605,12 +605,12 @@ namespace DorviRen.ViewModels
 
                 if ((gasRateType == GASRATETYPE.METRIC) || (gasRateType == GASRATETYPE.METRIC2))
                 {
-                    dGasRateReadingM3H = (double)(dSecondsIn1Hour * _dGasRateChange) / (double)iElapsedTimeSecs;
+                    dGasRateReadingM3H = dSecondsIn1Hour * _dGasRateChange / iElapsedTimeSecs;
                     return string.Format("{0:F2} m3/h", dGasRateReadingM3H);
                 }
                 else
                 {
-                    dGasRateReadingM3H = (double)(dSecondsIn1Hour * dConvertFT3ToM3) / (double)iElapsedTimeSecs;
+                    dGasRateReadingM3H = dSecondsIn1Hour * dConvertFT3ToM3 / iElapsedTimeSecs;
                     return string.Format("{0:F2} m3/h", dGasRateReadingM3H);
                 }
             }
@@ -626,13 +626,13 @@ namespace DorviRen.ViewModels
 
                 if ((gasRateType == GASRATETYPE.METRIC) || (gasRateType == GASRATETYPE.METRIC2))
                 {
-                    dGasRateReadingFT3H = (double)(dSecondsIn1Hour * _dGasRateChange) / (double)iElapsedTimeSecs;
+                    dGasRateReadingFT3H = dSecondsIn1Hour * _dGasRateChange / iElapsedTimeSecs;
                     dGasRateReadingFT3H = dGasRateReadingFT3H * dConvertM3ToFT3;
                     return string.Format("{0:F2} ft3/h", dGasRateReadingFT3H);
                 }
                 else
                 {
-                    dGasRateReadingFT3H = (double)(dSecondsIn1Hour) / (double)iElapsedTimeSecs;
+                    dGasRateReadingFT3H = dSecondsIn1Hour / iElapsedTimeSecs;
                     return string.Format("{0:F2} ft3/h", dGasRateReadingFT3H);
                 }
             }
@@ -648,12 +648,12 @@ namespace DorviRen.ViewModels
 
                 if ((gasRateType == GASRATETYPE.METRIC) || (gasRateType == GASRATETYPE.METRIC2))
                 {
-                    dKWGross = (double)(dSecondsIn1Hour * _dGasRateChange * SelectedFuelType.dCalorificValuekWm3) / (double)iElapsedTimeSecs;
+                    dKWGross = dSecondsIn1Hour * _dGasRateChange * SelectedFuelType.dCalorificValuekWm3 / iElapsedTimeSecs;
                     return string.Format("{0:F2} kW", dKWGross);
                 }
                 else
                 {
-                    dKWGross = (double)(dSecondsIn1Hour * (SelectedFuelType.dCalorificValueBTUft3 / dConvertBTUtokW)) / (double)iElapsedTimeSecs;
+                    dKWGross = dSecondsIn1Hour * (SelectedFuelType.dCalorificValueBTUft3 / dConvertBTUtokW) / iElapsedTimeSecs;
                     return string.Format("{0:F2} kW", dKWGross);
                 }
             }
@@ -669,13 +669,13 @@ namespace DorviRen.ViewModels
 
                 if ((gasRateType == GASRATETYPE.METRIC) || (gasRateType == GASRATETYPE.METRIC2))
                 {
-                    dKWNet = (double)(dSecondsIn1Hour * _dGasRateChange * SelectedFuelType.dCalorificValuekWm3) / (double)iElapsedTimeSecs;
+                    dKWNet = dSecondsIn1Hour * _dGasRateChange * SelectedFuelType.dCalorificValuekWm3 / iElapsedTimeSecs;
                     dKWNet = dKWNet / dConvertGrossToNet;
                     return string.Format("{0:F2} kW", dKWNet);
                 }
                 else
                 {
-                    dKWNet = (double)(dSecondsIn1Hour * (SelectedFuelType.dCalorificValueBTUft3 / dConvertBTUtokW)) / (double)iElapsedTimeSecs;
+                    dKWNet = dSecondsIn1Hour * (SelectedFuelType.dCalorificValueBTUft3 / dConvertBTUtokW) / iElapsedTimeSecs;
                     dKWNet = dKWNet / dConvertGrossToNet;
                     return string.Format("{0:F2} kW", dKWNet);
                 }
