@@ -348,9 +348,8 @@ namespace DorviRen.Helpers
 
                 double dPointHeight = image.PointHeight;
                 double dPointWidth = image.PointWidth;
-                double dDrawRectHeight = dXRectHeight;
 
-                iNewImageHeight = dDrawRectHeight;
+                iNewImageHeight = dXRectHeight;
                 // dPointHeight is reused here to hold the scale factor, not a height.
                 dPointHeight = iNewImageHeight / dPointHeight;
                 iNewImageWidth = dPointWidth * dPointHeight;
@@ -389,9 +388,8 @@ namespace DorviRen.Helpers
 
                 double dPointHeight = image.PointHeight;
                 double dPointWidth = image.PointWidth;
-                double dDrawRectHeight = dXRectHeight;
 
-                iNewImageHeight = dDrawRectHeight;
+                iNewImageHeight = dXRectHeight;
                 dPointHeight = iNewImageHeight / dPointHeight;
                 iNewImageWidth = dPointWidth * dPointHeight;
                 iNewImageY = dCurrentYCursorPosition;
