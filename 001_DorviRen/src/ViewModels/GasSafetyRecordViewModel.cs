@@ -1417,10 +1417,9 @@ namespace DorviRen.ViewModels
                     bGasSafetyRecordSaved = false;
 
                     // New with new ObservableCollection
-                    var newGasSafetyRecord = message.Content;
                     // The received record is used directly rather than copied, so edits made here
                     // also change the sender's object.
-                    localGasSafetyRecord = newGasSafetyRecord;
+                    localGasSafetyRecord = message.Content;
 
                     // Clear the details as all gsr have been previously populated with data from Appliance Record
                     localGasSafetyRecord.ClearSetDetails(App.SelectedJobDetails);
@@ -1432,8 +1431,7 @@ namespace DorviRen.ViewModels
                     CreateOrEditType = CREATEOREDITTYPE.EDIT;
                     bGasSafetyRecordSaved = false;
 
-                    var receivedGasSafetyRecord = message.Content;
-                    localGasSafetyRecord = receivedGasSafetyRecord;
+                    localGasSafetyRecord = message.Content;
 
                     // As Some data is directly linked from User and Job, we should get that data to replace the data holding variables in the GSR
                     localGasSafetyRecord.sCompanyName = App.SettingsData.sCompanyName;
