@@ -84,11 +84,11 @@ namespace DorviRen.Tests
         private static List<(string sKey, string sType)> ConfiguredKeys()
         {
             string sFolder = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(sFolder, "001_DorviRen", "src", "App.xaml.cs")))
+            while (!File.Exists(Path.Combine(sFolder, "DorviRen", "src", "App.xaml.cs")))
             {
                 sFolder = Path.GetDirectoryName(sFolder.TrimEnd(Path.DirectorySeparatorChar));
             }
-            string sSource = File.ReadAllText(Path.Combine(sFolder, "001_DorviRen", "src", "App.xaml.cs"));
+            string sSource = File.ReadAllText(Path.Combine(sFolder, "DorviRen", "src", "App.xaml.cs"));
             return Regex.Matches(sSource, @"nav\.Configure\(""(\w+)"", typeof\(([\w.]+)\)\)")
                 .Select(m => (m.Groups[1].Value, m.Groups[2].Value.Split('.').Last())).ToList();
         }
