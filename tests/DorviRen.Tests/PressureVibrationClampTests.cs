@@ -573,6 +573,22 @@ namespace DorviRen.Tests
         }
 
         [Fact]
+        public void AClampMeterStillConnectedWhenChosenIsRead()
+        {
+            Instrument clamp = ConnectClampMeter();
+            TestPhone.Run("back");
+            Instrument.WaitFor("Reminder Message");
+            TestPhone.Run("tap OK");
+            Instrument.WaitFor("ListName[0]");
+            // The scan could not let the meter go: it is still connected when its row is tapped.
+            SimulatedRadio.Adapter.ConnectToDeviceAsync(clamp.device);
+            TestPhone.Run("tap ListName[0]");
+            Assert.True(Phone.RunUntil(() => Commands(clamp).Count(sCommand => sCommand == "READ_ON@") == 2), Screen.Show());
+            TestPhone.Run("tab 1");
+            Instrument.WaitFor("230.5");
+        }
+
+        [Fact]
         public void AMeterWhoseStateCannotBeReadIsNotMadeReady()
         {
             TestPhone.CreateApp();
