@@ -228,6 +228,25 @@ namespace DorviRen.Tests
         }
 
         [Fact]
+        public void COInPercentIsReadTheSameOnACommaDecimalPhone()
+        {
+            Analyser analyser = Connect();
+            CultureInfo cultureBefore = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                // 0.07 % is 700.0000000000001 ppm once converted.
+                analyser.sCO = "0.07 %";
+                Assert.True(analyser.RunUntil(() => Shows("0,07 %")), Screen.Show());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = cultureBefore;
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
+        }
+
+        [Fact]
         public void TwoManometersOnTheFlueGasScreenAndInItsReport()
         {
             Analyser analyser = Connect();

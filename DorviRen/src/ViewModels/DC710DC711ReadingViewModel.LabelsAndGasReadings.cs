@@ -744,7 +744,7 @@ namespace DorviRen.ViewModels
                         }
                         else
                         {
-                            sCharacteristicReadingNumber = App.SettingsData.ConvertPercentToPPM(dPercentReading).ToString();
+                            sCharacteristicReadingNumber = App.SettingsData.ConvertPercentToPPM(dPercentReading).ToString(System.Globalization.CultureInfo.InvariantCulture);
                         }
 
                         // UpdateCOUnits is only called when the unit actually changes, so repeated
