@@ -194,6 +194,9 @@ namespace DorviRen.Tests
             string sHtml = Report();
             Assert.Contains("Enthalpy:<span style=\"float:right\">28.2 BTU/lb", sHtml);
             Assert.Contains("Enthalpy:<span style=\"float:right\">22.9 BTU/lb", sHtml);
+            // The deltas go with the reading: the supply delta is the return less the supply dry bulb.
+            Assert.Equal("10.0 °C", App.VMLocator.ViewReportVM.sSupplyAirDeltaTemperatureValueCurrentUnits);
+            Assert.NotEqual("----", App.VMLocator.ViewReportVM.sReturnAirDeltaTemperatureValueCurrentUnits);
         }
     
         [Fact]

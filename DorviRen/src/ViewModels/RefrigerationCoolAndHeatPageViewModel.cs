@@ -1672,6 +1672,7 @@ namespace DorviRen.ViewModels
         {
             GetReturnAirBLEDataAndCalcualteOtheValues();
             GetSupplyAirBLEDataAndCalcualteOtheValues();
+            CalcualteDeletaTemperaturesDegC();
             CalcualteEnergyBTU();
 
             RaisePropertyChanged("sPageTitle");
