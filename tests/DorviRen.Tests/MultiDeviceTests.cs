@@ -194,9 +194,10 @@ namespace DorviRen.Tests
             string sHtml = Report();
             Assert.Contains("Enthalpy:<span style=\"float:right\">28.2 BTU/lb", sHtml);
             Assert.Contains("Enthalpy:<span style=\"float:right\">22.9 BTU/lb", sHtml);
-            // The deltas go with the reading: the supply delta is the return less the supply dry bulb.
+            // The deltas go with the reading: the supply delta is the return less the supply dry bulb, the return delta
+            // the target split of 75.2 °F dry, 62.8 °F wet bulb air, 18.9 °F.
             Assert.Equal("10.0 °C", App.VMLocator.ViewReportVM.sSupplyAirDeltaTemperatureValueCurrentUnits);
-            Assert.NotEqual("----", App.VMLocator.ViewReportVM.sReturnAirDeltaTemperatureValueCurrentUnits);
+            Assert.Equal("10.5 °C", App.VMLocator.ViewReportVM.sReturnAirDeltaTemperatureValueCurrentUnits);
         }
     
         [Fact]

@@ -1893,9 +1893,11 @@ namespace DorviRen.ViewModels
             }
 
 
-            //Polynomial Formula
+            //Polynomial Formula, in °F: the bulbs go in as °F and the result is a °F difference
             // - (0.02284 * (Return Wet Bulb * Return Wet Bulb) ) + (2.199505 * Return Wet Bulb) + (0.543892 * Return Dry Bulb) 
-            _dReturnAirDeltaTemperatureReadingDegsC = -70.1036 - (Math.Pow(_dReturnAirWetBulbTemperatureReadingDegsC, 2) * 0.02284) + (_dReturnAirWetBulbTemperatureReadingDegsC * 2.199505) + (_dReturnAirDryBulbTemperatureReadingDegsC * 0.543892);
+            double dReturnAirWetBulbDegF = _dReturnAirWetBulbTemperatureReadingDegsC * 1.8 + 32;
+            double dReturnAirDryBulbDegF = _dReturnAirDryBulbTemperatureReadingDegsC * 1.8 + 32;
+            _dReturnAirDeltaTemperatureReadingDegsC = SettingsData.ConvertDegFToDegCDifference(-70.1036 - (Math.Pow(dReturnAirWetBulbDegF, 2) * 0.02284) + (dReturnAirWetBulbDegF * 2.199505) + (dReturnAirDryBulbDegF * 0.543892));
 
 
             //Distance value
