@@ -287,7 +287,7 @@ namespace DorviRen.Dropbox
         /// <summary>
         /// The argument must be a Dropbox path. The database is closed only after the download,
         /// then overwritten, reopened and reloaded. A failed download closes nothing and throws,
-        /// so the caller shows the error.
+        /// and a failed write reopens the database and throws, so the caller shows the error.
         /// </summary>
         public async Task RestoreSelectedDorviRenDB(string fileName)
         {
@@ -299,7 +299,16 @@ namespace DorviRen.Dropbox
                     throw new IOException("Download failed: " + fileName);
                 }
                 App.Database.database.Close();
-                System.IO.File.WriteAllBytes(mainDBPath, result);
+                try
+                {
+                    System.IO.File.WriteAllBytes(mainDBPath, result);
+                }
+                catch (Exception e)
+                {
+                    App.Database.ReconnectDatabase();
+                    App.InitialiseTableDBs();
+                    throw;
+                }
                 App.Database.ReconnectDatabase();
                 App.InitialiseTableDBs();
                 App.LoadSettingDataAndUpdate();

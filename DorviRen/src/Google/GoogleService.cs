@@ -435,8 +435,8 @@ namespace DorviRen.Google
       /// <summary>
       /// The argument is passed to ReadFile, so it must be a Drive file ID (sFileID). The download
       /// finishes before the connection closes, so the local file is only overwritten once the
-      /// bytes are in hand; a failed download closes nothing and throws, so the caller shows the
-      /// error.
+      /// bytes are in hand; a failed download closes nothing and throws, and a failed write
+      /// reopens the database and throws, so the caller shows the error.
       /// </summary>
       public async Task RestoreSelectedDorviRenDB(string fileName)
         {
@@ -457,9 +457,12 @@ namespace DorviRen.Google
             }
             catch (Exception e)
             {
-
+                // The database is opened again before the error goes on to the caller, which
+                // shows it instead of the completed text.
+                App.Database.ReconnectDatabase();
+                App.InitialiseTableDBs();
                 await UserDialogs.Instance.AlertAsync("Error restoring Database from ", "Error");
-                return;
+                throw;
                 }
 
                 // Reopens the database and reloads tables and settings so the app reads the

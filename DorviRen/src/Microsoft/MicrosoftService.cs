@@ -347,8 +347,18 @@ namespace DorviRen.Microsoft
             // reloaded.
             App.Database.database.Close();
 
-            // Write to Main DB
-            System.IO.File.WriteAllBytes(mainDBPath, mainDBArray);
+            // Write to Main DB; a failed write reopens the database before the error goes on to
+            // the caller.
+            try
+            {
+                System.IO.File.WriteAllBytes(mainDBPath, mainDBArray);
+            }
+            catch (Exception ex)
+            {
+                App.Database.ReconnectDatabase();
+                App.InitialiseTableDBs();
+                throw;
+            }
 
             App.Database.ReconnectDatabase();
 
