@@ -257,6 +257,30 @@ namespace DorviRen.Tests
         }
 
         [Fact]
+        public void GoogleSignInWhoseTokenAnswerHoldsNoTokenLeavesTheUserSignedOut()
+        {
+            StartApp();
+            // The token address answers OK with an empty body.
+            string sEmptyUrl = tokenEndpoint.sUrl.Replace("/token/", "/empty/");
+            using (System.Net.HttpListener listener = new System.Net.HttpListener())
+            {
+                listener.Prefixes.Add(sEmptyUrl);
+                listener.Start();
+                listener.GetContextAsync().ContinueWith(task => task.Result.Response.Close());
+                Environment.SetEnvironmentVariable(TokenEndpoint.sEnvironmentVariable, sEmptyUrl);
+                TestPhone.Run("tap gear.png");
+                TestPhone.Run("tap backuprestore.png");
+                TestPhone.Run("tap googledrive.png");
+                TestPhone.Run("tap googledrive.png");
+                Assert.True(Phone.RunUntil(() => UserDialogs.ShownDialogs.Skip(iDialogsBefore).Any(d => d.Kind == DialogKind.Alert)), "no error shown");
+            }
+            Assert.StartsWith("Failed: ", UserDialogs.ShownDialogs.Skip(iDialogsBefore).Last(d => d.Kind == DialogKind.Alert).Message);
+            TestPhone.Run("answer ok");
+            Assert.False(ScreenViewModel().bGoogleSignedIn);
+            Assert.Contains("Label -: Sign in to Google", TestPhone.Run("show"));
+        }
+
+        [Fact]
         public void MicrosoftSignInIsKeptOnThePhoneForItsNextStart()
         {
             StartApp();

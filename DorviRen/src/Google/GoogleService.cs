@@ -224,9 +224,14 @@ namespace DorviRen.Google
                          AuthenticationConfiguration.Google.ClientSecret,
                          scopeList);
                   googleToken = result;
-                  if (googleToken != null)
+                  // An answer without an access token fails the sign-in like a refused exchange.
+                  if (!string.IsNullOrEmpty(googleToken?.AccessToken))
                   {
                      InitializeDriveService();
+                  }
+                  else
+                  {
+                     throw new InvalidOperationException("Token request gave no access token");
                   }
              }
              else
