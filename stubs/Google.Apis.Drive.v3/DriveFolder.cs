@@ -90,18 +90,17 @@ namespace Google.Apis.Drive.v3
         #region Search
         /// <summary>
         /// Every item of the drive that the query sQ takes (all when it is empty), ordered by
-        /// path, at most iPageSize of them. The query is clauses joined by "and", each one of
+        /// path. The query is clauses joined by "and", each one of
         /// name = '...', mimeType = '...', trashed = true|false or '...' in parents. Nothing is
         /// ever in the trash here.
         /// </summary>
-        public IList<DriveFile> Search(string sQ, int iPageSize)
+        public IList<DriveFile> Search(string sQ)
         {
             List<Func<DriveFile, bool>> listTests = ParseQuery(sQ);
             return Directory.GetFileSystemEntries(sRoot, "*", SearchOption.AllDirectories)
                 .OrderBy(sPath => sPath, StringComparer.Ordinal)
                 .Select(Item)
                 .Where(file => listTests.All(bTest => bTest(file)))
-                .Take(iPageSize)
                 .ToList();
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for the Google.Apis.Drive.v3 package (not served here): only the members DorviRen calls, over a folder of this machine.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Google.Apis.Download;
 using Google.Apis.Drive.v3.Data;
@@ -62,7 +64,8 @@ namespace Google.Apis.Drive.v3
 
         #region ListRequest
         /// <summary>
-        /// Lists the drive's items that Q takes, at most PageSize (100 when not set).
+        /// Lists the drive's items that Q takes, a page of at most PageSize (100 when not set)
+        /// from where PageToken says (the start when not set).
         /// </summary>
         public class ListRequest
         {
@@ -79,6 +82,11 @@ namespace Google.Apis.Drive.v3
             public virtual int? PageSize { get; set; }
 
             /// <summary>
+            /// The NextPageToken of the page before, for the page after it.
+            /// </summary>
+            public virtual string PageToken { get; set; }
+
+            /// <summary>
             /// The search query, e.g. "name = 'x' and trashed = false" or "'ID' in parents".
             /// </summary>
             public virtual string Q { get; set; }
@@ -90,7 +98,14 @@ namespace Google.Apis.Drive.v3
 
             public FileList Execute()
             {
-                return new FileList { Files = service.Authorize().Search(Q, PageSize ?? 100) };
+                IList<File> listFound = service.Authorize().Search(Q);
+                int iStart = string.IsNullOrEmpty(PageToken) ? 0 : int.Parse(PageToken);
+                int iNext = Math.Min(listFound.Count, iStart + (PageSize ?? 100));
+                return new FileList
+                {
+                    Files = listFound.Skip(iStart).Take(iNext - iStart).ToList(),
+                    NextPageToken = iNext < listFound.Count ? iNext.ToString() : null
+                };
             }
 
             public Task<FileList> ExecuteAsync()

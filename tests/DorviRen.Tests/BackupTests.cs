@@ -218,6 +218,33 @@ namespace DorviRen.Tests
         }
     
         [Theory]
+        [InlineData(BACKUPSERVICETYPE.Dropbox)]
+        [InlineData(BACKUPSERVICETYPE.GoogleDrive)]
+        public void BackupsPastTheFirstPageOfTheListingAreListed(BACKUPSERVICETYPE enumService)
+        {
+            StartApp();
+            bool bGoogle = enumService == BACKUPSERVICETYPE.GoogleDrive;
+            // 101 backups: one more than a page of the listing holds (the app asks Google for 100).
+            string sFolder = Directory.CreateDirectory(Path.Combine(sCloudFolder, bGoogle ? "googledrive/OBDELIA View" : "dropbox")).FullName;
+            for (int i = 0; i <= 100; i++)
+            {
+                File.WriteAllBytes(Path.Combine(sFolder, "Day " + i + "_db.bak"), new byte[0]);
+            }
+            GoogleService googleService = new GoogleService();
+            DorviRen.Dropbox.DropBoxService dropBoxService = new DorviRen.Dropbox.DropBoxService();
+            global::Dropbox.Api.Files.FilesUserRoutes.iListFolderPageSize = 100;
+            try
+            {
+                Assert.True(Finish(bGoogle ? googleService.SignIn() : dropBoxService.SignIn()));
+                Assert.Equal(101, Finish(bGoogle ? googleService.GetBackupDorviRenDBFiles() : dropBoxService.GetBackupDorviRenDBFiles()).Count);
+            }
+            finally
+            {
+                global::Dropbox.Api.Files.FilesUserRoutes.iListFolderPageSize = 2000;
+            }
+        }
+
+        [Theory]
         [InlineData("Site 4", true)]
         [InlineData("Site/4", false)]
         [InlineData("", false)]

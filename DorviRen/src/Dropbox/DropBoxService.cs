@@ -185,8 +185,8 @@ namespace DorviRen.Dropbox
 
         /// <summary>
         /// Lists the whole account recursively from the root, including mounted folders and
-        /// excluding deleted entries. Only the first page of entries is returned. Returns null on
-        /// any failure.
+        /// excluding deleted entries. Every page of entries is read, following the cursor while
+        /// there are more. Returns null on any failure.
         /// </summary>
         public async Task<IList<Metadata>> ListFiles()
         {
@@ -196,8 +196,14 @@ namespace DorviRen.Dropbox
                 {
                     var files =
                         await client.Files.ListFolderAsync(string.Empty, true, false, false, false, true);
+                    var entries = files.Entries.ToList();
+                    while (files.HasMore)
+                    {
+                        files = await client.Files.ListFolderContinueAsync(files.Cursor);
+                        entries.AddRange(files.Entries);
+                    }
 
-                    return files?.Entries;
+                    return entries;
                 }
             }
             catch (Exception e)

@@ -318,8 +318,9 @@ namespace DorviRen.Google
       }
 
       /// <summary>
-      /// Lists the direct children of the backup folder, reading only the first page of up to 100.
-      /// Returns null, not an empty list, when the folder is empty or any call fails.
+      /// Lists the direct children of the backup folder, reading every page of up to 100 with the
+      /// token each page gives. Returns null, not an empty list, when the folder is empty or any
+      /// call fails.
       /// </summary>
       public async Task<IList<File>> ListFiles()
       {
@@ -334,6 +335,12 @@ namespace DorviRen.Google
              if ((results.Files == null) || results.Files?.Count <= 0)
                  return null;
              files = results.Files.ToList();
+             while (results.NextPageToken != null)
+             {
+                 listRequest.PageToken = results.NextPageToken;
+                 results = await listRequest.ExecuteAsync().ConfigureAwait(false);
+                 files.AddRange(results.Files);
+             }
          }
          catch (Exception e)
          {

@@ -16,6 +16,12 @@ namespace Dropbox.Api.Files
     {
         #region Fields
         private readonly DropboxClient client;
+
+        /// <summary>
+        /// Most entries in one page of a listing (Dropbox chooses its own, up to about 2,000);
+        /// a test may lower it.
+        /// </summary>
+        public static int iListFolderPageSize = 2000;
         #endregion
 
         #region Constructor
@@ -27,12 +33,31 @@ namespace Dropbox.Api.Files
 
         #region Routes
         /// <summary>
-        /// The files and folders in the folder at sPath ("" for the root), and with bRecursive
-        /// everything below it too, ordered by path. There is nothing deleted, shared or mounted
-        /// to include or leave out here, and no media info, so those flags change nothing.
-        /// Throws DirectoryNotFoundException when there is no such folder.
+        /// The first page of the files and folders in the folder at sPath ("" for the root), and
+        /// with bRecursive everything below it too, ordered by path; while HasMore,
+        /// ListFolderContinueAsync with its Cursor gives the next page. There is nothing deleted,
+        /// shared or mounted to include or leave out here, and no media info, so those flags
+        /// change nothing. Throws DirectoryNotFoundException when there is no such folder.
         /// </summary>
         public Task<ListFolderResult> ListFolderAsync(string sPath, bool bRecursive, bool bIncludeMediaInfo, bool bIncludeDeleted, bool bIncludeHasExplicitSharedMembers, bool bIncludeMountedFolders)
+        {
+            return ListFolderPageAsync(sPath, bRecursive, 0);
+        }
+
+        /// <summary>
+        /// The page of a listing after the one that gave sCursor.
+        /// </summary>
+        public Task<ListFolderResult> ListFolderContinueAsync(string sCursor)
+        {
+            string[] arrParts = sCursor.Split(new[] { '|' }, 3);
+            return ListFolderPageAsync(arrParts[2], arrParts[1] == "1", int.Parse(arrParts[0]));
+        }
+
+        /// <summary>
+        /// The entries of a listing from iStart on, at most iListFolderPageSize of them; the
+        /// cursor holds where the next page starts, whether the listing is recursive and its path.
+        /// </summary>
+        private Task<ListFolderResult> ListFolderPageAsync(string sPath, bool bRecursive, int iStart)
         {
             return Task.Run(() =>
             {
@@ -48,7 +73,9 @@ namespace Dropbox.Api.Files
                 {
                     listEntries.Add(new FileMetadata(Path.GetFileName(sFile), CloudFolder.DropboxPath(sRoot, sFile)));
                 }
-                return new ListFolderResult(listEntries.OrderBy(entry => entry.PathDisplay, StringComparer.OrdinalIgnoreCase).ToList());
+                List<Metadata> listPage = listEntries.OrderBy(entry => entry.PathDisplay, StringComparer.OrdinalIgnoreCase).Skip(iStart).Take(iListFolderPageSize).ToList();
+                int iNext = iStart + listPage.Count;
+                return new ListFolderResult(listPage, iNext + "|" + (bRecursive ? "1" : "0") + "|" + sPath, iNext < listEntries.Count);
             });
         }
 

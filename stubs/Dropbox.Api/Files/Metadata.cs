@@ -49,18 +49,30 @@ namespace Dropbox.Api.Files
     }
 
     /// <summary>
-    /// What ListFolderAsync found.
+    /// A page of what ListFolderAsync found.
     /// </summary>
     public class ListFolderResult
     {
-        internal ListFolderResult(System.Collections.Generic.IList<Metadata> listEntries)
+        internal ListFolderResult(System.Collections.Generic.IList<Metadata> listEntries, string sCursor, bool bHasMore)
         {
             Entries = listEntries;
+            Cursor = sCursor;
+            HasMore = bHasMore;
         }
 
         /// <summary>
-        /// The files and folders found.
+        /// The files and folders of this page.
         /// </summary>
         public System.Collections.Generic.IList<Metadata> Entries { get; }
+
+        /// <summary>
+        /// For ListFolderContinueAsync, to get the next page.
+        /// </summary>
+        public string Cursor { get; }
+
+        /// <summary>
+        /// True when there are entries after this page.
+        /// </summary>
+        public bool HasMore { get; }
     }
 }

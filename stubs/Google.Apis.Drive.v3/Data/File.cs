@@ -35,9 +35,14 @@ namespace Google.Apis.Drive.v3.Data
     public class FileList
     {
         /// <summary>
-        /// The items found.
+        /// The items found (one page of them).
         /// </summary>
         public virtual IList<File> Files { get; set; }
+
+        /// <summary>
+        /// For the request's PageToken to get the next page; null on the last page.
+        /// </summary>
+        public virtual string NextPageToken { get; set; }
     }
 
     /// <summary>
