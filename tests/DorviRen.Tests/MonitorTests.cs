@@ -242,13 +242,15 @@ namespace DorviRen.Tests
             Instruments.WaitFor("905");
         }
 
-        [Fact]
-        public void ReadingsThatStopLoseTheConnection()
+        [Theory]
+        [InlineData("SP1000-12345", "812", "812")]
+        [InlineData("SP597-900", "25.0,50.0", "13.9")]
+        public void ReadingsThatStopLoseTheConnection(string sName, string sReading, string sShown)
         {
-            SimulatedDevice device = Instruments.Start("SP1000-12345", "FW:1.00");
-            Instruments.Live(device, "812");
+            SimulatedDevice device = Instruments.Start(sName, "FW:1.00");
+            Instruments.Live(device, sReading);
             Instruments.Connect(0);
-            Instruments.WaitFor("812");
+            Instruments.WaitFor(sShown);
 
             // The instrument goes quiet: after 2 s without a reading the app lets it go and offers to reconnect.
             Assert.True(Phone.RunUntil(() => Instruments.DialogOpen("Connection has been lost"), 5000));

@@ -751,8 +751,9 @@ namespace DorviRen.ViewModels
             }
             _userDialogs.HideLoading();
 
-            // The watchdog flag is already false after StopUpdatesAndTimersAsync, so
-            // OnDeviceConnectionLost returns early here.
+            // StopUpdatesAndTimersAsync cleared the watchdog flag; it is set again so
+            // OnDeviceConnectionLost offers the reconnect instead of returning early.
+            _checkForDisconnectTimerRunning = true;
             OnDeviceConnectionLost(this, new DeviceErrorEventArgs() { Device = _selectedDevice.Device });
         }
 
