@@ -530,6 +530,29 @@ namespace DorviRen.Tests
             Assert.InRange(reading.dTotalAverageAmbientCOReadingPPM, 5.1, 8.9);
         }
 
+        /// <summary>
+        /// A test cancelled and started again before the next tick leaves one timer: the average is the new test's alone.
+        /// </summary>
+        [Fact]
+        public void Sp700AmbientTestStartedAgainAtOnceAveragesOnlyItsOwnSamples()
+        {
+            SimulatedDevice device = Instruments.Start("SP700-777", "FW:1.00");
+            Instruments.Live(device, "5");
+            Instruments.Connect(0);
+            Instruments.Tab("Ambient CO");
+            TestPhone.Run("pick TimerPicker 1 min");
+            Instruments.Tap("Start Test");
+            Assert.True(Instruments.Until(() => Instruments.Count("5 PPM") == 4));
+            Instruments.Live(device, "9");
+            Assert.True(Instruments.Until(() => Instruments.Count("9 PPM") == 2));
+
+            Instruments.Tap("Stop Test");
+            Instruments.Answer("Cancel Test", "Yes");
+            Instruments.Tap("Start Test");
+            Assert.False(Instruments.Until(() => Instruments.Shows("6 PPM") || Instruments.Shows("7 PPM") || Instruments.Shows("8 PPM"), 4000), Screen.Show());
+            Assert.Equal(4, Instruments.Count("9 PPM"));
+        }
+
         [Fact]
         public void Sp700LoggerDownloadMakesAReport()
         {

@@ -408,6 +408,7 @@ namespace DorviRen.ViewModels
 
         bool _bTestRunning = false;
         bool _bStopTest = false;
+        int _iCountdownTimer = 0;
         string _sStartStopTestButtonLabel = "Start Test";
         public string sStartStopTestButtonLabel
         {
@@ -2991,12 +2992,14 @@ namespace DorviRen.ViewModels
 
 
                 // This runs on the UI thread once a second. Returning false ends it, either on
-                // cancel or once the countdown has shown 0 for one tick.
+                // cancel, once a newer test has started, or once the countdown has shown 0 for one
+                // tick.
+                int iTimer = ++_iCountdownTimer;
                 Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                 {
                     RaisePropertyChanged("sStartStopTestButtonLabel");
 
-                    if (_bStopTest) // when use is on the history page or if user cancels
+                    if (_bStopTest || iTimer != _iCountdownTimer) // when use is on the history page or if user cancels, or a newer test has started
                     {
                         RaisePropertyChanged("sCountDownTimerText");
                         return false;
