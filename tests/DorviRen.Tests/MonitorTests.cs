@@ -533,13 +533,15 @@ namespace DorviRen.Tests
         /// <summary>
         /// A test cancelled and started again before the next tick leaves one timer: the average is the new test's alone.
         /// </summary>
-        [Fact]
-        public void Sp700AmbientTestStartedAgainAtOnceAveragesOnlyItsOwnSamples()
+        [Theory]
+        [InlineData("SP1000-12345", "Ambient CO2")]
+        [InlineData("SP700-777", "Ambient CO")]
+        public void AmbientTestStartedAgainAtOnceAveragesOnlyItsOwnSamples(string sName, string sTab)
         {
-            SimulatedDevice device = Instruments.Start("SP700-777", "FW:1.00");
+            SimulatedDevice device = Instruments.Start(sName, "FW:1.00");
             Instruments.Live(device, "5");
             Instruments.Connect(0);
-            Instruments.Tab("Ambient CO");
+            Instruments.Tab(sTab);
             TestPhone.Run("pick TimerPicker 1 min");
             Instruments.Tap("Start Test");
             Assert.True(Instruments.Until(() => Instruments.Count("5 PPM") == 4));

@@ -2608,6 +2608,7 @@ namespace DorviRen.ViewModels
 
         private bool _bTestRunning = false;
         private bool _bStopTest = false;
+        private int _iCountdownTimer = 0;
         #endregion
 
         #region Private member variables - LoggerSettings
@@ -2723,11 +2724,15 @@ namespace DorviRen.ViewModels
 
                 DateTime startDateTime = DateTime.Now;
 
+                // A newer test's timer ends this one.
+                int iTimer = ++_iCountdownTimer;
                 Device.StartTimer(
                     TimeSpan.FromSeconds(1),
                     () =>
                     {
                         RaisePropertyChanged("sStartStopTestButtonLabel");
+                        if (iTimer != _iCountdownTimer)
+                            return false;
 
                         // ref on captured locals lets each tick update the same running total and
                         // count.
