@@ -209,29 +209,41 @@ namespace Microsoft.Graph
     /// </summary>
     public class DriveItemChildrenCollectionRequest
     {
+        /// <summary>
+        /// Most items in one page of a listing (OneDrive's default page).
+        /// </summary>
+        private const int iPageSize = 200;
+
         private readonly GraphServiceClient client;
         private readonly string sRequestUrl;
         private readonly string sItemPath;
+        private readonly int iSkip;
 
-        internal DriveItemChildrenCollectionRequest(GraphServiceClient graphClient, string sUrl, string sPath)
+        internal DriveItemChildrenCollectionRequest(GraphServiceClient graphClient, string sUrl, string sPath, int iSkipItems = 0)
         {
             client = graphClient;
             sRequestUrl = sUrl;
             sItemPath = sPath;
+            iSkip = iSkipItems;
         }
 
         /// <summary>
-        /// The folder's items (folders and files), by name; throws when there is no such folder.
+        /// A page of the folder's items (folders and files), by name, its NextPageRequest set
+        /// while more follow; throws when there is no such folder.
         /// </summary>
-        public async Task<IList<DriveItem>> GetAsync()
+        public async Task<DriveItemChildrenCollectionPage> GetAsync()
         {
             string sDriveFolder = await client.AuthorizeAsync(HttpMethod.Get, sRequestUrl);
             string sFolder = DriveItemRequestBuilder.LocalPath(sDriveFolder, sItemPath);
-            return Directory.GetFileSystemEntries(sFolder)
-                .Select(Path.GetFileName)
-                .OrderBy(sName => sName, StringComparer.OrdinalIgnoreCase)
-                .Select(sName => DriveItemRequestBuilder.Item(sDriveFolder, sItemPath.Length == 0 ? sName : sItemPath + "/" + sName))
-                .ToList();
+            string[] arrNames = Directory.GetFileSystemEntries(sFolder).Select(Path.GetFileName).OrderBy(sName => sName, StringComparer.OrdinalIgnoreCase).ToArray();
+            DriveItemChildrenCollectionPage page = new DriveItemChildrenCollectionPage();
+            page.AddRange(arrNames.Skip(iSkip).Take(iPageSize)
+                .Select(sName => DriveItemRequestBuilder.Item(sDriveFolder, sItemPath.Length == 0 ? sName : sItemPath + "/" + sName)));
+            if (iSkip + iPageSize < arrNames.Length)
+            {
+                page.NextPageRequest = new DriveItemChildrenCollectionRequest(client, sRequestUrl, sItemPath, iSkip + iPageSize);
+            }
+            return page;
         }
 
         /// <summary>
@@ -257,6 +269,16 @@ namespace Microsoft.Graph
             }
             return DriveItemRequestBuilder.Item(sDriveFolder, sPath);
         }
+    }
+    /// <summary>
+    /// One page of a folder's items.
+    /// </summary>
+    public class DriveItemChildrenCollectionPage : List<DriveItem>
+    {
+        /// <summary>
+        /// The request for the next page; null on the last.
+        /// </summary>
+        public DriveItemChildrenCollectionRequest NextPageRequest { get; internal set; }
     }
     #endregion
 

@@ -220,23 +220,26 @@ namespace DorviRen.Tests
         [Theory]
         [InlineData(BACKUPSERVICETYPE.Dropbox)]
         [InlineData(BACKUPSERVICETYPE.GoogleDrive)]
+        [InlineData(BACKUPSERVICETYPE.OneDrive)]
         public void BackupsPastTheFirstPageOfTheListingAreListed(BACKUPSERVICETYPE enumService)
         {
             StartApp();
             bool bGoogle = enumService == BACKUPSERVICETYPE.GoogleDrive;
-            // 101 backups: one more than a page of the listing holds (the app asks Google for 100).
-            string sFolder = Directory.CreateDirectory(Path.Combine(sCloudFolder, bGoogle ? "googledrive/OBDELIA View" : "dropbox")).FullName;
-            for (int i = 0; i <= 100; i++)
+            bool bDropbox = enumService == BACKUPSERVICETYPE.Dropbox;
+            // 201 backups: more than a page of the listing holds (the app asks Google for 100, OneDrive gives 200).
+            string sFolder = Directory.CreateDirectory(Path.Combine(sCloudFolder, bDropbox ? "dropbox" : bGoogle ? "googledrive/OBDELIA View" : "onedrive/OBDELIA View")).FullName;
+            for (int i = 0; i <= 200; i++)
             {
                 File.WriteAllBytes(Path.Combine(sFolder, "Day " + i + "_db.bak"), new byte[0]);
             }
             GoogleService googleService = new GoogleService();
             DorviRen.Dropbox.DropBoxService dropBoxService = new DorviRen.Dropbox.DropBoxService();
+            MicrosoftService microsoftService = new MicrosoftService();
             global::Dropbox.Api.Files.FilesUserRoutes.iListFolderPageSize = 100;
             try
             {
-                Assert.True(Finish(bGoogle ? googleService.SignIn() : dropBoxService.SignIn()));
-                Assert.Equal(101, Finish(bGoogle ? googleService.GetBackupDorviRenDBFiles() : dropBoxService.GetBackupDorviRenDBFiles()).Count);
+                Assert.True(Finish(bDropbox ? dropBoxService.SignIn() : bGoogle ? googleService.SignIn() : microsoftService.SignIn()));
+                Assert.Equal(201, Finish(bDropbox ? dropBoxService.GetBackupDorviRenDBFiles() : bGoogle ? googleService.GetBackupDorviRenDBFiles() : microsoftService.GetBackupDorviRenDBFiles()).Count);
             }
             finally
             {

@@ -238,6 +238,11 @@ namespace DorviRen.Microsoft
                 }
 
                 filesReturned = children.ToList();
+                while (children.NextPageRequest != null)
+                {
+                    children = await children.NextPageRequest.GetAsync();
+                    filesReturned.AddRange(children);
+                }
             }
             catch (Exception ex)
             {
