@@ -11,7 +11,7 @@ namespace DorviRen.Tests
     /// <summary>
     /// The field zero of an SP341 as the app talks to it: "CMD*T0=READ" is answered with the offset, "CMD*T0=STORE"
     /// takes the probe's present reading as the new offset, "CMD*T0=DEFAULT" clears it, and "CMD*SCD=date" stores
-    /// the calibration date where the app reads it back; each answered at once.
+    /// the calibration date where the app reads it back; each answered at once, or iReplyMs later.
     /// </summary>
     internal class FakeFieldZero
     {
@@ -21,11 +21,23 @@ namespace DorviRen.Tests
 
         public string sOffset;
         public string sStoreReply = "OK";
+        public int iReplyMs;
         public readonly List<string> listCommands = new List<string>();
 
         public FakeFieldZero(SimulatedDevice device, string sOffset)
         {
             this.sOffset = sOffset;
+            Action<Guid, string> push = (guid, sText) =>
+            {
+                if (iReplyMs == 0)
+                {
+                    device.PushText(Instruments.guidService, guid, sText);
+                }
+                else
+                {
+                    Phone.PostAfter(TimeSpan.FromMilliseconds(iReplyMs), () => device.PushText(Instruments.guidService, guid, sText));
+                }
+            };
             device.WriteReceived += (sender, write) =>
             {
                 if (write.CharacteristicId == guidFieldZero)
@@ -48,13 +60,13 @@ namespace DorviRen.Tests
                     {
                         this.sOffset = "0.0";
                     }
-                    device.PushText(Instruments.guidService, guidFieldZero, sReply);
+                    push(guidFieldZero, sReply);
                 }
                 else if (write.CharacteristicId == guidCalDateWrite)
                 {
                     listCommands.Add(write.Text);
-                    device.PushText(Instruments.guidService, guidCalDateRead, write.Text.Replace("CMD*SCD=", ""));
-                    device.PushText(Instruments.guidService, guidCalDateWrite, "OK");
+                    push(guidCalDateRead, write.Text.Replace("CMD*SCD=", ""));
+                    push(guidCalDateWrite, "OK");
                 }
             };
         }
@@ -328,11 +340,17 @@ namespace DorviRen.Tests
             Assert.Equal(new DateTime(2026, 3, 5, 8, 20, 0), reading.subReadings[1].dtDateTimeReadingTaken);
         }
 
-        [Fact]
-        public void Sp341FieldCalibrationFromSettingsWritesTheZeroAndTheDateAndReadsThemBack()
+        /// <summary>
+        /// A probe that takes 0.8 s to answer each command still has its offset read back after the zero: each
+        /// exchange waits its own 2 s.
+        /// </summary>
+        [Theory]
+        [InlineData(0)]
+        [InlineData(800)]
+        public void Sp341FieldCalibrationFromSettingsWritesTheZeroAndTheDateAndReadsThemBack(int iReplyMs)
         {
             SimulatedDevice device = Instruments.Start("SP341-500", "FW:1.06");
-            FakeFieldZero fieldZero = new FakeFieldZero(device, "0.5");
+            FakeFieldZero fieldZero = new FakeFieldZero(device, "0.5") { iReplyMs = iReplyMs };
             device.PushText(Instruments.guidService, FakeFieldZero.guidCalDateRead, "2025/01/15");
             Instruments.Live(device, "1.5");
             Instruments.Tap("gear.png");

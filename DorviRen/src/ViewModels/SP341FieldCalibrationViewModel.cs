@@ -1826,27 +1826,30 @@ namespace DorviRen.ViewModels
         {
             // Each call gets a fresh completion source before notifications are enabled, so a
             // reply can only complete this exchange and never one left from an earlier call.
-            FieldCalReadBackTaskCompletionSource = new TaskCompletionSource<string>();
+            var fieldCalReadBackTaskCompletionSource = new TaskCompletionSource<string>();
+            FieldCalReadBackTaskCompletionSource = fieldCalReadBackTaskCompletionSource;
 
             {
-                // If no reply arrives within 2000 ms the source is cancelled, and awaiting
+                // If no reply arrives within 2000 ms this call's source is cancelled, and awaiting
                 // FieldCalReadBackTask then throws TaskCanceledException, which is caught below.
-                // The token source is not kept, so this timeout cannot be called off early.
+                // The token source is not kept, so this timeout cannot be called off early, but it
+                // cancels only this call's source, never that of a later exchange.
                 var cts = new CancellationTokenSource();
                 cts.CancelAfter(2000);
-                cts.Token.Register(() => FieldCalReadBackTaskCompletionSource.TrySetCanceled());
+                cts.Token.Register(() => fieldCalReadBackTaskCompletionSource.TrySetCanceled());
             }
 
 
 
             // This is set up on every call, including READ and firmware below 1.06. For those it
             // is never awaited and simply times out unseen.
-            CalDateReadBackTaskCompletionSource = new TaskCompletionSource<string>();
+            var calDateReadBackTaskCompletionSource = new TaskCompletionSource<string>();
+            CalDateReadBackTaskCompletionSource = calDateReadBackTaskCompletionSource;
 
             {
                 var cts = new CancellationTokenSource();
                 cts.CancelAfter(2000);
-                cts.Token.Register(() => CalDateReadBackTaskCompletionSource.TrySetCanceled());
+                cts.Token.Register(() => calDateReadBackTaskCompletionSource.TrySetCanceled());
             }
 
 
