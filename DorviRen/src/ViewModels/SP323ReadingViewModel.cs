@@ -2177,7 +2177,7 @@ namespace DorviRen.ViewModels
                     string sLastCalibDate = lastcalibreadCharacteristic?.StringValue;
                     // The calibration date must be exactly yyyy/MM/dd. Any other format is caught
                     // below and shown as unknown in red.
-                    _dtLastCalibrationDate = DateTime.ParseExact(sLastCalibDate, "yyyy/MM/dd", null);
+                    _dtLastCalibrationDate = DateTime.ParseExact(sLastCalibDate, "yyyy/MM/dd", CultureInfo.InvariantCulture);
                     CalDueDateValueTextColor = Color.Green;
                 }
                 else
@@ -2244,7 +2244,7 @@ namespace DorviRen.ViewModels
                 {
                     await lastcalibreadCharacteristicSecondDevice.ReadAsync();
                     string sLastCalibDate = lastcalibreadCharacteristicSecondDevice?.StringValue;
-                    _dtLastCalibrationDateSecondDevice = DateTime.ParseExact(sLastCalibDate, "yyyy/MM/dd", null);
+                    _dtLastCalibrationDateSecondDevice = DateTime.ParseExact(sLastCalibDate, "yyyy/MM/dd", CultureInfo.InvariantCulture);
                     CalDueDateValueTextColorSecondDevice = Color.Green;
                 }
                 else

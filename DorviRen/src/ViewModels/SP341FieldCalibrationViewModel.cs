@@ -804,7 +804,7 @@ namespace DorviRen.ViewModels
                     var sCalibrationDateText = lastcalibreadCharacteristic?.StringValue;
                     // The format must match the one SendCalibrateDate writes, yyyy/MM/dd. Any read
                     // or parse failure leaves MinValue, and the date shows as "-------" in red.
-                    _dtLastCalibrationDate = DateTime.ParseExact(sCalibrationDateText, "yyyy/MM/dd", null);
+                    _dtLastCalibrationDate = DateTime.ParseExact(sCalibrationDateText, "yyyy/MM/dd", CultureInfo.InvariantCulture);
 
                     CalDueDateValueTextColor = Xamarin.Forms.Color.Green;
                 }

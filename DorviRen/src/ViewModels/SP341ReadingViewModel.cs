@@ -1317,7 +1317,7 @@ namespace DorviRen.ViewModels
                     String s = lastcalibreadCharacteristic?.StringValue;
                     // The calibration date must be exactly "yyyy/MM/dd". Any other text throws,
                     // and the date shows as dashes in red.
-                    _dtLastCalibrationDate = DateTime.ParseExact(s, "yyyy/MM/dd", null);
+                    _dtLastCalibrationDate = DateTime.ParseExact(s, "yyyy/MM/dd", CultureInfo.InvariantCulture);
                     CalDueDateValueTextColor = Color.Green;
                 }
             }
@@ -1417,7 +1417,7 @@ namespace DorviRen.ViewModels
                 {
                     await lastcalibreadCharacteristicSecondDevice.ReadAsync();
                     String s = lastcalibreadCharacteristicSecondDevice?.StringValue;
-                    _dtLastCalibrationDateSecondDevice = DateTime.ParseExact(s, "yyyy/MM/dd", null);
+                    _dtLastCalibrationDateSecondDevice = DateTime.ParseExact(s, "yyyy/MM/dd", CultureInfo.InvariantCulture);
                     CalDueDateValueTextColorSecondDevice = Color.Green;
                 }
             }
