@@ -2774,14 +2774,14 @@ namespace DorviRen.ViewModels
             if (loggerCMD == LOGGERCMD.SETCURRENTDATE)
             {
                 // Set Date To Todays Date
-                sData = DateTime.Now.ToString("yyyy:MM:dd");
+                sData = DateTime.Now.ToString("yyyy:MM:dd", CultureInfo.InvariantCulture);
                 sData = sData.Replace(":", "/") + "/ \r\n";
                 sCMD = sCMD + sData;
             }
             else if (loggerCMD == LOGGERCMD.SETCURRENTTIME)
             {
                 // Set Time To Current Time
-                sData = DateTime.Now.ToString("HH:mm:ss");
+                sData = DateTime.Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                 sData = sData.Replace(":", "/") + "/ \r\n";
                 sCMD = sCMD + sData;
             }

@@ -1970,13 +1970,13 @@ namespace DorviRen.ViewModels
             {
                 // The date uses ':' in the format string and is then turned into '/', giving
                 // "2024/03/07"-style text that does not depend on the culture's date separator.
-                sRead = DateTime.Now.ToString("yyyy:MM:dd");
+                sRead = DateTime.Now.ToString("yyyy:MM:dd", CultureInfo.InvariantCulture);
                 sRead = sRead.Replace(":", "/") + "/ \r\n";
                 sWrite += sRead;
             }
             else if (loggerCMD == LOGGERCMD.SETCURRENTTIME)
             {
-                sRead =  DateTime.Now.ToString("HH:mm:ss");
+                sRead =  DateTime.Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                 sRead = sRead.Replace(":", "/") + "/ \r\n";
                 sWrite += sRead;
             }
