@@ -1339,13 +1339,14 @@ namespace DorviRen.ViewModels
             String sFieldZeroValue = "";
             // A fresh completion source is created for each read so that a reply from an earlier
             // read cannot complete this one.
-            FieldCalReadBackTaskCompletionSource = new TaskCompletionSource<string>();
+            var fieldCalReadBackTaskCompletionSource = new TaskCompletionSource<string>();
+            FieldCalReadBackTaskCompletionSource = fieldCalReadBackTaskCompletionSource;
 
             var cts = new CancellationTokenSource();
             // A reply not received within 2 s cancels the wait, and the user is alerted instead of
             // the app hanging.
             cts.CancelAfter(2000);  //cancel reading in 2 seconds
-            cts.Token.Register(() => FieldCalReadBackTaskCompletionSource.TrySetCanceled());
+            cts.Token.Register(() => fieldCalReadBackTaskCompletionSource.TrySetCanceled());
 
             // Notifications must be enabled before the read command is written, or a quick reply
             // could arrive unheard.
@@ -1436,13 +1437,14 @@ namespace DorviRen.ViewModels
         {
             String sFieldZeroValueSecondDevice = "";
 
-            FieldCalReadBackTaskCompletionSource = new TaskCompletionSource<string>();
+            var fieldCalReadBackTaskCompletionSource = new TaskCompletionSource<string>();
+            FieldCalReadBackTaskCompletionSource = fieldCalReadBackTaskCompletionSource;
 
             var cts = new CancellationTokenSource();
             cts.CancelAfter(2000);  //cancel reading in 2 seconds
-            // The 2 s timeout cancels the shared completion source, the same one the first probe
-            // uses.
-            cts.Token.Register(() => FieldCalReadBackTaskCompletionSource.TrySetCanceled());
+            // The 2 s timeout cancels this read's completion source only, never that of a later
+            // read of either probe.
+            cts.Token.Register(() => fieldCalReadBackTaskCompletionSource.TrySetCanceled());
 
             await StartFieldZeroCalUpdatesSecondDeviceAsync();
 
