@@ -265,9 +265,11 @@ namespace DorviRen.Tests
         /// separators (a Finnish phone's time separator is ".").
         /// </summary>
         [Theory]
-        [InlineData("SP323-100")]
-        [InlineData("SP341-500")]
-        public void LoggerIsSetToThePhonesDateAndTimeOnAFinnishPhone(string sName)
+        [InlineData("SP323-100", "20.0")]
+        [InlineData("SP341-500", "20.0")]
+        [InlineData("SP700-777", "5")]
+        [InlineData("SP1000-12345", "812")]
+        public void LoggerIsSetToThePhonesDateAndTimeOnAFinnishPhone(string sName, string sReading)
         {
             System.Globalization.CultureInfo cultureBefore = System.Globalization.CultureInfo.CurrentCulture;
             System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("fi-FI");
@@ -276,7 +278,7 @@ namespace DorviRen.Tests
                 SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");
                 new FakeFieldZero(device, "0.0");
                 FakeLogger logger = new FakeLogger(device, "L:0 D:-1/-1/-1 T:-1/-1/-1 I:-1/-1/-1 B:10000 x");
-                Instruments.Live(device, "20.0");
+                Instruments.Live(device, sReading);
                 Instruments.Connect(0);
                 Instruments.Tab("Logger");
                 DateTime dtEnd = DateTime.Now.AddMinutes(10).AddSeconds(30);

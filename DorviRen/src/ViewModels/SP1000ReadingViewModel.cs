@@ -1648,7 +1648,7 @@ namespace DorviRen.ViewModels
             if (loggerCMD == LOGGERCMD.SETCURRENTDATE)
             {
                 // Write Current Date to Logger
-                sParam = System.DateTime.Now.ToString("yyyy:MM:dd");
+                sParam = System.DateTime.Now.ToString("yyyy:MM:dd", CultureInfo.InvariantCulture);
                 // "yyyy:MM:dd" is formatted and then ":" is swapped for "/". For example,
                 // 2024-03-05 becomes "2024/03/05/ \r\n".
                 sParam = sParam.Replace(":", "/") + "/" + " \r\n";
@@ -1657,7 +1657,7 @@ namespace DorviRen.ViewModels
             else if (loggerCMD == LOGGERCMD.SETCURRENTTIME)
             {
                 // Write Current Time to Logger
-                sParam = System.DateTime.Now.ToString("HH:mm:ss");
+                sParam = System.DateTime.Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                 sParam = sParam.Replace(":", "/") + "/" + " \r\n";
                 sCommand += sParam;
             }

@@ -2076,14 +2076,14 @@ namespace DorviRen.ViewModels
             // text.
             if (loggerCMD == LOGGERCMD.SETCURRENTDATE)
             {
-                string strCurrentDateTime = DateTime.Now.ToString("yyyy:MM:dd");
+                string strCurrentDateTime = DateTime.Now.ToString("yyyy:MM:dd", System.Globalization.CultureInfo.InvariantCulture);
                 string strDateTime = strCurrentDateTime.Replace(":", "/");
                 strDateTime += "/ \r\n";
                 sCommand += strDateTime;
             }
             else if (loggerCMD == LOGGERCMD.SETCURRENTTIME)
             {
-                string strCurrentDateTime = DateTime.Now.ToString("HH:mm:ss");
+                string strCurrentDateTime = DateTime.Now.ToString("HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                 string strDateTime = strCurrentDateTime.Replace(":", "/");
                 strDateTime += "/ \r\n";
                 sCommand += strDateTime;
