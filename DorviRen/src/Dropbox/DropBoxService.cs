@@ -309,14 +309,11 @@ namespace DorviRen.Dropbox
                 {
                     System.IO.File.WriteAllBytes(mainDBPath, result);
                 }
-                catch (Exception e)
+                finally
                 {
                     App.Database.ReconnectDatabase();
                     App.InitialiseTableDBs();
-                    throw;
                 }
-                App.Database.ReconnectDatabase();
-                App.InitialiseTableDBs();
                 App.LoadSettingDataAndUpdate();
            
 

@@ -352,23 +352,19 @@ namespace DorviRen.Microsoft
             // reloaded.
             App.Database.database.Close();
 
-            // Write to Main DB; a failed write reopens the database before the error goes on to
-            // the caller.
+            // Write to Main DB; the database is reopened whether the write succeeds or fails, and
+            // a failed write's error goes on to the caller.
             try
             {
                 System.IO.File.WriteAllBytes(mainDBPath, mainDBArray);
             }
-            catch (Exception ex)
+            finally
             {
                 App.Database.ReconnectDatabase();
+
+                // Reset the BLE Database Tables
                 App.InitialiseTableDBs();
-                throw;
             }
-
-            App.Database.ReconnectDatabase();
-
-            // Reset the BLE Database Tables
-            App.InitialiseTableDBs();
 
             // Copy the Settings Data from DB to AppVariables          
             App.LoadSettingDataAndUpdate();
