@@ -347,35 +347,56 @@ namespace DorviRen.Tests
             Assert.Equal("CMD*LOGGETDATA STOP \r\n", logger.listCommands.Last());
         }
 
+        /// <summary>
+        /// The logger is set to the phone's date and time as "2026/12/13/" and "10/00/00/" whatever the phone's
+        /// separators (a Finnish phone's time separator is ".").
+        /// </summary>
         [Theory]
-        [InlineData("SP700-777", "5")]
-        [InlineData("SP323-100", "20.0")]
-        [InlineData("SP597-900", "25.0,50.0")]
-        public void LoggerStartsAndStopsOnTheOtherModels(string sName, string sReading)
+        [InlineData("SP700-777", "5", null)]
+        [InlineData("SP323-100", "20.0", null)]
+        [InlineData("SP597-900", "25.0,50.0", null)]
+        [InlineData("SP323-100", "20.0", "fi-FI")]
+        [InlineData("SP341-500", "20.0", "fi-FI")]
+        [InlineData("SP700-777", "5", "fi-FI")]
+        [InlineData("SP1000-12345", "812", "fi-FI")]
+        public void LoggerStartsAndStopsOnTheOtherModels(string sName, string sReading, string sCulture)
         {
-            SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");
-            new FakeFieldZero(device, "0.0");
-            FakeLogger logger = new FakeLogger(device, sNoLog);
-            Instruments.Live(device, sReading);
-            Instruments.Connect(0);
-            Instruments.Tab("Logger");
-            DateTime dtEnd = DateTime.Now.AddMinutes(10).AddSeconds(30);
-            TestPhone.Run("type " + Screen.Items().Single(item => item.sKind == "DatePicker").sText + " " + dtEnd.ToString("yyyy-MM-dd"));
-            TestPhone.Run("type " + Screen.Items().Single(item => item.sKind == "TimePicker").sText + " " + dtEnd.ToString("HH:mm"));
-            Instruments.Tap("Start Logging");
-            Instruments.WaitFor("Stop Logging");
-            List<string> listStart = logger.listCommands.SkipWhile(s => !s.StartsWith("CMD*LOGSETDATE")).ToList();
-            Assert.Equal("CMD*LOGSETDATE=" + DateTime.Now.ToString("yyyy/MM/dd") + "/ \r\n", listStart[0]);
-            Assert.StartsWith("CMD*LOGSETTIME=", listStart[1]);
-            Assert.Equal("CMD*LOGSETINTERVAL=0/0/5/ \r\n", listStart[2]);
-            Assert.Matches(@"^CMD\*LOGSETBOOK=1[12]\d/ \r\n$", listStart[3]);
-            Assert.Equal("CMD*LOGSTART \r\n", listStart[4]);
+            CultureInfo cultureBefore = CultureInfo.CurrentCulture;
+            if (sCulture != null)
+            {
+                CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(sCulture);
+            }
+            try
+            {
+                SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");
+                new FakeFieldZero(device, "0.0");
+                FakeLogger logger = new FakeLogger(device, sNoLog);
+                Instruments.Live(device, sReading);
+                Instruments.Connect(0);
+                Instruments.Tab("Logger");
+                DateTime dtEnd = DateTime.Now.AddMinutes(10).AddSeconds(30);
+                TestPhone.Run("type " + Screen.Items().Single(item => item.sKind == "DatePicker").sText + " " + dtEnd.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+                TestPhone.Run("type " + Screen.Items().Single(item => item.sKind == "TimePicker").sText + " " + dtEnd.ToString("HH:mm", CultureInfo.InvariantCulture));
+                Instruments.Tap("Start Logging");
+                Instruments.WaitFor("Stop Logging");
+                List<string> listStart = logger.listCommands.SkipWhile(s => !s.StartsWith("CMD*LOGSETDATE")).ToList();
+                Assert.Equal("CMD*LOGSETDATE=" + DateTime.Now.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture) + "/ \r\n", listStart[0]);
+                Assert.Matches(@"^CMD\*LOGSETTIME=\d\d/\d\d/\d\d/ \r\n$", listStart[1]);
+                Assert.Equal("CMD*LOGSETINTERVAL=0/0/5/ \r\n", listStart[2]);
+                Assert.Matches(@"^CMD\*LOGSETBOOK=1[12]\d/ \r\n$", listStart[3]);
+                Assert.Equal("CMD*LOGSTART \r\n", listStart[4]);
 
-            logger.sInfo = "L:1 D:2026/03/05 T:09/30/00 I:00/00/05 B:120 x";
-            Instruments.Tap("Stop Logging");
-            Instruments.Answer("download the logged data", "No");
-            Instruments.WaitFor("Start Logging");
-            Assert.Contains("CMD*LOGSTOP \r\n", logger.listCommands);
+                logger.sInfo = "L:1 D:2026/03/05 T:09/30/00 I:00/00/05 B:120 x";
+                Instruments.Tap("Stop Logging");
+                Instruments.Answer("download the logged data", "No");
+                Instruments.WaitFor("Start Logging");
+                Assert.Contains("CMD*LOGSTOP \r\n", logger.listCommands);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = cultureBefore;
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
         }
 
         [Theory]
@@ -506,18 +527,26 @@ namespace DorviRen.Tests
             Assert.Equal(READINGTYPE.LIVECO, reading.readingType);
         }
 
-        [Fact]
-        public void Sp700AmbientTestKeepsMinMaxAndAverage()
+        /// <summary>
+        /// Starts a one-minute ambient test on the monitor's tab at 5 PPM, then lets it see 9 PPM.
+        /// </summary>
+        private static void StartAmbientTestFrom5To9PPM(string sName, string sTab)
         {
-            SimulatedDevice device = Instruments.Start("SP700-777", "FW:1.00");
+            SimulatedDevice device = Instruments.Start(sName, "FW:1.00");
             Instruments.Live(device, "5");
             Instruments.Connect(0);
-            Instruments.Tab("Ambient CO");
+            Instruments.Tab(sTab);
             TestPhone.Run("pick TimerPicker 1 min");
             Instruments.Tap("Start Test");
             Assert.True(Instruments.Until(() => Instruments.Count("5 PPM") == 4));
             Instruments.Live(device, "9");
             Assert.True(Instruments.Until(() => Instruments.Count("9 PPM") == 2));
+        }
+
+        [Fact]
+        public void Sp700AmbientTestKeepsMinMaxAndAverage()
+        {
+            StartAmbientTestFrom5To9PPM("SP700-777", "Ambient CO");
 
             Instruments.Tap("Stop Test");
             Instruments.Answer("Cancel Test", "Yes");
@@ -538,15 +567,7 @@ namespace DorviRen.Tests
         [InlineData("SP700-777", "Ambient CO")]
         public void AmbientTestStartedAgainAtOnceAveragesOnlyItsOwnSamples(string sName, string sTab)
         {
-            SimulatedDevice device = Instruments.Start(sName, "FW:1.00");
-            Instruments.Live(device, "5");
-            Instruments.Connect(0);
-            Instruments.Tab(sTab);
-            TestPhone.Run("pick TimerPicker 1 min");
-            Instruments.Tap("Start Test");
-            Assert.True(Instruments.Until(() => Instruments.Count("5 PPM") == 4));
-            Instruments.Live(device, "9");
-            Assert.True(Instruments.Until(() => Instruments.Count("9 PPM") == 2));
+            StartAmbientTestFrom5To9PPM(sName, sTab);
 
             Instruments.Tap("Stop Test");
             Instruments.Answer("Cancel Test", "Yes");

@@ -260,43 +260,6 @@ namespace DorviRen.Tests
             }
         }
 
-        /// <summary>
-        /// The logger is set to the phone's date and time as "2026/12/13/" and "10/00/00/" whatever the phone's
-        /// separators (a Finnish phone's time separator is ".").
-        /// </summary>
-        [Theory]
-        [InlineData("SP323-100", "20.0")]
-        [InlineData("SP341-500", "20.0")]
-        [InlineData("SP700-777", "5")]
-        [InlineData("SP1000-12345", "812")]
-        public void LoggerIsSetToThePhonesDateAndTimeOnAFinnishPhone(string sName, string sReading)
-        {
-            System.Globalization.CultureInfo cultureBefore = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("fi-FI");
-            try
-            {
-                SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");
-                new FakeFieldZero(device, "0.0");
-                FakeLogger logger = new FakeLogger(device, "L:0 D:-1/-1/-1 T:-1/-1/-1 I:-1/-1/-1 B:10000 x");
-                Instruments.Live(device, sReading);
-                Instruments.Connect(0);
-                Instruments.Tab("Logger");
-                DateTime dtEnd = DateTime.Now.AddMinutes(10).AddSeconds(30);
-                TestPhone.Run("type " + Screen.Items().Single(item => item.sKind == "DatePicker").sText + " " + dtEnd.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
-                TestPhone.Run("type " + Screen.Items().Single(item => item.sKind == "TimePicker").sText + " " + dtEnd.ToString("HH:mm", System.Globalization.CultureInfo.InvariantCulture));
-                Instruments.Tap("Start Logging");
-                Instruments.WaitFor("Stop Logging");
-
-                Assert.Contains("CMD*LOGSETDATE=" + DateTime.Now.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture) + "/ \r\n", logger.listCommands);
-                Assert.Contains(logger.listCommands, s => System.Text.RegularExpressions.Regex.IsMatch(s, @"^CMD\*LOGSETTIME=\d\d/\d\d/\d\d/ \r\n$"));
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.CurrentCulture = cultureBefore;
-                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = null;
-            }
-        }
-
         [Fact]
         public void Sp341DiffTempTwoDevicesAnSp323FoundThroughTheSp341ScanPage()
         {
