@@ -102,11 +102,14 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// What a new process of the app starts with: new view models, an empty messenger, no popups or dialogs.
+        /// What a new process of the app starts with: new view models, an empty messenger, no popups or dialogs,
+        /// and none of the choices App keeps for the process (no job chosen).
         /// </summary>
         private static void StartFreshProcess()
         {
             GalaSoft.MvvmLight.Messaging.Messenger.Reset();
+            typeof(DorviRen.App).GetField("SelectedJobDetails", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new DorviRen.Models.JobModel());
+            typeof(DorviRen.App).GetField("bScanStartedFromJobManagementPage", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             foreach (Type typeViewModel in typeof(DorviRen.ViewModels.ViewModelLocator).GetProperties().Select(property => property.PropertyType))
             {
                 typeof(Phone).GetMethod(nameof(RegisterAnew), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
