@@ -270,6 +270,7 @@ namespace Microsoft.Graph
             return DriveItemRequestBuilder.Item(sDriveFolder, sPath);
         }
     }
+
     /// <summary>
     /// One page of a folder's items.
     /// </summary>
