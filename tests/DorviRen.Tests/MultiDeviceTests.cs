@@ -116,9 +116,10 @@ namespace DorviRen.Tests
         }
 
         [Theory]
+        [InlineData(2, "0.414 MPa", "1.724 MPa")]
         [InlineData(4, "122.16 inHg", "509.01 inHg")]
         [InlineData(5, "3102.9 mmHg", "12928.7 mmHg")]
-        public void RefrigerationPressuresInInHgAndMmHgAreConvertedOnScreenAndInTheReport(int iTaps, string sSuction, string sLiquid)
+        public void RefrigerationPressuresInMPaInHgAndMmHgAreConvertedOnScreenAndInTheReport(int iTaps, string sSuction, string sLiquid)
         {
             TestPhone.CreateApp();
             SimulatedDevice suctionPressure = Add("SP670-1001");
@@ -148,6 +149,9 @@ namespace DorviRen.Tests
             string sHtml = Report();
             Assert.Contains(">" + sSuction + "<", sHtml);
             Assert.Contains(">" + sLiquid + "<", sHtml);
+            // The e-mailed CSV and PDF take the same values.
+            Assert.Equal(sSuction, ReadingHelper.GetSuctionLinePressureValueCurrentUnits(App.VMLocator.ViewReportVM.currentReading));
+            Assert.Equal(sLiquid, ReadingHelper.GetLiquidLinePressureValueCurrentUnits(App.VMLocator.ViewReportVM.currentReading));
         }
 
         [Theory]

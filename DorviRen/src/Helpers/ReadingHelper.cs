@@ -1799,12 +1799,12 @@ namespace DorviRen.Helpers
             }
 			else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.MPA)
 			{
-				// MPa uses a 300 threshold with 1 or 0 decimals, unlike the 30 threshold with 2 or
+				// MPa uses a 3 threshold with 3 or 2 decimals, unlike the 30 threshold with 2 or
 				// 1 decimals used in GetHighPressureReadingCurrentUnits.
-				if (Math.Abs(dCalcReading) < 300)
-					sReading = string.Format("{0:F1}", dCalcReading);
+				if (Math.Abs(dCalcReading) < 3)
+					sReading = string.Format("{0:F3}", dCalcReading);
 				else
-					sReading = string.Format("{0:F0}", dCalcReading);
+					sReading = string.Format("{0:F2}", dCalcReading);
             }
 			else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.KPA)
 			{
@@ -1928,10 +1928,10 @@ namespace DorviRen.Helpers
             }
 			else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.MPA)
 			{
-				if (Math.Abs(dCalcReading) < 300)
-					sReading = string.Format("{0:F1}", dCalcReading);
+				if (Math.Abs(dCalcReading) < 3)
+					sReading = string.Format("{0:F3}", dCalcReading);
 				else
-					sReading = string.Format("{0:F0}", dCalcReading);
+					sReading = string.Format("{0:F2}", dCalcReading);
             }
 			else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.KPA)
 			{

@@ -516,10 +516,10 @@ namespace DorviRen.ViewModels
                             }
                             else if (SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.MPA)
                             {
-                                if (Math.Abs(convertedValue) < 300)
-                                    _sSuctionLinePressureValueCurrentUnits = string.Format("{0:F1}", convertedValue);
+                                if (Math.Abs(convertedValue) < 3)
+                                    _sSuctionLinePressureValueCurrentUnits = string.Format("{0:F3}", convertedValue);
                                 else
-                                    _sSuctionLinePressureValueCurrentUnits = string.Format("{0:F0}", convertedValue);
+                                    _sSuctionLinePressureValueCurrentUnits = string.Format("{0:F2}", convertedValue);
                             }
                             else if (SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.KPA)
                             {
@@ -828,10 +828,10 @@ namespace DorviRen.ViewModels
                             }
                             else if (SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.MPA)
                             {
-                                if (Math.Abs(convertedValue) < 300)
-                                    _sLiquidLinePressureValueCurrentUnits = string.Format("{0:F1}", convertedValue);
+                                if (Math.Abs(convertedValue) < 3)
+                                    _sLiquidLinePressureValueCurrentUnits = string.Format("{0:F3}", convertedValue);
                                 else
-                                    _sLiquidLinePressureValueCurrentUnits = string.Format("{0:F0}", convertedValue);
+                                    _sLiquidLinePressureValueCurrentUnits = string.Format("{0:F2}", convertedValue);
                             }
                             else if (SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.KPA)
                             {
