@@ -274,6 +274,9 @@ namespace DorviRen.Tests
             Assert.True(Instruments.Until(() => Instruments.Count("800 PPM") == 4));
             Instruments.Live(device, "840");
             Assert.True(Instruments.Until(() => Instruments.Count("840 PPM") == 2 && Screen.Items().Any(item => item.sText != null && item.sText.EndsWith(" Secs") && !item.sText.Contains("Min"))));
+            // Ticks while the reading is unreadable add no sample.
+            Instruments.Live(device, "Initializing");
+            Instruments.Until(() => false, 2100);
 
             // A report while the test runs asks to cancel it; the report then holds what the test has seen.
             Instruments.Tap("Create Report");
@@ -528,9 +531,9 @@ namespace DorviRen.Tests
         }
 
         /// <summary>
-        /// Starts a one-minute ambient test on the monitor's tab at 5 PPM, then lets it see 9 PPM.
+        /// Starts a one-minute ambient test on the monitor's tab at 5 PPM, then lets it see 9 PPM; returns the monitor.
         /// </summary>
-        private static void StartAmbientTestFrom5To9PPM(string sName, string sTab)
+        private static SimulatedDevice StartAmbientTestFrom5To9PPM(string sName, string sTab)
         {
             SimulatedDevice device = Instruments.Start(sName, "FW:1.00");
             Instruments.Live(device, "5");
@@ -541,12 +544,18 @@ namespace DorviRen.Tests
             Assert.True(Instruments.Until(() => Instruments.Count("5 PPM") == 4));
             Instruments.Live(device, "9");
             Assert.True(Instruments.Until(() => Instruments.Count("9 PPM") == 2));
+            return device;
         }
 
         [Fact]
         public void Sp700AmbientTestKeepsMinMaxAndAverage()
         {
-            StartAmbientTestFrom5To9PPM("SP700-777", "Ambient CO");
+            SimulatedDevice device = StartAmbientTestFrom5To9PPM("SP700-777", "Ambient CO");
+            // Ticks while the monitor initialises (its reading unreadable) add no sample.
+            Instruments.Live(device, "Initializing");
+            Instruments.Until(() => false, 2100);
+            Instruments.Live(device, "9");
+            Assert.True(Instruments.Until(() => !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any()));
 
             Instruments.Tap("Stop Test");
             Instruments.Answer("Cancel Test", "Yes");

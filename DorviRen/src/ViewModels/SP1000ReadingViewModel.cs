@@ -2761,24 +2761,28 @@ namespace DorviRen.ViewModels
                 return false;
             }
 
-            ++iAverageCount;
+            // A tick whose live value is unreadable (NegativeInfinity) adds no sample.
+            if (!Double.IsInfinity(_dCO2ReadingPPM))
+            {
+                ++iAverageCount;
 
-            // NegativeInfinity marks "no sample yet". The first tick seeds min and max from the
-            // current live value, and later ticks only widen them.
-            if (Double.IsInfinity(_dTotalMinAmbientCO2ReadingPPM))
-                _dTotalMinAmbientCO2ReadingPPM = _dCO2ReadingPPM;
-            else if (_dCO2ReadingPPM < _dTotalMinAmbientCO2ReadingPPM)
-                _dTotalMinAmbientCO2ReadingPPM = _dCO2ReadingPPM;
+                // NegativeInfinity marks "no sample yet". The first sample seeds min and max from
+                // the current live value, and later ones only widen them.
+                if (Double.IsInfinity(_dTotalMinAmbientCO2ReadingPPM))
+                    _dTotalMinAmbientCO2ReadingPPM = _dCO2ReadingPPM;
+                else if (_dCO2ReadingPPM < _dTotalMinAmbientCO2ReadingPPM)
+                    _dTotalMinAmbientCO2ReadingPPM = _dCO2ReadingPPM;
 
-            if (Double.IsInfinity(_dTotalMaxAmbientCO2ReadingPPM))
-                _dTotalMaxAmbientCO2ReadingPPM = _dCO2ReadingPPM;
-            else if (_dCO2ReadingPPM > _dTotalMaxAmbientCO2ReadingPPM)
-                _dTotalMaxAmbientCO2ReadingPPM = _dCO2ReadingPPM;
+                if (Double.IsInfinity(_dTotalMaxAmbientCO2ReadingPPM))
+                    _dTotalMaxAmbientCO2ReadingPPM = _dCO2ReadingPPM;
+                else if (_dCO2ReadingPPM > _dTotalMaxAmbientCO2ReadingPPM)
+                    _dTotalMaxAmbientCO2ReadingPPM = _dCO2ReadingPPM;
 
-            // This is a running mean of one sample per tick. Readings 400, 420 and 440 give a
-            // total of 1260 over 3 ticks, so the average is 420.
-            dTotalCO2 = dTotalCO2 + _dCO2ReadingPPM;
-            _dTotalAverageAmbientCO2ReadingPPM = dTotalCO2 / iAverageCount;
+                // This is a running mean of one sample per readable tick. Readings 400, 420 and
+                // 440 give a total of 1260 over 3 ticks, so the average is 420.
+                dTotalCO2 = dTotalCO2 + _dCO2ReadingPPM;
+                _dTotalAverageAmbientCO2ReadingPPM = dTotalCO2 / iAverageCount;
+            }
 
             RaisePropertyChanged("sMinCO2ReadingPPM");
             RaisePropertyChanged("MinCO2BackgroundColor");

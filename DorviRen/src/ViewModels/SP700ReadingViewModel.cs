@@ -3006,37 +3006,39 @@ namespace DorviRen.ViewModels
                     }
 
                     // Every tick samples the latest live value, even if it did not change, so the
-                    // average is time-weighted per second. If no valid reading has arrived,
-                    // _dCOReadingPPM is NegativeInfinity, and that then flows into min and the
-                    // sum.
-                    iAverageCount++;
-                    if (Double.IsInfinity(_dTotalMinAmbientCOReadingPPM))
+                    // average is time-weighted per second. A tick whose live value is unreadable
+                    // (NegativeInfinity, e.g. while the meter initialises) adds no sample.
+                    if (!Double.IsInfinity(_dCOReadingPPM))
                     {
-                        _dTotalMinAmbientCOReadingPPM = _dCOReadingPPM;
-                    }
-                    else
-                    {
-                        if (_dCOReadingPPM < _dTotalMinAmbientCOReadingPPM)
+                        iAverageCount++;
+                        if (Double.IsInfinity(_dTotalMinAmbientCOReadingPPM))
                         {
                             _dTotalMinAmbientCOReadingPPM = _dCOReadingPPM;
                         }
-                    }
+                        else
+                        {
+                            if (_dCOReadingPPM < _dTotalMinAmbientCOReadingPPM)
+                            {
+                                _dTotalMinAmbientCOReadingPPM = _dCOReadingPPM;
+                            }
+                        }
 
-                    if (Double.IsInfinity(_dTotalMaxAmbientCOReadingPPM))
-                    {
-                        _dTotalMaxAmbientCOReadingPPM = _dCOReadingPPM;
-                    }
-                    else
-                    {
-                        if (_dCOReadingPPM > _dTotalMaxAmbientCOReadingPPM)
+                        if (Double.IsInfinity(_dTotalMaxAmbientCOReadingPPM))
                         {
                             _dTotalMaxAmbientCOReadingPPM = _dCOReadingPPM;
                         }
-                    }
+                        else
+                        {
+                            if (_dCOReadingPPM > _dTotalMaxAmbientCOReadingPPM)
+                            {
+                                _dTotalMaxAmbientCOReadingPPM = _dCOReadingPPM;
+                            }
+                        }
 
-                    dTotalCO += _dCOReadingPPM;
-                    // For example, ticks of 10, 12 and 14 PPM give an average of 36 / 3 = 12 PPM.
-                    _dTotalAverageAmbientCOReadingPPM = dTotalCO / iAverageCount;
+                        dTotalCO += _dCOReadingPPM;
+                        // For example, ticks of 10, 12 and 14 PPM give an average of 36 / 3 = 12 PPM.
+                        _dTotalAverageAmbientCOReadingPPM = dTotalCO / iAverageCount;
+                    }
 
                     RaisePropertyChanged("sMinCOReadingPPM");
                     RaisePropertyChanged("MinAmbientCOBackgroundColor");
