@@ -444,6 +444,7 @@ namespace DorviRen.Tests
         [InlineData("SP1000-12345", "812")]
         [InlineData("SP323-100", "20.0")]
         [InlineData("SP341-500", "20.0")]
+        [InlineData("SP700-777", "5")]
         public void DownloadCancelledThenRepeatedHoldsEachSampleOnce(string sName, string sReading)
         {
             SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");

@@ -1444,9 +1444,11 @@ namespace DorviRen.ViewModels
 
             // This loop repeats until the download completes, is cancelled, or the user declines a
             // retry. NOT_DATA_AVAILABLE and LOGGER_NOT_AVAILABLE also lead to the retry prompt,
-            // because they are not COMPLETED.
+            // because they are not COMPLETED. Each attempt starts from no sub-readings, so those
+            // of a cancelled download are not kept.
             while (true)
             {
+                currentReading.subReadings.Clear();
                 getlogReturnCode = await GetLoggerDataAndUpdate();
 
                 if (getlogReturnCode == GETLOGRETURNCODE.CANCELLED)
