@@ -182,12 +182,14 @@ namespace DorviRen.Tests
         }
 
         [Fact]
-        public void HighPressureInInHgAndMmHgIsConvertedOnScreenAndReported()
+        public void HighPressureInMPaInHgAndMmHgIsConvertedOnScreenAndReported()
         {
             Instrument.Connect("SP670-6003", Instrument.guidReadingService, Instrument.guidReading, "150.0");
             foreach (string sUnit in new[] { "PSI", "Bar", "MPa", "kPa" })
             {
                 Instrument.WaitFor(sUnit);
+                if (sUnit == "MPa")
+                    Instrument.WaitFor("1.034");
                 TestPhone.Run("tap " + sUnit);
             }
             Instrument.WaitFor("inHg");

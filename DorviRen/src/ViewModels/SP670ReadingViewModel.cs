@@ -597,10 +597,10 @@ namespace DorviRen.ViewModels
                     }
                     else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.MPA)
                     {
-                        if (Math.Abs(dCurrentReading) < 300)
-                            _sHighPressureReadingCurrentUnits = string.Format("{0:F1}", dCurrentReading); //MPa
+                        if (Math.Abs(dCurrentReading) < 3)
+                            _sHighPressureReadingCurrentUnits = string.Format("{0:F3}", dCurrentReading); //MPa
                         else
-                            _sHighPressureReadingCurrentUnits = string.Format("{0:F0}", dCurrentReading); //MPa
+                            _sHighPressureReadingCurrentUnits = string.Format("{0:F2}", dCurrentReading); //MPa
                     }
                     else if (App.SettingsData.iHighPressureUnits == HIGHPRESSUREUNITS.KPA)
                     {

@@ -153,13 +153,13 @@ namespace DorviRen.ViewModels
                         else if (App.SettingsData.iHighPressureUnits == DorviRen.Resources.Enums.HIGHPRESSUREUNITS.MPA)
                         {
                             // if this is close to zero adjust so more decimal places added to match controller reading
-                            if (Math.Abs(pressure) < 300.0)
+                            if (Math.Abs(pressure) < 3.0)
                             {
-                                sPressureString = String.Format("{0:F1}", pressure);
+                                sPressureString = String.Format("{0:F3}", pressure);
                             }
                             else
                             {
-                                sPressureString = String.Format("{0:F0}", pressure);
+                                sPressureString = String.Format("{0:F2}", pressure);
                             }
                         }
                         else if (App.SettingsData.iHighPressureUnits == DorviRen.Resources.Enums.HIGHPRESSUREUNITS.KPA)
