@@ -405,9 +405,11 @@ namespace DorviRen.Tests
         [Theory]
         [InlineData("SP700-777", "5")]
         [InlineData("SP597-900", "25.0,50.0")]
+        [InlineData("SP341-500", "20.0")]
         public void LoggerIntervalOfNoTimeIsRefused(string sName, string sReading)
         {
             SimulatedDevice device = Instruments.Start(sName, "FW:1.06-LOG");
+            new FakeFieldZero(device, "0.0");
             new FakeLogger(device, sNoLog);
             Instruments.Live(device, sReading);
             Instruments.Connect(0);

@@ -928,8 +928,8 @@ namespace DorviRen.ViewModels
             DateTime dtNow = DateTime.Now;
 
             // Minutes and seconds must each be in 0..59 because they come from two 60-entry
-            // pickers.
-            if ((timeSpanSelectedLogInterval.Minutes < 0) || (timeSpanSelectedLogInterval.Minutes > 59) || (timeSpanSelectedLogInterval.Seconds < 0) || (timeSpanSelectedLogInterval.Seconds > 59))
+            // pickers. A zero interval is refused, as it would divide by zero below.
+            if ((timeSpanSelectedLogInterval.Minutes < 0) || (timeSpanSelectedLogInterval.Minutes > 59) || (timeSpanSelectedLogInterval.Seconds < 0) || (timeSpanSelectedLogInterval.Seconds > 59) || (timeSpanSelectedLogInterval.TotalSeconds <= 0))
             {
                 sLoggingSettingsErrorMessage = "Please change Logging 'Interval' to a valid number";
                 bValid = false;
