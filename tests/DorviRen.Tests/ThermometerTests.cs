@@ -341,12 +341,13 @@ namespace DorviRen.Tests
         }
 
         /// <summary>
-        /// A probe that takes 0.8 s to answer each command still has its offset read back after the zero: each
-        /// exchange waits its own 2 s.
+        /// A probe that takes 0.8 s or 1.2 s to answer each command still has its date written and its offset read
+        /// back after the zero: each exchange waits its own 2 s from its own command.
         /// </summary>
         [Theory]
         [InlineData(0)]
         [InlineData(800)]
+        [InlineData(1200)]
         public void Sp341FieldCalibrationFromSettingsWritesTheZeroAndTheDateAndReadsThemBack(int iReplyMs)
         {
             SimulatedDevice device = Instruments.Start("SP341-500", "FW:1.06");

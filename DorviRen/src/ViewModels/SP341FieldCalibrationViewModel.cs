@@ -1842,15 +1842,9 @@ namespace DorviRen.ViewModels
 
 
             // This is set up on every call, including READ and firmware below 1.06. For those it
-            // is never awaited and simply times out unseen.
+            // is never awaited; its 2 s timeout starts only when the date is written below.
             var calDateReadBackTaskCompletionSource = new TaskCompletionSource<string>();
             CalDateReadBackTaskCompletionSource = calDateReadBackTaskCompletionSource;
-
-            {
-                var cts = new CancellationTokenSource();
-                cts.CancelAfter(2000);
-                cts.Token.Register(() => calDateReadBackTaskCompletionSource.TrySetCanceled());
-            }
 
 
             // Live temperature notifications and both timers stop before the command is sent.
@@ -1906,6 +1900,14 @@ namespace DorviRen.ViewModels
                             // forward.
                             if (bFWVersionGreaterOrEqualToV1_06)
                             {
+                                // The date's reply gets its own 2 s from here, however long the
+                                // zero's reply took.
+                                {
+                                    var cts = new CancellationTokenSource();
+                                    cts.CancelAfter(2000);
+                                    cts.Token.Register(() => calDateReadBackTaskCompletionSource.TrySetCanceled());
+                                }
+
                                 bSendOK = await SendCalibrateDate();
 
                                 if (bSendOK == true)
